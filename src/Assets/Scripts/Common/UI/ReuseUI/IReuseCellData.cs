@@ -1,0 +1,10 @@
+using System;
+
+public interface IReuseCellData
+{
+    int Index
+    {
+        get;
+        set;
+    }
+}

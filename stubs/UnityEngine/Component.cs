@@ -1,0 +1,138 @@
+// Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (coroutines, Invoke).
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_gameObject;
+
+		public GameObject gameObject { get { return m_gameObject; } }
+
+		public override string name
+		{
+			get { return m_gameObject != null ? m_gameObject.name : base.name; }
+			set
+			{
+				if (m_gameObject != null)
+					m_gameObject.name = value;
+				else
+					base.name = value;
+			}
+		}
+		public Transform transform { get { return m_gameObject.transform; } }
+
+		public string tag
+		{
+			get { return m_gameObject.tag; }
+			set { m_gameObject.tag = value; }
+		}
+
+		public GUIText guiText { get { return GetComponent<GUIText>(); } }
+
+		internal Component Copy() { return (Component)MemberwiseClone(); }
+
+		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
+		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
+		public Component GetComponent(string sType) { return m_gameObject.GetComponent(sType); }
+		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
+		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool bIncludeInactive) { return m_gameObject.GetComponentsInChildren<T>(bIncludeInactive); }
+		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
+		public bool CompareTag(string sTag) { return m_gameObject.CompareTag(sTag); }
+		public void SendMessage(string sMethod) { m_gameObject.SendMessage(sMethod); }
+		public void SendMessage(string sMethod, object arg) { m_gameObject.SendMessage(sMethod, arg); }
+		public void SendMessage(string sMethod, object arg, SendMessageOptions options) { m_gameObject.SendMessage(sMethod, arg); }
+		public void BroadcastMessage(string sMethod) { m_gameObject.BroadcastMessage(sMethod); }
+		public void BroadcastMessage(string sMethod, object arg) { m_gameObject.BroadcastMessage(sMethod, arg); }
+	}
+
+	public class Behaviour : Component
+	{
+		private bool m_bEnabled = true;
+
+		public bool enabled
+		{
+			get { return m_bEnabled; }
+			set
+			{
+				if (m_bEnabled == value)
+					return;
+				m_bEnabled = value;
+				if (gameObject != null && gameObject.activeInHierarchy)
+					Engine.EnabledChanged(this, value);
+			}
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_bAwoken;
+		internal bool m_bStarted;
+
+		public bool useGUILayout { get; set; }
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			return Engine.StartCoroutine(this, routine, null);
+		}
+
+		public Coroutine StartCoroutine(string sMethod)
+		{
+			return StartCoroutine(sMethod, null);
+		}
+
+		public Coroutine StartCoroutine(string sMethod, object arg)
+		{
+			object result = Engine.Call(this, sMethod, arg == null ? null : new[] { arg });
+			return Engine.StartCoroutine(this, (IEnumerator)result, sMethod);
+		}
+
+		public void StopCoroutine(string sMethod)
+		{
+			Engine.StopCoroutines(this, sMethod);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			Engine.StopCoroutine(this, routine);
+		}
+
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this, null);
+		}
+
+		public void Invoke(string sMethod, float fTime)
+		{
+			Engine.Invoke(this, sMethod, fTime, -1f);
+		}
+
+		public void InvokeRepeating(string sMethod, float fTime, float fRepeatRate)
+		{
+			Engine.Invoke(this, sMethod, fTime, fRepeatRate);
+		}
+
+		public void CancelInvoke()
+		{
+			Engine.CancelInvoke(this, null);
+		}
+
+		public void CancelInvoke(string sMethod)
+		{
+			Engine.CancelInvoke(this, sMethod);
+		}
+
+		public bool IsInvoking(string sMethod)
+		{
+			return Engine.IsInvoking(this, sMethod);
+		}
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+	}
+}

@@ -1,0 +1,270 @@
+// Stand-in for the Unity engine: GameObject, its components, tags and messages.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal List<Component> m_components = new List<Component>();
+		internal bool m_bActiveSelf = true;
+		internal bool m_bKeep;
+		internal bool m_bPlaceholder;
+		internal bool m_bAsset;
+		private Transform m_transform;
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string sName)
+		{
+			name = sName;
+			m_transform = new Transform();
+			Attach(m_transform);
+			Engine.s_objects.Add(this);
+		}
+
+		public GameObject(string sName, params Type[] components) : this(sName)
+		{
+			foreach (Type t in components)
+				AddComponent(t);
+		}
+
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public Transform transform { get { return m_transform; } }
+		public GameObject gameObject { get { return this; } }
+		public bool activeSelf { get { return m_bActiveSelf; } }
+
+		public bool activeInHierarchy
+		{
+			get { return m_bActiveSelf && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
+		}
+
+		public bool active
+		{
+			get { return activeInHierarchy; }
+			set { SetActive(value); }
+		}
+
+		public void SetActive(bool bValue)
+		{
+			if (m_bActiveSelf == bValue)
+				return;
+			bool bWas = activeInHierarchy;
+			m_bActiveSelf = bValue;
+			if (bWas != activeInHierarchy)
+				Engine.ActiveChanged(this, !bWas);
+		}
+
+		public void SetActiveRecursively(bool bValue)
+		{
+			SetActive(bValue);
+			foreach (Transform t in m_transform.Children())
+				t.gameObject.SetActiveRecursively(bValue);
+		}
+
+		public bool CompareTag(string sTag)
+		{
+			return tag == sTag;
+		}
+
+		internal void Attach(Component c)
+		{
+			c.m_gameObject = this;
+			c.name = name;
+			m_components.Add(c);
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type type)
+		{
+			if (type == typeof(Transform))
+				return m_transform;
+			Component c = (Component)Activator.CreateInstance(type, true);
+			Attach(c);
+			Engine.Added(c);
+			return c;
+		}
+
+		public Component AddComponent(string sType)
+		{
+			return AddComponent(Engine.FindType(sType));
+		}
+
+		public T GetComponent<T>()
+		{
+			return (T)(object)GetComponent(typeof(T));
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_components)
+				if (!c.m_bDestroyed && type.IsInstanceOfType(c))
+					return c;
+			// a placeholder holds what its prefab or scene would have held
+			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour))
+				return AddComponent(type);
+			return null;
+		}
+
+		public Component GetComponent(string sType)
+		{
+			Type type = Engine.FindType(sType);
+			return type == null ? null : GetComponent(type);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			List<T> list = new List<T>();
+			foreach (Component c in m_components)
+				if (!c.m_bDestroyed && c is T)
+					list.Add((T)(object)c);
+			return list.ToArray();
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			T[] all = GetComponentsInChildren<T>(false);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool bIncludeInactive)
+		{
+			List<T> list = new List<T>();
+			Collect(list, bIncludeInactive);
+			return list.ToArray();
+		}
+
+		private void Collect<T>(List<T> list, bool bIncludeInactive)
+		{
+			if (!bIncludeInactive && !activeInHierarchy)
+				return;
+			list.AddRange(GetComponents<T>());
+			foreach (Transform t in m_transform.Children())
+				t.gameObject.Collect(list, bIncludeInactive);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			for (Transform t = m_transform; t != null; t = t.parent)
+			{
+				T[] found = t.gameObject.GetComponents<T>();
+				if (found.Length > 0)
+					return found[0];
+			}
+			return default(T);
+		}
+
+		public void SendMessage(string sMethod)
+		{
+			Engine.Send(this, sMethod, null, false);
+		}
+
+		public void SendMessage(string sMethod, object arg)
+		{
+			Engine.Send(this, sMethod, new[] { arg }, false);
+		}
+
+		public void SendMessage(string sMethod, object arg, SendMessageOptions options)
+		{
+			Engine.Send(this, sMethod, new[] { arg }, false);
+		}
+
+		public void SendMessage(string sMethod, SendMessageOptions options)
+		{
+			Engine.Send(this, sMethod, null, false);
+		}
+
+		public void BroadcastMessage(string sMethod)
+		{
+			Engine.Send(this, sMethod, null, true);
+		}
+
+		public void BroadcastMessage(string sMethod, object arg)
+		{
+			Engine.Send(this, sMethod, new[] { arg }, true);
+		}
+
+		public void BroadcastMessage(string sMethod, object arg, SendMessageOptions options)
+		{
+			Engine.Send(this, sMethod, new[] { arg }, true);
+		}
+
+		public static GameObject Find(string sName)
+		{
+			string sPath = sName.TrimStart('/');
+			string[] parts = sPath.Split('/');
+			foreach (GameObject go in Engine.Live())
+			{
+				if (go.name != parts[0] || !go.activeInHierarchy)
+					continue;
+				if (parts.Length == 1)
+					return go;
+				Transform t = go.transform.FindExisting(sPath.Substring(parts[0].Length + 1));
+				if (t != null && t.gameObject.activeInHierarchy)
+					return t.gameObject;
+			}
+			// missing scene content: a blank placeholder of that name
+			GameObject root = Engine.Placeholder(parts[0], null);
+			return parts.Length == 1 ? root : root.transform.Find(sPath.Substring(parts[0].Length + 1)).gameObject;
+		}
+
+		public static GameObject FindWithTag(string sTag)
+		{
+			foreach (GameObject go in Engine.Live())
+				if (go.tag == sTag && go.activeInHierarchy)
+					return go;
+			GameObject ph = Engine.Placeholder(sTag, null);
+			ph.tag = sTag;
+			return ph;
+		}
+
+		public static GameObject FindGameObjectWithTag(string sTag)
+		{
+			return FindWithTag(sTag);
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string sTag)
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (GameObject go in Engine.Live())
+				if (go.tag == sTag && go.activeInHierarchy)
+					list.Add(go);
+			return list.ToArray();
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			return go;
+		}
+	}
+
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1,
+	}
+
+	public enum PrimitiveType
+	{
+		Sphere = 0,
+		Capsule = 1,
+		Cylinder = 2,
+		Cube = 3,
+		Plane = 4,
+		Quad = 5,
+	}
+}

@@ -3,9 +3,7 @@ using System;
 using System.Text;
 using System.Linq;
 
-using TelmelinGameLib;
 using GalbeNia;
-using TelmelinNet;
 using LitJson;
 
 public partial class CShopController : MonoBehaviour {

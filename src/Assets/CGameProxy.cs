@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO.Compression;
 using UnityEngine;
 using ExitGames.Client.Photon.Chat;
-using BestHTTP.WebSocket;
 using LitJson;
 
 public partial class CGameProxy : MonoBehaviour, IChatClientListener {

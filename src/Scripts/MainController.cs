@@ -179,9 +179,9 @@ public partial class CMainController : MonoBehaviour {
 			
 			if (vo[i] != null) {
 				trnfTemp01.gameObject.SetActive(true);
-				TweenAlpha ta = trnfTemp01.GetComponent<TweenAlpha>();
-				ta.ResetToBeginning();
-				ta.enabled = true;
+				TweenAlpha taCharc = trnfTemp01.GetComponent<TweenAlpha>();
+				taCharc.ResetToBeginning();
+				taCharc.enabled = true;
 				
 				trnfTemp01.Find("Lvl").GetComponent<UILabel>().text = "Lv" + vo[i].Level;
 				trnfTemp01.Find("Nm").GetComponent<UILabel>().text = vo[i].HeroName;

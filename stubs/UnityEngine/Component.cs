@@ -30,8 +30,13 @@ namespace UnityEngine
 		}
 
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
-		internal Component Copy() { return (Component)MemberwiseClone(); }
+		internal virtual Component Copy() { return (Component)MemberwiseClone(); }
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }

@@ -19,6 +19,7 @@ namespace UnityEngine
 		private static string s_sPendingLevel;
 		internal static AsyncOperation s_levelOp;
 		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+		private static List<GameObject> s_sceneObjects;
 
 		private class Routine
 		{
@@ -57,6 +58,7 @@ namespace UnityEngine
 			s_destroys.Clear();
 			s_scenes.Clear();
 			s_sPendingLevel = null;
+			s_sceneObjects = null;
 			Time.Reset();
 			Application.s_sLoadedLevelName = "";
 		}
@@ -105,6 +107,23 @@ namespace UnityEngine
 			}
 			s_types[sName] = t;
 			return t;
+		}
+
+		/// An object of the scene being built, holding these components; the scene's content that
+		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder.
+		/// While a level is built, the objects wake once all of them exist, as in a Unity scene.
+		public static GameObject SceneObject(string sName, params Type[] components)
+		{
+			GameObject go = new GameObject(sName);
+			go.m_bPlaceholder = true;
+			go.m_bActiveSelf = false;
+			foreach (Type t in components)
+				go.AddComponent(t);
+			if (s_sceneObjects != null)
+				s_sceneObjects.Add(go);
+			else
+				go.SetActive(true);
+			return go;
 		}
 
 		internal static GameObject Placeholder(string sName, Transform parent)
@@ -327,7 +346,7 @@ namespace UnityEngine
 			if (!go.m_bActiveSelf)
 				return;
 			foreach (Component c in go.m_components.ToArray())
-				if (c is MonoBehaviour)
+				if (c is MonoBehaviour && !((MonoBehaviour)c).m_bAwoken && !c.m_bDestroyed)
 					Wake((MonoBehaviour)c);
 			foreach (Transform t in go.transform.Children())
 				WakeTree(t.gameObject);
@@ -511,7 +530,8 @@ namespace UnityEngine
 
 		#region Frames
 
-		/// One frame of the player loop.
+		/// One frame of the player loop: Start, FixedUpdate, physics, Update, animators and agents,
+		/// Invoke, coroutines, LateUpdate, end-of-frame coroutines, destruction, scene loading.
 		public static void Frame()
 		{
 			Time.Advance(kFrameTime);
@@ -528,7 +548,11 @@ namespace UnityEngine
 					Message(mb, "Start");
 				}
 			}
+			Each("FixedUpdate");
+			Physics.Step();
 			Each("Update");
+			Animator.Step();
+			NavMeshAgent.Step();
 			foreach (Invocation inv in s_invokes.ToArray())
 			{
 				if (inv.time > Time.time || !s_invokes.Contains(inv))
@@ -587,10 +611,26 @@ namespace UnityEngine
 					DestroyNow(go);
 			Application.s_sLoadedLevelName = sName;
 			Action build;
-			if (s_scenes.TryGetValue(sName, out build))
-				build();
-			else
+			if (!s_scenes.TryGetValue(sName, out build))
+			{
 				Debug.LogWarning("Level '" + sName + "' is not registered");
+				return;
+			}
+			s_sceneObjects = new List<GameObject>();
+			try
+			{
+				build();
+			}
+			finally
+			{
+				List<GameObject> built = s_sceneObjects;
+				s_sceneObjects = null;
+				foreach (GameObject go in built)
+					go.m_bActiveSelf = true;
+				foreach (GameObject go in built)
+					if (!go.m_bDestroyed && go.activeInHierarchy)
+						WakeTree(go);
+			}
 		}
 
 		#endregion

@@ -94,6 +94,11 @@ namespace UnityEngine
 			return null;
 		}
 
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return (T[])FindObjectsOfType(typeof(T));
+		}
+
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> list = new List<Object>(Engine.AllObjects(type));

@@ -88,6 +88,11 @@ namespace UnityEngine
 			localPosition += v;
 		}
 
+		public void Translate(Vector3 v, Space relativeTo)
+		{
+			localPosition += relativeTo == Space.Self ? localRotation * v : v;
+		}
+
 		public void Translate(float x, float y, float z)
 		{
 			localPosition += new Vector3(x, y, z);
@@ -181,5 +186,11 @@ namespace UnityEngine
 		{
 			return Find(sPath);
 		}
+	}
+
+	public enum Space
+	{
+		World = 0,
+		Self = 1,
 	}
 }

@@ -262,6 +262,15 @@ namespace UnityEngine
 
 		public static float value { get { return (float)s_random.NextDouble(); } }
 
+		public static Vector2 insideUnitCircle
+		{
+			get
+			{
+				double a = s_random.NextDouble() * 2.0 * Math.PI, r = Math.Sqrt(s_random.NextDouble());
+				return new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)));
+			}
+		}
+
 		public static float Range(float min, float max)
 		{
 			return min + (float)s_random.NextDouble() * (max - min);

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: WWW, real HTTP requests (and file:// reads) answered in the background.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -14,23 +13,31 @@ namespace UnityEngine
 		private volatile bool m_bDone;
 		private byte[] m_bytes;
 		private string m_sError;
+		private string m_sCacheFile;
 
-		public WWW(string sUrl) : this(sUrl, null, (Dictionary<string, string>)null)
+		public WWW(string sUrl)
 		{
+			Start(sUrl, null, null);
 		}
 
-		public WWW(string sUrl, byte[] postData, Hashtable headers) : this(sUrl, postData, ToDictionary(headers))
+		public WWW(string sUrl, byte[] postData, Hashtable headers)
 		{
+			Start(sUrl, postData, headers);
 		}
 
-		public WWW(string sUrl, byte[] postData, Dictionary<string, string> headers)
+
+		private void Start(string sUrl, byte[] postData, Hashtable headers)
 		{
 			url = sUrl;
 			if (sUrl.StartsWith("file://"))
 			{
 				string sPath = sUrl.Substring(7);
 				if (File.Exists(sPath))
+				{
 					m_bytes = File.ReadAllBytes(sPath);
+					if (m_sCacheFile != null)
+						File.WriteAllBytes(m_sCacheFile, m_bytes);
+				}
 				else
 					m_sError = "Couldn't open file " + sPath;
 				m_bDone = true;
@@ -40,9 +47,12 @@ namespace UnityEngine
 			if (postData != null)
 				req.Content = new ByteArrayContent(postData);
 			if (headers != null)
-				foreach (KeyValuePair<string, string> h in headers)
-					if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
-						req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+				foreach (DictionaryEntry h in headers)
+				{
+					string sKey = h.Key.ToString(), sValue = h.Value == null ? "" : h.Value.ToString();
+					if (!req.Headers.TryAddWithoutValidation(sKey, sValue) && req.Content != null)
+						req.Content.Headers.TryAddWithoutValidation(sKey, sValue);
+				}
 			Task.Run(async () =>
 			{
 				try
@@ -51,6 +61,8 @@ namespace UnityEngine
 					m_bytes = await res.Content.ReadAsByteArrayAsync();
 					if (!res.IsSuccessStatusCode)
 						m_sError = (int)res.StatusCode + " " + res.ReasonPhrase;
+					else if (m_sCacheFile != null)
+						File.WriteAllBytes(m_sCacheFile, m_bytes);
 				}
 				catch (Exception e)
 				{
@@ -58,16 +70,6 @@ namespace UnityEngine
 				}
 				m_bDone = true;
 			});
-		}
-
-		private static Dictionary<string, string> ToDictionary(Hashtable headers)
-		{
-			if (headers == null)
-				return null;
-			Dictionary<string, string> d = new Dictionary<string, string>();
-			foreach (DictionaryEntry e in headers)
-				d[e.Key.ToString()] = e.Value == null ? "" : e.Value.ToString();
-			return d;
 		}
 
 		public string url { get; private set; }
@@ -83,9 +85,34 @@ namespace UnityEngine
 			get { return m_bDone && m_sError == null ? new AssetBundle(url) : null; }
 		}
 
+		/// A downloaded image; nothing is drawn, so it is blank.
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D t = new Texture2D();
+				t.name = url;
+				return t;
+			}
+		}
+
+		/// Reads the cached copy of that version, else downloads it and keeps it in the cache.
 		public static WWW LoadFromCacheOrDownload(string sUrl, int nVersion)
 		{
-			return new WWW(sUrl);
+			string sFile = Caching.Entry(sUrl, nVersion);
+			if (File.Exists(sFile))
+			{
+				WWW cached = new WWW("file://" + sFile);
+				cached.url = sUrl;
+				return cached;
+			}
+			return new WWW(sUrl, sFile);
+		}
+
+		private WWW(string sUrl, string sCacheFile)
+		{
+			m_sCacheFile = sCacheFile;
+			Start(sUrl, null, null);
 		}
 
 		public void Dispose()
@@ -95,9 +122,9 @@ namespace UnityEngine
 
 	public class WWWForm
 	{
-		private Dictionary<string, string> m_headers = new Dictionary<string, string>();
+		private Hashtable m_headers = new Hashtable();
 
-		public Dictionary<string, string> headers { get { return m_headers; } }
+		public Hashtable headers { get { return m_headers; } }
 	}
 
 	public class AssetBundle : Object

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CFactory;
 
 public class CBonusCard : MonoBehaviour
 {

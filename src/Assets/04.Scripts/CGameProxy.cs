@@ -967,4 +967,17 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	public void ChangeNickname(string sNicknm) {
 		CHttpDelegate.Instance.ChangeNickname(new CHttpDelegate.HttpSucessDelegate(OnChangeNickname), new CHttpDelegate.HttpErrorDelegate(OnError), m_acntVO.AccountNo, sNicknm);
 	}
+
+	// rows: ret (0 ok, -5555 bad name), account row
+	void OnChangeNickname(string sRslt){
+		string[] result = sRslt.Split(CNetConst.GS);
+		int idx = 0;
+		int nRet = int.Parse(result[idx++]);
+
+		if(nRet == 0){
+			string[] acnt = result[idx++].Split(CNetConst.US);
+			UpdateAccountVO(acnt);
+		}
+		if(ChangeNicknameFinish != null) ChangeNicknameFinish(nRet);
+	}
 }

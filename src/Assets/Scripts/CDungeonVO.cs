@@ -4,6 +4,12 @@ using System.Collections.Generic;
 
 
 public class CDungeonVO {
+    // dungeon attribute type
+    public enum TYPE
+    {
+        NORMAL = 0,
+    }
+
     private int m_nDgnCd;
     private string m_sDgnNm;
     private List<CStageVO> m_stgList;

@@ -1,15 +1,9 @@
 using System;
 using LitJson;
 using UnityEngine;
-using mobbloquest.serverdata.constant;
-using mobbloquest.serverdata;
-using mobbloquest.vo;
-using mobbloquest.common;
-using mobbloquest.ingame.ui;
-using mobbloquest.ingame.constant;
 
 
-public class CFreePlayer : CCharacter
+public partial class CFreePlayer : CCharacter
 {
 	void Start()
 	{

@@ -17,10 +17,8 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	// 미션목록
 	// ==================================================================== //
-	private List<CAchieveDyVO> m_achvDyList;
 	private int m_nAttdCnt = 0;
 	private bool m_bAttdOpen = true;
-	private List<CAttendRewardVO> m_attdRewdList;
 
 	public List<CAchieveDyVO> AchievDailyList
 	{
@@ -49,7 +47,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	// Scene
 	// ==================================================================== //
-	private List<Transform> m_scnList;
 	private int m_nScn = 0;
 	private int m_nTuto = 0;
 
@@ -247,7 +244,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region PVP
 	// ==================================================================== //
-	private List<CGameItemVO> m_pvpList;
 	private CHeroVO[][] m_deckList = new CHeroVO[5][];
 
 	public List<CGameItemVO> PvpPassiveItemList
@@ -271,11 +267,8 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 길드전
 	// ==================================================================== //
-	private CHeroVO[] m_guildteamList;
-	private CHeroVO[,] m_guilddeckList;
 	private CGuildBtlAccountVO[] m_arrGuildBtlAcnt = null;
 
-	private CHeroVO[,] m_guildEnemydeckList;
 	private CGuildBtlAccountVO[] m_arrGuildBtlEnemyAcnt = null;
 
 
@@ -309,7 +302,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region [Admin] Temporary
 	// ==================================================================== //
-	private int[] m_nShuffle;
 	private long m_lnGCd = 0;
 
 	public int[] Shuffle1
@@ -328,7 +320,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	#region 친구정보
 	// ==================================================================== //
 	private CAccountVO m_acntFrndVO = null;
-	private CHeroVO[] m_arrFrndHero;
 	
 	public CAccountVO FriendAccount
 	{
@@ -418,7 +409,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 사용제한 아이템 리스트
 	// ==================================================================== //
-	private List<CUseGoodsVO> m_useList;
 	
 	public List<CUseGoodsVO> UseGoodsList
 	{
@@ -500,8 +490,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 피버모드
 	// ==================================================================== //
-	private List<string> m_fvr1stList;
-	private List<int> m_fvrDropList, m_defDropList;
 
 	public List<string> FeverRanker
 	{
@@ -527,8 +515,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	private int m_nShopIdx = 0;
 	
 	private string m_sUsrId;
-	private string m_sKey;
-	private string m_sPrfImg;
 
 	public Game Mobblo
 	{
@@ -566,7 +552,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 
 	// ==================================================================== //
 	#region 용병
-	private List<CCharacterVO> m_charList;
 	private List<CItemVO> m_invenList = null;
 	
 	private int m_nWing = 0;
@@ -660,7 +645,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 뒤로가기 버튼
 	// ==================================================================== //
-	private List<string> m_prevList;
 	
 	public List<string> PreviousList
 	{
@@ -775,6 +759,18 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	{
 		get {return m_acntVO.Tutorial;}
 	}
+
+	// a reward went to the post because its slot was full
+	public bool IsOver
+	{
+		get {return m_bEnOv;}
+		set {m_bEnOv = value;}
+	}
+
+	public AssetBundle BundleChar
+	{
+		get {return GetAssetBundle("Characters001.unity3d");}
+	}
 	#endregion
 
 	// ==================================================================== //
@@ -792,7 +788,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 병사
 	// ==================================================================== //
-	private List<CHeroVO> m_heroList;
 	
 	public List<CHeroVO> HeroList
 	{
@@ -893,9 +888,25 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 고블린상점
 	// ==================================================================== //
-	private List<CGoodsVO> m_gdsList;
-	private List<CShopEventVO> m_sevtList;
 	
+	// shop tabs (CGoodsVO.shopCategory)
+	public enum SHOP_TYPE
+	{
+		kBanner = CShopController.kSpecialTab,
+		kSummon = CShopController.kHeroSummonTab,
+		kExtend = CShopController.kFunctionalTab,
+		kBuyWing = CShopController.kWingTab,
+		kGold = CShopController.kGoldCristalTab,
+		kDia = CShopController.kDiaTab,
+	}
+
+	// goods numbers of the gold tab: gold 11..15, then magic stones
+	public enum GOODS_NO
+	{
+		kGld5 = CShopController.kGoldItem + 4,
+		kMagic1 = CShopController.kCristalItem,
+	}
+
 	public List<CGoodsVO> GoodsList
 	{
 		get {return m_gdsList;}
@@ -911,7 +922,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	// 액티브 아이템
 	// ==================================================================== //
-	private List<CActiveItemVO> m_actList;
 	
 	public List<CActiveItemVO> ActiveItemList
 	{
@@ -923,11 +933,17 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	// 패시브 아이템
 	// ==================================================================== //
-	private List<CGameItemVO> m_pssList;
-	private List<CGameItemVO> m_freePssList;
-	private List<CGameItemVO> m_fvrPssList;
-	private List<CGameItemVO> m_defPssList;
 	
+	// index in PassiveItemList
+	public enum PassiveItem
+	{
+		AUTO = 0,
+		ATTACK = 1,
+		DEFENCE = 2,
+		MOVE_SPEED = 3,
+		TIME_EXTEND = 4,	// +60 seconds of time attack
+	}
+
 	public List<CGameItemVO> PassiveItemList
 	{
 		get {return m_pssList;}
@@ -953,7 +969,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	#region 전보
 	// ==================================================================== //
 	private Transform m_trnfPanel;
-	private List<CPostItemVO> m_postList;
 	
 	public List<CPostItemVO> PostItemList
 	{
@@ -1097,9 +1112,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 총력전 (Set From ColiseumUI.cs)
 	// ==================================================================== //
-	private CHeroVO[] m_teamDeckList;
-	private CHeroVO[] m_teamenemyDeckList;
-	private List<CGameItemVO> m_tpvpList;
 	private int m_nTPvpAppCnt;
 	private long m_lnEnemyAcntNo;
 	

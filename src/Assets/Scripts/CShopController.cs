@@ -1,13 +1,7 @@
-using Mobblo.Assets;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Mobblo;
-using Mobblo.MonoBehaviours;
-using Mobblo.Singletons;
-using Mobblo.VO;
-using Mobblo.Commands;
 using LitJson;
 
 public partial class CShopController : MonoBehaviour

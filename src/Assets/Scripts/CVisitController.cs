@@ -4,7 +4,6 @@ using System.Net;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AssemblyCSharp;
 
 public class CVisitController : MonoBehaviour {
 	private Vector3[] m_v3PosCam;

@@ -716,6 +716,102 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
     }
 
 
+    #region Login (key exchange, account)
+    // Asks the server for a session key (plain answer), then logs in with it.
+    private void Initiate() {
+        m_lbl.text = "サーバーに接続中…";
+        CHttpDelegate.Instance.Initiate(OnInitiate, OnError);
+    }
+
+    private void OnInitiate(string sRslt) {
+        CHttpDelegate.Instance.HashKey = sRslt.Trim();
+        CHttpDelegate.Instance.InitGame(OnInitGame, OnError, CHttpDelegate.Instance.HashKey, m_sUsrId, m_sNick, m_sPrfImg);
+    }
+
+    // rows (\u0001): ret, account row, server time, then count + rows (\u0002 fields) of
+    // asset versions (file, path, version), goods, shop events, inventory, active items, passive items,
+    // fever passive items, defense passive items
+    private void OnInitGame(string sRslt) {
+        string[] aRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int x = 0;
+
+        if (aRslt[x++] != CHttpDelegate.RET_OK) {
+            Alert("ログインに失敗しました。\n再度お試しください。", true);
+            return;
+        }
+
+        m_acntVO = MakeAccountVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND));
+
+        m_dtCur = DateTime.ParseExact(aRslt[x++], CHttpDelegate.COMMON_DATE_FORMAT, null);
+        m_fCurTime = 0;
+        m_lnStTicks = DateTime.Now.Ticks;
+
+        m_verList.Clear();
+        int nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_verList.Add(aRslt[x++]);
+        }
+
+        m_gdsList.Clear();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_gdsList.Add(MakeGoodsVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        m_sevtList.Clear();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_sevtList.Add(MakeShopEventVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        m_invenList = new List<CItemVO>();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_invenList.Add(MakeItemVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        m_actList.Clear();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_actList.Add(MakeActiveItemVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        m_pssList.Clear();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_pssList.Add(MakeGameItemVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        m_fvrPssList.Clear();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_fvrPssList.Add(MakeGameItemVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        m_defPssList.Clear();
+        nCnt = int.Parse(aRslt[x++]);
+        for (int i = 0; i < nCnt; i++) {
+            m_defPssList.Add(MakeGameItemVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+        }
+
+        // a new account has no nickname yet: RegistAccount logs in again with it
+        if (string.IsNullOrEmpty(m_acntVO.Nickname)) {
+            OpenNickname();
+            return;
+        }
+
+        GameObject.Find("UI Root").transform.Find("PanelNickname").gameObject.SetActive(false);
+        GameObject.Find("UI Root").transform.Find("PanelBg").gameObject.SetActive(false);
+
+        m_nRetryCnt = 0;
+        if (m_verList.Count > 0) {
+            StartCoroutine("CheckVersion");
+        } else {
+            StartCoroutine("DownloadAssets");
+        }
+    }
+    #endregion
+
     private void OpenNickname() {
         GameObject.Find("UI Root").transform.Find("PanelBg").gameObject.SetActive(true);
         GameObject.Find("UI Root").transform.Find("PanelNickname").gameObject.SetActive(true);

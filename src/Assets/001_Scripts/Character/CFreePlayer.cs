@@ -268,6 +268,7 @@ public partial class CFreePlayer : CCharacter
 	private bool m_bSetDir;
 
 	private Transform m_trnfActEff;
+	private Transform m_trnfActSkill;			// アクティブアイテムボタン
 
 	private List<GameObject> m_gmObjHit = new List<GameObject>();
 

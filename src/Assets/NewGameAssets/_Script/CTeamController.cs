@@ -471,7 +471,7 @@ public partial class CTeamController : MonoBehaviour
 		Transform trnfCharc = GameObject.Find("Charc Camera").transform.Find("Charc");
 
 		if (null == m_heroVO.CharacterPrefab)
-			m_heroVO.CharacterPrefab = CGameProxy.Instance.BundleChar.Load("Character_Stand" + m_heroVO.Character.attributeType.ToString("00") + m_heroVO.Character.code, typeof(GameObject)) as GameObject;
+			m_heroVO.CharacterPrefab = CGameProxy.Instance.BundleChar.Load("Character_Stand" + m_heroVO.Character.attributeType.ToString("00") + m_heroVO.Character.code, typeof(Transform)) as Transform;
 		Transform trnfChar = Instantiate(m_heroVO.CharacterPrefab, trnfCharc.position, trnfCharc.rotation) as Transform;
 		trnfChar.parent = trnfCharc;
 		trnfChar.localPosition = new Vector3(0.53f, 0f, 0f);

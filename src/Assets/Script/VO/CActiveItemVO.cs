@@ -5,6 +5,15 @@ using UnityEngine;
 
 public class CActiveItemVO
 {
+	// timed effect items (item code 2..5)
+	public enum ACTION_IDX
+	{
+		ATK = 2,		// attack up
+		DEF = 3,		// defence up
+		SPEED = 4,		// attack speed up
+		CRITICAL = 5,	// critical up
+	}
+
 	private CGameItemVO m_gmItem;
 	private int m_nLvl;			// 레벨
 	private float m_fIncPer;	// 레벨당 증가량

@@ -13,6 +13,10 @@ public class CHttpDelegate : MonoBehaviour
     public delegate void HttpErrorDelegate(string sRslt);
 	
     private const float CHECK_INTERVAL = 3.0f;  // INTERNE CONNECTION CHECK INTERVAL (SECOND)	
+    public const int SPLIT_TOP = 0x01;      // separator between rows of an answer
+    public const int SPLIT_SECOND = 0x02;   // separator between the fields of a row
+    public const string RET_OK = "0";       // first field of a successful answer
+    public const string COMMON_DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
     private struct StructCommand
     {
         public string xml;

@@ -488,6 +488,7 @@ public class CHeroVO
     public Transform CharacterPrefab
     {
         get { return this.m_charVO.CharacterPrefab; }
+        set { this.m_charVO.CharacterPrefab = value; }
     }
 
     public List<CSkillVO> SkillList

@@ -1,6 +1,12 @@
 using System.Collections.Generic;
 public class CAreaVO
 {
+	// area kind (passed where no reward character applies)
+	public enum TYPE
+	{
+		PVE = 0,
+	}
+
 	private int m_nAreaCd;						// 지역코드
 	private string m_sAreaNm;					// 지역명
 	private int m_nCharcNo;						// 보상지역캐릭터no

@@ -89,6 +89,16 @@ public class CCharacterVO
 		m_nSelSklIdx = -1;
 	}
 	
+	// without touch sound
+	public CCharacterVO(int nNo, string sNm, string sMdlNm, string sImgNm, string sType, int nAttrType
+        , int nMaxEnch, float fAtkPt, int nAtkCnt, float fAtkSpd, float fAtkRng, float fCrtPrb, float fDefPt
+        , float fAvdPrb, float fHthPt, float fMvSpd, string sAtkEff, string sPrjtlEff, string sAtkdEff, string sCrtEff, string sRunSndEff
+        , string sAtkSndEff, string sAtkdSndEff, string sDthVoc, int nAtkInc)
+		: this(nNo, sNm, sMdlNm, sImgNm, sType, nAttrType, nMaxEnch, fAtkPt, nAtkCnt, fAtkSpd, fAtkRng, fCrtPrb, fDefPt
+			, fAvdPrb, fHthPt, fMvSpd, sAtkEff, sPrjtlEff, sAtkdEff, sCrtEff, sRunSndEff, sAtkSndEff, sAtkdSndEff, sDthVoc, string.Empty, nAtkInc)
+	{
+	}
+
 	public CCharacterVO(int nNo, string sNm, string sMdlNm, string sImgNm, string sType, int nAttrType
         , int nMaxEnch, float fAtkPt, int nAtkCnt, float fAtkSpd, float fAtkRng, float fCrtPrb, float fDefPt
         , float fAvdPrb, float fHthPt, float fMvSpd, int nAtkInc)
@@ -131,6 +141,7 @@ public class CCharacterVO
     public Transform CharacterPrefab
     {
         get { return m_trnfCharPrf; }
+        set { m_trnfCharPrf = value; }
     }
 
     public Transform CharacterPrefab2
@@ -151,6 +162,12 @@ public class CCharacterVO
 	public int CharacterNo
 	{
 		get {return m_nNo;}
+	}
+
+	// 3-digit character code used in prefab names ("Character_Stand" + attribute + code)
+	public string code
+	{
+		get {return m_nNo.ToString("000");}
 	}
 
     public string characterName

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Module.Log;
-using Module.DebugTrace;
-using BloodAndSoul.NetWork;
-using MobbloGameLib.Export;
 public partial class CGuildMainController : MonoBehaviour
 {
 	void GetGuildBtlInfoFinishHandler( List<string[]> list , int nRank )

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using com.mobblo.core;
-using com.mobblo.service;
 
 /// <summary>
 /// 플레이어 컨트롤러

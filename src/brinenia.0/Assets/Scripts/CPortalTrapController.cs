@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.mobblo.core;
-using com.mobblo.service;
 
 public class CPortalTrapController : MonoBehaviour {
 	public CPortalTrapController () {

@@ -2,7 +2,6 @@ using UnityEngine;
 using LitJson;
 using System;
 using System.Collections.Generic;
-using TelmelinGameLib.Json;
 
 public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IChatClientListener {
     public void GetGameFriendList() {
@@ -258,13 +257,13 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
         }
     }
 
-    public void SendTelmelinLocalNotification(int nNotiId, string sName, string sMessage, int nSec) {
+    public void SendMobbloLocalNotification(int nNotiId, string sName, string sMessage, int nSec) {
         DateTime dt = DateTime.Now.AddSeconds(nSec);
         if (dt.Hour >= 22 || dt.Hour < 10) {
             nSec = 0;
         }
         if (PlayerPrefs.GetString("NotiState") != "N")
-            CSDKPlugin.SendTelmelinLocalNotification(nNotiId, sName, sMessage, nSec);
+            CSDKPlugin.SendMobbloLocalNotification(nNotiId, sName, sMessage, nSec);
     }
 
     private void GetGameUserNotiInfoHandler(string sResult) {
@@ -752,4 +751,225 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
     public void ReceiveAchieveDailyReward(int nAchvNo) {
         CHttpDelegate.Instance.ReceiveAchieveDailyReward(OnReceiveAchieveDailyReward, OnError, m_acntVO.AccountNo, nAchvNo, m_sKey);
     }
+
+    #region Friends (add / delete, SP)
+    // rows: ret, result (1 ok, -1 already, -2 full), relation, in, out, alarm
+    public void AddFriend(long lnFrndNo) {
+        CHttpDelegate.Instance.AddFriend(OnAddFriend, OnError, m_acntVO.AccountNo, lnFrndNo);
+    }
+    void OnAddFriend(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nRet = int.Parse(arrRslt[idx++]);
+            int nRel = int.Parse(arrRslt[idx++]);
+            string sIn = arrRslt[idx++];
+            string sOut = arrRslt[idx++];
+            int nAlarm = int.Parse(arrRslt[idx++]);
+            if (AddFriendFinish != null) AddFriendFinish(nRet, nRel, sIn, sOut, nAlarm);
+        }
+    }
+
+    // rows: ret, result (1 ok), relation
+    public void DelFriend(long lnFrndNo) {
+        CHttpDelegate.Instance.DelFriend(OnDelFriend, OnError, m_acntVO.AccountNo, lnFrndNo);
+    }
+    void OnDelFriend(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nRet = int.Parse(arrRslt[idx++]);
+            int nRel = int.Parse(arrRslt[idx++]);
+            if (DelFriendFinish != null) DelFriendFinish(nRet, nRel);
+        }
+    }
+
+    // rows: ret, dv, count sent today, ids sent to (backquote joined), total
+    public void GetSPointTodayCount(int nDv) {
+        CHttpDelegate.Instance.GetSPointTodayCount(OnGetSPointTodayCount, OnError, m_acntVO.AccountNo, nDv);
+    }
+    void OnGetSPointTodayCount(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nDv = int.Parse(arrRslt[idx++]);
+            int nCnt = int.Parse(arrRslt[idx++]);
+            string sIds = arrRslt[idx++];
+            int nTot = int.Parse(arrRslt[idx++]);
+            if (SPointFinish != null) SPointFinish(nDv, nCnt, sIds, nTot);
+        }
+    }
+
+    // rows: ret, dv, result (0 sent, -1 no account, -2 none left, -5 receiver full), count, ids, total, alarm
+    public void AddSPoint(string sRUsrId, int nDv) {
+        CHttpDelegate.Instance.AddSPoint(OnAddSPoint, OnError, m_acntVO.AccountNo, sRUsrId, nDv);
+    }
+    void OnAddSPoint(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nDv = int.Parse(arrRslt[idx++]);
+            int nReslt = int.Parse(arrRslt[idx++]);
+            int nCnt = int.Parse(arrRslt[idx++]);
+            string sIds = arrRslt[idx++];
+            int nTot = int.Parse(arrRslt[idx++]);
+            int nAlarm = int.Parse(arrRslt[idx++]);
+            if (AddSPointFinish != null) AddSPointFinish(nDv, nReslt, nCnt, sIds, nTot, nAlarm);
+        }
+    }
+    #endregion
+
+    #region Achievements
+    // rows: ret, count, achievement rows
+    public void GetAccountAchieveList() {
+        CHttpDelegate.Instance.GetAccountAchieveList(OnGetAccountAchieveList, OnError, m_acntVO.AccountNo);
+    }
+    void OnGetAccountAchieveList(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nCnt = int.Parse(arrRslt[idx++]);
+            List<CAchieveVO> list = new List<CAchieveVO>();
+            for (int i = 0; i < nCnt; i++) {
+                list.Add(MakeAchieveVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+            }
+            if (GetAccountAchieveListFinish != null) GetAccountAchieveListFinish(list);
+        }
+    }
+
+    // rows: ret, rewards ready to receive
+    public void GetAccountAchieveRewardsCount() {
+        CHttpDelegate.Instance.GetAccountAchieveRewardsCount(OnGetAccountAchieveRewardsCount, OnError, m_acntVO.AccountNo);
+    }
+    void OnGetAccountAchieveRewardsCount(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nCnt = int.Parse(arrRslt[idx++]);
+            if (GetAccountAchieveRewardsCountFinish != null) GetAccountAchieveRewardsCountFinish(nCnt);
+        }
+    }
+
+    // rows: ret, reward item code, reward item count, count, achievement rows (the reward goes to the post)
+    public void ReceiveAchieveRewards(int nAchvNo) {
+        CHttpDelegate.Instance.ReceiveAchieveRewards(OnReceiveAchieveRewards, OnError, m_acntVO.AccountNo, nAchvNo, m_sKey);
+    }
+    void OnReceiveAchieveRewards(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nItemCd = int.Parse(arrRslt[idx++]);
+            int nItemCnt = int.Parse(arrRslt[idx++]);
+            int nCnt = int.Parse(arrRslt[idx++]);
+            List<CAchieveVO> list = new List<CAchieveVO>();
+            for (int i = 0; i < nCnt; i++) {
+                list.Add(MakeAchieveVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+            }
+            m_bNewPost = true;
+            if (UpdatePostBox != null) UpdatePostBox(true);
+            if (ReceiveAccountAchieveRewardsFinish != null) ReceiveAccountAchieveRewardsFinish(list, nItemCd, nItemCnt);
+        }
+    }
+    #endregion
+
+    #region Tutorial, options
+    // rows: ret, account row
+    public void UpdTutorial() {
+        CHttpDelegate.Instance.UpdTutorial(OnUpdTutorial, OnError, m_acntVO.AccountNo);
+    }
+    void OnUpdTutorial(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            UpdateAccountVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND));
+            if (TutorialFinish != null) TutorialFinish();
+        }
+    }
+
+    // rows: ret, Y/N stored
+    public void ChangeBGM(string sYn) {
+        CHttpDelegate.Instance.ChangeBGM(OnChangeBGM, OnError, m_acntVO.AccountNo, sYn);
+    }
+    void OnChangeBGM(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            m_acntVO.BGM = arrRslt[idx++];
+        }
+    }
+
+    public void ChangeSND(string sYn) {
+        CHttpDelegate.Instance.ChangeSND(OnChangeSND, OnError, m_acntVO.AccountNo, sYn);
+    }
+    void OnChangeSND(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            m_acntVO.SOUND = arrRslt[idx++];
+        }
+    }
+    #endregion
+
+    #region Equipment
+    // rows: ret, alarm, account row, hero row, count, inventory rows
+    public void SelectEquipment(int nHeroNo, string sPrtct) {
+        m_nHeroNo = nHeroNo;
+        CHttpDelegate.Instance.SelectEquipment(OnSelectEquipment, OnError, m_acntVO.AccountNo, nHeroNo, sPrtct);
+    }
+    public void SelectEquipment2(int nHeroNo, string sPrtct) {
+        m_nHeroNo = nHeroNo;
+        CHttpDelegate.Instance.SelectEquipment2(OnSelectEquipment, OnError, m_acntVO.AccountNo, nHeroNo, sPrtct);
+    }
+    void OnSelectEquipment(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            int nAlarm = int.Parse(arrRslt[idx++]);
+            UpdateAccountVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND));
+
+            string[] arrHeroRow = arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND);
+            CHeroVO heroVO = GetHeroByHeroNo(m_nHeroNo);
+            if (heroVO != null) {
+                UpdateHeroVO(heroVO, arrHeroRow);
+            }
+
+            int nCnt = int.Parse(arrRslt[idx++]);
+            m_invenList = new List<CItemVO>();
+            for (int i = 0; i < nCnt; i++) {
+                m_invenList.Add(MakeItemVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+            }
+            if (UpdateResource != null) UpdateResource();
+            if (SelectEquipmentFinish != null) SelectEquipmentFinish(nAlarm);
+        }
+    }
+    #endregion
+
+    #region Dungeon rewards
+    // the reward box chosen after a cleared dungeon
+    public void ReceiveRewardsItem() {
+        CHttpDelegate.Instance.ReceiveRewardsItem(OnReceiveRewardsItem, OnError, m_acntVO.AccountNo, m_lnPlayNo, m_nAreaCd, m_nDgnCd, m_nRewdSel);
+    }
+
+    // one more reward for 10 diamonds
+    public void ReceiveAnotherRewardsItem() {
+        CHttpDelegate.Instance.ReceiveRewardsItem(OnReceiveRewardsItem, OnError, m_acntVO.AccountNo, m_drpAnthItem.ItemCode, m_drpAnthItem.ItemCount, 10);
+    }
+
+    // rows: ret, over (1: slot full, sent to the post), account row, count, inventory rows
+    void OnReceiveRewardsItem(string sRslt) {
+        string[] arrRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
+        int idx = 0;
+        if (arrRslt[idx++] == CHttpDelegate.RET_OK) {
+            m_bEnOv = (int.Parse(arrRslt[idx++]) == 1);
+            UpdateAccountVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND));
+
+            int nCnt = int.Parse(arrRslt[idx++]);
+            m_invenList = new List<CItemVO>();
+            for (int i = 0; i < nCnt; i++) {
+                m_invenList.Add(MakeItemVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+            }
+            if (UpdateResource != null) UpdateResource();
+        }
+    }
+    #endregion
 }

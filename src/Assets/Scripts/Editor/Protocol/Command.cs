@@ -39,6 +39,14 @@ public abstract class Command
 	}
 
 	/// <summary>
+	/// 通信が正常（応答を受け取った）
+	/// </summary>
+	public bool isOK
+	{
+		get { return (null == m_sError) && (null != m_response); }
+	}
+
+	/// <summary>
 	/// 通信も処理結果も正常
 	/// </summary>
 	public bool isAllOK

@@ -8,7 +8,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;	// SslPolicyError
 
 using MobbloGameLib;
-using MThree;
 
 using GalbeNia;
 
@@ -44,7 +43,6 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 		}
 	}
 
-	private MobbloGameLib.Game m_mobblo;
 	private Dictionary<string, AssetBundleRef> m_dictAssetBundleRefs;
 
 	public const float COOL_TIME_CHG_CHAR = 30f;
@@ -65,18 +63,13 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	/* Player info */
 	private List<string> m_verList = new List<string>();
 
-	private List<CAreaVO> m_areaList = new List<CAreaVO>();
 	private CAccountVO m_acntVO;
 	private List<CMonsterVO> m_monList = new List<CMonsterVO>();
 	private List<CHeroVO> m_heroList = new List<CHeroVO>();
-	private List<CDropItemVO> m_dropItemList = new List<CDropItemVO>();
-	private List<CItemVO> m_invenList = new List<CItemVO>();
 	private List<CGoodsVO> m_gdsList = new List<CGoodsVO>();
 	
 	private List<CShopEventVO> m_sevtList = new List<CShopEventVO>();
 	
-	private CHeroVO[][] m_teamList = new CHeroVO[6][];
-	private CHeroVO[][] m_deckList = new CHeroVO[5][];
 	private List<CMessageVO> m_msgList = new List<CMessageVO>();
 	private List<CActiveItemVO> m_actList = new List<CActiveItemVO>();
 	private List<CGameItemVO> m_pssList = new List<CGameItemVO>();
@@ -89,44 +82,26 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	
 	private List<CCharacterVO> m_charList = new List<CCharacterVO>();
 	
-	private int m_nStgIdx;
 
-	private int m_nAreaCd = -1;
-	private int m_nDgnCd = -1;
 
-	private int m_nCurHeroIdx;
-	private int m_n2ndHeroIdx = 1;
-	private int m_n3rdHeroIdx = 2;
 
-	private string m_sUseMers = string.Empty;
-	private string m_sMerHeroes = string.Empty;
 
 	private List<string> m_prevList = new List<string>();
 
-	private float m_fCurTime = -1f;
 
 	private List<int> m_fvrDropList = new List<int>();
 	private List<string> m_fvr1stList = new List<string>();
 	private List<int> m_defDropList = new List<int>();
 
-	private int m_nShopIdx = 1;
-	private bool m_bAuto = false;
 	private UILabel m_lbl;
 	private int m_nDownFiles;
 	private int m_nDowndFiles;
 	private bool m_bDown;
 	private float m_fSec;
 
-	private float m_fPlayTime;
 	private float m_fAccPlayTime;
 
-    private bool m_bStart;
-    private bool m_bWin;
 	
-	private float m_fIncExpr = 1f;
-	private string m_sAchv30Yn = "N";
-	private int m_nGold;
-	private int m_nJewel;
 	
 	public int TempGold = 0;
 	public int TempJewel = 0;
@@ -135,45 +110,24 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	public int TempSvKey = 0;
 	public int TempBrKey = 0;
 	
-	private int m_nGold2;
-	private int m_nJewel2;
 
-	private int m_nGdKey2;
-	private int m_nSvKey2;
-	private int m_nBrKey2;
 
-	private int m_nTmAtk;
 	
 	private WWW m_www;
 
 	private CLevelManager m_lvlMngr;
-	private CLevelManager m_acntLvlMngr;
 
-	private int m_nPosnDmg = 0;
-	private int m_nPosnCnt = 0;
 
-	private int m_nBldDmg = 0;
-	private int m_nBldCnt = 0;
 
-	private string m_sVstUsrId = string.Empty;
-	private int m_nDirHeroIdx = -1;
 
-	private int m_nSlotCnt = 0;
-	private string m_sUsrId;
 
-	private int m_nWing;
-	private float m_nWingSec;
     private bool m_bChkWing;
 
-	private System.DateTime m_dtCur;
 
     UnityEngine.AssetBundle m_bndlLoading;
 
     private CHeroVO[] m_arrFrndHero = new CHeroVO[3];
-	private CHeroVO[] m_arrExPvp = new CHeroVO[3];
-	private bool m_bExPvp = true;
 
-	private int m_nMaxWing = 5;
 
 	#region GUILD CHAT
 	private List<string> m_chatGdMsgList = new List<string>();
@@ -189,8 +143,6 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private CHeroVO[,] m_guildEnemydeckList = new CHeroVO[3, 3];
 	private CHeroVO[] m_teamDeckList = new CHeroVO[3];
 	private CHeroVO[] m_teamenemyDeckList = new CHeroVO[3];
-	private List<CHeroVO> m_mercList = new List<CHeroVO>();
-	private int m_nSelectedMercenaryIndex = -1;
 	#endregion
 
 	private int[] m_nShuffle = new int[] { 1, 1 };
@@ -301,40 +253,25 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private long m_lnLogNo;
 
 	private float m_nOldTick;
-	private bool m_bUseMercenary = false;
 	private long m_nGCd;
 
-	private int m_nTPvpAppCnt;
 
 	private float m_fTick;
 	private List<CGameItemVO> m_tpvpList = new List<CGameItemVO>();
 
-	private long m_lnEnemyAcntNo;
 
-	private float m_fTmPer = 1f;
 
-	private CAccountVO m_acntFrndVO;
 
-	private float m_fSmnTime;
-	private long m_lnStTicks;
-	private CSceneVO m_sceneVO;
 
-	private int m_nGdKey;
-	private int m_nSvKey;
-	private int m_nBrKey;
 
 	private string m_sKey = string.Empty;
 
-	private int m_nInitGold;
 
-	private UnityEngine.Transform m_trnfPanel;
 
 	private string m_sNick = string.Empty;
 	private string m_sPrfImg = string.Empty;
 	private LitJson.JsonData m_json;
 
-	private LitJson.JsonData m_noGmFrnds;
-	private LitJson.JsonData m_gmFrnds;
 
 	private List<UnityEngine.Transform> m_scnList = new List<UnityEngine.Transform>();
 	private bool m_bRe;
@@ -345,13 +282,10 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	public bool m_bFreeGift;
 	public int m_nFreeGiftTime;
 
-	private int m_nTuto;
 
 	public int m_nRemainingTimeToMidnight;
 
-	private int m_nAttdCnt;
 	private List<CAttendRewardVO> m_attdRewdList = new List<CAttendRewardVO>();
-	private bool m_bAttdOpen;
 
 	private bool m_bLvlUp;
 
@@ -414,9 +348,6 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 
 	private bool m_bNewPost = false;
 
-	private long m_lnGCd;
-	private int m_nCrtCnt = 0;
-	private int m_nMonCnt = 0;
 
 	private long m_lnSmnNo = 0;
 
@@ -424,17 +355,11 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private long lnUntil = 0;
 	
 	#region Guild Battle
-	private CGuildBtlAccountVO[] m_arrGuildBtlEnemyAcnt = new CGuildBtlAccountVO[3];
 
-	private CGuildBtlAccountVO[] m_arrGuildBtlAcnt = new CGuildBtlAccountVO[3];
 	#endregion
 
-	private CDropItemVO m_drpAnthItem;
 
-	private int m_nFireCnt;
-	private int m_nFireDmg;
 
-	private bool m_bNewDgn;
 
 	private int m_nAlarm = 0;
 
@@ -442,7 +367,6 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private CGuildBdVO m_bd4;
 
 #region Guadild Dungeon
-	private int m_nTeamPop = -1;
 #endregion
 
 	#region SOCIAL
@@ -450,7 +374,6 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	#endregion
 	
 #region SCENE
-	private int m_nScn = -1;
 #endregion
 
 #region TUTORIAL
@@ -464,7 +387,6 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 #endregion
 
 #region StoreKit
-	private GalbeNia.StoreKit m_storeKit;
 	#endregion
 
 public int RewardsSelectedIndex

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using System;
 
 public partial class CMainController : MonoBehaviour

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using NSAnimationUtility;
 
 public class CPVPEnemy : CCharacter
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using LitJson;
-using Mobblo;
 
 public partial class CTeamController : MonoBehaviour {
 

@@ -1,0 +1,235 @@
+// The start's host: builds the scenes as the Unity scenes would hold them, runs frames and takes the
+// commands tree, tap, type, send, wait and quit. The tests drive this same class.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+public class GameHost
+{
+	private const float kMaxWait = 60f;
+
+	private TextWriter m_output;
+
+	public bool quit { get; private set; }
+
+	public GameHost(TextWriter output)
+	{
+		m_output = output;
+	}
+
+	#region Scenes
+
+	// the objects each scene holds, with the components the code finds on them
+	private static readonly Dictionary<string, object[][]> s_scenes = new Dictionary<string, object[][]>
+	{
+		{ "Intro", new[] { Obj("GameController", typeof(CGameProxy), typeof(CHttpDelegate), typeof(AudioSource)), Obj("UI Root") } },
+		{ "main", new[] { Obj("UI Root", typeof(CMainController)), Obj("MainController", typeof(CMainSceneController)), Obj("Stage") } },
+		{ "areamap", new[] { Obj("UI Root", typeof(CAreaMap)) } },
+		{ "team", new[] { Obj("UI Root", typeof(CTeamController)) } },
+		{ "visit", new[] { Obj("UI Root", typeof(CVisitController)) } },
+		{ "post", new[] { Obj("UI Root", typeof(CPostBoxController)) } },
+		{ "shop", new[] { Obj("UI Root", typeof(CShopController)) } },
+		{ "jewel", new[] { Obj("UI Root", typeof(CShopController)) } },
+		{ "friend", new[] { Obj("UI Root", typeof(CFriendsController)) } },
+		{ "illu", new[] { Obj("UI Root", typeof(CIllustController)) } },
+		{ "achieve", new[] { Obj("UI Root", typeof(CAchieveController)) } },
+		{ "guild", new[] { Obj("UI Root", typeof(CGuildController)) } },
+		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController)) } },
+		{ "a", new[] { Obj("Stage", typeof(CStageController)), Obj("UI Root", typeof(CUIController)), Obj("Player", typeof(CPlayer)) } },
+		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Obj("Player", typeof(CTutoPlayer)) } },
+		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("UI Root", typeof(CPVPUIController)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
+		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
+		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
+		{ "Gd_pvp_01", new[] { Obj("Stage", typeof(CGuildBtlStage)), Obj("UI Root", typeof(CGuildBtlUIController)), Obj("Player", typeof(CGuildBtlPlayer)), Obj("Enemy", typeof(CGuildBtlEnemy)) } },
+	};
+
+	private static object[] Obj(string sName, params Type[] components)
+	{
+		object[] o = new object[components.Length + 1];
+		o[0] = sName;
+		components.CopyTo(o, 1);
+		return o;
+	}
+
+	private static void Build(object[][] objects)
+	{
+		foreach (object[] o in objects)
+		{
+			Type[] types = new Type[o.Length - 1];
+			Array.Copy(o, 1, types, 0, types.Length);
+			Engine.SceneObject((string)o[0], types);
+		}
+	}
+
+	#endregion
+
+	/// Starts the player: the settings, the scenes, then the Intro scene until it waits for the user.
+	public void Boot()
+	{
+		Engine.Reset();
+		foreach (KeyValuePair<string, object[][]> scene in s_scenes)
+		{
+			object[][] objects = scene.Value;
+			Engine.RegisterScene(scene.Key, () => Build(objects));
+		}
+		Application.LoadLevel("Intro");
+		Settle(1);
+	}
+
+	public void Stop()
+	{
+	}
+
+	/// Runs frames for at least nFrames, then until no request or scene load is pending.
+	public void Settle(int nFrames)
+	{
+		float fEnd = Time.time + kMaxWait;
+		for (int i = 0; i < nFrames || (Engine.Busy() && Time.time < fEnd); i++)
+		{
+			Engine.Frame();
+			if (Engine.Busy())
+				System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	#region Commands
+
+	public void Run(string sLine)
+	{
+		List<string> args = Split(sLine);
+		if (args.Count == 0)
+			return;
+		try
+		{
+			switch (args[0])
+			{
+			case "tree":
+				Tree(args.Count > 1 ? args[1] : null);
+				break;
+			case "tap":
+				Target(args, 2).SendMessage("OnClick");
+				break;
+			case "type":
+				Target(args, 3).GetComponent<UIInput>().value = args[2];
+				break;
+			case "send":
+				Need(args, 3);
+				Lookup(args[1]);
+				Engine.UnitySendMessage(args[1], args[2], args.Count > 3 ? args[3] : null);
+				break;
+			case "wait":
+				Need(args, 2);
+				Settle((int)Math.Ceiling(float.Parse(args[1]) / Engine.kFrameTime));
+				return;
+			case "quit":
+				quit = true;
+				return;
+			default:
+				m_output.WriteLine("unknown command: " + args[0]);
+				return;
+			}
+		}
+		catch (ArgumentException e)
+		{
+			m_output.WriteLine(e.Message);
+			return;
+		}
+		Settle(1);
+	}
+
+	private static void Need(List<string> args, int nCount)
+	{
+		if (args.Count < nCount)
+			throw new ArgumentException("usage: tree [path] | tap <path> | type <path> <text> | send <object> <method> [arg] | wait <seconds> | quit");
+	}
+
+	private GameObject Target(List<string> args, int nCount)
+	{
+		Need(args, nCount);
+		return Lookup(args[1]);
+	}
+
+	/// The active object at a /-separated path, without making placeholders.
+	public GameObject Lookup(string sPath)
+	{
+		string[] parts = sPath.Trim('/').Split('/');
+		foreach (GameObject root in Engine.Roots())
+		{
+			if (root.name != parts[0] || !root.activeInHierarchy)
+				continue;
+			Transform t = root.transform;
+			for (int i = 1; i < parts.Length && t != null; i++)
+			{
+				Transform next = null;
+				foreach (Transform c in t)
+					if (c.name == parts[i] && c.gameObject.activeInHierarchy)
+						next = c;
+				t = next;
+			}
+			if (t != null)
+				return t.gameObject;
+		}
+		throw new ArgumentException("no such object: " + sPath);
+	}
+
+	private void Tree(string sPath)
+	{
+		if (sPath == null)
+		{
+			foreach (GameObject root in Engine.Roots())
+				if (root.activeInHierarchy)
+					Print(root.transform, 0);
+		}
+		else
+			Print(Lookup(sPath).transform, 0);
+	}
+
+	private void Print(Transform t, int nDepth)
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.Append(' ', nDepth * 2).Append(t.name);
+		UILabel label = t.gameObject.GetComponents<UILabel>().Length > 0 ? t.gameObject.GetComponents<UILabel>()[0] : null;
+		if (label != null && !string.IsNullOrEmpty(label.text))
+			sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		UISprite sprite = t.gameObject.GetComponents<UISprite>().Length > 0 ? t.gameObject.GetComponents<UISprite>()[0] : null;
+		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+			sb.Append(" [").Append(sprite.spriteName).Append(']');
+		UIInput input = t.gameObject.GetComponents<UIInput>().Length > 0 ? t.gameObject.GetComponents<UIInput>()[0] : null;
+		if (input != null)
+			sb.Append(" <").Append(input.value).Append('>');
+		m_output.WriteLine(sb.ToString());
+		foreach (Transform c in t)
+			if (c.gameObject.activeSelf)
+				Print(c, nDepth + 1);
+	}
+
+	private static List<string> Split(string sLine)
+	{
+		List<string> args = new List<string>();
+		StringBuilder cur = null;
+		bool bQuoted = false;
+		foreach (char ch in sLine)
+		{
+			if (ch == '"')
+			{
+				bQuoted = !bQuoted;
+				cur = cur ?? new StringBuilder();
+			}
+			else if (char.IsWhiteSpace(ch) && !bQuoted)
+			{
+				if (cur != null)
+					args.Add(cur.ToString());
+				cur = null;
+			}
+			else
+				(cur = cur ?? new StringBuilder()).Append(ch);
+		}
+		if (cur != null)
+			args.Add(cur.ToString());
+		return args;
+	}
+
+	#endregion
+}

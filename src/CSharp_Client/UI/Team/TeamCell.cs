@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// チーム(ヒーロー一覧)のセル
+/// </summary>
+public class TeamCell : UIReuseScrollViewCell
+{
+	/// <summary>
+	/// データ更新
+	/// </summary>
+	public override void UpdateData (IReuseCellData CellData)
+	{
+		TeamCellData data = CellData as TeamCellData ;
+
+		if (null == data  ||  null == data.heroVO)
+		{
+			return ;
+		}
+
+		// 名前 「番号:Item:ヒーロー番号」 (クリックのハンドラーが読む)
+		name = data.Index.ToString("00#") + ":Item:" + data.heroVO.HeroNo ;
+
+		Transform	trnfCell = transform ;
+
+		// コールバック登録
+		List<EventDelegate>	onClickList = trnfCell.GetComponent<UIEventTrigger> ().onClick ;
+		if (0 == onClickList.Count  &&  null != data.sEventClickMethod)
+		{
+			EventDelegate.Add (onClickList, data.sEventClickMethod) ;
+		}
+
+		DisplayHero (trnfCell.Find ("Charc"), data.heroVO) ;
+	}
+
+	/// <summary>
+	/// ヒーロー表示 (画面のコントローラーがあれば、その表示に任せる)
+	/// </summary>
+	private void DisplayHero (Transform trnfCharc, CHeroVO heroVO)
+	{
+		CTeamController teamCtrl = FindObjectOfType (typeof(CTeamController)) as CTeamController ;
+		if (null != teamCtrl)
+		{
+			teamCtrl.DisplayHero (trnfCharc, heroVO) ;
+			return ;
+		}
+
+		// 属性フレーム
+		trnfCharc.parent.Find ("Frame").GetComponent<UISprite> ().spriteName = "team_slot_fram_" + heroVO.AttributeType ;
+
+		// キャラアイコン
+		trnfCharc.GetComponent<UISprite> ().spriteName = heroVO.ImageName ;
+
+		// NEW
+		trnfCharc.Find ("New").gameObject.SetActive (heroVO.IsNew) ;
+
+		// Lv表示
+		trnfCharc.Find ("Lv").gameObject.SetActive (true) ;
+		trnfCharc.Find ("Lv").GetComponent<UILabel> ().text = "Lv" + heroVO.Level ;
+
+		// 星
+		for (int i = 0; i < 7; i++)
+		{
+			Transform trnfStar = trnfCharc.Find ("S" + (i + 1)) ;
+			if (i < heroVO.MaxEnchant)
+			{
+				trnfStar.gameObject.SetActive (true) ;
+				trnfStar.GetComponent<UISprite> ().spriteName = (i < heroVO.Enchant) ? "ico_star" : "ico_star_bg" ;
+			}
+			else
+			{
+				trnfStar.gameObject.SetActive (false) ;
+			}
+		}
+	}
+}

@@ -1,0 +1,71 @@
+// Stand-in for the Unity engine's input and screen: no key or button is ever down; touches and mouse position are as the host sets them.
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began = 0,
+		Moved = 1,
+		Stationary = 2,
+		Ended = 3,
+		Canceled = 4,
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Escape = 27,
+	}
+
+	public struct Touch
+	{
+		public TouchPhase phase { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+	}
+
+	public static class Input
+	{
+		private static Touch[] s_touches = new Touch[0];
+
+		public static Vector3 mousePosition { get; set; }
+
+		public static Touch[] touches
+		{
+			get { return (Touch[])s_touches.Clone(); }
+			set { s_touches = value ?? new Touch[0]; }
+		}
+
+		public static int touchCount { get { return s_touches.Length; } }
+
+		/// No keyboard: no key is ever pressed.
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return false;
+		}
+
+		/// Clicks come as NGUI events (the host's "tap"), never as raw buttons.
+		public static bool GetMouseButtonDown(int nButton)
+		{
+			return false;
+		}
+
+		public static bool GetMouseButtonUp(int nButton)
+		{
+			return false;
+		}
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public static class Screen
+	{
+		public static int width { get { return 960; } }
+		public static int height { get { return 640; } }
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+	}
+}

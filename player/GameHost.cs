@@ -59,7 +59,7 @@ public class GameHost
 		{
 			Type[] types = new Type[o.Length - 1];
 			Array.Copy(o, 1, types, 0, types.Length);
-			Engine.SceneObject((string)o[0], types);
+			Engine.SceneObject((string)o[0], types).tag = (string)o[0];
 		}
 	}
 

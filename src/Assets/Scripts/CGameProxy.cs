@@ -47,7 +47,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	// Scene
 	// ==================================================================== //
-	private int m_nScn = 0;
 	private int m_nTuto = 0;
 
 	public List<Transform> SceneList
@@ -181,10 +180,8 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 용병관리
 	// ==================================================================== //
-	private List<CHeroVO> m_mercList = null;
 	private string m_sUseMers = string.Empty;
 	private string m_sMerHeroes = string.Empty;
-	private int m_nSelectedMercenaryIndex = 0;
 	private bool m_bUseMercenary = false;
 	
 	public List<CHeroVO> MercenaryList
@@ -225,8 +222,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region Ex-PVP
 	// ==================================================================== //
-	private bool m_bExPvp = false;
-	private CHeroVO[] m_arrExPvp = null;
 
 	public bool IsExPvp
 	{
@@ -267,9 +262,7 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	#region 길드전
 	// ==================================================================== //
-	private CGuildBtlAccountVO[] m_arrGuildBtlAcnt = null;
 
-	private CGuildBtlAccountVO[] m_arrGuildBtlEnemyAcnt = null;
 
 
 	public CHeroVO[] GuildBattleDeck
@@ -421,9 +414,7 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	#region 편대정보
 	// ==================================================================== //
 	private int m_nCrtCnt = 0;
-	private float m_fIncExpr = 0f;
 	private CHeroVO[][] m_teamList = new CHeroVO[6][];
-	private string m_sAchv30Yn = string.Empty;
 	
 	public string Achieve30Yn
 	{
@@ -512,7 +503,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	private Game m_mobblo = null;
 	private StoreKit m_storeKit = null;
-	private int m_nShopIdx = 0;
 	
 	private string m_sUsrId;
 
@@ -537,7 +527,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	#region 타임어택 생성도 컨트롤
 	// ==================================================================== //
 	DateTime m_dtCur;
-	float m_fCurTime = 0;
 	long m_lnStTicks = 0;
 	
 	public DateTime CurrentDateTime
@@ -552,10 +541,8 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 
 	// ==================================================================== //
 	#region 용병
-	private List<CItemVO> m_invenList = null;
 	
 	private int m_nWing = 0;
-	private int m_nMaxWing = 0;
 	private int m_nSlotCnt = 0;
 	private float m_nWingSec = 0f;
 	
@@ -805,8 +792,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 	// ==================================================================== //
 	private int m_nStgIdx = 0;
 	private int m_nCurHeroIdx = 0;
-	private int m_n2ndHeroIdx = -1;
-	private int m_n3rdHeroIdx = -1;
 	private bool m_bAuto = false;
 
 	public int CurrentStageIndex
@@ -862,13 +847,11 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 		get {return m_nDgnCd;}
 	}
 
-	private List<CAreaVO> m_areaList = null;
 	public List<CAreaVO> AreaAllList
 	{
 		get {return m_areaList;}
 	}
 	
-	private List<CDropItemVO> m_dropItemList = null;
 	public List<CDropItemVO> DropItemList
 	{
 		get {return m_dropItemList;}
@@ -989,7 +972,6 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 
 	public int m_nTmScr = 0;
 	
-	float m_fTmPer = 0f;
 	
 	public string PlayRemainTime
 	{

@@ -62,10 +62,13 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 
 	/* Player info */
 	private List<string> m_verList = new List<string>();
+	private List<CAreaVO> m_areaList = new List<CAreaVO>();
 
 	private CAccountVO m_acntVO;
 	private List<CMonsterVO> m_monList = new List<CMonsterVO>();
 	private List<CHeroVO> m_heroList = new List<CHeroVO>();
+	private List<CDropItemVO> m_dropItemList = new List<CDropItemVO>();
+	private List<CItemVO> m_invenList = new List<CItemVO>();
 	private List<CGoodsVO> m_gdsList = new List<CGoodsVO>();
 	
 	private List<CShopEventVO> m_sevtList = new List<CShopEventVO>();
@@ -81,17 +84,21 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private List<CPostItemVO> m_postList = new List<CPostItemVO>();
 	
 	private List<CCharacterVO> m_charList = new List<CCharacterVO>();
+	private int m_n2ndHeroIdx = 1;
+	private int m_n3rdHeroIdx = 2;
 	
 
 
 
 
 	private List<string> m_prevList = new List<string>();
+	private float m_fCurTime = -1f;
 
 
 	private List<int> m_fvrDropList = new List<int>();
 	private List<string> m_fvr1stList = new List<string>();
 	private List<int> m_defDropList = new List<int>();
+	private int m_nShopIdx = 1;
 
 	private UILabel m_lbl;
 	private int m_nDownFiles;
@@ -100,6 +107,8 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private float m_fSec;
 
 	private float m_fAccPlayTime;
+	private float m_fIncExpr = 1f;
+	private string m_sAchv30Yn = "N";
 
 	
 	
@@ -127,6 +136,9 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
     UnityEngine.AssetBundle m_bndlLoading;
 
     private CHeroVO[] m_arrFrndHero = new CHeroVO[3];
+	private CHeroVO[] m_arrExPvp = new CHeroVO[3];
+	private bool m_bExPvp = true;
+	private int m_nMaxWing = 5;
 
 
 	#region GUILD CHAT
@@ -143,6 +155,8 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private CHeroVO[,] m_guildEnemydeckList = new CHeroVO[3, 3];
 	private CHeroVO[] m_teamDeckList = new CHeroVO[3];
 	private CHeroVO[] m_teamenemyDeckList = new CHeroVO[3];
+	private List<CHeroVO> m_mercList = new List<CHeroVO>();
+	private int m_nSelectedMercenaryIndex = -1;
 	#endregion
 
 	private int[] m_nShuffle = new int[] { 1, 1 };
@@ -258,6 +272,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 
 	private float m_fTick;
 	private List<CGameItemVO> m_tpvpList = new List<CGameItemVO>();
+	private float m_fTmPer = 1f;
 
 
 
@@ -355,6 +370,8 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	private long lnUntil = 0;
 	
 	#region Guild Battle
+	private CGuildBtlAccountVO[] m_arrGuildBtlEnemyAcnt = new CGuildBtlAccountVO[3];
+	private CGuildBtlAccountVO[] m_arrGuildBtlAcnt = new CGuildBtlAccountVO[3];
 
 	#endregion
 
@@ -374,6 +391,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
 	#endregion
 	
 #region SCENE
+	private int m_nScn = -1;
 #endregion
 
 #region TUTORIAL

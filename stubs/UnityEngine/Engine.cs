@@ -52,6 +52,12 @@ namespace UnityEngine
 		/// Forgets every object, routine and scene: a new player.
 		public static void Reset()
 		{
+			foreach (GameObject go in s_objects)
+			{
+				foreach (Component c in go.m_components)
+					c.m_bDestroyed = true;
+				go.m_bDestroyed = true;
+			}
 			s_objects.Clear();
 			s_routines.Clear();
 			s_invokes.Clear();
@@ -59,6 +65,7 @@ namespace UnityEngine
 			s_scenes.Clear();
 			s_sPendingLevel = null;
 			s_sceneObjects = null;
+			s_messages.Clear();
 			Time.Reset();
 			Application.s_sLoadedLevelName = "";
 		}
@@ -367,10 +374,20 @@ namespace UnityEngine
 						Send(t.gameObject, sMethod, args, true);
 		}
 
-		/// Native plugins call back into the game this way.
+		private static List<string[]> s_messages = new List<string[]>();
+
+		/// Native plugins call back into the game this way: delivered at the start of the next frame.
 		public static void UnitySendMessage(string sObject, string sMethod, string sMessage)
 		{
-			GameObject.Find(sObject).SendMessage(sMethod, sMessage);
+			s_messages.Add(new[] { sObject, sMethod, sMessage });
+		}
+
+		private static void DeliverMessages()
+		{
+			List<string[]> messages = s_messages;
+			s_messages = new List<string[]>();
+			foreach (string[] m in messages)
+				GameObject.Find(m[0]).SendMessage(m[1], m[2]);
 		}
 
 		#endregion
@@ -523,7 +540,7 @@ namespace UnityEngine
 				if (r.wait is AsyncOperation && !((AsyncOperation)r.wait).isDone)
 					return true;
 			}
-			return s_sPendingLevel != null;
+			return s_sPendingLevel != null || s_messages.Count > 0;
 		}
 
 		#endregion
@@ -535,6 +552,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance(kFrameTime);
+			DeliverMessages();
 			foreach (GameObject go in Live())
 			{
 				if (!go.activeInHierarchy)

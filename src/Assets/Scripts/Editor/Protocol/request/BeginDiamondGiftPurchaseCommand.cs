@@ -3,15 +3,9 @@ using System.Xml.Linq;
 /// <summary>
 /// ダイヤプレゼント購入開始（取引番号を受け取る）
 /// </summary>
-public class BeginDiamondGiftPurchaseCommand : CertificationRequiredCommand
+public class BeginDiamondGiftPurchaseCommand : BeginPurchaseCommand
 {
 	private long m_lnTargetAccNo;
-	private int m_nGoodsNo;
-	private string m_sPriceText;
-
-	public BeginDiamondGiftPurchaseCommand() : base("BeginDiamondGiftPurchase")
-	{
-	}
 
 	public long targetAccNo
 	{
@@ -25,28 +19,8 @@ public class BeginDiamondGiftPurchaseCommand : CertificationRequiredCommand
 		}
 	}
 
-	public int goodsNo
+	public BeginDiamondGiftPurchaseCommand() : base("BeginDiamondGiftPurchase")
 	{
-		get
-		{
-			return m_nGoodsNo;
-		}
-		set
-		{
-			m_nGoodsNo = value;
-		}
-	}
-
-	public string priceText
-	{
-		get
-		{
-			return m_sPriceText;
-		}
-		set
-		{
-			m_sPriceText = value;
-		}
 	}
 
 	protected override Response CreateResponse()
@@ -58,8 +32,6 @@ public class BeginDiamondGiftPurchaseCommand : CertificationRequiredCommand
 	{
 		XElement xeReq = base.MakeRequestXml();
 		xeReq.SetAttributeValue("targetAccNo", m_lnTargetAccNo);
-		xeReq.SetAttributeValue("goodsNo", m_nGoodsNo);
-		xeReq.SetAttributeValue("priceText", m_sPriceText);
 		return xeReq;
 	}
 }

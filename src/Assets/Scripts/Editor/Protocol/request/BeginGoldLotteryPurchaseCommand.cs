@@ -1,51 +1,14 @@
-using System.Xml.Linq;
-
 /// <summary>
 /// ゴールドガチャ購入開始（取引番号を受け取る）
 /// </summary>
-public class BeginGoldLotteryPurchaseCommand : CertificationRequiredCommand
+public class BeginGoldLotteryPurchaseCommand : BeginPurchaseCommand
 {
-	private int m_nGoodsNo;
-	private string m_sPriceText;
-
 	public BeginGoldLotteryPurchaseCommand() : base("BeginGoldLotteryPurchase")
 	{
-	}
-
-	public int goodsNo
-	{
-		get
-		{
-			return m_nGoodsNo;
-		}
-		set
-		{
-			m_nGoodsNo = value;
-		}
-	}
-
-	public string priceText
-	{
-		get
-		{
-			return m_sPriceText;
-		}
-		set
-		{
-			m_sPriceText = value;
-		}
 	}
 
 	protected override Response CreateResponse()
 	{
 		return new BeginGoldLotteryPurchaseResponse();
-	}
-
-	protected override XElement MakeRequestXml()
-	{
-		XElement xeReq = base.MakeRequestXml();
-		xeReq.SetAttributeValue("goodsNo", m_nGoodsNo);
-		xeReq.SetAttributeValue("priceText", m_sPriceText);
-		return xeReq;
 	}
 }

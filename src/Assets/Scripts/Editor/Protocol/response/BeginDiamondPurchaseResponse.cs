@@ -1,31 +1,6 @@
-using System.Xml.Linq;
-
 /// <summary>
 /// ダイヤ購入開始の応答: 取引番号
 /// </summary>
-public class BeginDiamondPurchaseResponse : CertificationRequiredResponse
+public class BeginDiamondPurchaseResponse : BeginPurchaseResponse
 {
-	private long m_lnTranNo;
-
-	public BeginDiamondPurchaseResponse()
-	{
-	}
-
-	/// <summary>
-	/// 取引番号
-	/// </summary>
-	public long tranNo
-	{
-		get
-		{
-			return m_lnTranNo;
-		}
-	}
-
-	protected override void HandleBodyXml()
-	{
-		base.HandleBodyXml();
-
-		m_lnTranNo = long.Parse((string) m_xeBody.Attribute("tranNo"));
-	}
 }

@@ -1,31 +1,6 @@
-using System.Xml.Linq;
-
 /// <summary>
 /// ゴールドガチャ購入開始の応答: 取引番号
 /// </summary>
-public class BeginGoldLotteryPurchaseResponse : CertificationRequiredResponse
+public class BeginGoldLotteryPurchaseResponse : BeginPurchaseResponse
 {
-	private long m_lnTranNo;
-
-	public BeginGoldLotteryPurchaseResponse()
-	{
-	}
-
-	/// <summary>
-	/// 取引番号
-	/// </summary>
-	public long tranNo
-	{
-		get
-		{
-			return m_lnTranNo;
-		}
-	}
-
-	protected override void HandleBodyXml()
-	{
-		base.HandleBodyXml();
-
-		m_lnTranNo = long.Parse((string) m_xeBody.Attribute("tranNo"));
-	}
 }

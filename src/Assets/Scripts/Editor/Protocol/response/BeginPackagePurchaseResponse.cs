@@ -1,31 +1,6 @@
-using System.Xml.Linq;
-
 /// <summary>
 /// パッケージ購入開始の応答: 取引番号
 /// </summary>
-public class BeginPackagePurchaseResponse : CertificationRequiredResponse
+public class BeginPackagePurchaseResponse : BeginPurchaseResponse
 {
-	private long m_lnTranNo;
-
-	public BeginPackagePurchaseResponse()
-	{
-	}
-
-	/// <summary>
-	/// 取引番号
-	/// </summary>
-	public long tranNo
-	{
-		get
-		{
-			return m_lnTranNo;
-		}
-	}
-
-	protected override void HandleBodyXml()
-	{
-		base.HandleBodyXml();
-
-		m_lnTranNo = long.Parse((string) m_xeBody.Attribute("tranNo"));
-	}
 }

@@ -77,8 +77,6 @@ namespace UnityEngine
 		internal bool m_bAwoken;
 		internal bool m_bStarted;
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Engine.StartCoroutine(this, routine, null);
@@ -103,11 +101,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine)
 		{
 			Engine.StopCoroutine(this, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
 		}
 
 		public void Invoke(string sMethod, float fTime)
@@ -135,9 +128,5 @@ namespace UnityEngine
 			return Engine.IsInvoking(this, sMethod);
 		}
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 }

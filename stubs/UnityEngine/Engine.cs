@@ -44,11 +44,6 @@ namespace UnityEngine
 			s_scenes[sName] = build;
 		}
 
-		public static bool HasScene(string sName)
-		{
-			return s_scenes.ContainsKey(sName);
-		}
-
 		/// Forgets every object, routine and scene: a new player.
 		public static void Reset()
 		{

@@ -233,11 +233,6 @@ namespace UnityEngine
 			return ph;
 		}
 
-		public static GameObject FindGameObjectWithTag(string sTag)
-		{
-			return FindWithTag(sTag);
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string sTag)
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -247,26 +242,11 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			return go;
-		}
 	}
 
 	public enum SendMessageOptions
 	{
 		RequireReceiver = 0,
 		DontRequireReceiver = 1,
-	}
-
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5,
 	}
 }

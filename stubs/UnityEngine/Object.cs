@@ -15,8 +15,6 @@ namespace UnityEngine
 			set { m_sName = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID()
 		{
 			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
@@ -107,15 +105,5 @@ namespace UnityEngine
 				result.SetValue(list[i], i);
 			return (Object[])result;
 		}
-	}
-
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSave = 4,
-		NotEditable = 8,
-		HideAndDontSave = 13,
 	}
 }

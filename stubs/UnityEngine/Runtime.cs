@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float time { get { return s_fTime; } }
 		public static float deltaTime { get { return Engine.kFrameTime * timeScale; } }
 		public static float realtimeSinceStartup { get { return s_fTime; } }
-		public static float timeSinceLevelLoad { get { return s_fTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return s_nFrame; } }
@@ -75,7 +74,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public class TextAsset : Object

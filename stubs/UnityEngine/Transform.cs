@@ -26,11 +26,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p)
-		{
-			parent = p;
-		}
-
 		public Transform root
 		{
 			get { return m_parent == null ? this : m_parent.root; }
@@ -123,25 +118,6 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 v)
 		{
 			return position + v;
-		}
-
-		public Vector3 InverseTransformPoint(Vector3 v)
-		{
-			return v - position;
-		}
-
-		public bool IsChildOf(Transform t)
-		{
-			for (Transform p = this; p != null; p = p.m_parent)
-				if (p == t)
-					return true;
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform t in Children())
-				t.parent = null;
 		}
 
 		internal Transform FindExisting(string sPath)

@@ -19,6 +19,11 @@ public class PlayerTests
 		Assert.Contains("Sprite1", output.ToString());
 		Assert.Contains("Label \"しばらくお待ちください", output.ToString());
 
+		// a message to a handler, as inspector wiring and plugins send it
+		host.Run("send GameController ShowAllStars");
+		host.Run("tree \"UI Root/Camera/Anchor/Panel/Sprite\"");
+		Assert.Contains("Sprite2", output.ToString());
+
 		host.Run("jump");
 		Assert.Contains("unknown command: jump", output.ToString());
 		host.Run("tap \"UI Root/NoSuchButton\"");

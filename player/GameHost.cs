@@ -14,6 +14,9 @@ public class GameHost
 
 	public bool quit { get; private set; }
 
+	// the game server stand-in, when this host started it
+	private AllStars.Server.GameServer m_server;
+
 	public GameHost(TextWriter output)
 	{
 		m_output = output;
@@ -68,6 +71,14 @@ public class GameHost
 	/// Starts the player: the settings, the scenes, then the Intro scene until it waits for the user.
 	public void Boot()
 	{
+		string sServer = Environment.GetEnvironmentVariable("ALLSTARS_SERVER");
+		if (string.IsNullOrEmpty(sServer) && m_server == null)
+		{
+			m_server = new AllStars.Server.GameServer();
+			CDefine.SERVER_URL = m_server.Start();
+		}
+		else if (!string.IsNullOrEmpty(sServer))
+			CDefine.SERVER_URL = sServer.EndsWith("/") ? sServer : sServer + "/";
 		Engine.Reset();
 		foreach (KeyValuePair<string, object[][]> scene in s_scenes)
 		{
@@ -80,6 +91,11 @@ public class GameHost
 
 	public void Stop()
 	{
+		if (m_server != null)
+		{
+			m_server.Stop();
+			m_server = null;
+		}
 	}
 
 	/// Runs frames for at least nFrames, then until no request or scene load is pending.
@@ -112,7 +128,8 @@ public class GameHost
 				Target(args, 2).SendMessage("OnClick");
 				break;
 			case "type":
-				Target(args, 3).GetComponent<UIInput>().value = args[2];
+				Need(args, 3);
+				Field(args[1]).GetComponent<UIInput>().value = args[2];
 				break;
 			case "send":
 				Need(args, 3);
@@ -149,6 +166,15 @@ public class GameHost
 	{
 		Need(args, nCount);
 		return Lookup(args[1]);
+	}
+
+	/// An input field: under an active object, as the scene would hold it.
+	private GameObject Field(string sPath)
+	{
+		int nSlash = sPath.TrimEnd('/').LastIndexOf('/');
+		if (nSlash < 0)
+			return Lookup(sPath);
+		return Lookup(sPath.Substring(0, nSlash)).transform.Find(sPath.Substring(nSlash + 1)).gameObject;
 	}
 
 	/// The active object at a /-separated path, without making placeholders.

@@ -171,6 +171,11 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException);
 				return null;
 			}
+			catch (ArgumentException)
+			{
+				Debug.LogError(m.DeclaringType.Name + "." + m.Name + " does not take that argument");
+				return null;
+			}
 		}
 
 		private static bool Has(object target, string sMethod)

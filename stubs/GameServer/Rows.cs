@@ -1,0 +1,87 @@
+// The stand-in of the game server: the long rows (hero, monster, character, skill) built from the
+// short seed rows, field for field as CGameProxy.MakeHeroVO / MakeMonsterVO / MakeCharacterVO / MakeSkillVO read them.
+using System;
+using System.Collections.Generic;
+
+namespace AllStars.Server
+{
+	public partial class GameServer
+	{
+		// seed: no|name|charNo|model|level|exp|health|attack|defense|skillCd -> 26 character fields
+		private static string[] Character(string[] s, string sType)
+		{
+			return new string[]
+			{
+				s[2], s[1], s[3], s[3], sType, "1", "5", s[7], "1", "1", "2", "0.1", s[8],
+				"0.05", s[6], "3.5", "", "", "", "", "", "", "", "", "", "0",
+			};
+		}
+
+		// 25 skill fields; a zero skill code when there is none
+		private string[] Skill(string sSkillCd)
+		{
+			foreach (string[] k in m_seed.Rows("skills"))
+			{
+				if (k[0] == sSkillCd)
+				{
+					return new string[]
+					{
+						k[0], k[1], k[2], k[3], "1", k[4], "skill_" + k[0], "", "", "", "", "", "", k[1], k[5],
+						"0", "1", "", "", "", "0", "", "0", "1", "0",
+					};
+				}
+			}
+			string[] none = new string[25];
+			for (int i = 0; i < none.Length; i++)
+				none[i] = i == 0 || i == 2 || i == 3 || i == 4 || i == 5 || i == 15 || i == 16 || i == 20 || i == 22 || i == 23 || i == 24 ? "0" : "";
+			return none;
+		}
+
+		private static string[] Concat(params string[][] parts)
+		{
+			List<string> list = new List<string>();
+			foreach (string[] p in parts)
+				list.AddRange(p);
+			return list.ToArray();
+		}
+
+		// 13 hero fields + character (13..38) + skill (39..63)
+		private string[] HeroRow(string[] h, int nUseIdx)
+		{
+			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], h[5], h[5], "0", "0", "30", "0", "0", "1" };
+			return Concat(hero, Character(h, "H"), Skill(h[9]));
+		}
+
+		// 10 monster fields + character (10..35) + skill (36..60)
+		private string[] MonsterRow(string[] m)
+		{
+			string[] mon = { m[0], m[5], m[4], "N", "1", "1", "10", "1", "1", "1" };
+			return Concat(mon, Character(m, "M"), Skill(m[9]));
+		}
+
+		private List<string[]> HeroRows(Account acnt)
+		{
+			List<string[]> list = new List<string[]>();
+			for (int i = 0; i < acnt.Heroes.Count; i++)
+				list.Add(HeroRow(acnt.Heroes[i], i));
+			return list;
+		}
+
+		private List<string[]> MonsterRows()
+		{
+			List<string[]> list = new List<string[]>();
+			foreach (string[] m in m_seed.Rows("monsters"))
+				list.Add(MonsterRow(m));
+			return list;
+		}
+
+		// the active team: its first three heroes (team, slot, heroNo)
+		private List<string[]> TeamRows(Account acnt)
+		{
+			List<string[]> list = new List<string[]>();
+			for (int i = 0; i < acnt.Heroes.Count && i < 3; i++)
+				list.Add(new string[] { acnt.ActiveTeam.ToString(), i.ToString(), acnt.Heroes[i][0] });
+			return list;
+		}
+	}
+}

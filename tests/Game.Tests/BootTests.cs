@@ -1,0 +1,96 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class BootTests
+{
+	// the boot up to the nickname panel of an account the server does not know yet
+	private static GameHost BootNewAccount(StringWriter output)
+	{
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		return host;
+	}
+
+	private static void EnterNickname(GameHost host, string sNickname)
+	{
+		host.Run("type \"UI Root/PanelNickname/Input\" " + sNickname);
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+	}
+
+	[Fact]
+	public void AFirstStartTakesANicknameAndReachesMainWithTheServersValues()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootNewAccount(output);
+		try
+		{
+			host.Run("tree \"UI Root/PanelNickname\"");
+			Assert.DoesNotContain("no such object", output.ToString());
+
+			EnterNickname(host, "Hiro");
+			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+			host.Run("wait 10");
+
+			Assert.Equal("main", Application.loadedLevelName);
+			host.Run("tree \"UI Root/PanelWindow\"");
+			string sTree = output.ToString();
+			Assert.Contains("Nickname \"Hiro\"", sTree);
+			Assert.Contains("Label \"5,000\"", sTree);
+			Assert.Contains("Nm \"Knight\"", sTree);
+
+			// the running server knows the account now: no nickname step
+			output.GetStringBuilder().Clear();
+			host.Boot();
+			host.Run("wait 5");
+			host.Run("tree \"UI Root/PanelNickname\"");
+			Assert.Contains("no such object: UI Root/PanelNickname", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ANicknameOfOneCharacterIsRefusedWithTheGamesMessage()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootNewAccount(output);
+		try
+		{
+			EnterNickname(host, "a");
+			host.Run("tree \"UI Root/PanelNickname\"");
+
+			Assert.Contains("ErrMsg \"名前は2～14文字で設定してください\"", output.ToString());
+			Assert.Equal("Intro", Application.loadedLevelName);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AServerErrorAnswerReachesTheGamesAlert()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootNewAccount(output);
+		try
+		{
+			EnterNickname(host, "Hiro");
+			// a command the server does not serve answers an error code
+			CGameProxy.Instance.StartGuildBtl(77);
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/PanelAlert\"");
+
+			Assert.Contains("予期しないエラーが発生しました。", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+}

@@ -8,26 +8,6 @@ using UnityEngine;
 public partial class CGuildMainController : MonoBehaviour
 {
 	#region Member List
-	//---------------------------------------------------------
-	// メンバー・申請タブ選択
-	//---------------------------------------------------------
-	public void SelectMemberTabHandler()
-	{
-		if (!UIToggle.current.value)
-		{
-			return;
-		}
-
-		m_trnfIndc.gameObject.SetActive(true);
-		if (UIToggle.current.name.EndsWith("2"))
-		{
-			CGameProxy.Instance.GetGuildAppList(m_guildVO.GuildCode);
-		}
-		else
-		{
-			CGameProxy.Instance.GetGuildMemList(m_guildVO.GuildCode);
-		}
-	}
 
 	//---------------------------------------------------------
 	// メンバー一覧取得完了

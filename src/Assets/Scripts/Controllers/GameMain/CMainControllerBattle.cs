@@ -28,13 +28,6 @@ public partial class CMainController : MonoBehaviour
 	#endregion
 
 	#region PVP
-	// PVPを開ける
-	public void OpenAreaPvp()
-	{
-		m_nScene = 14;
-		m_trnfPvp.gameObject.SetActive(true);
-		SelectTabByIndex(0);
-	}
 
 	// PVPを閉じる (バトル選択に戻る)
 	public void CloseAreaPvp()

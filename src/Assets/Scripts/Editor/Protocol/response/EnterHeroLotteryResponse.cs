@@ -5,8 +5,6 @@ using System.Xml.Linq;
 /// </summary>
 public class EnterHeroLotteryResponse : CertificationRequiredResponse
 {
-	public const int kResult_DeckReset = -101;		// デッキを初期化した
-
 	private int m_nAccountDia;
 	private XHeroLotteryEntry m_entry;
 	private string m_sHeroData;

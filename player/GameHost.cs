@@ -28,8 +28,9 @@ public class GameHost
 	private static readonly Dictionary<string, object[][]> s_scenes = new Dictionary<string, object[][]>
 	{
 		{ "Intro", new[] { Obj("GameController", typeof(CGameProxy), typeof(CHttpDelegate), typeof(AudioSource)), Obj("UI Root") } },
-		{ "main", new[] { Obj("UI Root", typeof(CMainController)), Obj("MainController", typeof(CMainSceneController)), Obj("Stage") } },
-		{ "areamap", new[] { Obj("UI Root", typeof(CAreaMap)) } },
+		// main shows its UI from a prefab: the lobby, or the area map (ExeLoadLevelAsync("areamap") goes to main)
+		{ "main", new[] { Obj("MainController", typeof(CMainSceneController)), Obj("Stage") } },
+		{ "areamap", new[] { Obj("MainController", typeof(CMainSceneController)), Obj("Stage") } },
 		{ "team", new[] { Obj("UI Root", typeof(CTeamController)) } },
 		{ "visit", new[] { Obj("UI Root", typeof(CVisitController)) } },
 		{ "post", new[] { Obj("UI Root", typeof(CPostBoxController)) } },
@@ -46,6 +47,13 @@ public class GameHost
 		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		{ "Gd_pvp_01", new[] { Obj("Stage", typeof(CGuildBtlStage)), Obj("UI Root", typeof(CGuildBtlUIController)), Obj("Player", typeof(CGuildBtlPlayer)), Obj("Enemy", typeof(CGuildBtlEnemy)) } },
+	};
+
+	// the prefabs the game instantiates as a whole screen, with the components they hold (tagged "UI Root")
+	private static readonly Dictionary<string, Type[]> s_prefabs = new Dictionary<string, Type[]>
+	{
+		{ "UI Root Main", new[] { typeof(CMainController) } },
+		{ "UI Root Area", new[] { typeof(CAreaMap) } },
 	};
 
 	private static object[] Obj(string sName, params Type[] components)
@@ -85,6 +93,8 @@ public class GameHost
 			object[][] objects = scene.Value;
 			Engine.RegisterScene(scene.Key, () => Build(objects));
 		}
+		foreach (KeyValuePair<string, Type[]> prefab in s_prefabs)
+			Engine.RegisterPrefab(prefab.Key, "UI Root", prefab.Value);
 		Application.LoadLevel("Intro");
 		Settle(1);
 	}

@@ -16,6 +16,7 @@ namespace UnityEngine
 		private static List<Invocation> s_invokes = new List<Invocation>();
 		private static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		private static Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
+		private static Dictionary<string, KeyValuePair<string, Type[]>> s_prefabs = new Dictionary<string, KeyValuePair<string, Type[]>>();
 		private static string s_sPendingLevel;
 		internal static AsyncOperation s_levelOp;
 		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
@@ -44,6 +45,22 @@ namespace UnityEngine
 			s_scenes[sName] = build;
 		}
 
+		/// Registers the tag and the components that a prefab of that name holds.
+		public static void RegisterPrefab(string sName, string sTag, params Type[] components)
+		{
+			s_prefabs[sName] = new KeyValuePair<string, Type[]>(sTag, components);
+		}
+
+		internal static void FillPrefab(GameObject go)
+		{
+			KeyValuePair<string, Type[]> prefab;
+			if (!s_prefabs.TryGetValue(go.name, out prefab))
+				return;
+			go.tag = prefab.Key;
+			foreach (Type t in prefab.Value)
+				go.AddComponent(t);
+		}
+
 		/// Forgets every object, routine and scene: a new player.
 		public static void Reset()
 		{
@@ -58,6 +75,7 @@ namespace UnityEngine
 			s_invokes.Clear();
 			s_destroys.Clear();
 			s_scenes.Clear();
+			s_prefabs.Clear();
 			s_sPendingLevel = null;
 			s_sceneObjects = null;
 			s_messages.Clear();

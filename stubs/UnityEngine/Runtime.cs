@@ -157,6 +157,7 @@ namespace UnityEngine
 				go.m_bPlaceholder = true;
 				go.m_bAsset = true;
 				Engine.s_objects.Remove(go);
+				Engine.FillPrefab(go);
 				o = go;
 			}
 			else if (typeof(Component).IsAssignableFrom(type))

@@ -35,7 +35,7 @@ public class BootTests
 			host.Run("wait 10");
 
 			Assert.Equal("main", Application.loadedLevelName);
-			host.Run("tree \"UI Root/PanelWindow\"");
+			host.Run("tree \"UI Root Main(Clone)/PanelWindow\"");
 			string sTree = output.ToString();
 			Assert.Contains("Nickname \"Hiro\"", sTree);
 			Assert.Contains("Label \"5,000\"", sTree);
@@ -47,6 +47,30 @@ public class BootTests
 			host.Run("wait 5");
 			host.Run("tree \"UI Root/PanelNickname\"");
 			Assert.Contains("no such object: UI Root/PanelNickname", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheLobbysDungeonButtonShowsTheAreaMap()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootNewAccount(output);
+		try
+		{
+			EnterNickname(host, "Hiro");
+			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+			host.Run("wait 10");
+
+			host.Run("send \"UI Root Main(Clone)\" GoDungeon");
+			host.Run("wait 5");
+			host.Run("tree \"UI Root Area(Clone)/PanelWorld\"");
+
+			Assert.Contains("Sprite [worldmap]", output.ToString());
+			Assert.DoesNotContain("no such object: UI Root Main(Clone)", output.ToString());
 		}
 		finally
 		{

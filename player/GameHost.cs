@@ -113,11 +113,7 @@ public class GameHost
 	{
 		float fEnd = Time.time + kMaxWait;
 		for (int i = 0; i < nFrames || (Engine.Busy() && Time.time < fEnd); i++)
-		{
 			Engine.Frame();
-			if (Engine.Busy())
-				System.Threading.Thread.Sleep(1);
-		}
 	}
 
 	#region Commands

@@ -600,6 +600,10 @@ namespace UnityEngine
 				if (!inv.owner.m_bDestroyed)
 					Call(inv.owner, inv.method, null);
 			}
+			// requests are answered within the frame: simulated time does not run ahead of the network
+			foreach (Routine r in s_routines.ToArray())
+				if (r.wait is WWW)
+					((WWW)r.wait).Wait();
 			RunRoutines(false);
 			Each("LateUpdate");
 			RunRoutines(true);

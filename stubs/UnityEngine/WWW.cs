@@ -74,6 +74,11 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return m_bDone; } }
+
+		internal void Wait()
+		{
+			System.Threading.SpinWait.SpinUntil(() => m_bDone, 30000);
+		}
 		public float progress { get { return m_bDone ? 1f : 0f; } }
 		public string error { get { return m_bDone ? m_sError : null; } }
 		public byte[] bytes { get { return m_bDone ? m_bytes : null; } }

@@ -1,10 +1,13 @@
 // The start: plays the Unity player's part for the game, and takes commands one a line.
 using System;
+using System.IO;
 
 public static class Program
 {
 	public static int Main(string[] args)
 	{
+		// PlayerPrefs and the download cache stay between runs
+		UnityEngine.Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "allstars");
 		GameHost host = new GameHost(Console.Out);
 		host.Boot();
 		string sLine;

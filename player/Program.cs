@@ -11,8 +11,14 @@ public static class Program
 		GameHost host = new GameHost(Console.Out);
 		host.Boot();
 		string sLine;
+		DateTime dtLast = DateTime.Now;
 		while (!host.quit && (sLine = Console.ReadLine()) != null)
+		{
+			// the device went on drawing frames while the user was reading
+			host.Settle((int)((DateTime.Now - dtLast).TotalSeconds / UnityEngine.Engine.kFrameTime));
 			host.Run(sLine);
+			dtLast = DateTime.Now;
+		}
 		host.Stop();
 		return 0;
 	}

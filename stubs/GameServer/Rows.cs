@@ -75,12 +75,19 @@ namespace AllStars.Server
 			return list;
 		}
 
-		// the active team: its first three heroes (team, slot, heroNo)
+		// the teams' filled slots (team, slot, heroNo)
 		private List<string[]> TeamRows(Account acnt)
 		{
 			List<string[]> list = new List<string[]>();
-			for (int i = 0; i < acnt.Heroes.Count && i < 3; i++)
-				list.Add(new string[] { acnt.ActiveTeam.ToString(), i.ToString(), acnt.Heroes[i][0] });
+			int[][] teams = acnt.TeamSlots();
+			for (int t = 0; t < teams.Length; t++)
+			{
+				for (int i = 0; i < teams[t].Length; i++)
+				{
+					if (teams[t][i] > 0)
+						list.Add(new string[] { t.ToString(), i.ToString(), teams[t][i].ToString() });
+				}
+			}
 			return list;
 		}
 	}

@@ -1,0 +1,205 @@
+// The stand-in of the game server: the commands of the team screen, the illustrated book and the post box.
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace AllStars.Server
+{
+	public partial class GameServer
+	{
+		public const string ERR_HERO = "30";
+		public const string ERR_POST = "40";
+
+		// post rewards (item codes)
+		private const int ITEM_GOLD = 0;
+		private const int ITEM_DIAMOND = 20001;
+		private const int ITEM_WING = 20002;
+		private const int ITEM_SOCIAL = 30001;
+
+		partial void AddTeamCommands(Dictionary<string, Handler> d)
+		{
+			d["GetCharacterList"] = GetCharacterList;
+			d["GetCharacterSkillList"] = GetCharacterSkillList;
+			d["ExchangeHeroes"] = ExchangeHeroes;
+			d["ReceiveItems"] = ReceiveItems;
+			d["ReceivePostAllItems"] = ReceivePostAllItems;
+		}
+
+		#region Illustrated book
+
+		// the book: the heroes' characters, then the seed's other characters, each as a hero seed row
+		private List<string[]> BookCharacters()
+		{
+			List<string[]> list = new List<string[]>();
+			HashSet<string> seen = new HashSet<string>();
+			foreach (string[] h in m_seed.Rows("heroes"))
+			{
+				if (seen.Add(h[2]))
+					list.Add(h);
+			}
+			foreach (string[] c in m_seed.Rows("characters"))
+			{
+				if (seen.Add(c[0]))
+					list.Add(new string[] { "0", c[1], c[0], c[2], "1", "0", c[3], c[4], c[5], c[6] });
+			}
+			return list;
+		}
+
+		// rows: ret, characters (26 character fields, owned 1/0, highest owned level, index); no placeholder
+		private void GetCharacterList(Account acnt, XElement req, Rows rows)
+		{
+			List<string[]> list = new List<string[]>();
+			List<string[]> book = BookCharacters();
+			for (int i = 0; i < book.Count; i++)
+			{
+				int nLevel = 0;
+				bool bOwn = false;
+				foreach (string[] h in acnt.Heroes)
+				{
+					if (h[2] == book[i][2])
+					{
+						bOwn = true;
+						nLevel = Math.Max(nLevel, int.Parse(h[4]));
+					}
+				}
+				list.Add(Concat(Character(book[i], "H"), new string[] { bOwn ? "1" : "0", nLevel.ToString(), i.ToString() }));
+			}
+			rows.Add(RET_OK);
+			rows.List(list, false);
+		}
+
+		// rows: ret, character no, skills (25 fields)
+		private void GetCharacterSkillList(Account acnt, XElement req, Rows rows)
+		{
+			int nCharcNo = Int(req, "cno");
+			string[] charc = BookCharacters().Find(c => c[2] == nCharcNo.ToString());
+			if (charc == null)
+			{
+				rows.Add(ERR_HERO).Add("no character " + nCharcNo);
+				return;
+			}
+			List<string[]> skills = new List<string[]>();
+			if (charc[9] != "0")
+				skills.Add(Skill(charc[9]));
+			rows.Add(RET_OK).Add(nCharcNo);
+			rows.List(skills, false);
+		}
+
+		#endregion
+
+		#region Team
+
+		// hero hno1 into slot rno of the active team (its old slot takes the slot's hero); rno -1 takes it out.
+		// rows: ret, account row, team rows (team, slot, heroNo)
+		private void ExchangeHeroes(Account acnt, XElement req, Rows rows)
+		{
+			int nHeroNo = Int(req, "hno1");
+			int nSlot = Int(req, "rno");
+			int[] team = acnt.TeamSlots()[acnt.ActiveTeam];
+			if (acnt.Heroes.Find(h => h[0] == nHeroNo.ToString()) == null || nSlot < -1 || nSlot >= team.Length)
+			{
+				rows.Add(ERR_HERO).Add("no hero " + nHeroNo + " or slot " + nSlot);
+				return;
+			}
+			int nOld = Array.IndexOf(team, nHeroNo);
+			if (nSlot == -1)
+			{
+				if (nOld >= 0)
+					team[nOld] = 0;
+			}
+			else
+			{
+				if (nOld >= 0)
+					team[nOld] = team[nSlot];
+				team[nSlot] = nHeroNo;
+			}
+			rows.Add(RET_OK).Add(acnt.Row());
+			rows.List(TeamRows(acnt), false);
+		}
+
+		#endregion
+
+		#region Post box
+
+		// a post's reward reaches the account; the wings are the platform's play points (not kept here)
+		private void Reward(Account acnt, int nItemCd, int nCnt)
+		{
+			int nHave;
+			switch (nItemCd)
+			{
+			case ITEM_GOLD:
+				acnt.Gold += nCnt;
+				break;
+			case ITEM_DIAMOND:
+				acnt.Diamond += nCnt;
+				break;
+			case ITEM_WING:
+				break;
+			case ITEM_SOCIAL:
+				acnt.SummonPoint += nCnt;
+				break;
+			default:
+				acnt.Items.TryGetValue(nItemCd, out nHave);
+				acnt.Items[nItemCd] = nHave + nCnt;
+				break;
+			}
+		}
+
+		// itms: the posts' numbers (':' or ',' between them).
+		// rows: ret, alarms, account row, diamonds, new heroes (+empty), inventory (+empty), posts left,
+		// posts (+empty), server time, received "itemCd:count:name" joined by '`'
+		private void ReceiveItems(Account acnt, XElement req, Rows rows)
+		{
+			string[] arrNo = ((string)req.Attribute("itms") ?? "").Split(new char[] { ':', ',' }, StringSplitOptions.RemoveEmptyEntries);
+			List<string> received = new List<string>();
+			foreach (string sNo in arrNo)
+			{
+				string[] post = acnt.Posts.Find(p => p[0] == sNo);
+				if (post == null)
+				{
+					rows.Add(ERR_POST).Add("no post " + sNo);
+					return;
+				}
+			}
+			foreach (string sNo in arrNo)
+			{
+				string[] post = acnt.Posts.Find(p => p[0] == sNo);
+				Reward(acnt, int.Parse(post[2]), int.Parse(post[3]));
+				acnt.Posts.Remove(post);
+				received.Add(post[2] + ":" + post[3] + ":" + post[7]);
+			}
+			rows.Add(RET_OK).Add(0).Add(acnt.Row()).Add(acnt.Diamond);
+			rows.List(None(), true);
+			rows.List(ItemRows(acnt), true);
+			rows.Add(acnt.Posts.Count);
+			rows.List(acnt.Posts, true);
+			rows.Add(Now());
+			rows.Add(string.Join("`", received));
+		}
+
+		// idx: the post box tab (0 wings, 1 social points, 2 crystals): receives all its posts.
+		// rows: ret, server time, count received, account row, inventory (+empty), posts
+		private void ReceivePostAllItems(Account acnt, XElement req, Rows rows)
+		{
+			int[] arrTab = { ITEM_WING, ITEM_SOCIAL, 10000 };
+			int nTab = Int(req, "idx");
+			if (nTab < 0 || nTab >= arrTab.Length)
+			{
+				rows.Add(ERR_POST).Add("no tab " + nTab);
+				return;
+			}
+			int nTot = 0;
+			foreach (string[] post in acnt.Posts.FindAll(p => p[2] == arrTab[nTab].ToString()))
+			{
+				Reward(acnt, arrTab[nTab], int.Parse(post[3]));
+				nTot += int.Parse(post[3]);
+				acnt.Posts.Remove(post);
+			}
+			rows.Add(RET_OK).Add(Now()).Add(nTot).Add(acnt.Row());
+			rows.List(ItemRows(acnt), true);
+			rows.List(acnt.Posts, false);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,111 @@
+using System.IO;
+using Xunit;
+
+public class TeamTests
+{
+	// a new account up to the main screen
+	private static GameHost BootToMain(StringWriter output)
+	{
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+		host.Run("wait 10");
+		return host;
+	}
+
+	[Fact]
+	public void TheIllustratedBookListsOwnedAndMissingCharacters()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToMain(output);
+		try
+		{
+			host.Run("send \"UI Root Main(Clone)\" GoIllust");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid/000:Item:1\"");
+			Assert.Contains("Charc [001_knight]", output.ToString());
+			Assert.DoesNotContain("Dim", output.ToString());
+
+			// a character the account does not own is dimmed
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid/004:Item:5\"");
+			Assert.Contains("Charc [001_dragon]", output.ToString());
+			Assert.Contains("Dim", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AHeroWithdrawnFromTheTeamStaysOutAfterARestart()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToMain(output);
+		try
+		{
+			host.Run("send \"UI Root Main(Clone)\" GoTeam");
+			host.Run("wait 5");
+			host.Run("tap \"UI Root/PanelView/Grid/001:Item:2\"");
+			host.Run("send \"UI Root\" WithDraw");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelWindow\"");
+			Assert.Contains("Nm \"Knight\"", output.ToString());
+			Assert.DoesNotContain("Nm \"Archer\"", output.ToString());
+
+			// the server keeps the team: a new start shows it on main
+			host.Boot();
+			host.Run("wait 5");
+			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+			host.Run("wait 10");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Main(Clone)/PanelWindow\"");
+			Assert.Contains("Nm \"Mage\"", output.ToString());
+			Assert.DoesNotContain("Nm \"Archer\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ReceivingAPostShowsItsRewardAndTakesItFromTheBox()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToMain(output);
+		try
+		{
+			host.Run("send \"UI Root Main(Clone)\" GoPost");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid1\"");
+			Assert.Contains("Nm \"ウィング\"", output.ToString());
+
+			host.Run("tap \"UI Root/PanelView/Grid1/000:PostItem:1/Button\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAcq\"");
+			Assert.Contains("Label \"ウィング 獲得\"", output.ToString());
+			Assert.Contains("Cnt \"5\"", output.ToString());
+
+			// the box, read again from the server, no longer holds it
+			host.Run("send \"UI Root\" GoPost");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid1\"");
+			Assert.DoesNotContain("PostItem", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+}

@@ -56,6 +56,58 @@ public class GameHost
 		{ "UI Root Area", new[] { typeof(CAreaMap) } },
 	};
 
+	// the inspector's wiring the scenes hold under "UI Root": a button's onClick or a toggle's onChange calls a
+	// method of the scene's controller; a toggle marked on starts checked (NGUI runs its onChange at Start)
+	private static readonly Dictionary<string, string[][]> s_wiring = new Dictionary<string, string[][]>
+	{
+		{ "achieve", new[]
+			{
+				new[] { "button", "PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
+				new[] { "button", "PanelAchieve/Panel3/MasterItem2/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
+				new[] { "button", "PanelAchieve/Panel3/MasterItem3/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
+			} },
+		{ "friend", new[]
+			{
+				new[] { "toggle", "PanelFriends/Tab1", "SelectTabHandler" },
+				new[] { "toggle", "PanelFriends/Tab2", "SelectTabHandler" },
+				new[] { "toggle on", "PanelFriends/Tab3", "SelectTabHandler" },
+				new[] { "toggle", "PanelFriends/Tab4", "SelectTabHandler" },
+			} },
+		{ "shop", ShopTabs() },
+		{ "jewel", ShopTabs() },
+	};
+
+	// the shop's tabs (CGameProxy.ShopIndex), DisplayShop checks the current one
+	private static string[][] ShopTabs()
+	{
+		int[] tabs = { 1, 2, 3, 4, 5, 6, 9 };
+		string[][] wires = new string[tabs.Length][];
+		for (int i = 0; i < tabs.Length; i++)
+			wires[i] = new[] { "toggle", "PanelWindow/Tab" + tabs[i], "SelectTabHandler" };
+		return wires;
+	}
+
+	// root: the scene's new "UI Root" (the old scene's is still there until the end of the frame)
+	private static void Wire(string sScene, GameObject root)
+	{
+		string[][] wires;
+		if (root == null || !s_wiring.TryGetValue(sScene, out wires))
+			return;
+		MonoBehaviour target = root.GetComponents<MonoBehaviour>()[0];
+		foreach (string[] w in wires)
+		{
+			GameObject go = root.transform.Find(w[1]).gameObject;
+			if (w[0] == "button")
+			{
+				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			UIToggle toggle = go.AddComponent<UIToggle>();
+			EventDelegate.Add(toggle.onChange, new EventDelegate(target, w[2]));
+			toggle.value = w[0] == "toggle on";
+		}
+	}
+
 	private static object[] Obj(string sName, params Type[] components)
 	{
 		object[] o = new object[components.Length + 1];
@@ -64,14 +116,20 @@ public class GameHost
 		return o;
 	}
 
-	private static void Build(object[][] objects)
+	// returns the scene's "UI Root"
+	private static GameObject Build(object[][] objects)
 	{
+		GameObject root = null;
 		foreach (object[] o in objects)
 		{
 			Type[] types = new Type[o.Length - 1];
 			Array.Copy(o, 1, types, 0, types.Length);
-			Engine.SceneObject((string)o[0], types).tag = (string)o[0];
+			GameObject go = Engine.SceneObject((string)o[0], types);
+			go.tag = (string)o[0];
+			if (go.name == "UI Root")
+				root = go;
 		}
+		return root;
 	}
 
 	#endregion
@@ -91,7 +149,11 @@ public class GameHost
 		foreach (KeyValuePair<string, object[][]> scene in s_scenes)
 		{
 			object[][] objects = scene.Value;
-			Engine.RegisterScene(scene.Key, () => Build(objects));
+			string sScene = scene.Key;
+			Engine.RegisterScene(sScene, () =>
+			{
+				Wire(sScene, Build(objects));
+			});
 		}
 		foreach (KeyValuePair<string, Type[]> prefab in s_prefabs)
 			Engine.RegisterPrefab(prefab.Key, "UI Root", prefab.Value);

@@ -1,0 +1,94 @@
+using System.IO;
+using Xunit;
+
+public class SocialTests
+{
+	// a new account up to the main screen, then the screen the lobby's method goes to
+	private static GameHost BootToScreen(StringWriter output, string sGo)
+	{
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+		host.Run("wait 10");
+		host.Run("send \"UI Root Main(Clone)\" " + sGo);
+		host.Run("wait 5");
+		return host;
+	}
+
+	[Fact]
+	public void TheAchievementsAreListedAndAReachedOnesRewardIsReceived()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToScreen(output, "GoAchieve");
+		try
+		{
+			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
+			Assert.Contains("Tit \"Monster Hunter\"", output.ToString());
+			Assert.Contains("Label \"12/10\"", output.ToString());
+
+			output.GetStringBuilder().Clear();
+			host.Run("tap \"UI Root/PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/PanelAcq\"");
+			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
+			string sTree = output.ToString();
+			Assert.Contains("Cnt \"1000\"", sTree);
+			Assert.Contains("Lvl \"ROUND 2\"", sTree);
+			Assert.Contains("Label \"12/20\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheFriendsScreenListsTheGameFriends()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("tree \"UI Root/PanelFriends/Panel3\"");
+			string sTree = output.ToString();
+			Assert.Contains("Nicknm \"Lv3 Aki\"", sTree);
+			Assert.Contains("Nicknm \"Lv2 Ren\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheShopListsItsGoodsAndAGoldPurchaseShowsTheNewGold()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToScreen(output, "GoShop");
+		try
+		{
+			host.Run("tree \"UI Root/PanelView/Grid\"");
+			Assert.Contains("ShopItem:00008:10901", output.ToString());
+
+			host.Run("tap \"UI Root/PanelWindow/Tab5\"");
+			host.Run("tap \"UI Root/PanelView/Grid/ShopItem:00009:11/SpriteBg/Button230\"");
+			host.Run("tap \"UI Root/PanelAlert2/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelWindow/TopUI\"");
+			host.Run("tree \"UI Root/PanelAlert\"");
+			string sTree = output.ToString();
+			Assert.Contains("Label \"15,000\"", sTree);
+			Assert.Contains("Label \"40\"", sTree);
+			Assert.Contains("10,000ゴールドを購入しました。", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+}

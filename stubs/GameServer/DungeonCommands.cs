@@ -14,20 +14,6 @@ namespace AllStars.Server
 			d["GetDungeonStageList"] = GetDungeonStageList;
 		}
 
-		// the characters (GetDungeonAllList): 26 character fields, owned (1/0), hero (1/0), selection index
-		private List<string[]> CharacterListRows(Account acnt)
-		{
-			List<string[]> list = new List<string[]>();
-			foreach (string[] h in m_seed.Rows("heroes"))
-			{
-				bool bOwn = acnt.Heroes.Exists(o => o[2] == h[2]);
-				list.Add(Concat(Character(h, "H"), new string[] { bOwn ? "1" : "0", "1", list.Count.ToString() }));
-			}
-			foreach (string[] m in m_seed.Rows("monsters"))
-				list.Add(Concat(Character(m, "M"), new string[] { "0", "0", list.Count.ToString() }));
-			return list;
-		}
-
 		// rows: ret, new posts, event dungeons (+empty), the area and dungeon the account rules (0 0: none)
 		private void GetRulerInfo(Account acnt, XElement req, Rows rows)
 		{

@@ -45,8 +45,8 @@ namespace AllStars.Server
 			return list;
 		}
 
-		// rows: ret, characters (26 character fields, owned 1/0, highest owned level, index); no placeholder
-		private void GetCharacterList(Account acnt, XElement req, Rows rows)
+		// the book's rows: 26 character fields, owned 1/0, highest owned level, index
+		private List<string[]> CharacterListRows(Account acnt)
 		{
 			List<string[]> list = new List<string[]>();
 			List<string[]> book = BookCharacters();
@@ -64,8 +64,14 @@ namespace AllStars.Server
 				}
 				list.Add(Concat(Character(book[i], "H"), new string[] { bOwn ? "1" : "0", nLevel.ToString(), i.ToString() }));
 			}
+			return list;
+		}
+
+		// rows: ret, the book's characters; no placeholder
+		private void GetCharacterList(Account acnt, XElement req, Rows rows)
+		{
 			rows.Add(RET_OK);
-			rows.List(list, false);
+			rows.List(CharacterListRows(acnt), false);
 		}
 
 		// rows: ret, character no, skills (25 fields)

@@ -41,13 +41,13 @@ public class GameHost
 		{ "achieve", new[] { Obj("UI Root", typeof(CAchieveController)) } },
 		{ "guild", new[] { Obj("UI Root", typeof(CGuildController)) } },
 		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController)) } },
-		{ "a", new[] { Obj("Stage", typeof(CStageController)), Obj("UI Root", typeof(CUIController)), Obj("Player", typeof(CPlayer)) } },
+		{ "a", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		// the dungeon stages the server names (seed [stages]); the player brings the UI Root from the bundle
 		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Obj("Player", typeof(CTutoPlayer)) } },
-		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("UI Root", typeof(CPVPUIController)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
+		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
 		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		{ "Gd_pvp_01", new[] { Obj("Stage", typeof(CGuildBtlStage)), Obj("UI Root", typeof(CGuildBtlUIController)), Obj("Player", typeof(CGuildBtlPlayer)), Obj("Enemy", typeof(CGuildBtlEnemy)) } },
@@ -58,8 +58,9 @@ public class GameHost
 	{
 		{ "UI Root Main", new[] { typeof(CMainController) } },
 		{ "UI Root Area", new[] { typeof(CAreaMap) } },
-		// a dungeon's interface, that CPlayer instantiates from UIRoots.unity3d
+		// the interfaces of a dungeon and of PVP, that CPlayer and CPVPStage instantiate from UIRoots.unity3d
 		{ "UI Root", new[] { typeof(CUIController) } },
+		{ "UI Root Pvp", new[] { typeof(CPVPUIController) } },
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick or a toggle's onChange calls a

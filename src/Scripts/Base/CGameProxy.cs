@@ -730,7 +730,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 
     // rows (\u0001): ret, account row, server time, then count + rows (\u0002 fields) of
     // asset versions (file, path, version), goods, shop events, inventory, active items, passive items,
-    // fever passive items, defense passive items
+    // fever passive items, defense passive items, free gift state
     private void OnInitGame(string sRslt) {
         string[] aRslt = sRslt.Split((char)CHttpDelegate.SPLIT_TOP);
         int x = 0;
@@ -793,6 +793,14 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
         for (int i = 0; i < nCnt; i++) {
             m_defPssList.Add(MakeGameItemVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND)));
         }
+
+        // the daily free gift: gifts a day, received today, seconds since the last (10 minutes between two)
+        string[] aGift = aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND);
+        m_nMaxFreeGiftCount = int.Parse(aGift[0]);
+        m_nCurrentFreeGiftCount = int.Parse(aGift[1]);
+        m_nLastFreeGiftElapsedTime = int.Parse(aGift[2]);
+        m_fTimeForLastFreeGiftElapsedTime = Time.realtimeSinceStartup;
+        m_bFreeGift = m_nCurrentFreeGiftCount < m_nMaxFreeGiftCount && m_nLastFreeGiftElapsedTime >= 600;
 
         // a new account has no nickname yet: RegistAccount logs in again with it
         if (string.IsNullOrEmpty(m_acntVO.Nickname)) {

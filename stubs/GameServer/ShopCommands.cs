@@ -52,7 +52,8 @@ namespace AllStars.Server
 			return hero;
 		}
 
-		// gds: the summon goods (payment D diamonds, S social points); draws a character of its [summons] rows.
+		// gds: the summon goods (payment D diamonds, S social points); draws a character of its [summons] rows;
+		// sno: the summon just shown when the player summons again from its result (10% off).
 		// rows: ret, alarm (0), summon no, goods, diamonds left, account row, new heroes (64 fields each)
 		private void SummonHero(Account acnt, XElement req, Rows rows)
 		{
@@ -69,7 +70,12 @@ namespace AllStars.Server
 				rows.Add(ERR_SLOT).Add("no free hero slot");
 				return;
 			}
-			int nPrice = (int)float.Parse(gds[4], CultureInfo.InvariantCulture);
+			float fPrice = float.Parse(gds[4], CultureInfo.InvariantCulture);
+			long lnSmnNo;
+			long.TryParse((string)req.Attribute("sno") ?? "0", out lnSmnNo);
+			if (lnSmnNo != 0 && lnSmnNo == acnt.SummonNo)
+				fPrice *= 0.9f;
+			int nPrice = (int)fPrice;
 			bool bDiamond = gds[3] == "D";
 			if ((bDiamond ? acnt.Diamond : acnt.SummonPoint) < nPrice)
 			{
@@ -88,7 +94,8 @@ namespace AllStars.Server
 				acnt.SummonPoint -= nPrice;
 			List<string[]> added = new List<string[]>();
 			added.Add(HeroRow(hero, acnt.Heroes.Count - 1));
-			rows.Add(RET_OK).Add(0).Add(++m_lnNextNo).Add(nGds).Add(acnt.Diamond).Add(acnt.Row());
+			acnt.SummonNo = ++m_lnNextNo;
+			rows.Add(RET_OK).Add(0).Add(acnt.SummonNo).Add(nGds).Add(acnt.Diamond).Add(acnt.Row());
 			rows.List(added, false);
 		}
 

@@ -28,6 +28,30 @@ public partial class CMainController : MonoBehaviour
 	#endregion
 
 	#region PVP
+	// PVPを開ける (バトル選択のPVPボタン)
+	public void OpenAreaPvp()
+	{
+		m_nScene = 14;
+		m_trnfPvp.gameObject.SetActive(true);
+		SelectTabByIndex(0);
+	}
+
+	// PVPへ出撃する (デッキが揃っていなければヒーロータブへ)
+	public void GoPvp()
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			if (CGameProxy.Instance.PvpDeck[i] == null)
+			{
+				SelectEmptyHero();
+				return;
+			}
+		}
+		m_nScene = 99;
+		m_bRemTime = false;
+		CGameProxy.Instance.IsExPvp = false;
+		CGameProxy.Instance.ExeLoadLevelAsync("a01_pvp");
+	}
 
 	// PVPを閉じる (バトル選択に戻る)
 	public void CloseAreaPvp()

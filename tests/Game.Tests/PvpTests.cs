@@ -1,0 +1,70 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class PvpTests
+{
+	// a new account up to the main screen's PVP panel
+	private static GameHost BootToPvpPanel(StringWriter output)
+	{
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+		host.Run("wait 10");
+		host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
+		host.Run("send \"UI Root Main(Clone)\" OpenAreaPvp");
+		host.Run("wait 2");
+		return host;
+	}
+
+	[Fact]
+	public void ThePvpPanelShowsTheAccountsPvpInfo()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToPvpPanel(output);
+		try
+		{
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Main(Clone)/PanelPvp/Bg/Sprite/TabSprite1\"");
+			string sTree = output.ToString();
+			Assert.Contains("LabelLarge1 \"10 / 10\"", sTree);
+			Assert.Contains("Score \"1,000点\"", sTree);
+			// the seeded rival Kai has more points
+			Assert.Contains("Rank \"2位\"", sTree);
+			Assert.Contains("Win \"0勝 / 0戦\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void StartingAMatchLoadsTheArenaWithTheEnemyTeam()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToPvpPanel(output);
+		try
+		{
+			host.Run("send \"UI Root Main(Clone)\" GoPvp");
+			host.Run("wait 5");
+			Assert.Equal("a01_pvp", Application.loadedLevelName);
+
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelPvpEnter/Bg/Sprite\"");
+			string sTree = output.ToString();
+			Assert.Contains("NickName \"Lv3 Kai\"", sTree);
+			Assert.Contains("PvpPoint \"1,050点\"", sTree);
+			Assert.Contains("EnemyHero3", sTree);
+			Assert.Contains("NickName \"Lv1 Hiro\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+}

@@ -80,6 +80,22 @@ public class GameHost
 				new[] { "toggle on", "PanelFriends/Tab3", "SelectTabHandler" },
 				new[] { "toggle", "PanelFriends/Tab4", "SelectTabHandler" },
 			} },
+		{ "guild", new[]
+			{
+				new[] { "button", "PanelGuild/PanelBg/TabButton1", "SelectTabHandler" },
+				new[] { "button", "PanelGuild/PanelBg/TabButton2", "SelectTabHandler" },
+				new[] { "button", "PanelGuild/PanelBg/TabButton3", "SelectTabHandler" },
+				new[] { "button", "PanelGuild/Panel1/ButtonFind", "FindGuild" },
+				new[] { "button", "PanelGuild/Panel1/ButtonMake", "OpenMakeGuildPopup" },
+				new[] { "button", "PanelMkGuild/Bg/Sprite/MkGuild/EmbBg", "OpenEmblemPopup" },
+				new[] { "button", "PanelMkGuild/Bg/Sprite/EmblemPopup/ButtonOk", "SelectEmblem" },
+				new[] { "button", "PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake", "MakeGuild" },
+				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
+			} },
+		{ "guildMain", new[]
+			{
+				new[] { "button", "PanelGuild/Button/Member", "OpenGuildMembers" },
+			} },
 		{ "shop", ShopTabs() },
 		{ "jewel", ShopTabs() },
 	};

@@ -42,6 +42,7 @@ namespace AllStars.Server
 			d["DelGuildApp"] = DelGuildApp;
 			d["GetGuildInfo"] = GetGuildInfo;
 			d["GetGuildMemList"] = GetGuildMemList;
+			d["GetGuildInvite"] = GetGuildInvite;
 		}
 
 		#region State
@@ -316,6 +317,13 @@ namespace AllStars.Server
 				list.Add(MemberRow(guild, m));
 			rows.Add(RET_OK);
 			rows.List(list, false);
+		}
+
+		// rows: ret, guilds that invited the account (none: inviting is not served, as GetGuildInviteCnt counts)
+		private void GetGuildInvite(Account acnt, XElement req, Rows rows)
+		{
+			rows.Add(RET_OK);
+			rows.List(None(), false);
 		}
 
 		#endregion

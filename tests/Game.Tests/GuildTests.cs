@@ -9,7 +9,13 @@ public class GuildTests
 	{
 		string sPath = Path.Combine(Path.GetTempPath(), "mobblo-veteran-" + System.Guid.NewGuid() + ".json");
 		File.WriteAllText(sPath, "{ \"env_flag\": \"REAL\", \"user\": { \"muid\": \"4d6f62626c6f56657465726e30303031\", \"key\": \"k\", \"nickname\": \"Hiro\" } }");
-		Game.settingsPath = sPath;
+		return BootToGuild(output, sPath);
+	}
+
+	// a new account of the Mobblo user in sSettings (null: the default one) up to the guild screen
+	private static GameHost BootToGuild(StringWriter output, string sSettings)
+	{
+		Game.settingsPath = sSettings;
 		GameHost host = new GameHost(output);
 		host.Boot();
 		host.Run("wait 5");
@@ -21,6 +27,33 @@ public class GuildTests
 		host.Run("send \"UI Root Main(Clone)\" OpenGuildMessage");
 		host.Run("wait 5");
 		return host;
+	}
+
+	[Fact]
+	public void ANewAccountAppliesToAListedGuildAndSeesItAmongItsApplications()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToGuild(output, null);
+		try
+		{
+			host.Run("tap \"UI Root/PanelGuild/Panel1/PanelView/Grid/G:00:501/ButtonApp\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/PanelAlert\"");
+			Assert.Contains("ギルド加入申請をしました。", output.ToString());
+
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonOk\"");
+			host.Run("tap \"UI Root/PanelGuild/PanelBg/TabButton2\"");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelGuild/Panel2\"");
+			string sTree = output.ToString();
+			Assert.Contains("GuildNm \"Lv3 ドラゴン団\"", sTree);
+			Assert.Contains("ButtonDel", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
 	}
 
 	[Fact]

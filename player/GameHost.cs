@@ -133,6 +133,12 @@ public class GameHost
 			Array.Copy(o, 1, types, 0, types.Length);
 			GameObject go = Engine.SceneObject((string)o[0], types);
 			go.tag = (string)o[0];
+			// a dungeon's stage without a warp or trap ends with its boss: the scene holds no "NoWarp", no "Trap"
+			if (Array.IndexOf(types, typeof(CStageController)) >= 0)
+			{
+				Engine.HoldsNo(go, "NoWarp");
+				Engine.SceneHoldsNo("Trap");
+			}
 			if (go.name == "UI Root")
 				root = go;
 		}
@@ -164,6 +170,8 @@ public class GameHost
 		}
 		foreach (KeyValuePair<string, Type[]> prefab in s_prefabs)
 			Engine.RegisterPrefab(prefab.Key, "UI Root", prefab.Value);
+		// a dungeon's monster (Resources "Monster"), tagged as CPlayer looks for its targets
+		Engine.RegisterPrefab("Monster", "Monster", typeof(CMonster));
 		Application.LoadLevel("Intro");
 		Settle(1);
 	}

@@ -12,6 +12,9 @@ namespace AllStars.Server
 			d["GetRulerInfo"] = GetRulerInfo;
 			d["GetRulerOfDungeon"] = GetRulerOfDungeon;
 			d["GetDungeonStageList"] = GetDungeonStageList;
+			d["SaveGameResult"] = SaveGameResult;
+			d["SaveGameResult2"] = SaveGameResult;
+			d["ReceiveRewardsItem2"] = ReceiveRewardsItem2;
 		}
 
 		// rows: ret, new posts, event dungeons (+empty), the area and dungeon the account rules (0 0: none)
@@ -94,6 +97,7 @@ namespace AllStars.Server
 			}
 			acnt.Gold -= nPrice;
 			acnt.PlayNo = ++m_lnNextNo;
+			acnt.PlayWon = false;
 			List<string[]> stageMons = new List<string[]>();
 			string sStage = null;
 			foreach (string[] m in DungeonRows("stagemonsters", nAreaCd, nDgnCd))
@@ -108,8 +112,133 @@ namespace AllStars.Server
 			rows.List(MonsterRows(), true);
 			rows.List(None(), true);
 			rows.List(stageMons, true);
-			rows.List(None(), true);
+			rows.List(DungeonRows("drops", nAreaCd, nDgnCd), true);
 			rows.List(None(), false);
+		}
+
+		// the most gold and exp a dungeon's monsters give (a monster drops up to 10 gold, MonsterRow)
+		private void DungeonSpoils(int nAreaCd, int nDgnCd, out int nGold, out int nExp, out int nMons)
+		{
+			nGold = 0;
+			nExp = 0;
+			nMons = 0;
+			foreach (string[] m in DungeonRows("stagemonsters", nAreaCd, nDgnCd))
+			{
+				string[] mon = m_seed.Rows("monsters").Find(r => r[0] == m[1]);
+				if (mon == null)
+					continue;
+				nGold += 10;
+				nExp += int.Parse(mon[5]);
+				nMons++;
+			}
+		}
+
+		// the account level of an accumulated exp, from the seed's account levels (level|exp|accumulated exp|...)
+		private int AccountLevel(int nExp)
+		{
+			int nLvl = 1;
+			foreach (string[] l in m_seed.Rows("acntlevels"))
+			{
+				if (nExp >= int.Parse(l[2]))
+					nLvl = int.Parse(l[0]);
+			}
+			return nLvl;
+		}
+
+		// a saved result (yn Y: won): adds the gold (gd) and jewels (itm, item 10000) the dungeon's monsters can give;
+		// each hero's exp (hros "1:2:3", expr their totals "e1:e2:e3") rises to the total sent, by at most the
+		// monsters' exp; the largest gain goes to the account; a won dungeon is cleared and the next one opens.
+		// rows: ret, alarms (0), gold ratio, removed mercenary account, last play (backquotes: area, dungeon, time,
+		// gold, cleared, dead monsters, gained exps a:b:c, ruler, jewels, achievement, level up, guild gold, guild exp,
+		// first clear, 0, 0, mission, account exp gained), first clear, account row, updated heroes (13 fields),
+		// new heroes (+empty), inventory (+empty), area rewards
+		private void SaveGameResult(Account acnt, XElement req, Rows rows)
+		{
+			int nAreaCd = Int(req, "acd");
+			int nDgnCd = Int(req, "dcd");
+			if (Dungeon(nAreaCd, nDgnCd) == null)
+			{
+				rows.Add(ERR_UNKNOWN).Add("no dungeon " + nAreaCd + "-" + nDgnCd);
+				return;
+			}
+			bool bWin = (string)req.Attribute("yn") == "Y";
+			string[] arrHero = ((string)req.Attribute("hros") ?? "").Split(':');
+			string[] arrExp = ((string)req.Attribute("expr") ?? "").Split(':');
+			int nMaxGold, nMaxExp, nMons;
+			DungeonSpoils(nAreaCd, nDgnCd, out nMaxGold, out nMaxExp, out nMons);
+			int nGold = Math.Clamp(Int(req, "gd"), 0, nMaxGold);
+			int nJewel = Math.Clamp(Int(req, "itm"), 0, nMons);
+			acnt.Gold += nGold;
+			if (nJewel > 0)
+				acnt.Items[10000] = (acnt.Items.ContainsKey(10000) ? acnt.Items[10000] : 0) + nJewel;
+			List<string[]> updated = new List<string[]>();
+			string[] gains = { "0", "0", "0" };
+			int nTopGain = 0;
+			for (int i = 0; i < arrHero.Length && i < arrExp.Length && bWin; i++)
+			{
+				int nTotal;
+				string[] hero = acnt.Heroes.Find(h => h[0] == arrHero[i]);
+				if (hero == null || !int.TryParse(arrExp[i], out nTotal))
+					continue;
+				int nOld = int.Parse(hero[5]);
+				int nNew = Math.Clamp(nTotal, nOld, nOld + nMaxExp);
+				if (i < gains.Length)
+					gains[i] = (nNew - nOld).ToString();
+				nTopGain = Math.Max(nTopGain, nNew - nOld);
+				hero[5] = nNew.ToString();
+				hero[4] = Level(nNew).ToString();
+				string[] row = HeroRow(hero, acnt.Heroes.IndexOf(hero));
+				Array.Resize(ref row, 13);
+				updated.Add(row);
+			}
+			string sDungeon = nAreaCd + "/" + nDgnCd;
+			bool bFirst = bWin && !acnt.Cleared.Contains(sDungeon);
+			int nOldLvl = AccountLevel(acnt.Exp);
+			if (bWin)
+			{
+				acnt.Exp += nTopGain;
+				acnt.Cleared.Add(sDungeon);
+				acnt.CurArea = Math.Max(acnt.CurArea, nAreaCd * 100 + nDgnCd);
+				acnt.PlayWon = Int(req, "pno") == 0 || Int(req, "pno") == acnt.PlayNo;
+			}
+			string sLvlUp = AccountLevel(acnt.Exp) > nOldLvl ? "Y" : "N";
+			string sTime = ((string)req.Attribute("ptm") ?? "0").Split('.')[0];
+			string sLastPlay = string.Join("`", new string[]
+			{
+				nAreaCd.ToString(), nDgnCd.ToString(), sTime, nGold.ToString(), bWin ? "Y" : "N",
+				Int(req, "dcnt").ToString(), string.Join(":", gains), "N", nJewel.ToString(), "N",
+				sLvlUp, "0", "0", bFirst ? "Y" : "N", "0", "0", "0", (bWin ? nTopGain : 0).ToString(),
+			});
+			rows.Add(RET_OK).Add(0).Add(100).Add(0).Add(sLastPlay).Add(bFirst ? "Y" : "N").Add(acnt.Row());
+			rows.List(updated, false);
+			rows.List(None(), true);
+			rows.List(ItemRows(acnt), true);
+			rows.List(None(), false);
+		}
+
+		// the reward of a won play (pno) chosen on the reward card (sno: 0 the set reward, 1 the random one):
+		// the dungeon's first drop of that selection, once. rows: ret, over (0), account row, inventory
+		private void ReceiveRewardsItem2(Account acnt, XElement req, Rows rows)
+		{
+			if (!acnt.PlayWon || Int(req, "pno") != acnt.PlayNo)
+			{
+				rows.Add(ERR_UNKNOWN).Add("no reward for play " + Int(req, "pno"));
+				return;
+			}
+			acnt.PlayWon = false;
+			string sSel = Int(req, "sno").ToString();
+			string[] drop = DungeonRows("drops", Int(req, "acd"), Int(req, "dcd")).Find(r => r[2] == sSel);
+			if (drop != null)
+			{
+				int nItemCd = int.Parse(drop[0]);
+				int nCnt = int.Parse(drop[1]);
+				if (nItemCd == 0)
+					acnt.Gold += nCnt;
+				else if (nCnt > 0)
+					acnt.Items[nItemCd] = (acnt.Items.ContainsKey(nItemCd) ? acnt.Items[nItemCd] : 0) + nCnt;
+			}
+			rows.Add(RET_OK).Add(0).Add(acnt.Row());
+			rows.List(ItemRows(acnt), false);
 		}
 	}
 }

@@ -8,12 +8,13 @@ namespace AllStars.Server
 	public partial class GameServer
 	{
 		// seed: no|name|charNo|model|level|exp|health|attack|defense|skillCd -> 26 character fields
+		// (the attack, hit and critical effects, which the game instantiates at each blow, are named after the model)
 		private static string[] Character(string[] s, string sType)
 		{
 			return new string[]
 			{
 				s[2], s[1], s[3], s[3], sType, "1", "5", s[7], "1", "1", "2", "0.1", s[8],
-				"0.05", s[6], "3.5", "", "", "", "", "", "", "", "", "", "0",
+				"0.05", s[6], "3.5", s[3] + "_atk", "", s[3] + "_hit", s[3] + "_crt", "", "", "", "", "", "0",
 			};
 		}
 
@@ -52,10 +53,10 @@ namespace AllStars.Server
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 
-		// 10 monster fields + character (10..35) + skill (36..60)
+		// 10 monster fields (type N, or the seed's: B a boss) + character (10..35) + skill (36..60)
 		private string[] MonsterRow(string[] m)
 		{
-			string[] mon = { m[0], m[5], m[4], "N", "1", "1", "10", "1", "1", "1" };
+			string[] mon = { m[0], m[5], m[4], m.Length > 10 ? m[10] : "N", "1", "1", "10", "1", "1", "1" };
 			return Concat(mon, Character(m, "M"), Skill(m[9]));
 		}
 

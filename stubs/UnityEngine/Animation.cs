@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Animator: parameters are kept; the state follows the bools and its time advances with frames.
+// Stand-in for the Unity engine's Animator: parameters are kept; the state follows the bools (and SkillIdx), its time advances with frames and its clips send their events.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,6 +13,20 @@ namespace UnityEngine
 			{ "IsAttack", "Attack01" },
 			{ "IsDamage", "Damage" },
 			{ "IsDead", "Dead" },
+		};
+
+		// the events the game's clips carry (state, time in the play, message, argument), sent as Unity
+		// sends animation events: to the components of the Animator's object, each play of the state
+		private static readonly object[][] s_events =
+		{
+			new object[] { "Attack01", 0.4f, "OnAnimationEffect", 1 },
+			new object[] { "Attack01", 0.5f, "OnAttack", null },
+			new object[] { "Attack01", 1f, "OnAnimationEnd", "atk" },
+			new object[] { "Skill", 0.3f, "OnAnimationEffect", 2 },
+			new object[] { "Skill", 0.5f, "OnSkillAttack", null },
+			new object[] { "Skill", 1f, "OnAnimationEnd", "skill" },
+			new object[] { "Damage", 1f, "OnAnimationEnd", "dmg" },
+			new object[] { "Dead", 1f, "OnAnimationEnd", "dead" },
 		};
 
 		private Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
@@ -64,6 +79,11 @@ namespace UnityEngine
 		// The state the controller's transitions lead to: the bool set true last.
 		private string State()
 		{
+			int nSkill;
+			bool bDead;
+			// a skill (SkillIdx 0..) is entered from any state but death
+			if (m_ints.TryGetValue("SkillIdx", out nSkill) && nSkill > -1 && !(m_bools.TryGetValue("IsDead", out bDead) && bDead))
+				return "Skill";
 			for (int i = m_order.Count - 1; i >= 0; i--)
 			{
 				string sName = m_order[i];
@@ -90,7 +110,33 @@ namespace UnityEngine
 					a.m_fTime = 0f;
 				}
 				else
+				{
+					float fFrom = a.m_fTime;
 					a.m_fTime += Time.deltaTime * a.speed;
+					a.SendEvents(sState, fFrom, a.m_fTime);
+				}
+			}
+		}
+
+		// the clip's events whose time passed in (fFrom, fTo]; death plays once, the others loop
+		private void SendEvents(string sState, float fFrom, float fTo)
+		{
+			foreach (object[] e in s_events)
+			{
+				if ((string)e[0] != sState || !gameObject.activeInHierarchy)
+					continue;
+				float fAt = (float)e[1];
+				int nLast = sState == "Dead" ? 0 : (int)Math.Floor(fTo - fAt);
+				for (int k = Math.Max(0, (int)Math.Floor(fFrom - fAt)); k <= nLast; k++)
+				{
+					if (fFrom < k + fAt && k + fAt <= fTo && State() == sState)
+					{
+						if (e[3] == null)
+							gameObject.SendMessage((string)e[2], SendMessageOptions.DontRequireReceiver);
+						else
+							gameObject.SendMessage((string)e[2], e[3], SendMessageOptions.DontRequireReceiver);
+					}
+				}
 			}
 		}
 	}

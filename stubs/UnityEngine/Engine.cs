@@ -129,6 +129,21 @@ namespace UnityEngine
 			return t;
 		}
 
+		// tags the loaded scene holds no object of (FindWithTag gives null)
+		internal static HashSet<string> s_absentTags = new HashSet<string>();
+
+		/// Names tags that the scene being built holds no object of (the code checks for them).
+		public static void SceneHoldsNo(params string[] tags)
+		{
+			s_absentTags.UnionWith(tags);
+		}
+
+		/// Names children that the scene's object does not hold (the code checks for them), so Find gives null.
+		public static void HoldsNo(GameObject go, params string[] names)
+		{
+			go.m_absent = new HashSet<string>(names);
+		}
+
 		/// An object of the scene being built, holding these components; the scene's content that
 		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder.
 		/// While a level is built, the objects wake once all of them exist, as in a Unity scene.
@@ -650,6 +665,7 @@ namespace UnityEngine
 				if (!go.m_bKeep)
 					DestroyNow(go);
 			Application.s_sLoadedLevelName = sName;
+			s_absentTags.Clear();
 			Action build;
 			if (!s_scenes.TryGetValue(sName, out build))
 			{

@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal bool m_bActiveSelf = true;
 		internal bool m_bKeep;
 		internal bool m_bPlaceholder;
+		internal HashSet<string> m_absent;		// children its scene does not hold: not made blank on demand
 		internal bool m_bAsset;
 		private Transform m_transform;
 
@@ -111,8 +112,20 @@ namespace UnityEngine
 				if (!c.m_bDestroyed && type.IsInstanceOfType(c))
 					return c;
 			// a placeholder holds what its prefab or scene would have held
-			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour))
-				return AddComponent(type);
+			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(Behaviour))
+			{
+				// of an abstract kind (a UITweener) the prefab held one of its kinds: the first by name
+				Type kind = type;
+				if (type.IsAbstract)
+				{
+					kind = null;
+					foreach (Type t in type.Assembly.GetTypes())
+						if (!t.IsAbstract && type.IsAssignableFrom(t) && (kind == null || string.CompareOrdinal(t.Name, kind.Name) < 0))
+							kind = t;
+				}
+				if (kind != null)
+					return AddComponent(kind);
+			}
 			return null;
 		}
 
@@ -134,6 +147,9 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);
+			// a placeholder holds what its prefab would have held
+			if (all.Length == 0 && m_bPlaceholder)
+				return (T)(object)GetComponent(typeof(T));
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
@@ -228,6 +244,8 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.Live())
 				if (go.tag == sTag && go.activeInHierarchy)
 					return go;
+			if (Engine.s_absentTags.Contains(sTag))
+				return null;
 			GameObject ph = Engine.Placeholder(sTag, null);
 			ph.tag = sTag;
 			return ph;

@@ -35,6 +35,9 @@ namespace UnityEngine
 
 		public Transform GetChild(int nIndex)
 		{
+			// a placeholder has the children its prefab would have had
+			while (nIndex >= m_children.Count && gameObject.m_bPlaceholder)
+				Engine.Placeholder("Child" + m_children.Count, this);
 			return m_children[nIndex];
 		}
 
@@ -153,6 +156,8 @@ namespace UnityEngine
 				if (sPart.Length == 0)
 					continue;
 				Transform next = cur.FindExisting(sPart);
+				if (next == null && cur.gameObject.m_absent != null && cur.gameObject.m_absent.Contains(sPart))
+					return null;
 				cur = next != null ? next : Engine.Placeholder(sPart, cur).transform;
 			}
 			return cur;

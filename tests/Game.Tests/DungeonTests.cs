@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -65,6 +66,50 @@ public class DungeonTests
 			host.Run("tree");
 			Assert.Contains("Label \"1 - 1\"", output.ToString());
 			Assert.Contains("001_slime(Clone)", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AWonDungeonAddsItsGoldAndOpensTheNextDungeon()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToAreaMap(output);
+		try
+		{
+			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
+			host.Run("wait 10");
+			host.Run("send Player StartPlayGameHandler");
+			host.Run("tap \"UI Root/Panel/Auto\"");
+			host.Run("wait 60");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/Result\"");
+			Assert.Contains("Label \"Win!\"", output.ToString());
+
+			// the result's tween ends, the reward card turns, then back to the map
+			host.Run("send \"UI Root\" FinishResultMessage");
+			host.Run("wait 12");
+			host.Run("send \"UI Root\" CloseRewardsItemPopup");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess/Item0\"");
+			Assert.Contains("Label \"Gold 100\"", output.ToString());
+
+			host.Run("send \"UI Root\" ConformHandler");
+			host.Run("wait 10");
+			Assert.Equal("main", Application.loadedLevelName);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelWindow\"");
+			string sTree = output.ToString();
+			// 5,000 to start, the card's 100 and the monsters' gold
+			Match gold = Regex.Match(sTree, "Gold\\s+Label \"([0-9,]+)\"");
+			Assert.True(gold.Success, sTree);
+			Assert.True(int.Parse(gold.Groups[1].Value.Replace(",", "")) > 5100, sTree);
+			Assert.Contains("D02 [blank]", sTree);
 		}
 		finally
 		{

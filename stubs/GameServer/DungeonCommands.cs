@@ -133,18 +133,6 @@ namespace AllStars.Server
 			}
 		}
 
-		// the account level of an accumulated exp, from the seed's account levels (level|exp|accumulated exp|...)
-		private int AccountLevel(int nExp)
-		{
-			int nLvl = 1;
-			foreach (string[] l in m_seed.Rows("acntlevels"))
-			{
-				if (nExp >= int.Parse(l[2]))
-					nLvl = int.Parse(l[0]);
-			}
-			return nLvl;
-		}
-
 		// a saved result (yn Y: won): adds the gold (gd) and jewels (itm, item 10000) the dungeon's monsters can give;
 		// each hero's exp (hros "1:2:3", expr their totals "e1:e2:e3") rises to the total sent, by at most the
 		// monsters' exp; the largest gain goes to the account; a won dungeon is cleared and the next one opens.

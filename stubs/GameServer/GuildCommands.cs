@@ -117,18 +117,6 @@ namespace AllStars.Server
 			}
 		}
 
-		// the account level of an accumulated exp, from the seed's [acntlevels]
-		private int AccountLevel(int nExp)
-		{
-			int nLvl = 1;
-			foreach (string[] l in m_seed.Rows("acntlevels"))
-			{
-				if (nExp >= int.Parse(l[2]) && int.Parse(l[0]) > nLvl)
-					nLvl = int.Parse(l[0]);
-			}
-			return nLvl;
-		}
-
 		#endregion
 
 		#region Rows

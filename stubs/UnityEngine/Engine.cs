@@ -130,7 +130,8 @@ namespace UnityEngine
 		}
 
 		/// An object of the scene being built, holding these components; the scene's content that
-		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder.
+		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder,
+		/// but for scripts: an object listed with its scripts holds no other.
 		/// While a level is built, the objects wake once all of them exist, as in a Unity scene.
 		public static GameObject SceneObject(string sName, params Type[] components)
 		{
@@ -138,7 +139,10 @@ namespace UnityEngine
 			go.m_bPlaceholder = true;
 			go.m_bActiveSelf = false;
 			foreach (Type t in components)
+			{
 				go.AddComponent(t);
+				go.m_bScripted |= typeof(MonoBehaviour).IsAssignableFrom(t);
+			}
 			if (s_sceneObjects != null)
 				s_sceneObjects.Add(go);
 			else

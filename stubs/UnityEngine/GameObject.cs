@@ -11,6 +11,8 @@ namespace UnityEngine
 		internal bool m_bActiveSelf = true;
 		internal bool m_bKeep;
 		internal bool m_bPlaceholder;
+		// a scene object built with its scripts: it holds no other script
+		internal bool m_bScripted;
 		internal bool m_bAsset;
 		private Transform m_transform;
 
@@ -111,7 +113,8 @@ namespace UnityEngine
 				if (!c.m_bDestroyed && type.IsInstanceOfType(c))
 					return c;
 			// a placeholder holds what its prefab or scene would have held
-			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour))
+			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour)
+				&& !(m_bScripted && typeof(MonoBehaviour).IsAssignableFrom(type)))
 				return AddComponent(type);
 			return null;
 		}

@@ -46,7 +46,7 @@ public class GameHost
 		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
-		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Obj("Player", typeof(CTutoPlayer)) } },
+		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Obj("Player", typeof(CTutoPlayer), typeof(CharacterController)) } },
 		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
 		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
@@ -63,7 +63,40 @@ public class GameHost
 		{ "UI Root Pvp", new[] { typeof(CPVPUIController) } },
 	};
 
-	// the inspector's wiring the scenes hold under "UI Root": a button's onClick or a toggle's onChange calls a
+	// content of a scene that the code takes as there: path, tag, position; a trigger, hidden until the code shows it
+	private static readonly Dictionary<string, object[][]> s_content = new Dictionary<string, object[][]>
+	{
+		// the tutorial's portal, where CTutoStageController walks the player to (step 25)
+		{ "a03_tutorial", new[] { new object[] { "Stage/warpzone_03", "Warp", new Vector3(79.52661f, 2.8f, 71.44942f) } } },
+	};
+
+	private static void Place(string sScene)
+	{
+		object[][] content;
+		if (!s_content.TryGetValue(sScene, out content))
+			return;
+		foreach (object[] c in content)
+		{
+			// under the scene's new root of that name (the old scene's may still be there)
+			string[] parts = ((string)c[0]).Split('/', 2);
+			GameObject root = Engine.Roots().FindLast(r => r.name == parts[0]);
+			GameObject go = root.transform.Find(parts[1]).gameObject;
+			go.tag = (string)c[1];
+			go.transform.position = (Vector3)c[2];
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.SetActive(false);
+		}
+	}
+
+	// other prefabs the game instantiates, with their tag and components
+	private static readonly Dictionary<string, object[]> s_tagged = new Dictionary<string, object[]>
+	{
+		// the monsters of the tutorial and of a dungeon (Resources), that the player's attacks find by their tag
+		{ "TutoMonster", new object[] { "Monster", typeof(CTutoMonster) } },
+		{ "Monster", new object[] { "Monster", typeof(CMonster) } },
+	};
+
+	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a
 	// method of the scene's controller; a toggle marked on starts checked (NGUI runs its onChange at Start)
 	private static readonly Dictionary<string, string[][]> s_wiring = new Dictionary<string, string[][]>
 	{
@@ -80,6 +113,21 @@ public class GameHost
 				new[] { "toggle on", "PanelFriends/Tab3", "SelectTabHandler" },
 				new[] { "toggle", "PanelFriends/Tab4", "SelectTabHandler" },
 			} },
+		// the tutorial's buttons, and its "Complete" banner that goes on to the next step when it has played
+		{ "a03_tutorial", new[]
+			{
+				new[] { "button", "PanelTutorial/Text/Button", "GoNextStep" },
+				new[] { "button", "Panel/Attack", "Attack" },
+				new[] { "button", "Panel/SkillButton1", "UseSkill" },
+				new[] { "button", "Panel/Char2", "ChangeCharcter" },
+				new[] { "tween", "Panel/Complete", "GoNextStep" },
+			} },
+		// the dungeon's interface (prefab): its battle banner starts the play when it has played; the tutorial's button
+		{ "UI Root", new[]
+			{
+				new[] { "tween", "GameTextPanel/BattleStart", "StartPlayGameHandler" },
+				new[] { "button", "PanelTutorial/Text/Button", "GoNextStep" },
+			} },
 		{ "shop", ShopTabs() },
 		{ "jewel", ShopTabs() },
 	};
@@ -94,7 +142,7 @@ public class GameHost
 		return wires;
 	}
 
-	// root: the scene's new "UI Root" (the old scene's is still there until the end of the frame)
+	// root: the scene's new "UI Root" (the old scene's is still there until the end of the frame), or a copy of a prefab
 	private static void Wire(string sScene, GameObject root)
 	{
 		string[][] wires;
@@ -107,6 +155,13 @@ public class GameHost
 			if (w[0] == "button")
 			{
 				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "tween")
+			{
+				// a banner: hidden, its tween plays when the code shows it
+				go.SetActive(false);
+				EventDelegate.Add(go.AddComponent<TweenAlpha>().onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
 			UIToggle toggle = go.AddComponent<UIToggle>();
@@ -160,10 +215,20 @@ public class GameHost
 			Engine.RegisterScene(sScene, () =>
 			{
 				Wire(sScene, Build(objects));
+				Place(sScene);
 			});
 		}
 		foreach (KeyValuePair<string, Type[]> prefab in s_prefabs)
-			Engine.RegisterPrefab(prefab.Key, "UI Root", prefab.Value);
+		{
+			string sPrefab = prefab.Key;
+			Engine.RegisterPrefab(sPrefab, "UI Root", prefab.Value);
+			Engine.RegisterPrefabWiring(sPrefab, copy => Wire(sPrefab, copy));
+		}
+		// the game's name for "no warp" in a dungeon's stage, and the tag of the traps that only the stage's data makes
+		Engine.RegisterAbsent("NoWarp");
+		Engine.RegisterAbsent("Trap");
+		foreach (KeyValuePair<string, object[]> prefab in s_tagged)
+			Engine.RegisterPrefab(prefab.Key, (string)prefab.Value[0], Array.ConvertAll(prefab.Value[1..], o => (Type)o));
 		Application.LoadLevel("Intro");
 		Settle(1);
 	}

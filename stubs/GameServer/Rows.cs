@@ -52,10 +52,10 @@ namespace AllStars.Server
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 
-		// 10 monster fields + character (10..35) + skill (36..60)
+		// 10 monster fields + character (10..35) + skill (36..60); type N, or B (a boss) in the seed row's 11th field
 		private string[] MonsterRow(string[] m)
 		{
-			string[] mon = { m[0], m[5], m[4], "N", "1", "1", "10", "1", "1", "1" };
+			string[] mon = { m[0], m[5], m[4], m.Length > 10 ? m[10] : "N", "1", "1", "10", "1", "1", "1" };
 			return Concat(mon, Character(m, "M"), Skill(m[9]));
 		}
 

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Animator: parameters are kept; the state follows the bools and its time advances with frames.
+// Stand-in for the Unity engine's Animator: parameters are kept; the state follows the bools (and a skill index) and its
+// time advances with frames; the clips' animation events reach the animator's object as the clips would send them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,6 +13,16 @@ namespace UnityEngine
 			{ "IsAttack", "Attack01" },
 			{ "IsDamage", "Damage" },
 			{ "IsDead", "Dead" },
+		};
+
+		// the clips' events: state, time in the play (0..1), method, argument; an attack loops, the others play once
+		private static readonly object[][] s_events =
+		{
+			new object[] { "Attack01", 0.5f, "OnAttack", null },
+			new object[] { "Skill", 0.5f, "OnSkillAttack", null },
+			new object[] { "Skill", 1f, "OnAnimationEnd", "skill" },
+			new object[] { "Damage", 1f, "OnAnimationEnd", "dmg" },
+			new object[] { "Dead", 1f, "OnAnimationEnd", "dead" },
 		};
 
 		private Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
@@ -64,6 +75,9 @@ namespace UnityEngine
 		// The state the controller's transitions lead to: the bool set true last.
 		private string State()
 		{
+			int nSkill;
+			if (m_ints.TryGetValue("SkillIdx", out nSkill) && nSkill >= 0 && !(m_bools.ContainsKey("IsDead") && m_bools["IsDead"]))
+				return "Skill";
 			for (int i = m_order.Count - 1; i >= 0; i--)
 			{
 				string sName = m_order[i];
@@ -78,19 +92,40 @@ namespace UnityEngine
 		/// One frame: a state lasts one second at speed 1; normalizedTime counts its plays.
 		internal static void Step()
 		{
+			List<object[]> sends = new List<object[]>();
 			foreach (Object o in Engine.AllObjects(typeof(Animator)))
 			{
 				Animator a = (Animator)o;
 				if (!a.enabled)
 					continue;
 				string sState = a.State();
+				float fPrev = a.m_fTime;
 				if (sState != a.m_sState)
 				{
 					a.m_sState = sState;
 					a.m_fTime = 0f;
+					continue;
 				}
-				else
-					a.m_fTime += Time.deltaTime * a.speed;
+				a.m_fTime += Time.deltaTime * a.speed;
+				foreach (object[] e in s_events)
+				{
+					float t = (float)e[1];
+					bool bLoop = (string)e[0] == "Attack01";
+					if ((string)e[0] == sState && (bLoop ? Mathf.Floor(a.m_fTime - t) > Mathf.Floor(fPrev - t) : fPrev < t && a.m_fTime >= t))
+						sends.Add(new object[] { a, e[2], e[3] });
+				}
+			}
+			// after the step, as the clips' events come in the frame
+			foreach (object[] s in sends)
+			{
+				Animator a = (Animator)s[0];
+				if (a.enabled && !a.m_bDestroyed && a.gameObject != null)
+				{
+					if (s[2] == null)
+						a.gameObject.SendMessage((string)s[1], SendMessageOptions.DontRequireReceiver);
+					else
+						a.gameObject.SendMessage((string)s[1], s[2], SendMessageOptions.DontRequireReceiver);
+				}
 			}
 		}
 	}

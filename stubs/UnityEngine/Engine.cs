@@ -17,6 +17,8 @@ namespace UnityEngine
 		private static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		private static Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		private static Dictionary<string, KeyValuePair<string, Type[]>> s_prefabs = new Dictionary<string, KeyValuePair<string, Type[]>>();
+		private static Dictionary<string, Action<GameObject>> s_prefabWires = new Dictionary<string, Action<GameObject>>();
+		private static HashSet<string> s_absent = new HashSet<string>();
 		private static string s_sPendingLevel;
 		internal static AsyncOperation s_levelOp;
 		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
@@ -51,6 +53,24 @@ namespace UnityEngine
 			s_prefabs[sName] = new KeyValuePair<string, Type[]>(sTag, components);
 		}
 
+		/// Registers a child's name or a tag that no scene holds (the game looks it up to learn that it is not
+		/// there): Transform.Find and GameObject.FindWithTag make no placeholder of it.
+		public static void RegisterAbsent(string sName)
+		{
+			s_absent.Add(sName);
+		}
+
+		internal static bool IsAbsent(string sPath)
+		{
+			return s_absent.Contains(sPath);
+		}
+
+		/// Registers the inspector's wiring of a prefab of that name: it runs on each copy the game makes of it.
+		public static void RegisterPrefabWiring(string sName, Action<GameObject> wire)
+		{
+			s_prefabWires[sName] = wire;
+		}
+
 		internal static void FillPrefab(GameObject go)
 		{
 			KeyValuePair<string, Type[]> prefab;
@@ -76,6 +96,8 @@ namespace UnityEngine
 			s_destroys.Clear();
 			s_scenes.Clear();
 			s_prefabs.Clear();
+			s_prefabWires.Clear();
+			s_absent.Clear();
 			s_sPendingLevel = null;
 			s_sceneObjects = null;
 			s_messages.Clear();
@@ -312,6 +334,9 @@ namespace UnityEngine
 			copy.name = goOrig.name + "(Clone)";
 			foreach (Object o in map.Values)
 				Remap(o, map);
+			Action<GameObject> wire;
+			if (goOrig.m_bAsset && s_prefabWires.TryGetValue(goOrig.name, out wire))
+				wire(copy);
 			if (place != null)
 				place(copy.transform);
 			if (copy.activeInHierarchy)

@@ -137,7 +137,10 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			T[] all = GetComponentsInChildren<T>(false);
-			return all.Length > 0 ? all[0] : default(T);
+			if (all.Length > 0)
+				return all[0];
+			// a placeholder holds what its prefab's children would have held (a model's renderer)
+			return m_bPlaceholder && typeof(Component).IsAssignableFrom(typeof(T)) ? (T)(object)GetComponent(typeof(T)) : default(T);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -231,6 +234,8 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.Live())
 				if (go.tag == sTag && go.activeInHierarchy)
 					return go;
+			if (Engine.IsAbsent(sTag))
+				return null;
 			GameObject ph = Engine.Placeholder(sTag, null);
 			ph.tag = sTag;
 			return ph;

@@ -145,7 +145,7 @@ namespace UnityEngine
 		public Transform Find(string sPath)
 		{
 			Transform found = FindExisting(sPath);
-			if (found != null)
+			if (found != null || Engine.IsAbsent(sPath))
 				return found;
 			Transform cur = this;
 			foreach (string sPart in sPath.Split('/'))

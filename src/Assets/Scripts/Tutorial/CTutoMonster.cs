@@ -161,6 +161,7 @@ public class CTutoMonster : CCharacter
 			m_bAttack = false;
 			gameObject.tag = "Untagged";
 			PlaySoundHandler(CHARACTER_VOICE.DEAD);
+			m_trnfTarget.SendMessage("StopAttack");
 			m_trnfTarget.SendMessage("NotifyDead");
 		}
 	}

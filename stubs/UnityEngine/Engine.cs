@@ -17,6 +17,8 @@ namespace UnityEngine
 		private static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		private static Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		private static Dictionary<string, KeyValuePair<string, Type[]>> s_prefabs = new Dictionary<string, KeyValuePair<string, Type[]>>();
+		private static Dictionary<string, Action<GameObject>> s_prefabWires = new Dictionary<string, Action<GameObject>>();
+		private static HashSet<string> s_absent = new HashSet<string>();
 		private static string s_sPendingLevel;
 		internal static AsyncOperation s_levelOp;
 		private static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
@@ -51,6 +53,24 @@ namespace UnityEngine
 			s_prefabs[sName] = new KeyValuePair<string, Type[]>(sTag, components);
 		}
 
+		/// Registers a child's name or a tag that no scene holds (the game looks it up to learn that it is not
+		/// there): Transform.Find and GameObject.FindWithTag make no placeholder of it.
+		public static void RegisterAbsent(string sName)
+		{
+			s_absent.Add(sName);
+		}
+
+		internal static bool IsAbsent(string sPath)
+		{
+			return s_absent.Contains(sPath);
+		}
+
+		/// Registers the inspector's wiring of a prefab of that name: it runs on each copy the game makes of it.
+		public static void RegisterPrefabWiring(string sName, Action<GameObject> wire)
+		{
+			s_prefabWires[sName] = wire;
+		}
+
 		internal static void FillPrefab(GameObject go)
 		{
 			KeyValuePair<string, Type[]> prefab;
@@ -76,6 +96,8 @@ namespace UnityEngine
 			s_destroys.Clear();
 			s_scenes.Clear();
 			s_prefabs.Clear();
+			s_prefabWires.Clear();
+			s_absent.Clear();
 			s_sPendingLevel = null;
 			s_sceneObjects = null;
 			s_messages.Clear();
@@ -129,23 +151,9 @@ namespace UnityEngine
 			return t;
 		}
 
-		// tags the loaded scene holds no object of (FindWithTag gives null)
-		internal static HashSet<string> s_absentTags = new HashSet<string>();
-
-		/// Names tags that the scene being built holds no object of (the code checks for them).
-		public static void SceneHoldsNo(params string[] tags)
-		{
-			s_absentTags.UnionWith(tags);
-		}
-
-		/// Names children that the scene's object does not hold (the code checks for them), so Find gives null.
-		public static void HoldsNo(GameObject go, params string[] names)
-		{
-			go.m_absent = new HashSet<string>(names);
-		}
-
 		/// An object of the scene being built, holding these components; the scene's content that
-		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder.
+		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder,
+		/// but for scripts: an object listed with its scripts holds no other.
 		/// While a level is built, the objects wake once all of them exist, as in a Unity scene.
 		public static GameObject SceneObject(string sName, params Type[] components)
 		{
@@ -153,7 +161,10 @@ namespace UnityEngine
 			go.m_bPlaceholder = true;
 			go.m_bActiveSelf = false;
 			foreach (Type t in components)
+			{
 				go.AddComponent(t);
+				go.m_bScripted |= typeof(MonoBehaviour).IsAssignableFrom(t);
+			}
 			if (s_sceneObjects != null)
 				s_sceneObjects.Add(go);
 			else
@@ -323,6 +334,9 @@ namespace UnityEngine
 			copy.name = goOrig.name + "(Clone)";
 			foreach (Object o in map.Values)
 				Remap(o, map);
+			Action<GameObject> wire;
+			if (goOrig.m_bAsset && s_prefabWires.TryGetValue(goOrig.name, out wire))
+				wire(copy);
 			if (place != null)
 				place(copy.transform);
 			if (copy.activeInHierarchy)
@@ -665,7 +679,6 @@ namespace UnityEngine
 				if (!go.m_bKeep)
 					DestroyNow(go);
 			Application.s_sLoadedLevelName = sName;
-			s_absentTags.Clear();
 			Action build;
 			if (!s_scenes.TryGetValue(sName, out build))
 			{

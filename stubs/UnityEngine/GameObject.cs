@@ -11,7 +11,8 @@ namespace UnityEngine
 		internal bool m_bActiveSelf = true;
 		internal bool m_bKeep;
 		internal bool m_bPlaceholder;
-		internal HashSet<string> m_absent;		// children its scene does not hold: not made blank on demand
+		// a scene object built with its scripts: it holds no other of the game's scripts
+		internal bool m_bScripted;
 		internal bool m_bAsset;
 		private Transform m_transform;
 
@@ -112,7 +113,8 @@ namespace UnityEngine
 				if (!c.m_bDestroyed && type.IsInstanceOfType(c))
 					return c;
 			// a placeholder holds what its prefab or scene would have held
-			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(Behaviour))
+			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(Behaviour)
+				&& !(m_bScripted && typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != typeof(MonoBehaviour).Assembly))
 			{
 				// of an abstract kind (a UITweener) the prefab held one of its kinds: the first by name
 				Type kind = type;
@@ -244,7 +246,7 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.Live())
 				if (go.tag == sTag && go.activeInHierarchy)
 					return go;
-			if (Engine.s_absentTags.Contains(sTag))
+			if (Engine.IsAbsent(sTag))
 				return null;
 			GameObject ph = Engine.Placeholder(sTag, null);
 			ph.tag = sTag;

@@ -148,7 +148,7 @@ namespace UnityEngine
 		public Transform Find(string sPath)
 		{
 			Transform found = FindExisting(sPath);
-			if (found != null)
+			if (found != null || Engine.IsAbsent(sPath))
 				return found;
 			Transform cur = this;
 			foreach (string sPart in sPath.Split('/'))
@@ -156,8 +156,6 @@ namespace UnityEngine
 				if (sPart.Length == 0)
 					continue;
 				Transform next = cur.FindExisting(sPart);
-				if (next == null && cur.gameObject.m_absent != null && cur.gameObject.m_absent.Contains(sPart))
-					return null;
 				cur = next != null ? next : Engine.Placeholder(sPart, cur).transform;
 			}
 			return cur;

@@ -7,9 +7,8 @@ public class GuildTests
 	// the seed's veteran (level 10, 150,000 gold: enough to found a guild) signs in, up to the guild screen
 	private static GameHost BootVeteranToGuild(StringWriter output)
 	{
-		string sPath = Path.Combine(Path.GetTempPath(), "mobblo-veteran-" + System.Guid.NewGuid() + ".json");
-		File.WriteAllText(sPath, "{ \"env_flag\": \"REAL\", \"user\": { \"muid\": \"4d6f62626c6f56657465726e30303031\", \"key\": \"k\", \"nickname\": \"Hiro\" } }");
-		return BootToGuild(output, sPath);
+		Game.settingsPath = null;
+		return BootToGuild(output, Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json"));
 	}
 
 	// a new account of the Mobblo user in sSettings (null: the default one) up to the guild screen

@@ -5,12 +5,11 @@ using Xunit;
 
 public class TutorialTests
 {
-	// a Mobblo user the seed's [tutorial] names: a new player whose account starts with the tutorial to play
+	// the shipped settings of a Mobblo user the seed's [tutorial] names: a new player whose account starts with the tutorial
 	private static string NewPlayerSettings()
 	{
-		string sPath = Path.Combine(Path.GetTempPath(), "mobblo-tutorial-" + System.Guid.NewGuid() + ".json");
-		File.WriteAllText(sPath, "{ \"env_flag\": \"REAL\", \"user\": { \"muid\": \"4d6f62626c6f54657374557365723039\", \"key\": \"k\", \"nickname\": \"new\", \"profile_image\": \"\", \"cash\": 0 } }");
-		return sPath;
+		Game.settingsPath = null;
+		return Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-tutorial.json");
 	}
 
 	private static void Next(GameHost host, int nTimes)

@@ -144,6 +144,10 @@ public class GameHost
 				new[] { "tween", "GameTextPanel/BattleStart", "StartPlayGameHandler" },
 				new[] { "button", "PanelTutorial/Text/Button", "GoNextStep" },
 			} },
+		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
+		{ "Intro", ChatWindows() },
+		{ "UI Root Main", ChatWindows() },
+		{ "UI Root Area", ChatWindows() },
 		{ "shop", ShopTabs() },
 		{ "jewel", ShopTabs() },
 	};
@@ -158,16 +162,36 @@ public class GameHost
 		return wires;
 	}
 
+	// the chat inputs (CChatInput) of the world and guild windows, each showing its text list
+	private static string[][] ChatWindows()
+	{
+		return new[]
+		{
+			new[] { "field", "PanelChat/Chat Window1/Chat Input", "CChatInput.textList", "PanelChat/Chat Window1/Chat Area" },
+			new[] { "field", "PanelChat/Chat Window2/Chat Input", "CChatInput.textList", "PanelChat/Chat Window2/Chat Area" },
+		};
+	}
+
 	// root: the scene's new "UI Root" (the old scene's is still there until the end of the frame), or a copy of a prefab
 	private static void Wire(string sScene, GameObject root)
 	{
 		string[][] wires;
 		if (root == null || !s_wiring.TryGetValue(sScene, out wires))
 			return;
-		MonoBehaviour target = root.GetComponents<MonoBehaviour>()[0];
+		MonoBehaviour[] scripts = root.GetComponents<MonoBehaviour>();
+		MonoBehaviour target = scripts.Length > 0 ? scripts[0] : null;
 		foreach (string[] w in wires)
 		{
 			GameObject go = root.transform.Find(w[1]).gameObject;
+			if (w[0] == "field")
+			{
+				// a component's public field ("Type.field") pointing at the component of its type found at a path
+				string[] parts = w[2].Split('.');
+				Component owner = go.GetComponent(parts[0]);
+				System.Reflection.FieldInfo field = owner.GetType().GetField(parts[1]);
+				field.SetValue(owner, root.transform.Find(w[3]).gameObject.GetComponent(field.FieldType));
+				continue;
+			}
 			if (w[0] == "button")
 			{
 				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
@@ -324,13 +348,22 @@ public class GameHost
 		return Lookup(args[1]);
 	}
 
-	/// An input field: under an active object, as the scene would hold it.
+	/// An input field: under an active object (the nearest on its path), as the scene would hold it.
 	private GameObject Field(string sPath)
 	{
-		int nSlash = sPath.TrimEnd('/').LastIndexOf('/');
-		if (nSlash < 0)
-			return Lookup(sPath);
-		return Lookup(sPath.Substring(0, nSlash)).transform.Find(sPath.Substring(nSlash + 1)).gameObject;
+		string sParent = sPath.TrimEnd('/');
+		for (int nSlash = sParent.LastIndexOf('/'); nSlash > 0; nSlash = sParent.LastIndexOf('/'))
+		{
+			sParent = sParent.Substring(0, nSlash);
+			try
+			{
+				return Lookup(sParent).transform.Find(sPath.TrimEnd('/').Substring(nSlash + 1)).gameObject;
+			}
+			catch (ArgumentException)
+			{
+			}
+		}
+		return Lookup(sPath);
 	}
 
 	/// The active object at a /-separated path, without making placeholders.

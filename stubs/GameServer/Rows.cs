@@ -46,10 +46,10 @@ namespace AllStars.Server
 			return list.ToArray();
 		}
 
-		// 13 hero fields + character (13..38) + skill (39..63)
+		// 13 hero fields (the enchant of GrowthCommands) + character (13..38) + skill (39..63)
 		private string[] HeroRow(string[] h, int nUseIdx)
 		{
-			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], h[5], h[5], "0", "0", "30", "0", "0", "1" };
+			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], h[5], h[5], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", "0", "0", "1" };
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 

@@ -1,0 +1,321 @@
+// The stand-in of the game server: the commands that grow heroes on the team screen (enchant, compose,
+// sell) and make magic stones from jewels. A hero seed row carries its enchant at [10] and its
+// accumulated enchant bonus points at [11] once enchanted (HeroRow reads them).
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace AllStars.Server
+{
+	public partial class GameServer
+	{
+		// every character's rank (the character rows' max enchant)
+		private const int MAX_ENCHANT = 5;
+
+		// enchant potions: their code and how much they lower the failure
+		private const int ITEM_ENCH_POTION1 = 10301;
+		private const int ITEM_ENCH_POTION2 = 10302;
+
+		// jewels (100 make a stone) and the stones 100XX: X the colour, the last digit the grade (1..3)
+		private const int ITEM_JEWEL = 10000;
+
+		partial void AddGrowthCommands(Dictionary<string, Handler> d)
+		{
+			d["EnchantHero"] = EnchantHero;
+			d["EnchantHero2"] = EnchantHero2;
+			d["ComposeHero"] = ComposeHero;
+			d["ComposeHero2"] = ComposeHero2;
+			d["SellHero"] = SellHero;
+			d["MakeStone"] = MakeStone;
+		}
+
+		#region Veterans
+
+		// a veteran's growth (seed [veterangrowth]: userId|missions|charNos of more heroes, ':' between)
+		private void VeteranGrowth(Account acnt)
+		{
+			foreach (string[] v in m_seed.Rows("veterangrowth"))
+			{
+				if (v[0] != acnt.UserId)
+					continue;
+				acnt.Missions = v[1].Split(':');
+				foreach (string sCharNo in v[2].Split(':', StringSplitOptions.RemoveEmptyEntries))
+					AddHero(acnt, sCharNo);
+			}
+		}
+
+		#endregion
+
+		#region Heroes
+
+		private static int Enchant(string[] h)
+		{
+			return h.Length > 10 ? int.Parse(h[10]) : 0;
+		}
+
+		private static int EnchantPoint(string[] h)
+		{
+			return h.Length > 11 ? int.Parse(h[11]) : 0;
+		}
+
+		// the hero's enchant and bonus points, kept at [10] and [11]
+		private static string[] SetEnchant(Account acnt, string[] h, int nEnch, int nPoint)
+		{
+			string[] grown = new string[Math.Max(h.Length, 12)];
+			h.CopyTo(grown, 0);
+			grown[10] = nEnch.ToString();
+			grown[11] = nPoint.ToString();
+			acnt.Heroes[acnt.Heroes.IndexOf(h)] = grown;
+			return grown;
+		}
+
+		private static string[] FindHero(Account acnt, int nHeroNo)
+		{
+			return acnt.Heroes.Find(h => h[0] == nHeroNo.ToString());
+		}
+
+		// a hero leaves the account, its team slots and the PVP deck
+		private static void RemoveHero(Account acnt, string[] h)
+		{
+			int nHeroNo = int.Parse(h[0]);
+			acnt.Heroes.Remove(h);
+			foreach (int[] team in acnt.TeamSlots())
+			{
+				for (int i = 0; i < team.Length; i++)
+				{
+					if (team[i] == nHeroNo)
+						team[i] = 0;
+				}
+			}
+			if (acnt.PvpDeck != null)
+			{
+				for (int i = 0; i < acnt.PvpDeck.Length; i++)
+				{
+					if (acnt.PvpDeck[i] == nHeroNo)
+						acnt.PvpDeck[i] = 0;
+				}
+			}
+		}
+
+		// a hero row as the handlers read it, at its index in the account
+		private string[] HeroRowOf(Account acnt, string[] h)
+		{
+			return HeroRow(h, acnt.Heroes.IndexOf(h));
+		}
+
+		// a new hero's row (its skill in it), as OnComposeHero reads the new heroes
+		private List<string[]> NewHeroRows(Account acnt, string[] h)
+		{
+			List<string[]> list = new List<string[]>();
+			list.Add(HeroRowOf(acnt, h));
+			return list;
+		}
+
+		#endregion
+
+		#region Enchant
+
+		// the gold an enchant costs with nMat materials (CHeroVO.GetEnchGold, as the screen shows it)
+		private static int EnchantGold(int nEnch, int nMat)
+		{
+			int nGold = 1000 + MAX_ENCHANT * (250 * nEnch + 200);
+			return (int)Math.Ceiling(nGold * 2 * (1 - Math.Pow(0.5, nMat)));
+		}
+
+		// hno enchanted with the material heroes mat ("no:no"), itm an enchant potion (0 none).
+		// rows: ret, alarm, result (1 success, 0 failure), heroNo, materials, account row, hero row,
+		// inventory (+empty), guild team (+empty), team deck
+		private void EnchantHero(Account acnt, XElement req, Rows rows)
+		{
+			string[] hero = FindHero(acnt, Int(req, "hno"));
+			string sMat = (string)req.Attribute("mat") ?? "";
+			int nItem = Int(req, "itm");
+			List<string[]> mats = new List<string[]>();
+			foreach (string sNo in sMat.Split(':', StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] m = acnt.Heroes.Find(h => h[0] == sNo);
+				if (m == null || m == hero || mats.Contains(m))
+				{
+					rows.Add(ERR_HERO).Add("no material hero " + sNo);
+					return;
+				}
+				mats.Add(m);
+			}
+			if (hero == null || mats.Count == 0 || Enchant(hero) >= MAX_ENCHANT || acnt.Heroes.Count - mats.Count < 3)
+			{
+				rows.Add(ERR_HERO).Add("no enchant of hero " + Int(req, "hno"));
+				return;
+			}
+			int nGold = EnchantGold(Enchant(hero), mats.Count);
+			if (acnt.Gold < nGold)
+			{
+				rows.Add(ERR_MONEY).Add("not enough gold");
+				return;
+			}
+			int nHave = 0;
+			if (nItem != 0 && (!acnt.Items.TryGetValue(nItem, out nHave) || nHave == 0))
+			{
+				rows.Add(ERR_GOODS).Add("no item " + nItem);
+				return;
+			}
+
+			// every character is of rank MAX_ENCHANT: a material of the same rank makes it sure (CHeroVO.GetEnchPer)
+			// and gives 20 bonus points on a failure (GetEnchBonus); a potion lowers the failure, the bonus points raise the chance
+			double dFail = 0;
+			int nBonus = 20 * mats.Count;
+			if (nItem == ITEM_ENCH_POTION1)
+				dFail -= 0.3;
+			else if (nItem == ITEM_ENCH_POTION2)
+				dFail -= 0.5;
+			double dSuccess = 1 - Math.Max(dFail, 0) + EnchantPoint(hero) / 100.0;
+			bool bSuccess = m_random.NextDouble() < dSuccess;
+
+			acnt.Gold -= nGold;
+			if (nItem != 0)
+				acnt.Items[nItem] = nHave - 1;
+			foreach (string[] m in mats)
+				RemoveHero(acnt, m);
+			if (bSuccess)
+				hero = SetEnchant(acnt, hero, Enchant(hero) + 1, 0);
+			else
+				hero = SetEnchant(acnt, hero, Enchant(hero), EnchantPoint(hero) + nBonus);
+
+			rows.Add(RET_OK).Add(0).Add(bSuccess ? 1 : 0).Add(hero[0]).Add(sMat).Add(acnt.Row()).Add(HeroRowOf(acnt, hero));
+			rows.List(ItemRows(acnt), true);
+			rows.List(None(), true);
+			rows.List(None(), false);
+		}
+
+		// the enchant tutorial's: free and sure, it marks the enchant mission done (missions[1]).
+		// rows: ret, result (1), heroNo, account row, hero row
+		private void EnchantHero2(Account acnt, XElement req, Rows rows)
+		{
+			string[] hero = FindHero(acnt, Int(req, "hno"));
+			if (hero == null)
+			{
+				rows.Add(ERR_HERO).Add("no hero " + Int(req, "hno"));
+				return;
+			}
+			hero = SetEnchant(acnt, hero, Math.Min(Enchant(hero) + 1, MAX_ENCHANT), EnchantPoint(hero));
+			acnt.Missions[1] = "Y";
+			rows.Add(RET_OK).Add(1).Add(hero[0]).Add(acnt.Row()).Add(HeroRowOf(acnt, hero));
+		}
+
+		#endregion
+
+		#region Compose
+
+		// a hero of a character drawn from the seed's [composes] (charNo|weight)
+		private string[] ComposedHero(Account acnt)
+		{
+			string[] draw = Draw(m_seed.Rows("composes"));
+			return draw == null ? null : AddHero(acnt, draw[0]);
+		}
+
+		// hno1 and hno2, both fully enchanted, make a new hero.
+		// rows: ret, alarm, hno1, hno2, account row, new heroes, guild team (+empty), team deck
+		private void ComposeHero(Account acnt, XElement req, Rows rows)
+		{
+			string[] h1 = FindHero(acnt, Int(req, "hno1"));
+			string[] h2 = FindHero(acnt, Int(req, "hno2"));
+			if (h1 == null || h2 == null || h1 == h2 || acnt.Heroes.Count <= 3)
+			{
+				rows.Add(ERR_HERO).Add("no heroes " + Int(req, "hno1") + " and " + Int(req, "hno2"));
+				return;
+			}
+			if (Enchant(h1) < MAX_ENCHANT || Enchant(h2) < MAX_ENCHANT)
+			{
+				rows.Add(ERR_HERO).Add("the heroes are not fully enchanted");
+				return;
+			}
+			RemoveHero(acnt, h1);
+			RemoveHero(acnt, h2);
+			string[] hero = ComposedHero(acnt);
+			if (hero == null)
+			{
+				rows.Add(ERR_HERO).Add("no character to compose");
+				return;
+			}
+			rows.Add(RET_OK).Add(0).Add(h1[0]).Add(h2[0]).Add(acnt.Row());
+			rows.List(NewHeroRows(acnt, hero), false);
+			rows.List(None(), true);
+			rows.List(None(), false);
+		}
+
+		// the compose tutorial's (on the tutorial's own two heroes): a new hero, free; it marks the compose mission done (missions[2]).
+		// rows: ret, result, luck rate, account row, new heroes
+		private void ComposeHero2(Account acnt, XElement req, Rows rows)
+		{
+			string[] hero = ComposedHero(acnt);
+			if (hero == null)
+			{
+				rows.Add(ERR_HERO).Add("no character to compose");
+				return;
+			}
+			acnt.Missions[2] = "Y";
+			rows.Add(RET_OK).Add(1).Add(0).Add(acnt.Row());
+			rows.List(NewHeroRows(acnt, hero), false);
+		}
+
+		#endregion
+
+		#region Sell
+
+		// hno sold for its price (CHeroVO.SellPrice); 3 heroes stay at least.
+		// rows: ret, heroNo, gold added, account row, guild team (+empty), team deck
+		private void SellHero(Account acnt, XElement req, Rows rows)
+		{
+			string[] hero = FindHero(acnt, Int(req, "hno"));
+			if (hero == null || acnt.Heroes.Count <= 3)
+			{
+				rows.Add(ERR_HERO).Add("no hero to sell " + Int(req, "hno"));
+				return;
+			}
+			int nGold = 100 * (1 << (MAX_ENCHANT - 1));
+			RemoveHero(acnt, hero);
+			acnt.Gold += nGold;
+			rows.Add(RET_OK).Add(hero[0]).Add(nGold).Add(acnt.Row());
+			rows.List(None(), true);
+			rows.List(None(), false);
+		}
+
+		#endregion
+
+		#region Magic stones
+
+		// icd: 10000 (100 jewels make a stone of the first grade, of a colour drawn) or a stone 100X1/100X2
+		// (5 make one of the next grade, half the time). rows: ret, Y/N, icd, the stone made, inventory
+		private void MakeStone(Account acnt, XElement req, Rows rows)
+		{
+			int nItem = Int(req, "icd");
+			int nGrade = nItem % 10;
+			int nColour = (nItem - ITEM_JEWEL) / 10;
+			bool bJewel = nItem == ITEM_JEWEL;
+			if (!bJewel && (nColour < 1 || nColour > 3 || nGrade < 1 || nGrade > 2))
+			{
+				rows.Add(ERR_GOODS).Add("no stone from " + nItem);
+				return;
+			}
+			int nNeed = bJewel ? 100 : 5;
+			int nHave;
+			acnt.Items.TryGetValue(nItem, out nHave);
+			if (nHave < nNeed)
+			{
+				rows.Add(ERR_GOODS).Add("not enough of " + nItem);
+				return;
+			}
+			acnt.Items[nItem] = nHave - nNeed;
+			int nMade = bJewel ? ITEM_JEWEL + (m_random.Next(3) + 1) * 10 + 1 : nItem + 1;
+			bool bSuccess = bJewel || m_random.Next(2) == 0;
+			if (bSuccess)
+			{
+				acnt.Items.TryGetValue(nMade, out nHave);
+				acnt.Items[nMade] = nHave + 1;
+			}
+			rows.Add(RET_OK).Add(bSuccess ? "Y" : "N").Add(nItem).Add(bSuccess ? nMade : nItem);
+			rows.List(ItemRows(acnt), false);
+		}
+
+		#endregion
+	}
+}

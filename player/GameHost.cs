@@ -125,6 +125,11 @@ public class GameHost
 				new[] { "button", "PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake", "MakeGuild" },
 				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
 			} },
+		{ "visit", new[]
+			{
+				new[] { "button", "PanelWindow/Account/AddFriend", "AddFriend" },
+				new[] { "button", "PanelWindow/Account/DelFriend", "DelFriend" },
+			} },
 		{ "guildMain", new[]
 			{
 				new[] { "button", "PanelGuild/Button/Member", "OpenGuildMembers" },
@@ -381,6 +386,9 @@ public class GameHost
 		UIInput input = t.gameObject.GetComponents<UIInput>().Length > 0 ? t.gameObject.GetComponents<UIInput>()[0] : null;
 		if (input != null)
 			sb.Append(" <").Append(input.value).Append('>');
+		UIButton button = t.gameObject.GetComponents<UIButton>().Length > 0 ? t.gameObject.GetComponents<UIButton>()[0] : null;
+		if (button != null && !button.isEnabled)
+			sb.Append(" (disabled)");
 		m_output.WriteLine(sb.ToString());
 		foreach (Transform c in t)
 			if (c.gameObject.activeSelf)

@@ -117,13 +117,14 @@ namespace AllStars.Server
 			}
 			rows.Add(RET_OK).Add(Now());
 			rows.List(list, false);
-			rows.Add("");
+			rows.Add(string.Join("`", SentToday(acnt, 1)));
 		}
 
-		// rows: ret, dv, SP given today, ids given to, invitations in all (nothing is given: AddSPoint is not served)
+		// rows: ret, dv, SP given (or invitations sent, dv 2) today, ids given to, invitations in all (AddSPoint gives them)
 		private void GetSPointTodayCount(Account acnt, XElement req, Rows rows)
 		{
-			rows.Add(RET_OK).Add(Int(req, "dv")).Add(0).Add("").Add(0);
+			List<string> sent = SentToday(acnt, Int(req, "dv"));
+			rows.Add(RET_OK).Add(Int(req, "dv")).Add(sent.Count).Add(string.Join("`", sent)).Add(acnt.InviteTotal);
 		}
 
 		#endregion

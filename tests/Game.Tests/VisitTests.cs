@@ -1,0 +1,128 @@
+using System.IO;
+using Xunit;
+
+public class VisitTests
+{
+	private const string kFriends = "UI Root/PanelFriends/Panel3";
+
+	// a new account up to the friends screen, which lists the game friends
+	private static GameHost BootToFriends(StringWriter output)
+	{
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+		host.Run("wait 10");
+		host.Run("send \"UI Root Main(Clone)\" GoFriends");
+		host.Run("wait 5");
+		return host;
+	}
+
+	[Fact]
+	public void VisitingAFriendShowsTheFriendsNameAndHeroes()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToFriends(output);
+		try
+		{
+			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelWindow\"");
+			string sTree = output.ToString();
+			Assert.Contains("Nickname \"Lv3 Aki\"", sTree);
+			Assert.Contains("Nm \"Paladin\"", sTree);
+			Assert.Contains("Nm \"Ranger\"", sTree);
+			Assert.Contains("Nm \"Sorcerer\"", sTree);
+			Assert.Contains("DelFriend", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void SendingSocialPointsShowsTheSentStateAndTheCountOnceADay()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToFriends(output);
+		try
+		{
+			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonSp\"");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelToast\"");
+			host.Run("tree \"" + kFriends + "\"");
+			string sTree = output.ToString();
+			Assert.Contains("プレゼント:Akiさん", sTree);
+			Assert.Contains("TodayCount \"今日の送付可能回数:19/20 \"", sTree);
+			Assert.Contains("ButtonSp (disabled)", sTree);
+
+			// the friends screen again: still sent today, the count kept
+			host.Run("send \"UI Root\" GoHome");
+			host.Run("wait 5");
+			host.Run("send \"UI Root Main(Clone)\" GoFriends");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "\"");
+			sTree = output.ToString();
+			Assert.Contains("TodayCount \"今日の送付可能回数:19/20 \"", sTree);
+			Assert.Contains("ButtonSp (disabled)", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AddingAndDeletingAFriendChangesTheList()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToFriends(output);
+		try
+		{
+			// search a player by name and add him
+			host.Run("tap \"UI Root/PanelFriends/Tab4\"");
+			host.Run("type \"UI Root/PanelFriends/Panel4/Input\" Sora");
+			host.Run("send \"UI Root\" GetGameFriendsListByNickname");
+			host.Run("tap \"UI Root/PanelFriends/Panel4/PanelView/Grid/FriendItem:0000/ButtonAdd\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/PanelToast\"");
+			Assert.Contains("フレンド:Soraさん", output.ToString());
+
+			// the friends screen again lists him
+			host.Run("send \"UI Root\" GoHome");
+			host.Run("wait 5");
+			host.Run("send \"UI Root Main(Clone)\" GoFriends");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "\"");
+			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());
+
+			// visit him (the list's first: the latest login) and delete him
+			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelWindow/Account/DelFriend\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			Assert.Contains("リストから削除しました。", output.ToString());
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "\"");
+			string sTree = output.ToString();
+			Assert.DoesNotContain("Sora", sTree);
+			Assert.Contains("Nicknm \"Lv3 Aki\"", sTree);
+			Assert.Contains("Nicknm \"Lv2 Ren\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+}

@@ -50,7 +50,13 @@ public class GameHost
 		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
 		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
-		{ "Gd_pvp_01", new[] { Obj("Stage", typeof(CGuildBtlStage)), Obj("UI Root", typeof(CGuildBtlUIController)), Obj("Player", typeof(CGuildBtlPlayer)), Obj("Enemy", typeof(CGuildBtlEnemy)) } },
+		// the guild battle: CGuildBtlStage renames "UI Root GB" to "UI Root" at its Awake; three fighters a side
+		{ "Gd_pvp_01", new[]
+			{
+				Obj("UI Root GB", typeof(CGuildBtlUIController)), Obj("Stage", typeof(CGuildBtlStage)),
+				Obj("GuildBtlPlayer1", typeof(CGuildBtlPlayer)), Obj("GuildBtlPlayer2", typeof(CGuildBtlPlayer)), Obj("GuildBtlPlayer3", typeof(CGuildBtlPlayer)),
+				Obj("GuildBtlEnemy1", typeof(CGuildBtlEnemy)), Obj("GuildBtlEnemy2", typeof(CGuildBtlEnemy)), Obj("GuildBtlEnemy3", typeof(CGuildBtlEnemy)),
+			} },
 	};
 
 	// the prefabs the game instantiates as a whole screen, with the components they hold (tagged "UI Root")
@@ -128,6 +134,9 @@ public class GameHost
 		{ "guildMain", new[]
 			{
 				new[] { "button", "PanelGuild/Button/Member", "OpenGuildMembers" },
+				new[] { "button", "PanelAttend/Sprite/ButtonAttd", "AddGuildAttd" },
+				new[] { "button", "PanelAttend/Sprite/ButtonRcv", "ReceiveGuildAttdItem" },
+				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
 			} },
 		// the tutorial's buttons, and its "Complete" banner that goes on to the next step when it has played
 		{ "a03_tutorial", new[]

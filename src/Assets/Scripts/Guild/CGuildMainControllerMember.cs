@@ -344,6 +344,12 @@ public partial class CGuildMainController : MonoBehaviour
 		CGameProxy.Instance.GetGuildAttend(m_guildVO.GuildCode);
 	}
 
+	// 出席チェック (ButtonAttd)
+	public void AddGuildAttd()
+	{
+		CGameProxy.Instance.AddGuildAttd(m_guildVO.GuildCode);
+	}
+
 	public void CloseAttendPopup()
 	{
 		m_trnfPnlAttdSprt.parent.gameObject.SetActive(false);

@@ -1,0 +1,89 @@
+using System.IO;
+using MobbloGameLib;
+using Xunit;
+
+public class GuildBattleTests
+{
+	// the seed's veteran signs in, founds a guild and reaches its main screen
+	private static GameHost BootToOwnGuild(StringWriter output)
+	{
+		Game.settingsPath = null;
+		Game.settingsPath = Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+		host.Run("wait 10");
+		host.Run("send \"UI Root Main(Clone)\" OpenGuildMessage");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/PanelGuild/Panel1/ButtonMake\"");
+		host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputGNm\" 虹の応援団");
+		host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputIntro\" みんなで楽しく");
+		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/EmbBg\"");
+		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/Scroll View/Grid/EMB:07\"");
+		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/ButtonOk\"");
+		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake\"");
+		host.Run("wait 5");
+		return host;
+	}
+
+	[Fact]
+	public void AMemberChecksInAndSendsTheAttendanceRewardToThePostBox()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToOwnGuild(output);
+		try
+		{
+			host.Run("send \"UI Root\" OpenAttendPopup");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelAttend/Sprite/ButtonAttd\"");
+			host.Run("wait 2");
+			host.Run("tree \"UI Root/PanelAlert\"");
+			Assert.Contains("出席チェックが完了しました。", output.ToString());
+
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonOk\"");
+			host.Run("tap \"UI Root/PanelAttend/Sprite/ButtonRcv\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			host.Run("tree \"UI Root/PanelAttend\"");
+			string sTree = output.ToString();
+			Assert.Contains("ポストに送付されました。", sTree);
+			Assert.Contains("今日1人", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void AGuildBattleLoadsTheBattleSceneWithTheEnemyGuild()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToOwnGuild(output);
+		try
+		{
+			host.Run("send \"UI Root\" OpenGuildBtl");
+			host.Run("wait 2");
+			host.Run("send \"UI Root\" GoBattle");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelGBEnter\"");
+			string sTree = output.ToString();
+			Assert.Contains("ドラゴン団", sTree);
+			Assert.Contains("Lv15 Aki", sTree);
+			Assert.Contains("虹の応援団", sTree);
+			Assert.Contains("Lv10 Hiro", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+}

@@ -62,7 +62,7 @@ public class GuildBattleTests
 	}
 
 	[Fact]
-	public void AGuildBattleLoadsTheBattleSceneWithTheEnemyGuild()
+	public void AGuildBattleLoadsTheBattleSceneWithTheEnemyGuildAndSavesItsResult()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = BootToOwnGuild(output);
@@ -79,6 +79,15 @@ public class GuildBattleTests
 			Assert.Contains("Lv15 Aki", sTree);
 			Assert.Contains("虹の応援団", sTree);
 			Assert.Contains("Lv10 Hiro", sTree);
+
+			// the rounds play out; the saved result gives the guild its points
+			host.Run("send \"UI Root\" DisplayRound");
+			host.Run("wait 60");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelResult\"");
+			sTree = output.ToString();
+			Assert.Matches("GP \"(30|5)\"", sTree);
+			Assert.Contains("Label \"ドラゴン団\"", sTree);
 		}
 		finally
 		{

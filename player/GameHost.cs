@@ -146,7 +146,16 @@ public class GameHost
 			} },
 		{ "shop", ShopTabs() },
 		{ "jewel", ShopTabs() },
+		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
+		{ "UI Root Pvp", PvpPanels() },
+		{ "a05_pvp", PvpPanels() },
+		{ "a05_pvp_01", PvpPanels() },
 	};
+
+	private static string[][] PvpPanels()
+	{
+		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
+	}
 
 	// the shop's tabs (CGameProxy.ShopIndex), DisplayShop checks the current one
 	private static string[][] ShopTabs()
@@ -158,7 +167,7 @@ public class GameHost
 		return wires;
 	}
 
-	// root: the scene's new "UI Root" (the old scene's is still there until the end of the frame), or a copy of a prefab
+	// root: the scene's new "UI Root" (or "UI Root TeamPvp"; the old scene's is still there until the end of the frame), or a copy of a prefab
 	private static void Wire(string sScene, GameObject root)
 	{
 		string[][] wires;
@@ -171,6 +180,12 @@ public class GameHost
 			if (w[0] == "button")
 			{
 				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "tweens")
+			{
+				go.AddComponent<TweenPosition>();
+				go.AddComponent<TweenPosition>();
 				continue;
 			}
 			if (w[0] == "tween")
@@ -204,7 +219,7 @@ public class GameHost
 			Array.Copy(o, 1, types, 0, types.Length);
 			GameObject go = Engine.SceneObject((string)o[0], types);
 			go.tag = (string)o[0];
-			if (go.name == "UI Root")
+			if (go.name.StartsWith("UI Root"))
 				root = go;
 		}
 		return root;

@@ -351,6 +351,7 @@ namespace UnityEngine
 			go.layer = src.layer;
 			go.m_bActiveSelf = src.m_bActiveSelf;
 			go.m_bPlaceholder = src.m_bPlaceholder;
+			go.m_bScripted = src.m_bScripted;
 			map[src] = go;
 			map[src.transform] = go.transform;
 			go.transform.localPosition = src.transform.localPosition;

@@ -1,0 +1,184 @@
+// The stand-in of the game server: the commands of the team battle (three heroes against three). The enemy
+// teams are those of PVP's contenders (the seed's rivals and the accounts with a full deck).
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+
+namespace AllStars.Server
+{
+	public partial class GameServer
+	{
+		public const string ERR_TBTL_APP = "-21";		// StartTeamBtl: no ticket (the client starts again with a diamond)
+		public const string ERR_TBTL_DIA = "-3";		// not enough diamonds
+		public const string ERR_TBTL_ENEMY = "-2";		// no one to fight
+
+		private long m_lnTBtlLog;
+
+		partial void AddTeamBattleCommands(Dictionary<string, Handler> d)
+		{
+			d["AddTeamBtlInfo"] = AddTeamBtlInfo;
+			d["StartTeamBtl"] = StartTeamBtl;
+			d["SaveTeamBtl"] = SaveTeamBtl;
+			d["RenounceTeamBtl"] = RenounceTeamBtl;
+		}
+
+		#region State
+
+		// the deck's heroNos (0: empty); at first the PVP deck's
+		private static int[] TBtlDeckOf(Account acnt)
+		{
+			if (acnt.TBtlDeck == null)
+				acnt.TBtlDeck = (int[])PvpDeckOf(acnt).Clone();
+			return acnt.TBtlDeck;
+		}
+
+		// the deck rows: slot, heroNo (-1: empty)
+		private static List<string[]> TBtlDeckRows(Account acnt)
+		{
+			List<string[]> list = new List<string[]>();
+			int[] deck = TBtlDeckOf(acnt);
+			for (int i = 0; i < deck.Length; i++)
+			{
+				bool bHero = deck[i] > 0 && acnt.Heroes.Find(h => h[0] == deck[i].ToString()) != null;
+				list.Add(new string[] { i.ToString(), bHero ? deck[i].ToString() : "-1" });
+			}
+			return list;
+		}
+
+		// a team's hero rows: 39 hero and character fields, heroNo, slot, 25 skill fields
+		private List<string[]> TBtlHeroRows(Account acnt, int[] deck)
+		{
+			List<string[]> list = new List<string[]>();
+			for (int i = 0; i < deck.Length; i++)
+			{
+				string[] row = HeroRow(acnt.Heroes.Find(h => h[0] == deck[i].ToString()), i);
+				list.Add(Concat(row[..39], new string[] { deck[i].ToString(), i.ToString() }, row[39..]));
+			}
+			return list;
+		}
+
+		// a side's row as DisplayPvpDeck reads it: score, nickname, profile image, level
+		private string[] TBtlSideRow(Account acnt)
+		{
+			return new string[] { acnt.TBtlScore.ToString(), acnt.Nick, acnt.ProfileImage, AccountLevel(acnt.Exp).ToString() };
+		}
+
+		#endregion
+
+		#region Commands
+
+		// rows: ret, 3 deck rows, then the team skills (the deck heroes' skills: code, name)
+		private void AddTeamBtlInfo(Account acnt, XElement req, Rows rows)
+		{
+			rows.Add(RET_OK);
+			List<string[]> deck = TBtlDeckRows(acnt);
+			foreach (string[] d in deck)
+				rows.Add(d);
+			foreach (string[] d in deck)
+			{
+				string[] hero = acnt.Heroes.Find(h => h[0] == d[1]);
+				string[] skill = hero == null ? null : m_seed.Rows("skills").Find(k => k[0] == hero[9]);
+				if (skill != null)
+					rows.Add(skill[0], skill[1]);
+			}
+		}
+
+		// a battle: takes a ticket (usedia Y: a diamond instead), the enemy is the contender nearest in score.
+		// rows: ret, my side, enemy side, my heroes, enemy heroes, log no, enemy acntNo, diamonds
+		private void StartTeamBtl(Account acnt, XElement req, Rows rows)
+		{
+			bool bDia = (string)req.Attribute("usedia") == "Y";
+			int[] deck = TBtlDeckOf(acnt);
+			foreach (string[] d in TBtlDeckRows(acnt))
+			{
+				if (d[1] == "-1")
+				{
+					rows.Add(ERR_PVP).Add("the deck is not full");
+					return;
+				}
+			}
+			if (bDia ? acnt.Diamond < 1 : acnt.TBtlApp < 1)
+			{
+				rows.Add(bDia ? ERR_TBTL_DIA : ERR_TBTL_APP).Add(bDia ? "not enough diamonds" : "no ticket");
+				return;
+			}
+			Account enemy = null;
+			foreach (Account a in Contenders())
+			{
+				if (a != acnt && (enemy == null || Math.Abs(a.TBtlScore - acnt.TBtlScore) < Math.Abs(enemy.TBtlScore - acnt.TBtlScore)))
+					enemy = a;
+			}
+			if (enemy == null)
+			{
+				rows.Add(ERR_TBTL_ENEMY).Add("no enemy");
+				return;
+			}
+			if (bDia)
+				acnt.Diamond--;
+			else
+				acnt.TBtlApp--;
+			acnt.TBtlLog = ++m_lnTBtlLog;
+			acnt.TBtlEnemy = enemy.No;
+			rows.Add(RET_OK).Add(TBtlSideRow(acnt)).Add(TBtlSideRow(enemy));
+			rows.List(TBtlHeroRows(acnt, deck), false);
+			rows.List(TBtlHeroRows(enemy, PvpDeckOf(enemy)), false);
+			rows.Add(acnt.TBtlLog).Add(enemy.No).Add(acnt.Diamond);
+		}
+
+		// the battle's end: suc Y won (score +20, summon points +10), else lost (score -10, summon points +2).
+		// rows: ret, summon points change, score change, wins in a row
+		private void SaveTeamBtl(Account acnt, XElement req, Rows rows)
+		{
+			long lnLog;
+			long lnEnemy;
+			long.TryParse((string)req.Attribute("lno") ?? "0", out lnLog);
+			long.TryParse((string)req.Attribute("enmyno") ?? "0", out lnEnemy);
+			if (acnt.TBtlLog == 0 || lnLog != acnt.TBtlLog || lnEnemy != acnt.TBtlEnemy)
+			{
+				rows.Add(ERR_PVP).Add("no battle " + lnLog + " with " + lnEnemy);
+				return;
+			}
+			acnt.TBtlLog = 0;
+			acnt.TBtlEnemy = 0;
+			int nScore;
+			int nSPt;
+			if ((string)req.Attribute("suc") == "Y")
+			{
+				nScore = PVP_WIN_SCORE;
+				nSPt = PVP_WIN_SPT;
+				acnt.TBtlWin++;
+				acnt.TBtlSWin++;
+			}
+			else
+			{
+				nScore = -Math.Min(PVP_LOSE_SCORE, acnt.TBtlScore);
+				nSPt = PVP_LOSE_SPT;
+				acnt.TBtlLose++;
+				acnt.TBtlSWin = 0;
+			}
+			acnt.TBtlScore += nScore;
+			acnt.SummonPoint += nSPt;
+			rows.Add(RET_OK).Add(nSPt).Add(nScore).Add(acnt.TBtlSWin);
+		}
+
+		// gives the battle up (a loss). rows: ret
+		private void RenounceTeamBtl(Account acnt, XElement req, Rows rows)
+		{
+			long lnLog;
+			long.TryParse((string)req.Attribute("lno") ?? "0", out lnLog);
+			if (acnt.TBtlLog == 0 || lnLog != acnt.TBtlLog)
+			{
+				rows.Add(ERR_PVP).Add("no battle " + lnLog);
+				return;
+			}
+			acnt.TBtlLog = 0;
+			acnt.TBtlEnemy = 0;
+			acnt.TBtlScore -= Math.Min(PVP_LOSE_SCORE, acnt.TBtlScore);
+			acnt.TBtlLose++;
+			acnt.TBtlSWin = 0;
+			rows.Add(RET_OK);
+		}
+
+		#endregion
+	}
+}

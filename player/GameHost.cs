@@ -147,7 +147,8 @@ public class GameHost
 		{ "shop", ShopTabs() },
 		{ "jewel", ShopTabs() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
-		{ "UI Root Pvp", PvpPanels() },
+		// and the PVP round's result goes on to the next state when its scale tween has played
+		{ "UI Root Pvp", new[] { PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" } } },
 		{ "a05_pvp", PvpPanels() },
 		{ "a05_pvp_01", PvpPanels() },
 	};
@@ -186,6 +187,14 @@ public class GameHost
 			{
 				go.AddComponent<TweenPosition>();
 				go.AddComponent<TweenPosition>();
+				continue;
+			}
+			if (w[0] == "scale")
+			{
+				// it plays when the code enables it
+				TweenScale scale = go.AddComponent<TweenScale>();
+				scale.enabled = false;
+				EventDelegate.Add(scale.onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
 			if (w[0] == "tween")

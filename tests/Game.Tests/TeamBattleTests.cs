@@ -57,4 +57,38 @@ public class TeamBattleTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void APvpFightPlaysItsRoundsToTheSavedResult()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = new GameHost(output);
+		host.Boot();
+		try
+		{
+			host.Run("wait 5");
+			host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+			host.Run("send GameController RegistAccount");
+			host.Run("wait 5");
+			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+			host.Run("wait 10");
+			host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
+			host.Run("send \"UI Root Main(Clone)\" OpenAreaPvp");
+			host.Run("wait 2");
+			host.Run("send \"UI Root Main(Clone)\" GoPvp");
+			host.Run("wait 5");
+			Assert.Equal("a01_pvp", Application.loadedLevelName);
+
+			host.Run("send \"UI Root\" StartPvp");
+			host.Run("wait 90");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelResult/ResultInfo\"");
+			// the score of 1,000 after a lost (-10) or won (+20) match
+			Assert.Matches("Scr \"(990|1,?020)\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

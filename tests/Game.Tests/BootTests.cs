@@ -105,7 +105,7 @@ public class BootTests
 		try
 		{
 			EnterNickname(host, "Hiro");
-			// a command the server does not serve answers an error code
+			// an account in no guild asks for a guild battle: the server answers an error code
 			CGameProxy.Instance.StartGuildBtl(77);
 			host.Run("wait 1");
 			host.Run("tree \"UI Root/PanelAlert\"");

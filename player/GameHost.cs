@@ -111,6 +111,9 @@ public class GameHost
 				new[] { "button", "PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
 				new[] { "button", "PanelAchieve/Panel3/MasterItem2/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
 				new[] { "button", "PanelAchieve/Panel3/MasterItem3/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
+				new[] { "button", "PanelAchieve/PanelBg/TabButton1", "GetAccountAchieveDailyList" },
+				new[] { "button", "PanelAchieve/PanelBg/TabButton2", "GetAccountAchieveList" },
+				new[] { "button", "PanelAchieve/PanelBg/TabButton3", "GetAccountMasterAchieveList" },
 			} },
 		{ "friend", new[]
 			{

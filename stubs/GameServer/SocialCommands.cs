@@ -58,10 +58,10 @@ namespace AllStars.Server
 			return list;
 		}
 
-		// rows: ret, daily rewards waiting, account rewards waiting (none: those lists are not served), achievements
+		// rows: ret, daily rewards waiting, account rewards waiting (AchieveCommands.cs), achievements
 		private void GetAccountMasterAchieveList(Account acnt, XElement req, Rows rows)
 		{
-			rows.Add(RET_OK).Add(0).Add(0);
+			rows.Add(RET_OK).Add(DailyRewardsWaiting(acnt)).Add(AcntRewardsWaiting(acnt));
 			rows.List(AchieveRows(acnt), false);
 		}
 

@@ -160,7 +160,7 @@ public class GameHost
 			} },
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
-		{ "UI Root Main", ChatWindows() },
+		{ "UI Root Main", MainPanels() },
 		{ "UI Root Area", ChatWindows() },
 		{ "shop", ShopTabs() },
 		{ "jewel", ShopTabs() },
@@ -174,6 +174,28 @@ public class GameHost
 	private static string[][] PvpPanels()
 	{
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
+	}
+
+	// main: the chat windows; the PVP and team battle panels, hidden until opened, their tabs (SelectTab reads the
+	// tab button's name), the hero info's buttons and the arrows that put the chosen hero into a deck slot
+	private static string[][] MainPanels()
+	{
+		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.Add(new[] { "hidden", "PanelPvp" });
+		wires.Add(new[] { "hidden", "PanelTeamPvp" });
+		for (int i = 1; i <= 4; i++)
+			wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/TabButton" + i, "SelectTab" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton2", "SelectTPvpEmptyHero" });
+		wires.Add(new[] { "button", "PanelPvp/PanelHeroInfo/Bg/ButtonApp", "ChangePvpDeck" });
+		wires.Add(new[] { "button", "PanelPvp/PanelHeroInfo/Bg/ButtonExit", "RemovePvpDeck" });
+		wires.Add(new[] { "button", "PanelTeamPvp/PanelHeroInfo/Bg/ButtonApp", "ChangeTeamDeck" });
+		wires.Add(new[] { "button", "PanelTeamPvp/PanelHeroInfo/Bg/ButtonExit", "RemoveTPvpDeck" });
+		for (int i = 1; i <= 3; i++)
+		{
+			wires.Add(new[] { "trigger", "PanelPvp/Bg/Sprite/Team/Arrow" + i, "AppPvpHero" });
+			wires.Add(new[] { "trigger", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i, "AppTPvpHero" });
+		}
+		return wires.ToArray();
 	}
 
 	// the shop's tabs (CGameProxy.ShopIndex), DisplayShop checks the current one
@@ -219,6 +241,16 @@ public class GameHost
 			if (w[0] == "button")
 			{
 				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "trigger")
+			{
+				EventDelegate.Add(go.AddComponent<UIEventTrigger>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "hidden")
+			{
+				go.SetActive(false);
 				continue;
 			}
 			if (w[0] == "tweens")

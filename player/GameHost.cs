@@ -176,14 +176,27 @@ public class GameHost
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
 	}
 
-	// the shop's tabs (CGameProxy.ShopIndex), DisplayShop checks the current one
+	// the shop's tabs (CGameProxy.ShopIndex), DisplayShop checks the current one;
+	// the Seven Gacha's card slots (their drawn faces hidden) and its buttons (shuffle, new deck, close)
 	private static string[][] ShopTabs()
 	{
 		int[] tabs = { 1, 2, 3, 4, 5, 6, 9 };
-		string[][] wires = new string[tabs.Length][];
+		List<string[]> wires = new List<string[]>();
 		for (int i = 0; i < tabs.Length; i++)
-			wires[i] = new[] { "toggle", "PanelWindow/Tab" + tabs[i], "SelectTabHandler" };
-		return wires;
+			wires.Add(new[] { "toggle", "PanelWindow/Tab" + tabs[i], "SelectTabHandler" });
+		for (int i = 1; i <= 7; i++)
+		{
+			wires.Add(new[] { "button", "PanelSelectCard/Bg/CardSlot/CardSlot:" + i, "SelectOneCard" });
+			wires.Add(new[] { "hidden", "PanelSelectCard/Bg/CardSlotOpen/CardOpen:" + i + "/SelectedCard" });
+		}
+		foreach (string sSet in new[] { "Set2", "Set3" })
+		{
+			wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/" + sSet + "/AgainButton", "SelectAgain" });
+			wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/" + sSet + "/RefreshButton", "ReissueHeroLotteryInfo" });
+			wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/" + sSet + "/CloseButton", "CloseSelectCard" });
+		}
+		wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/Set1/CloseButton", "CloseSelectCard" });
+		return wires.ToArray();
 	}
 
 	// the chat inputs (CChatInput) of the world and guild windows, each showing its text list
@@ -219,6 +232,12 @@ public class GameHost
 			if (w[0] == "button")
 			{
 				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "hidden")
+			{
+				// shown by the code when its time comes
+				go.SetActive(false);
 				continue;
 			}
 			if (w[0] == "tweens")

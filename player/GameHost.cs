@@ -46,6 +46,10 @@ public class GameHost
 		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
+		// the free battle's fields (a<area>_s<difficulty>): CFreeStageController adds CFreePlayer to FreePlayer
+		{ "a01_s01", FreeField() },
+		{ "a01_s02", FreeField() },
+		{ "a01_s03", FreeField() },
 		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Obj("Player", typeof(CTutoPlayer), typeof(CharacterController)) } },
 		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
 		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
@@ -67,7 +71,14 @@ public class GameHost
 		// the interfaces of a dungeon and of PVP, that CPlayer and CPVPStage instantiate from UIRoots.unity3d
 		{ "UI Root", new[] { typeof(CUIController) } },
 		{ "UI Root Pvp", new[] { typeof(CPVPUIController) } },
+		// the free battle's interface, that CFreeStageController instantiates and renames "UI Root"
+		{ "UI Root Free", new[] { typeof(CFreeUIController) } },
 	};
+
+	private static object[][] FreeField()
+	{
+		return new[] { Obj("Stage", typeof(CFreeStageController)), Obj("FreePlayer") };
+	}
 
 	// content of a scene that the code takes as there: path, tag, position; a trigger, hidden until the code shows it
 	private static readonly Dictionary<string, object[][]> s_content = new Dictionary<string, object[][]>
@@ -100,6 +111,8 @@ public class GameHost
 		// the monsters of the tutorial and of a dungeon (Resources), that the player's attacks find by their tag
 		{ "TutoMonster", new object[] { "Monster", typeof(CTutoMonster) } },
 		{ "Monster", new object[] { "Monster", typeof(CMonster) } },
+		// the free battle's monsters (Resources "FreeMonster", that each sector of the field makes)
+		{ "FreeMonster", new object[] { "Monster", typeof(CFreeMonster) } },
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a

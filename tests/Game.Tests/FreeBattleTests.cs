@@ -1,0 +1,77 @@
+using System.IO;
+using MobbloGameLib;
+using UnityEngine;
+using Xunit;
+
+public class FreeBattleTests
+{
+	// the seed's veteran (level 10, a full team, 10 free battle tickets) opens the free battle from main and enters its field
+	private static GameHost BootVeteranToField(StringWriter output)
+	{
+		Game.settingsPath = null;
+		Game.settingsPath = Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
+		GameHost host = new GameHost(output);
+		host.Boot();
+		host.Run("wait 5");
+		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
+		host.Run("send GameController RegistAccount");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
+		host.Run("wait 10");
+		host.Run("send \"UI Root Main(Clone)\" OpenFreeBattle");
+		host.Run("wait 2");
+		host.Run("send \"UI Root Main(Clone)\" GoFreeBattle");
+		host.Run("wait 5");
+		return host;
+	}
+
+	[Fact]
+	public void EnteringAFreeBattleLoadsItsFieldWithTheTeamAndItsMonsters()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootVeteranToField(output);
+		try
+		{
+			Assert.Equal("a01_s01", Application.loadedLevelName);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel\"");
+			host.Run("tree Sector:00");
+			string sTree = output.ToString();
+			// the team's three heroes, the field's first difficulty, and the seeded monsters of its sector
+			Assert.Contains("Background [001_knight]", sTree);
+			Assert.Contains("Background [001_archer]", sTree);
+			Assert.Contains("Background [001_mage]", sTree);
+			Assert.Contains("Sprite [field_mission_1]", sTree);
+			Assert.Contains("FreeMonster(Clone)", sTree);
+			Assert.Matches("001_(slime|goblin)\\(Clone\\)", sTree);
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AFieldWhoseTimeRunsOutSavesItsResult()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootVeteranToField(output);
+		try
+		{
+			// the field's minute runs out: the result popup, with the tickets left after the saved play
+			host.Run("wait 70");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
+			string sTree = output.ToString();
+			Assert.Contains("Time \"01:00 00\"", sTree);
+			Assert.Contains("Gold \"0\"", sTree);
+			Assert.Contains("Label \"9/10\"", sTree);
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
+}

@@ -139,6 +139,8 @@ public class GameHost
 		{ "guildMain", new[]
 			{
 				new[] { "button", "PanelGuild/Button/Member", "OpenGuildMembers" },
+				new[] { "button", "PanelMember/Sprite/Tab1", "SelectMemberTabHandler" },
+				new[] { "button", "PanelMember/Sprite/Tab2", "SelectMemberTabHandler" },
 				new[] { "button", "PanelAttend/Sprite/ButtonAttd", "AddGuildAttd" },
 				new[] { "button", "PanelAttend/Sprite/ButtonRcv", "ReceiveGuildAttdItem" },
 				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },

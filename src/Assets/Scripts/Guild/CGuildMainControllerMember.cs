@@ -81,6 +81,18 @@ public partial class CGuildMainController : MonoBehaviour
 		m_trnfPnlMemSprt.Find("Count").GetComponent<UILabel>().text = string.Format("申請 {0}件", list.Count);
 	}
 
+	// メンバー・申請タブ (Tab1, Tab2): 項目のプレハブが違うので一覧を空にしてから
+	public void SelectMemberTabHandler()
+	{
+		Transform trnfGrid = m_trnfPnlMemSprt.Find("Panel/Grid");
+		DeleteListItems(trnfGrid, trnfGrid.childCount, 0);
+		m_trnfIndc.gameObject.SetActive(true);
+		if (UIButton.current.name == "Tab2")
+			CGameProxy.Instance.GetGuildAppList(m_guildVO.GuildCode);
+		else
+			CGameProxy.Instance.GetGuildMemList(m_guildVO.GuildCode);
+	}
+
 	// 一覧の項目を作る
 	private Transform NewListItem(Transform trnfPrf, Transform trnfGrid)
 	{

@@ -42,7 +42,6 @@ namespace UnityEngine
 			Animator a = (Animator)base.Copy();
 			a.m_bools = new Dictionary<string, bool>(m_bools);
 			a.m_ints = new Dictionary<string, int>(m_ints);
-			a.m_order = new List<string>(m_order);
 			return a;
 		}
 

@@ -36,7 +36,23 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
-		internal virtual Component Copy() { return (Component)MemberwiseClone(); }
+		// a copy as Unity makes it: its serialized lists and arrays are its own
+		internal virtual Component Copy()
+		{
+			Component c = (Component)MemberwiseClone();
+			for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					object v = f.GetValue(c);
+					if (v is Array)
+						f.SetValue(c, ((Array)v).Clone());
+					else if (v is System.Collections.IList && f.FieldType.IsGenericType)
+						f.SetValue(c, Activator.CreateInstance(v.GetType(), v));
+				}
+			}
+			return c;
+		}
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }

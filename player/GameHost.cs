@@ -175,6 +175,19 @@ public class GameHost
 			{
 				new[] { "tween", "GameTextPanel/BattleStart", "StartPlayGameHandler" },
 				new[] { "button", "PanelTutorial/Text/Button", "GoNextStep" },
+				// the result: its banner slides in (CPlayer resets its TweenPositions), then the reward card's OK, then the map
+				new[] { "slide", "GameTextPanel/Result", "FinishResultMessage" },
+				new[] { "button", "GameTextPanel/PanelRewards/Sprite/ButtonOK", "CloseRewardsItemPopup" },
+				new[] { "button", "GameTextPanel/PanelSuccess/ButtonGomap", "ConformHandler" },
+				new[] { "button", "GameTextPanel/PanelFailure/ButtonGomap", "ConformHandler" },
+			} },
+		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items)
+		{ "post", new[]
+			{
+				new[] { "button", "Panel/Tab1", "SelectTabHandler" },
+				new[] { "button", "Panel/Tab2", "SelectTabHandler" },
+				new[] { "button", "Panel/Tab3", "SelectTabHandler" },
+				new[] { "button", "Panel/Tab4", "SelectTabHandler" },
 			} },
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
@@ -296,6 +309,13 @@ public class GameHost
 				TweenScale scale = go.AddComponent<TweenScale>();
 				scale.enabled = false;
 				EventDelegate.Add(scale.onFinished, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "slide")
+			{
+				// a banner that slides in when the code shows it
+				go.SetActive(false);
+				EventDelegate.Add(go.AddComponent<TweenPosition>().onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
 			if (w[0] == "tween")

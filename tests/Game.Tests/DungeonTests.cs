@@ -86,20 +86,20 @@ public class DungeonTests
 			host.Run("send Player StartPlayGameHandler");
 			host.Run("tap \"UI Root/Panel/Auto\"");
 			host.Run("wait 60");
+			// the win's banner has slid in and gone on by itself to the reward card, which has turned
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/GameTextPanel/Result\"");
-			Assert.Contains("Label \"Win!\"", output.ToString());
+			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");
+			Assert.Contains("Des \"報酬を獲得しました。\"", output.ToString());
+			Assert.Contains("ButtonOK", output.ToString());
 
-			// the result's tween ends, the reward card turns, then back to the map
-			host.Run("send \"UI Root\" FinishResultMessage");
-			host.Run("wait 12");
-			host.Run("send \"UI Root\" CloseRewardsItemPopup");
+			// its OK shows the result, then back to the map
+			host.Run("tap \"UI Root/GameTextPanel/PanelRewards/Sprite/ButtonOK\"");
 			host.Run("wait 5");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess/Item0\"");
 			Assert.Contains("Label \"Gold 100\"", output.ToString());
 
-			host.Run("send \"UI Root\" ConformHandler");
+			host.Run("tap \"UI Root/GameTextPanel/PanelSuccess/ButtonGomap\"");
 			host.Run("wait 10");
 			Assert.Equal("main", Application.loadedLevelName);
 			output.GetStringBuilder().Clear();

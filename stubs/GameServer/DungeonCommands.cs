@@ -39,7 +39,7 @@ namespace AllStars.Server
 			return ruler;
 		}
 
-		// rows: ret, area, dungeon, ruler (no, nickname, play time, image, exp; no 0: none), mercenaries (none)
+		// rows: ret, area, dungeon, ruler (no, nickname, play time, image, exp; no 0: none), mercenaries
 		private void GetRulerOfDungeon(Account acnt, XElement req, Rows rows)
 		{
 			int nAreaCd = Int(req, "acd");
@@ -50,7 +50,7 @@ namespace AllStars.Server
 				rows.Add(0, "", 0, "", 0);
 			else
 				rows.Add(ruler.No, ruler.Nick, 0, ruler.ProfileImage, ruler.Exp);
-			rows.List(None(), false);
+			rows.List(MercenaryRows(acnt), false);
 		}
 
 		private string[] Dungeon(int nAreaCd, int nDgnCd)
@@ -113,7 +113,7 @@ namespace AllStars.Server
 			rows.List(None(), true);
 			rows.List(stageMons, true);
 			rows.List(DungeonRows("drops", nAreaCd, nDgnCd), true);
-			rows.List(None(), false);
+			rows.List(MercenaryRows(acnt), false);
 		}
 
 		// the most gold and exp a dungeon's monsters give (a monster drops up to 10 gold, MonsterRow)
@@ -136,7 +136,7 @@ namespace AllStars.Server
 		// a saved result (yn Y: won): adds the gold (gd) and jewels (itm, item 10000) the dungeon's monsters can give;
 		// each hero's exp (hros "1:2:3", expr their totals "e1:e2:e3") rises to the total sent, by at most the
 		// monsters' exp; the largest gain goes to the account; a won dungeon is cleared and the next one opens.
-		// rows: ret, alarms (0), gold ratio, removed mercenary account, last play (backquotes: area, dungeon, time,
+		// rows: ret, alarms (0), gold ratio, the mercenary's account (used up; 0: none), last play (backquotes: area, dungeon, time,
 		// gold, cleared, dead monsters, gained exps a:b:c, ruler, jewels, achievement, level up, guild gold, guild exp,
 		// first clear, 0, 0, mission, account exp gained), first clear, account row, updated heroes (13 fields),
 		// new heroes (+empty), inventory (+empty), area rewards
@@ -197,7 +197,7 @@ namespace AllStars.Server
 				Int(req, "dcnt").ToString(), string.Join(":", gains), "N", nJewel.ToString(), "N",
 				sLvlUp, "0", "0", bFirst ? "Y" : "N", "0", "0", "0", (bWin ? nTopGain : 0).ToString(),
 			});
-			rows.Add(RET_OK).Add(0).Add(100).Add(0).Add(sLastPlay).Add(bFirst ? "Y" : "N").Add(acnt.Row());
+			rows.Add(RET_OK).Add(0).Add(100).Add(UseMercenary(acnt, req)).Add(sLastPlay).Add(bFirst ? "Y" : "N").Add(acnt.Row());
 			rows.List(updated, false);
 			rows.List(None(), true);
 			rows.List(ItemRows(acnt), true);

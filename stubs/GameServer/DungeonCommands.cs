@@ -17,12 +17,12 @@ namespace AllStars.Server
 			d["ReceiveRewardsItem2"] = ReceiveRewardsItem2;
 		}
 
-		// rows: ret, new posts, event dungeons (+empty), the area and dungeon the account rules (0 0: none)
+		// rows: ret, new posts, event dungeons open now (+empty), the area and dungeon the account rules (0 0: none)
 		private void GetRulerInfo(Account acnt, XElement req, Rows rows)
 		{
 			rows.Add(RET_OK);
 			rows.Add(acnt.Posts.Count);
-			rows.List(None(), true);
+			rows.List(EventDungeonRows(), true);
 			rows.Add(0);
 			rows.Add(0);
 		}

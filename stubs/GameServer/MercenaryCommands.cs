@@ -1,6 +1,6 @@
 // The stand-in of the game server: the mercenaries, a friend's hero that joins a dungeon run.
 // The dungeon popup (GetRulerOfDungeon) and the dungeon's entry (GetDungeonStageList) list them;
-// a saved result (SaveGameResult, fno/fhno) uses one up for the day.
+// a saved result (SaveGameResult, fno/fhno) uses one up for the day. Also the area map's event dungeons (GetRulerInfo).
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -54,6 +54,19 @@ namespace AllStars.Server
 			Today(acnt);
 			acnt.DailyCounts[MercenaryKey(lnNo)] = 1;
 			return lnNo;
+		}
+
+		// the area map's event dungeons open now: the seed's [eventdungeons] rows whose from..to holds the time
+		private List<string[]> EventDungeonRows()
+		{
+			List<string[]> list = new List<string[]>();
+			string sNow = Now();
+			foreach (string[] e in m_seed.Rows("eventdungeons"))
+			{
+				if (string.CompareOrdinal(e[2], sNow) <= 0 && string.CompareOrdinal(sNow, e[3]) <= 0)
+					list.Add(e);
+			}
+			return list;
 		}
 	}
 }

@@ -73,4 +73,21 @@ public class MercenaryTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void TheAreaMapShowsTheOpenEventDungeon()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToDungeonPopup(output);
+		try
+		{
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelWindow/Event\"");
+			Assert.Contains("Label \"Slime Festival\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

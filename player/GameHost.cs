@@ -35,7 +35,8 @@ public class GameHost
 		{ "visit", new[] { Obj("UI Root", typeof(CVisitController)) } },
 		{ "post", new[] { Obj("UI Root", typeof(CPostBoxController)) } },
 		{ "shop", new[] { Obj("UI Root", typeof(CShopController)) } },
-		{ "jewel", new[] { Obj("UI Root", typeof(CShopController)) } },
+		// the main lobby's GoJewel: the jewels are the team screen's (CTeamController's PanelJwl), no shop's
+		{ "jewel", new[] { Obj("UI Root", typeof(CTeamController)) } },
 		{ "friend", new[] { Obj("UI Root", typeof(CFriendsController)) } },
 		{ "illu", new[] { Obj("UI Root", typeof(CIllustController)) } },
 		{ "achieve", new[] { Obj("UI Root", typeof(CAchieveController)) } },
@@ -181,7 +182,8 @@ public class GameHost
 		{ "UI Root Main", MainPanels() },
 		{ "UI Root Area", ChatWindows() },
 		{ "shop", ShopTabs() },
-		{ "jewel", ShopTabs() },
+		{ "team", JewelPanels() },
+		{ "jewel", JewelPanels() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
 		// and the PVP round's result goes on to the next state when its scale tween has played
 		{ "UI Root Pvp", new[] { PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" } } },
@@ -213,6 +215,28 @@ public class GameHost
 			wires.Add(new[] { "trigger", "PanelPvp/Bg/Sprite/Team/Arrow" + i, "AppPvpHero" });
 			wires.Add(new[] { "trigger", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i, "AppTPvpHero" });
 		}
+		return wires.ToArray();
+	}
+
+	// the team screen's jewel panels: the stones of the list (Jwl<colour><grade>: equip, sell), the making's
+	// jewels and stones (Jwl00, Jwl<colour><grade>, the third grade made only), both panels hidden until opened
+	private static string[][] JewelPanels()
+	{
+		List<string[]> wires = new List<string[]>();
+		for (int nColour = 1; nColour <= 3; nColour++)
+		{
+			for (int nGrade = 1; nGrade <= 3; nGrade++)
+			{
+				string sJwl = "Jwl" + nColour + nGrade;
+				wires.Add(new[] { "button", "PanelJwl/PanelView/Grid/" + sJwl + "/ButtonEquip", "EquipJewel" });
+				wires.Add(new[] { "button", "PanelJwl/PanelView/Grid/" + sJwl + "/ButtonSell", "SellJewel" });
+				if (nGrade < 3)
+					wires.Add(new[] { "button", "PanelJwlComp/PanelBg/JewelBg/" + sJwl, "StartMakeStone" });
+			}
+		}
+		wires.Add(new[] { "button", "PanelJwlComp/PanelBg/JewelBg/Jwl00", "StartMakeStone" });
+		wires.Add(new[] { "hidden", "PanelJwl" });
+		wires.Add(new[] { "hidden", "PanelJwlComp" });
 		return wires.ToArray();
 	}
 

@@ -153,7 +153,7 @@ namespace AllStars.Server
 			return nTotal;
 		}
 
-		// rows: ret, alarm, account row, hero row, inventory
+		// rows: ret, alarm, account row, hero row, inventory, the hero's equipment
 		private void SelectEquipment(Account acnt, XElement req, Rows rows)
 		{
 			AnswerEquipment(acnt, req, rows, true);
@@ -187,6 +187,7 @@ namespace AllStars.Server
 			MakeEquipment(acnt, hero, arrPrtct);
 			rows.Add(RET_OK).Add(0).Add(acnt.Row()).Add(HeroRowOf(acnt, hero));
 			rows.List(ItemRows(acnt), false);
+			rows.List(Equipment(acnt).FindAll(e => e[0] == hero[0]), false);
 		}
 
 		#endregion

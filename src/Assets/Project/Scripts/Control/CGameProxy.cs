@@ -911,7 +911,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
     #endregion
 
     #region Equipment
-    // rows: ret, alarm, account row, hero row, count, inventory rows
+    // rows: ret, alarm, account row, hero row, count, inventory rows, count, the hero's equipment rows
     public void SelectEquipment(int nHeroNo, string sPrtct) {
         m_nHeroNo = nHeroNo;
         CHttpDelegate.Instance.SelectEquipment(OnSelectEquipment, OnError, m_acntVO.AccountNo, nHeroNo, sPrtct);
@@ -937,6 +937,14 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
             m_invenList = new List<CItemVO>();
             for (int i = 0; i < nCnt; i++) {
                 m_invenList.Add(MakeItemVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND)));
+            }
+            // the hero's equipment made: count, rows as GetHeroList's
+            nCnt = idx < arrRslt.Length ? int.Parse(arrRslt[idx++]) : 0;
+            for (int i = 0; i < nCnt && heroVO != null; i++) {
+                CEquipmentVO eqmtVO = MakeEquipmentVO(arrRslt[idx++].Split((char)CHttpDelegate.SPLIT_SECOND));
+                if (eqmtVO.CategoryCode == 1) heroVO.EquipmentAp = eqmtVO;
+                else if (eqmtVO.CategoryCode == 2) heroVO.EquipmentDp = eqmtVO;
+                else heroVO.EquipmentHp = eqmtVO;
             }
             if (UpdateResource != null) UpdateResource();
             if (SelectEquipmentFinish != null) SelectEquipmentFinish(nAlarm);

@@ -9,11 +9,6 @@ namespace AllStars.Server
 {
 	public partial class GameServer
 	{
-		partial void AddMercenaryCommands(Dictionary<string, Handler> d)
-		{
-			// no commands of their own: the rows ride on the dungeon commands
-		}
-
 		// a friend's mercenary, used today: a daily count of that friend
 		private static string MercenaryKey(long lnFriendNo)
 		{

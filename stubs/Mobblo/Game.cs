@@ -26,7 +26,7 @@ namespace MobbloGameLib
 		private string m_sKey;
 		private string m_sNickname;
 		private string m_sProfileImage;
-		private long m_lnCash;
+		private long m_lnCash;		// Mobblo cash is bought with money: none here
 		private bool m_bSignedIn;
 
 		private string m_sEnvFlag;
@@ -85,7 +85,6 @@ namespace MobbloGameLib
 				m_sKey = Str(user, "key");
 				m_sNickname = Str(user, "nickname");
 				m_sProfileImage = Str(user, "profile_image");
-				m_lnCash = long.Parse(Str(user, "cash", "0"));
 				m_bSignedIn = true;
 			}
 			m_sEnvFlag = Str(settings, "env_flag", "REAL");

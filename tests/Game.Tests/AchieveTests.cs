@@ -3,27 +3,11 @@ using Xunit;
 
 public class AchieveTests
 {
-	// a new account up to the main screen, then the achievement screen
-	private static GameHost BootToAchieve(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoAchieve");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void TheDailyTabListsTodaysAchievementsAndACompletedOnesRewardIsReceived()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToAchieve(output);
+		GameHost host = Steps.BootToScreen(output, "GoAchieve");
 		try
 		{
 			host.Run("tap \"UI Root/PanelAchieve/PanelBg/TabButton1\"");
@@ -55,7 +39,7 @@ public class AchieveTests
 	public void TheAccountTabListsTheAccountAchievements()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToAchieve(output);
+		GameHost host = Steps.BootToScreen(output, "GoAchieve");
 		try
 		{
 			host.Run("tap \"UI Root/PanelAchieve/PanelBg/TabButton2\"");

@@ -13,13 +13,6 @@ public class BootTests
 		return host;
 	}
 
-	private static void EnterNickname(GameHost host, string sNickname)
-	{
-		host.Run("type \"UI Root/PanelNickname/Input\" " + sNickname);
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-	}
-
 	[Fact]
 	public void AFirstStartTakesANicknameAndReachesMainWithTheServersValues()
 	{
@@ -30,9 +23,8 @@ public class BootTests
 			host.Run("tree \"UI Root/PanelNickname\"");
 			Assert.DoesNotContain("no such object", output.ToString());
 
-			EnterNickname(host, "Hiro");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
+			Steps.EnterNickname(host, "Hiro");
+			Steps.TapTitle(host);
 
 			Assert.Equal("main", Application.loadedLevelName);
 			host.Run("tree \"UI Root Main(Clone)/PanelWindow\"");
@@ -61,12 +53,10 @@ public class BootTests
 		GameHost host = BootNewAccount(output);
 		try
 		{
-			EnterNickname(host, "Hiro");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
+			Steps.EnterNickname(host, "Hiro");
+			Steps.TapTitle(host);
 
-			host.Run("send \"UI Root Main(Clone)\" GoDungeon");
-			host.Run("wait 5");
+			Steps.Go(host, "GoDungeon");
 			host.Run("tree \"UI Root Area(Clone)/PanelWorld\"");
 
 			Assert.Contains("Sprite [worldmap]", output.ToString());
@@ -85,7 +75,7 @@ public class BootTests
 		GameHost host = BootNewAccount(output);
 		try
 		{
-			EnterNickname(host, "a");
+			Steps.EnterNickname(host, "a");
 			host.Run("tree \"UI Root/PanelNickname\"");
 
 			Assert.Contains("ErrMsg \"名前は2～14文字で設定してください\"", output.ToString());
@@ -104,7 +94,7 @@ public class BootTests
 		GameHost host = BootNewAccount(output);
 		try
 		{
-			EnterNickname(host, "Hiro");
+			Steps.EnterNickname(host, "Hiro");
 			// an account in no guild asks for a guild battle: the server answers an error code
 			CGameProxy.Instance.StartGuildBtl(77);
 			host.Run("wait 1");

@@ -6,29 +6,14 @@ public class ChatTests
 	private const string kMain = "UI Root Main(Clone)";
 	private const string kArea = "UI Root Area(Clone)";
 
-	// a new account up to the main screen
-	private static GameHost BootToMain(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		return host;
-	}
-
 	[Fact]
 	public void EnteringAWorldChannelShowsTheChannelMessage()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToMain(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			host.Run("send \"" + kMain + "\" GoDungeon");
-			host.Run("wait 5");
+			Steps.Go(host, "GoDungeon");
 			host.Run("send \"" + kArea + "\" OpenChat");
 			host.Run("send \"" + kArea + "\" OpenChannel");
 			host.Run("type \"" + kArea + "/PanelChat/PanelChannel/Bg/Sprite/Input\" 7");
@@ -49,7 +34,7 @@ public class ChatTests
 	public void AMessageWithAForbiddenWordAppearsMasked()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToMain(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
 			host.Run("send \"" + kMain + "\" OpenChat");

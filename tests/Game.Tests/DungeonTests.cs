@@ -5,27 +5,11 @@ using Xunit;
 
 public class DungeonTests
 {
-	// a new account up to the area map, as a user goes there from the lobby
-	private static GameHost BootToAreaMap(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoDungeon");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void TheAreaMapShowsTheSeededAreasAndTheirDungeons()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToAreaMap(output);
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
 			host.Run("tree \"UI Root Area(Clone)\"");
@@ -50,7 +34,7 @@ public class DungeonTests
 	public void EnteringADungeonLoadsItsStage()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToAreaMap(output);
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
 			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
@@ -77,7 +61,7 @@ public class DungeonTests
 	public void AWonDungeonAddsItsGoldAndOpensTheNextDungeon()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToAreaMap(output);
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
 			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");

@@ -8,20 +8,9 @@ public class FreeBattleTests
 	// the seed's veteran (level 10, a full team, 10 free battle tickets) opens the free battle from main and enters its field
 	private static GameHost BootVeteranToField(StringWriter output)
 	{
-		Game.settingsPath = null;
-		Game.settingsPath = Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" OpenFreeBattle");
-		host.Run("wait 2");
-		host.Run("send \"UI Root Main(Clone)\" GoFreeBattle");
-		host.Run("wait 5");
+		GameHost host = Steps.BootToMain(output, "mobblo-veteran.json");
+		Steps.Go(host, "OpenFreeBattle", 2);
+		Steps.Go(host, "GoFreeBattle");
 		return host;
 	}
 

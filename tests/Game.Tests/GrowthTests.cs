@@ -2,31 +2,14 @@ using System.IO;
 using MobbloGameLib;
 using Xunit;
 
+// the seed's veteran (six heroes, the enchant and compose tutorials done, 150,000 gold) on the team screen
 public class GrowthTests
 {
-	// the seed's veteran (six heroes, the enchant and compose tutorials done, 150,000 gold) up to the team screen
-	private static GameHost BootVeteranToTeam(StringWriter output)
-	{
-		Game.settingsPath = null;
-		Game.settingsPath = Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoTeam");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void AnEnchantRaisesTheHerosStarsAndTakesTheMaterialAndTheGold()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootVeteranToTeam(output);
+		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
 		try
 		{
 			host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
@@ -64,7 +47,7 @@ public class GrowthTests
 	public void SellingAHeroRemovesItFromTheGridAndAddsItsGold()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootVeteranToTeam(output);
+		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
 		try
 		{
 			host.Run("tap \"UI Root/PanelView/Grid/005:Item:6\"");

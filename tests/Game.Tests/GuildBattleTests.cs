@@ -7,26 +7,8 @@ public class GuildBattleTests
 	// the seed's veteran signs in, founds a guild and reaches its main screen
 	private static GameHost BootToOwnGuild(StringWriter output)
 	{
-		Game.settingsPath = null;
-		Game.settingsPath = Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" OpenGuildMessage");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/PanelGuild/Panel1/ButtonMake\"");
-		host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputGNm\" 虹の応援団");
-		host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputIntro\" みんなで楽しく");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/EmbBg\"");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/Scroll View/Grid/EMB:07\"");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/ButtonOk\"");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake\"");
-		host.Run("wait 5");
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
+		Steps.FoundGuild(host);
 		return host;
 	}
 

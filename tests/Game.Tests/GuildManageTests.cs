@@ -7,40 +7,21 @@ public class GuildManageTests
 {
 	private const string kMembers = "UI Root/PanelMember/Sprite";
 
-	// the Mobblo user of sSettings (null: the default one) signs in on the host's server, named sNick when new, up to main
-	private static void SignIn(GameHost host, string sSettings, string sNick)
+	// the Mobblo user of the shipped file sSettingsFile (null: the default one) signs in on the host's server, named sNick when new, up to the guild screen
+	private static void SignIn(GameHost host, string sSettingsFile, string sNick)
 	{
-		Game.settingsPath = sSettings;
+		Game.settingsPath = Steps.ShippedSettings(sSettingsFile);
 		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" " + sNick);
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" OpenGuildMessage");
-		host.Run("wait 5");
-	}
-
-	private static string Veteran()
-	{
-		Game.settingsPath = null;
-		return Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
+		Steps.SignIn(host, sNick);
+		Steps.Go(host, "OpenGuildMessage");
 	}
 
 	// the veteran founds a guild; the default user (Mika) applies to it from the guild list; the veteran is back on its main screen
 	private static GameHost FoundAndApply(StringWriter output)
 	{
 		GameHost host = new GameHost(output);
-		SignIn(host, Veteran(), "Hiro");
-		host.Run("tap \"UI Root/PanelGuild/Panel1/ButtonMake\"");
-		host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputGNm\" 虹の応援団");
-		host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputIntro\" みんなで楽しく");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/EmbBg\"");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/Scroll View/Grid/EMB:07\"");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/ButtonOk\"");
-		host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake\"");
-		host.Run("wait 5");
+		SignIn(host, "mobblo-veteran.json", "Hiro");
+		Steps.FoundGuild(host);
 
 		SignIn(host, null, "Mika");
 		output.GetStringBuilder().Clear();
@@ -49,7 +30,7 @@ public class GuildManageTests
 		host.Run("tap \"UI Root/PanelGuild/Panel1/PanelView/Grid/" + sItem + "/ButtonApp\"");
 		host.Run("wait 1");
 
-		SignIn(host, Veteran(), "Hiro");
+		SignIn(host, "mobblo-veteran.json", "Hiro");
 		return host;
 	}
 
@@ -131,7 +112,7 @@ public class GuildManageTests
 			Assert.Contains("Gold", output.ToString());
 
 			// the master's member list: Hiro alone
-			SignIn(host, Veteran(), "Hiro");
+			SignIn(host, "mobblo-veteran.json", "Hiro");
 			host.Run("tap \"UI Root/PanelGuild/Button/Member\"");
 			host.Run("wait 2");
 			output.GetStringBuilder().Clear();

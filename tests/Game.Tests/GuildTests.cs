@@ -4,35 +4,11 @@ using Xunit;
 
 public class GuildTests
 {
-	// the seed's veteran (level 10, 150,000 gold: enough to found a guild) signs in, up to the guild screen
-	private static GameHost BootVeteranToGuild(StringWriter output)
-	{
-		Game.settingsPath = null;
-		return BootToGuild(output, Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json"));
-	}
-
-	// a new account of the Mobblo user in sSettings (null: the default one) up to the guild screen
-	private static GameHost BootToGuild(StringWriter output, string sSettings)
-	{
-		Game.settingsPath = sSettings;
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" OpenGuildMessage");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void ANewAccountAppliesToAListedGuildAndSeesItAmongItsApplications()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToGuild(output, null);
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage");
 		try
 		{
 			host.Run("tap \"UI Root/PanelGuild/Panel1/PanelView/Grid/G:00:501/ButtonApp\"");
@@ -59,20 +35,14 @@ public class GuildTests
 	public void AnAccountWithoutAGuildFoundsOneAndIsItsMaster()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootVeteranToGuild(output);
+		// the seed's veteran (level 10, 150,000 gold: enough to found a guild)
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
 		try
 		{
 			host.Run("tree \"UI Root/PanelGuild/Panel1\"");
 			Assert.Contains("GuildNm \"Lv3 ドラゴン団\"", output.ToString());
 
-			host.Run("tap \"UI Root/PanelGuild/Panel1/ButtonMake\"");
-			host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputGNm\" 虹の応援団");
-			host.Run("type \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/InputIntro\" みんなで楽しく");
-			host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/EmbBg\"");
-			host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/Scroll View/Grid/EMB:07\"");
-			host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/EmblemPopup/ButtonOk\"");
-			host.Run("tap \"UI Root/PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake\"");
-			host.Run("wait 5");
+			Steps.FoundGuild(host);
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelGuild\"");
 			host.Run("tap \"UI Root/PanelGuild/Button/Member\"");

@@ -8,18 +8,7 @@ public class JewelTests
 	// the seed's veteran (area 1-05 cleared, 250 jewels, five red stones and two green ones) up to the team screen
 	private static GameHost BootVeteranToTeam(StringWriter output)
 	{
-		Game.settingsPath = null;
-		Game.settingsPath = Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-veteran.json");
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoTeam");
-		host.Run("wait 5");
+		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
 		host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
 		host.Run("send \"UI Root\" OpenJewel");
 		return host;

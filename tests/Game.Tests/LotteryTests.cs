@@ -4,27 +4,11 @@ using Xunit;
 
 public class LotteryTests
 {
-	// a new account up to the shop
-	private static GameHost BootToShop(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoShop");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void TheSevenGachaShowsItsDeckAndTheCardDrawn()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToShop(output);
+		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
 			// the summon tab's Seven Gacha, shuffled, then a card of the third slot for 40 diamonds
@@ -57,7 +41,7 @@ public class LotteryTests
 	public void ADiamondPurchaseWithMoneyEndsInTheFailureAlert()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToShop(output);
+		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
 			host.Run("tap \"UI Root/PanelWindow/Tab6\"");

@@ -8,16 +8,7 @@ public class MercenaryTests
 	// a new account (friends with Aki and Ren) up to the first dungeon's popup
 	private static GameHost BootToDungeonPopup(StringWriter output)
 	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoDungeon");
-		host.Run("wait 5");
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
 		host.Run("wait 1");
 		return host;

@@ -23,9 +23,7 @@ public class PurchaseTests
 		try
 		{
 			host.Run("wait 5");
-			host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-			host.Run("send GameController RegistAccount");
-			host.Run("wait 5");
+			Steps.EnterNickname(host);
 			long lnAccountNo = CGameProxy.Instance.AccountNo;
 
 			BeginDiamondPurchaseCommand begin = new BeginDiamondPurchaseCommand();

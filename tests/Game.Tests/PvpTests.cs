@@ -7,14 +7,7 @@ public class PvpTests
 	// a new account up to the main screen's PVP panel
 	private static GameHost BootToPvpPanel(StringWriter output)
 	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
+		GameHost host = Steps.BootToMain(output);
 		host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
 		host.Run("send \"UI Root Main(Clone)\" OpenAreaPvp");
 		host.Run("wait 2");
@@ -50,8 +43,7 @@ public class PvpTests
 		GameHost host = BootToPvpPanel(output);
 		try
 		{
-			host.Run("send \"UI Root Main(Clone)\" GoPvp");
-			host.Run("wait 5");
+			Steps.Go(host, "GoPvp");
 			Assert.Equal("a01_pvp", Application.loadedLevelName);
 
 			output.GetStringBuilder().Clear();

@@ -6,14 +6,7 @@ public class RankingTests
 	// a new account up to the main screen's battle popup
 	private static GameHost BootToBattlePopup(StringWriter output)
 	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
+		GameHost host = Steps.BootToMain(output);
 		host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
 		return host;
 	}

@@ -3,27 +3,11 @@ using Xunit;
 
 public class ShopTests
 {
-	// a new account up to the shop
-	private static GameHost BootToShop(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoShop");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void APremiumSummonShowsTheNewHeroTakesDiamondsAndTheTeamScreenHasIt()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToShop(output);
+		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
 			host.Run("tap \"UI Root/PanelWindow/Tab2\"");
@@ -43,8 +27,7 @@ public class ShopTests
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
-			host.Run("send \"UI Root Main(Clone)\" GoTeam");
-			host.Run("wait 5");
+			Steps.Go(host, "GoTeam");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid/003:Item:4\"");
 			Assert.Matches("Charc \\[001_(dragon|priest)\\]", output.ToString());
@@ -59,7 +42,7 @@ public class ShopTests
 	public void TheFreeGiftShowsItsGiftAndOneLessLeftToday()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToShop(output);
+		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
 			host.Run("tap \"UI Root/PanelView/Grid/ShopItem:00008:10901/SpriteBg/Button230\"");

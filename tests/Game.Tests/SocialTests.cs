@@ -3,27 +3,11 @@ using Xunit;
 
 public class SocialTests
 {
-	// a new account up to the main screen, then the screen the lobby's method goes to
-	private static GameHost BootToScreen(StringWriter output, string sGo)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" " + sGo);
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void TheAchievementsAreListedAndAReachedOnesRewardIsReceived()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToScreen(output, "GoAchieve");
+		GameHost host = Steps.BootToScreen(output, "GoAchieve");
 		try
 		{
 			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
@@ -50,7 +34,7 @@ public class SocialTests
 	public void TheFriendsScreenListsTheGameFriends()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToScreen(output, "GoFriends");
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
 		try
 		{
 			host.Run("tree \"UI Root/PanelFriends/Panel3\"");
@@ -68,7 +52,7 @@ public class SocialTests
 	public void TheShopListsItsGoodsAndAGoldPurchaseShowsTheNewGold()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToScreen(output, "GoShop");
+		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
 			host.Run("tree \"UI Root/PanelView/Grid\"");

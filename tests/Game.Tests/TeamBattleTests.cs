@@ -12,12 +12,7 @@ public class TeamBattleTests
 		host.Boot();
 		try
 		{
-			host.Run("wait 5");
-			host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-			host.Run("send GameController RegistAccount");
-			host.Run("wait 5");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
+			Steps.SignIn(host);
 			// the battle popup's team battle: its info opens the panel with the deck
 			host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
 			host.Run("send GameController AddTeamBtlInfo");
@@ -66,17 +61,11 @@ public class TeamBattleTests
 		host.Boot();
 		try
 		{
-			host.Run("wait 5");
-			host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-			host.Run("send GameController RegistAccount");
-			host.Run("wait 5");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
+			Steps.SignIn(host);
 			host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
 			host.Run("send \"UI Root Main(Clone)\" OpenAreaPvp");
 			host.Run("wait 2");
-			host.Run("send \"UI Root Main(Clone)\" GoPvp");
-			host.Run("wait 5");
+			Steps.Go(host, "GoPvp");
 			Assert.Equal("a01_pvp", Application.loadedLevelName);
 
 			host.Run("send \"UI Root\" StartPvp");

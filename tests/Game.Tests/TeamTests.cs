@@ -3,29 +3,14 @@ using Xunit;
 
 public class TeamTests
 {
-	// a new account up to the main screen
-	private static GameHost BootToMain(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		return host;
-	}
-
 	[Fact]
 	public void TheIllustratedBookListsOwnedAndMissingCharacters()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToMain(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			host.Run("send \"UI Root Main(Clone)\" GoIllust");
-			host.Run("wait 5");
+			Steps.Go(host, "GoIllust");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid/000:Item:1\"");
 			Assert.Contains("Charc [001_knight]", output.ToString());
@@ -47,11 +32,10 @@ public class TeamTests
 	public void AHeroWithdrawnFromTheTeamStaysOutAfterARestart()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToMain(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			host.Run("send \"UI Root Main(Clone)\" GoTeam");
-			host.Run("wait 5");
+			Steps.Go(host, "GoTeam");
 			host.Run("tap \"UI Root/PanelView/Grid/001:Item:2\"");
 			host.Run("send \"UI Root\" WithDraw");
 			host.Run("wait 2");
@@ -61,10 +45,7 @@ public class TeamTests
 			Assert.DoesNotContain("Nm \"Archer\"", output.ToString());
 
 			// the server keeps the team: a new start shows it on main
-			host.Boot();
-			host.Run("wait 5");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
+			Steps.RestartToMain(host);
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root Main(Clone)/PanelWindow\"");
 			Assert.Contains("Nm \"Mage\"", output.ToString());
@@ -80,11 +61,10 @@ public class TeamTests
 	public void ReceivingAPostShowsItsRewardAndTakesItFromTheBox()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToMain(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			host.Run("send \"UI Root Main(Clone)\" GoPost");
-			host.Run("wait 5");
+			Steps.Go(host, "GoPost");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid1\"");
 			Assert.Contains("Nm \"ウィング\"", output.ToString());

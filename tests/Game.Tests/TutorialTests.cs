@@ -5,13 +5,6 @@ using Xunit;
 
 public class TutorialTests
 {
-	// the shipped settings of a Mobblo user the seed's [tutorial] names: a new player whose account starts with the tutorial
-	private static string NewPlayerSettings()
-	{
-		Game.settingsPath = null;
-		return Path.Combine(Path.GetDirectoryName(Game.settingsPath), "mobblo-tutorial.json");
-	}
-
 	private static void Next(GameHost host, int nTimes)
 	{
 		for (int i = 0; i < nTimes; i++)
@@ -24,18 +17,14 @@ public class TutorialTests
 	[Fact]
 	public void ANewPlayerPlaysTheTutorialThroughToMain()
 	{
-		Game.settingsPath = NewPlayerSettings();
+		// the Mobblo user the seed's [tutorial] names: a new player whose account starts with the tutorial
+		Game.settingsPath = Steps.ShippedSettings("mobblo-tutorial.json");
 		StringWriter output = new StringWriter();
 		GameHost host = new GameHost(output);
 		try
 		{
 			host.Boot();
-			host.Run("wait 5");
-			host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-			host.Run("send GameController RegistAccount");
-			host.Run("wait 5");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 5");
+			Steps.SignIn(host, "Hiro", 5);
 			Assert.Equal("a03_tutorial", Application.loadedLevelName);
 
 			// move to the arrow, tap the monster, the attack button, a skill, another hero, the portal
@@ -71,10 +60,7 @@ public class TutorialTests
 			Assert.Contains("Nickname \"Hiro\"", output.ToString());
 
 			// the flag is saved: the next start goes to main
-			host.Boot();
-			host.Run("wait 5");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
+			Steps.RestartToMain(host);
 			Assert.Equal("main", Application.loadedLevelName);
 		}
 		finally

@@ -5,27 +5,11 @@ public class VisitTests
 {
 	private const string kFriends = "UI Root/PanelFriends/Panel3";
 
-	// a new account up to the friends screen, which lists the game friends
-	private static GameHost BootToFriends(StringWriter output)
-	{
-		GameHost host = new GameHost(output);
-		host.Boot();
-		host.Run("wait 5");
-		host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-		host.Run("send GameController RegistAccount");
-		host.Run("wait 5");
-		host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-		host.Run("wait 10");
-		host.Run("send \"UI Root Main(Clone)\" GoFriends");
-		host.Run("wait 5");
-		return host;
-	}
-
 	[Fact]
 	public void VisitingAFriendShowsTheFriendsNameAndHeroes()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToFriends(output);
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
 		try
 		{
 			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonVst\"");
@@ -49,7 +33,7 @@ public class VisitTests
 	public void SendingSocialPointsShowsTheSentStateAndTheCountOnceADay()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToFriends(output);
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
 		try
 		{
 			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonSp\"");
@@ -65,8 +49,7 @@ public class VisitTests
 			// the friends screen again: still sent today, the count kept
 			host.Run("send \"UI Root\" GoHome");
 			host.Run("wait 5");
-			host.Run("send \"UI Root Main(Clone)\" GoFriends");
-			host.Run("wait 5");
+			Steps.Go(host, "GoFriends");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kFriends + "\"");
 			sTree = output.ToString();
@@ -83,7 +66,7 @@ public class VisitTests
 	public void AddingAndDeletingAFriendChangesTheList()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToFriends(output);
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
 		try
 		{
 			// search a player by name and add him
@@ -98,8 +81,7 @@ public class VisitTests
 			// the friends screen again lists him
 			host.Run("send \"UI Root\" GoHome");
 			host.Run("wait 5");
-			host.Run("send \"UI Root Main(Clone)\" GoFriends");
-			host.Run("wait 5");
+			Steps.Go(host, "GoFriends");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kFriends + "\"");
 			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());

@@ -12,14 +12,8 @@ public class WiringTests
 		host.Boot();
 		try
 		{
-			host.Run("wait 5");
-			host.Run("type \"UI Root/PanelNickname/Input\" Hiro");
-			host.Run("send GameController RegistAccount");
-			host.Run("wait 5");
-			host.Run("tap \"UI Root/Camera/Anchor/Panel/BG\"");
-			host.Run("wait 10");
-			host.Run("send \"UI Root Main(Clone)\" GoPost");
-			host.Run("wait 5");
+			Steps.SignIn(host);
+			Steps.Go(host, "GoPost");
 			host.Run("tree \"UI Root/PopupWindow/TopUI/Diamond\"");
 			int nBefore = Diamonds(output);
 

@@ -241,60 +241,28 @@ public class TweenAlpha : UITweener
 
 public class TweenFOV : UITweener
 {
-	private float m_fValue = 45f;
-
 	public float from = 45f;
 	public float to = 45f;
 
-	/// The field of view of the camera on this object.
-	public float value
-	{
-		get
-		{
-			Camera cam = GetComponent<Camera>();
-			return cam != null ? cam.fieldOfView : m_fValue;
-		}
-		set
-		{
-			m_fValue = value;
-			Camera cam = GetComponent<Camera>();
-			if (cam != null)
-				cam.fieldOfView = value;
-		}
-	}
-
+	// the field of view of the camera on this object
 	protected override void OnUpdate(float fFactor, bool bFinished)
 	{
-		value = from * (1f - fFactor) + to * fFactor;
+		Camera cam = GetComponent<Camera>();
+		if (cam != null)
+			cam.fieldOfView = from * (1f - fFactor) + to * fFactor;
 	}
 }
 
 public class TweenOrthoSize : UITweener
 {
-	private float m_fValue = 1f;
-
 	public float from = 1f;
 	public float to = 1f;
 
-	/// The orthographic size of the camera on this object.
-	public float value
-	{
-		get
-		{
-			Camera cam = GetComponent<Camera>();
-			return cam != null ? cam.orthographicSize : m_fValue;
-		}
-		set
-		{
-			m_fValue = value;
-			Camera cam = GetComponent<Camera>();
-			if (cam != null)
-				cam.orthographicSize = value;
-		}
-	}
-
+	// the orthographic size of the camera on this object
 	protected override void OnUpdate(float fFactor, bool bFinished)
 	{
-		value = from * (1f - fFactor) + to * fFactor;
+		Camera cam = GetComponent<Camera>();
+		if (cam != null)
+			cam.orthographicSize = from * (1f - fFactor) + to * fFactor;
 	}
 }

@@ -46,10 +46,22 @@ namespace AllStars.Server
 			return list.ToArray();
 		}
 
+		// the level's needed exp (to the next level's accumulated exp, as CLevelManager.GetExprRatio) and its start
+		// from the seed's levels (level|exp|accumulated exp); the last level needs its own exp
+		private string[] LevelExp(string sLvl)
+		{
+			string[] cur = m_seed.Rows("levels").Find(l => l[0] == sLvl);
+			string[] next = m_seed.Rows("levels").Find(l => l[0] == (int.Parse(sLvl) + 1).ToString());
+			if (cur == null)
+				return new string[] { "0", "0" };
+			return new string[] { next != null ? next[1] : cur[1], cur[2] };
+		}
+
 		// 13 hero fields (the enchant of GrowthCommands, the green and yellow stones of JewelCommands) + character (13..38) + skill (39..63)
 		private string[] HeroRow(string[] h, int nUseIdx)
 		{
-			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], h[5], h[5], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", Stone(h, 1), Stone(h, 2), "1" };
+			string[] lvl = LevelExp(h[4]);
+			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], lvl[0], lvl[1], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", Stone(h, 1), Stone(h, 2), "1" };
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 

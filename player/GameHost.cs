@@ -199,7 +199,14 @@ public class GameHost
 		{ "jewel", JewelPanels() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
 		// and the PVP round's result goes on to the next state when its scale tween has played
-		{ "UI Root Pvp", new[] { PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" } } },
+		// and the fight order: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
+		{ "UI Root Pvp", new[]
+			{
+				PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" },
+				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
+				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
+				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero3", "UpdateOrder" },
+			} },
 		{ "a05_pvp", PvpPanels() },
 		{ "a05_pvp_01", PvpPanels() },
 	};
@@ -209,7 +216,7 @@ public class GameHost
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
 	}
 
-	// main: the chat windows; the PVP and team battle panels, hidden until opened, their tabs (SelectTab reads the
+	// main: the chat windows; the PVP and team battle panels, hidden until opened, their tabs (SelectTab, SelectTPvpTab read the
 	// tab button's name), the hero info's buttons and the arrows that put the chosen hero into a deck slot
 	private static string[][] MainPanels()
 	{
@@ -218,7 +225,10 @@ public class GameHost
 		wires.Add(new[] { "hidden", "PanelTeamPvp" });
 		for (int i = 1; i <= 4; i++)
 			wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/TabButton" + i, "SelectTab" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton1", "SelectTPvpTab" });
 		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton2", "SelectTPvpEmptyHero" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton3", "SelectTPvpTab" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton4", "SelectTPvpTab" });
 		wires.Add(new[] { "button", "PanelPvp/PanelHeroInfo/Bg/ButtonApp", "ChangePvpDeck" });
 		wires.Add(new[] { "button", "PanelPvp/PanelHeroInfo/Bg/ButtonExit", "RemovePvpDeck" });
 		wires.Add(new[] { "button", "PanelTeamPvp/PanelHeroInfo/Bg/ButtonApp", "ChangeTeamDeck" });

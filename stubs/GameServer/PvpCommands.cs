@@ -124,23 +124,24 @@ namespace AllStars.Server
 			return nRank;
 		}
 
-		// the tickets now: the base count and one more for each PVP_APP_MIN passed, up to PVP_MAX_APP
-		private static int Tickets(Account acnt, out int nPeriods)
+		// the tickets now: the base count nApp at dtApp and one more for each PVP_APP_MIN passed, up to PVP_MAX_APP
+		// (the PVP's and the team battle's)
+		private static int Tickets(int nApp, DateTime dtApp, out int nPeriods)
 		{
-			nPeriods = (int)((DateTime.Now - acnt.PvpAppDt).TotalMinutes / PVP_APP_MIN);
-			return Math.Min(PVP_MAX_APP, Math.Max(acnt.PvpApp, acnt.PvpApp + nPeriods));
+			nPeriods = (int)((DateTime.Now - dtApp).TotalMinutes / PVP_APP_MIN);
+			return Math.Min(PVP_MAX_APP, Math.Max(nApp, nApp + nPeriods));
 		}
 
 		// one ticket less; the time of the next one stays where it was unless the tickets were full
-		private static void UseTicket(Account acnt)
+		private static void UseTicket(ref int nApp, ref DateTime dtApp)
 		{
 			int nPeriods;
-			int nApp = Tickets(acnt, out nPeriods);
-			if (nApp >= PVP_MAX_APP)
-				acnt.PvpAppDt = DateTime.Now;
+			int nNow = Tickets(nApp, dtApp, out nPeriods);
+			if (nNow >= PVP_MAX_APP)
+				dtApp = DateTime.Now;
 			else
-				acnt.PvpAppDt = acnt.PvpAppDt.AddMinutes(nPeriods * PVP_APP_MIN);
-			acnt.PvpApp = nApp - 1;
+				dtApp = dtApp.AddMinutes(nPeriods * PVP_APP_MIN);
+			nApp = nNow - 1;
 		}
 
 		// the PVP account row as MakePvpAccountVO reads it (15 fields): area, pvpNo, score, win, lose, wins in a row,
@@ -210,7 +211,7 @@ namespace AllStars.Server
 				rows.Add(ERR_PVP).Add("the deck is not full");
 				return;
 			}
-			if (nUseDia == 1 ? acnt.Diamond < 1 : Tickets(acnt, out nPeriods) < 1)
+			if (nUseDia == 1 ? acnt.Diamond < 1 : Tickets(acnt.PvpApp, acnt.PvpAppDt, out nPeriods) < 1)
 			{
 				rows.Add(ERR_PVP_DIA).Add(nUseDia == 1 ? "not enough diamonds" : "no ticket");
 				return;
@@ -225,7 +226,7 @@ namespace AllStars.Server
 			if (nUseDia == 1)
 				acnt.Diamond--;
 			else
-				UseTicket(acnt);
+				UseTicket(ref acnt.PvpApp, ref acnt.PvpAppDt);
 			acnt.PvpEnemy = enemy.No;
 			rows.Add(acnt.Diamond).Add(Now()).Add(nAreaCd).Add(enemy.No);
 			rows.Add(acnt.Row());

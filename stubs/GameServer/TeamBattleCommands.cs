@@ -67,13 +67,17 @@ namespace AllStars.Server
 
 		#region Commands
 
-		// rows: ret, 3 deck rows, then the team skills (the deck heroes' skills: code, name)
+		// rows: ret, 3 deck rows, the tickets now and the time their next one counts from, then the team skills
+		// (the deck heroes' skills: code, name)
 		private void AddTeamBtlInfo(Account acnt, XElement req, Rows rows)
 		{
 			rows.Add(RET_OK);
 			List<string[]> deck = TBtlDeckRows(acnt);
 			foreach (string[] d in deck)
 				rows.Add(d);
+			int nPeriods;
+			int nApp = Tickets(acnt.TBtlApp, acnt.TBtlAppDt, out nPeriods);
+			rows.Add(nApp.ToString(), acnt.TBtlAppDt.AddMinutes(nPeriods * PVP_APP_MIN).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 			foreach (string[] d in deck)
 			{
 				string[] hero = acnt.Heroes.Find(h => h[0] == d[1]);
@@ -83,7 +87,7 @@ namespace AllStars.Server
 			}
 		}
 
-		// a battle: takes a ticket (usedia Y: a diamond instead), the enemy is the contender nearest in score.
+		// a battle: takes a ticket (usedia Y: a diamond instead; the tickets as PVP's), the enemy is the contender nearest in score.
 		// rows: ret, my side, enemy side, my heroes, enemy heroes, log no, enemy acntNo, diamonds
 		private void StartTeamBtl(Account acnt, XElement req, Rows rows)
 		{
@@ -97,7 +101,8 @@ namespace AllStars.Server
 					return;
 				}
 			}
-			if (bDia ? acnt.Diamond < 1 : acnt.TBtlApp < 1)
+			int nPeriods;
+			if (bDia ? acnt.Diamond < 1 : Tickets(acnt.TBtlApp, acnt.TBtlAppDt, out nPeriods) < 1)
 			{
 				rows.Add(bDia ? ERR_TBTL_DIA : ERR_TBTL_APP).Add(bDia ? "not enough diamonds" : "no ticket");
 				return;
@@ -116,7 +121,7 @@ namespace AllStars.Server
 			if (bDia)
 				acnt.Diamond--;
 			else
-				acnt.TBtlApp--;
+				UseTicket(ref acnt.TBtlApp, ref acnt.TBtlAppDt);
 			acnt.TBtlLog = ++m_lnTBtlLog;
 			acnt.TBtlEnemy = enemy.No;
 			rows.Add(RET_OK).Add(TBtlSideRow(acnt)).Add(TBtlSideRow(enemy));

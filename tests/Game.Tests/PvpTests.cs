@@ -37,6 +37,25 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void ADeckHerosInfoShowsItsExpPercent()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootToPvpPanel(output);
+		try
+		{
+			host.Run("tap \"UI Root Main(Clone)/PanelPvp/Bg/Sprite/Team/Hero1\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Main(Clone)/PanelPvp/PanelHeroInfo/Bg/Progress Bar\"");
+			// a new hero: no exp of the 100 its level needs
+			Assert.Contains("Label \"0%\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
 	public void StartingAMatchLoadsTheArenaWithTheEnemyTeam()
 	{
 		StringWriter output = new StringWriter();
@@ -53,6 +72,13 @@ public class PvpTests
 			Assert.Contains("PvpPoint \"1,050点\"", sTree);
 			Assert.Contains("EnemyHero3", sTree);
 			Assert.Contains("NickName \"Lv1 Hiro\"", sTree);
+
+			// the fight order: the second hero first, the third second, the first last
+			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero2\"");
+			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero3\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam\"");
+			Assert.Matches(@"(?s)Hero1.*number_3.*Hero2.*number_1.*Hero3.*number_2", output.ToString());
 		}
 		finally
 		{

@@ -20,6 +20,7 @@ public class TeamBattleTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root Main(Clone)/PanelTeamPvp/Bg/Sprite/TabSprite1\"");
 			Assert.Contains("Label \"Slash\"", output.ToString());
+			Assert.Contains("LabelLarge1 \"10 / 10\"", output.ToString());
 
 			host.Run("send \"UI Root Main(Clone)\" UseTPvpDia");
 			host.Run("wait 5");
@@ -46,6 +47,47 @@ public class TeamBattleTests
 			host.Run("send \"UI Root\" GoAreaMap");
 			host.Run("wait 5");
 			Assert.Equal("main", Application.loadedLevelName);
+
+			// the battle took a ticket; the next one counts down from 30 minutes
+			host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
+			host.Run("send GameController AddTeamBtlInfo");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Main(Clone)/PanelTeamPvp/Bg/Sprite/TabSprite1/Sprite\"");
+			Assert.Contains("LabelLarge1 \"9 / 10\"", output.ToString());
+			Assert.Matches("LabelLarge2 \"29 : [0-5][0-9]\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheTeamBattleTabsShowItsRankingAndRewards()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
+			host.Run("send GameController AddTeamBtlInfo");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root Main(Clone)/PanelTeamPvp/Bg/Sprite/TabButton3\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Main(Clone)/PanelTeamPvp/Bg/Sprite\"");
+			string sTree = output.ToString();
+			Assert.DoesNotContain("TabSprite1", sTree);
+			// the rivals and the account, all at 1,000 points
+			Assert.Matches(@"(?s)Rank ""1位"".*Nm ""Lv1 Hiro"".*My.*Rank ""2位"".*Nm ""Lv3 Kai""", sTree);
+
+			host.Run("tap \"UI Root Main(Clone)/PanelTeamPvp/Bg/Sprite/TabButton4\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Main(Clone)/PanelTeamPvp/Bg/Sprite\"");
+			sTree = output.ToString();
+			Assert.DoesNotContain("TabSprite3", sTree);
+			Assert.Contains("Ranking \"2位 ~ 10位\"", sTree);
+			Assert.Contains("RewardTitle \"80 diamonds\"", sTree);
 		}
 		finally
 		{

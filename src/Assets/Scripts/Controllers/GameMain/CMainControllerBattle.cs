@@ -121,13 +121,19 @@ public partial class CMainController : MonoBehaviour
 
 		Transform trnfBtl = m_trnfTeamBtl.Find("Bg/Sprite/TabSprite1");
 		trnfBtl.gameObject.SetActive(true);
+
+		// チケット (枚数\u0002次の1枚の起算時刻: Update で残り時間を表示)
+		CGameProxy.Instance.TeamBtlAppCount = int.Parse(list[0][0]);
+		m_sTPvpTime = list[0][1];
+		m_lblRemTPvpTime = trnfBtl.Find("Sprite/LabelLarge2").GetComponent<UILabel>();
+		m_bRemTpvpAppTime = true;
 		trnfBtl.Find("Sprite/LabelLarge1").GetComponent<UILabel>().text = CGameProxy.Instance.TeamBtlAppCount + " / 10";
 
 		// チームスキル (番号\u0002名前...)
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 1; i < list.Count; i++)
 		{
 			string[] sCols = list[i];
-			trnfBtl.Find("Skill" + (i + 1) + "/Label").GetComponent<UILabel>().text = (sCols.Length > 1) ? sCols[1] : sCols[0];
+			trnfBtl.Find("Skill" + i + "/Label").GetComponent<UILabel>().text = (sCols.Length > 1) ? sCols[1] : sCols[0];
 		}
 
 		DisplayTeamDeck();
@@ -140,6 +146,32 @@ public partial class CMainController : MonoBehaviour
 			m_trnfIndc3 = m_trnfRoot.Find("PanelIndicator3");
 		}
 		m_trnfIndc3.gameObject.SetActive(false);
+	}
+
+	// チームバトルのタブ (タブボタン名の番号: 1 情報, 3 ランキング, 4 報酬; 2 ヒーローは SelectTPvpEmptyHero)
+	public void SelectTPvpTab()
+	{
+		int nIdx = int.Parse(UIButton.current.name.Substring(UIButton.current.name.Length - 1));
+		Transform trnfSprite = m_trnfTeamBtl.Find("Bg/Sprite");
+		for (int i = 1; i <= 4; i++)
+		{
+			trnfSprite.Find("TabSprite" + i).gameObject.SetActive(false);
+		}
+		DisplayArrow(false);
+		switch (nIdx)
+		{
+		case 1:
+			CGameProxy.Instance.AddTeamBtlInfo();
+			break;
+		case 3:
+			m_trnfIndc2.gameObject.SetActive(true);
+			CGameProxy.Instance.GetTeamBtlRank50();
+			break;
+		case 4:
+			m_trnfIndc2.gameObject.SetActive(true);
+			CGameProxy.Instance.GetTeamBtlRewards();
+			break;
+		}
 	}
 
 	// チームバトルのデッキを表示する

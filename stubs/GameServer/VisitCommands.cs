@@ -16,6 +16,7 @@ namespace AllStars.Server
 		private const int REL_NONE = 3;		// not a friend (ico_heart_3; above 1 the visit offers "add")
 
 		private bool m_bOthersSeeded;
+		private readonly Dictionary<string, int[]> m_friendBtl = new Dictionary<string, int[]>();	// acntNo:friend's acntNo -> battles, wins
 
 		partial void AddVisitCommands(Dictionary<string, Handler> d)
 		{
@@ -26,6 +27,8 @@ namespace AllStars.Server
 			d["AddFriend"] = AddFriend;
 			d["DelFriend"] = DelFriend;
 			d["AddSPoint"] = AddSPoint;
+			d["BattleWithFriend"] = BattleWithFriend;
+			d["SendFriendBattle"] = SendFriendBattle;
 		}
 
 		#region Other accounts
@@ -265,6 +268,32 @@ namespace AllStars.Server
 					acnt.InviteTotal++;
 			}
 			rows.Add(RET_OK).Add(nDv).Add(nRslt).Add(sent.Count).Add(string.Join("`", sent)).Add(acnt.InviteTotal).Add(0);
+		}
+
+		#endregion
+
+		#region Friend battle
+
+		// a practice match against a visited account's team starts. rows: ret, alarms (0)
+		private void BattleWithFriend(Account acnt, XElement req, Rows rows)
+		{
+			rows.Add(RET_OK).Add(0);
+		}
+
+		// the match's end against fno (win Y: won): the record of the two. rows: ret
+		private void SendFriendBattle(Account acnt, XElement req, Rows rows)
+		{
+			string sKey = acnt.No + ":" + (string)req.Attribute("fno");
+			int[] rec;
+			if (!m_friendBtl.TryGetValue(sKey, out rec))
+			{
+				rec = new int[2];
+				m_friendBtl[sKey] = rec;
+			}
+			rec[0]++;
+			if ((string)req.Attribute("win") == "Y")
+				rec[1]++;
+			rows.Add(RET_OK);
 		}
 
 		#endregion

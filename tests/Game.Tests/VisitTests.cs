@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -25,6 +26,34 @@ public class VisitTests
 		}
 		finally
 		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AFriendBattlePlaysAgainstTheVisitedTeamAndIsRecorded()
+	{
+		StringWriter output = new StringWriter();
+		StringWriter errors = new StringWriter();
+		TextWriter stderr = Console.Error;
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			Console.SetError(errors);
+			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+			host.Run("wait 3");
+			host.Run("send \"UI Root\" GoPVP");
+			host.Run("wait 90");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelResult\"");
+			Assert.Matches(@"(?s)Round3.*EHero.*Button230", output.ToString());
+			// the server answered the match's start and its end
+			Assert.DoesNotContain("BattleWithFriend", errors.ToString());
+			Assert.DoesNotContain("SendFriendBattle", errors.ToString());
+		}
+		finally
+		{
+			Console.SetError(stderr);
 			host.Stop();
 		}
 	}

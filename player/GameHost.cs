@@ -161,6 +161,23 @@ public class GameHost
 				new[] { "button", "PanelAttend/Sprite/ButtonAttd", "AddGuildAttd" },
 				new[] { "button", "PanelAttend/Sprite/ButtonRcv", "ReceiveGuildAttdItem" },
 				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
+				// the guild battle panel: its tabs (SelectTab reads the tab button's name), the hero info's buttons
+				// (into the deck: the arrows that put it in a slot; out of it)
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton1", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton2", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton3", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton4", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/PanelHeroInfo/Bg/ButtonApp", "AppHero" },
+				new[] { "button", "PanelGuildBattle/PanelHeroInfo/Bg/ButtonExit", "DelGuildBtlHero" },
+				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow1", "AppGuildBtlHero" },
+				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow2", "AppGuildBtlHero" },
+				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow3", "AppGuildBtlHero" },
+			} },
+		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name)
+		{ "Gd_pvp_01", new[]
+			{
+				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton1", "ShuffleBtn" },
+				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton2", "ShuffleBtn" },
 			} },
 		// the tutorial's buttons, and its "Complete" banner that goes on to the next step when it has played
 		{ "a03_tutorial", new[]

@@ -32,6 +32,8 @@ namespace AllStars.Server
 		private readonly Dictionary<long, GuildBtlRecord> m_acntBtl = new Dictionary<long, GuildBtlRecord>();
 		private readonly Dictionary<long, string> m_acntBtlDay = new Dictionary<long, string>();	// acntNo -> day|battles that day
 		private readonly Dictionary<long, long[]> m_guildBtlLogs = new Dictionary<long, long[]>();	// logNo -> guild, enemy guild
+		private readonly Dictionary<long, List<string[]>> m_guildBtlOurs = new Dictionary<long, List<string[]>>();	// logNo -> our 3 fighters
+		private readonly Dictionary<long, int[]> m_guildBtlShfl = new Dictionary<long, int[]>();	// logNo -> shuffles left of fighters 2 and 3
 
 		partial void AddGuildBattleCommands(Dictionary<string, Handler> d)
 		{
@@ -45,6 +47,11 @@ namespace AllStars.Server
 			d["StartGuildBtl"] = StartGuildBtl;
 			d["SaveGuildBtlResult"] = SaveGuildBtlResult;
 			d["UpdGuildBtlRenun"] = UpdGuildBtlRenun;
+			d["DelGuildBtlDeck"] = DelGuildBtlDeck;
+			d["UpdGuildBtlAcntShfl"] = UpdGuildBtlAcntShfl;
+			d["GetGuildBtlRank30"] = GetGuildBtlRank30;
+			d["GetGuildBtlAcntCntrbList"] = GetGuildBtlAcntCntrbList;
+			d["GetGuildBtlRewardsList"] = GetGuildBtlRewardsList;
 		}
 
 		#region State
@@ -158,6 +165,18 @@ namespace AllStars.Server
 			return list;
 		}
 
+		// 1 + the guilds with more battle points
+		private int BtlRank(Guild guild)
+		{
+			int nRank = 1;
+			foreach (Guild g in Guilds())
+			{
+				if (g != guild && Record(m_guildBtl, g.Code).Points > Record(m_guildBtl, guild.Code).Points)
+					nRank++;
+			}
+			return nRank;
+		}
+
 		// battles the account has left today
 		private int BtlLeft(long lnAcnt)
 		{
@@ -186,24 +205,28 @@ namespace AllStars.Server
 			return new string[] { (nSlot + 1).ToString(), nSlot.ToString(), m[0], row[8], row[10], row[7] };
 		}
 
-		// a side: its fighters' rows, then the count and the heroes (hero and character fields, fighter, slot, skill)
+		// a fighter's heroes: hero and character fields, fighter, slot, skill
+		private void FighterHeroes(string[] m, int nFighter, List<string[]> heroes)
+		{
+			List<string[]> deck = MemberDeck(m);
+			for (int j = 0; j < deck.Count; j++)
+			{
+				string[] h = HeroRow(deck[j], j);
+				string[] row = new string[66];
+				Array.Copy(h, 0, row, 0, 39);
+				row[39] = nFighter.ToString();
+				row[40] = j.ToString();
+				Array.Copy(h, 39, row, 41, 25);
+				heroes.Add(row);
+			}
+		}
+
+		// a side: its fighters' rows, then the count and the heroes
 		private void BtlSide(Guild guild, List<string[]> fighters, Rows rows, bool bFightersFirst)
 		{
 			List<string[]> heroes = new List<string[]>();
 			for (int i = 0; i < fighters.Count; i++)
-			{
-				List<string[]> deck = MemberDeck(fighters[i]);
-				for (int j = 0; j < deck.Count; j++)
-				{
-					string[] h = HeroRow(deck[j], j);
-					string[] row = new string[66];
-					Array.Copy(h, 0, row, 0, 39);
-					row[39] = i.ToString();
-					row[40] = j.ToString();
-					Array.Copy(h, 39, row, 41, 25);
-					heroes.Add(row);
-				}
-			}
+				FighterHeroes(fighters[i], i, heroes);
 			if (bFightersFirst)
 			{
 				for (int i = 0; i < fighters.Count; i++)
@@ -346,12 +369,7 @@ namespace AllStars.Server
 				return;
 			}
 			GuildBtlRecord r = Record(m_guildBtl, guild.Code);
-			int nRank = 1;
-			foreach (Guild g in Guilds())
-			{
-				if (g != guild && Record(m_guildBtl, g.Code).Points > r.Points)
-					nRank++;
-			}
+			int nRank = BtlRank(guild);
 			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
 			rows.Add(RET_OK).Add(nRank);
 			GuildBtlDeckRows(acnt, rows);
@@ -376,6 +394,20 @@ namespace AllStars.Server
 				return;
 			}
 			deck[nIdx] = nHeroNo;
+			rows.Add(RET_OK);
+			GuildBtlDeckRows(acnt, rows);
+		}
+
+		// takes the hero out of the slot idx. rows: ret, the deck (3 rows)
+		private void DelGuildBtlDeck(Account acnt, XElement req, Rows rows)
+		{
+			int nIdx = Int(req, "idx");
+			if (nIdx < 0 || nIdx > 2)
+			{
+				rows.Add(ERR_UNKNOWN).Add("no slot " + nIdx);
+				return;
+			}
+			GuildBtlDeckOf(acnt)[nIdx] = 0;
 			rows.Add(RET_OK);
 			GuildBtlDeckRows(acnt, rows);
 		}
@@ -422,6 +454,8 @@ namespace AllStars.Server
 			m_acntBtlDay[acnt.No] = Today() + "|" + (kGuildBtlDaily - nLeft);
 			long lnLog = ++m_lnNextNo;
 			m_guildBtlLogs[lnLog] = new long[] { guild.Code, enemy.Code };
+			m_guildBtlOurs[lnLog] = ours;
+			m_guildBtlShfl[lnLog] = new int[] { 1, 1 };
 
 			rows.Add(RET_OK).Add(lnLog).Add(GuildRow(guild));
 			BtlSide(guild, ours, rows, true);
@@ -469,6 +503,31 @@ namespace AllStars.Server
 			rows.Add(RET_OK).Add(r.Streak).Add(nGP).Add(nSP).Add(r.Points);
 		}
 
+		// the battle's fighter tsno (1, 2) makes way for the next member with a deck, once a battle each.
+		// rows: ret, shuffles left, the fighter's row, the count and his heroes; -2 no such battle or no shuffle left
+		private void UpdGuildBtlAcntShfl(Account acnt, XElement req, Rows rows)
+		{
+			long lnLog = Int(req, "lno");
+			int nSlot = Int(req, "tsno");
+			long[] log;
+			Guild guild = MyGuild(acnt, req);
+			if (guild == null || !m_guildBtlLogs.TryGetValue(lnLog, out log) || log[0] != guild.Code || nSlot < 1 || nSlot > 2
+				|| m_guildBtlShfl[lnLog][nSlot - 1] < 1)
+			{
+				rows.Add("-2");
+				return;
+			}
+			List<string[]> ours = m_guildBtlOurs[lnLog];
+			List<string[]> withDeck = guild.Members.FindAll(m => MemberDeck(m) != null);
+			ours[nSlot] = withDeck[(withDeck.IndexOf(ours[nSlot]) + 1) % withDeck.Count];
+			m_guildBtlShfl[lnLog][nSlot - 1]--;
+			List<string[]> heroes = new List<string[]>();
+			FighterHeroes(ours[nSlot], nSlot, heroes);
+			rows.Add(RET_OK).Add(m_guildBtlShfl[lnLog][nSlot - 1]).Add(BtlAcntRow(guild, ours[nSlot], nSlot)).Add(heroes.Count);
+			foreach (string[] h in heroes)
+				rows.Add(h);
+		}
+
 		// the battle given up: it counts as lost. rows: ret
 		private void UpdGuildBtlRenun(Account acnt, XElement req, Rows rows)
 		{
@@ -481,6 +540,62 @@ namespace AllStars.Server
 				Record(m_acntBtl, acnt.No).Battles++;
 			}
 			rows.Add(RET_OK);
+		}
+
+		#endregion
+
+		#region Ranking and rewards
+
+		// rows: ret, the guild's rank (-1: not in that guild), then the best 30 guilds by battle points:
+		// rank, gcd, name, level, emblem, members, battles, points
+		private void GetGuildBtlRank30(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = MyGuild(acnt, req);
+			List<Guild> guilds = new List<Guild>(Guilds());
+			guilds.Sort((x, y) => Record(m_guildBtl, y.Code).Points.CompareTo(Record(m_guildBtl, x.Code).Points));
+			rows.Add(RET_OK).Add(guild != null ? BtlRank(guild) : -1);
+			for (int i = 0; i < guilds.Count && i < 30; i++)
+			{
+				Guild g = guilds[i];
+				GuildBtlRecord r = Record(m_guildBtl, g.Code);
+				rows.Add(BtlRank(g), g.Code, g.Name, g.Level, g.Emblem, g.Members.Count, r.Battles, r.Points);
+			}
+		}
+
+		// rows: ret, the guild's battles (empty: not in that guild), the member's record (battles|battles left|||points|wins|losses),
+		// then the members by battle points: acntNo, level, nickname, photo, points, battles
+		private void GetGuildBtlAcntCntrbList(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = MyGuild(acnt, req);
+			rows.Add(RET_OK);
+			if (guild == null)
+			{
+				rows.Add("");
+				return;
+			}
+			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
+			rows.Add(Record(m_guildBtl, guild.Code).Battles);
+			rows.Add(mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins);
+			List<string[]> members = new List<string[]>(guild.Members);
+			members.Sort((x, y) => Record(m_acntBtl, long.Parse(y[0])).Points.CompareTo(Record(m_acntBtl, long.Parse(x[0])).Points));
+			foreach (string[] m in members)
+			{
+				string[] row = MemberRow(guild, m);
+				GuildBtlRecord r = Record(m_acntBtl, long.Parse(m[0]));
+				rows.Add(m[0], row[7], row[8], row[10], r.Points, r.Battles);
+			}
+		}
+
+		// rows: ret, the rewards of the kind dv (1 guild ranking, 2 guild points, 3 member battles) of the seed's
+		// [guildbtlrewards]: no, from, to, reward
+		private void GetGuildBtlRewardsList(Account acnt, XElement req, Rows rows)
+		{
+			rows.Add(RET_OK);
+			foreach (string[] r in m_seed.Rows("guildbtlrewards"))
+			{
+				if (r[0] == Int(req, "dv").ToString())
+					rows.Add(r[1..]);
+			}
 		}
 
 		#endregion

@@ -38,7 +38,7 @@ public partial class CGuildMainController : MonoBehaviour
 					}
 				}
 				tfTarget.Find( "Frame/Per" ).GetComponent<UILabel>().text = string.Format(CGameProxy.Instance.GuildBattleDeck[i].AttributeColor,nPer+"%");
-				UIEventTrigger eventTrg = tfTarget.GetComponent<UIEventTrigger>();
+				EventDelegate.Add(tfTarget.GetComponent<UIEventTrigger>().onClick, RemoveGuildBtlHero);
 			}
 		}
 		if( list[0][0] != string.Empty )
@@ -179,7 +179,7 @@ public partial class CGuildMainController : MonoBehaviour
 					}
 				}
 				tfTarget.Find( "Frame/Per" ).GetComponent<UILabel>().text = string.Format(CGameProxy.Instance.GuildBattleDeck[i].AttributeColor,nPer+"%");
-				UIEventTrigger eventTrg = tfTarget.GetComponent<UIEventTrigger>();
+				EventDelegate.Add(tfTarget.GetComponent<UIEventTrigger>().onClick, RemoveGuildBtlHero);
 			}
 		}
 		m_heroList = CGameProxy.Instance.HeroList;
@@ -252,7 +252,7 @@ public partial class CGuildMainController : MonoBehaviour
 					}
 				}
 				tfTarget.Find( "Frame/Per" ).GetComponent<UILabel>().text = string.Format(CGameProxy.Instance.GuildBattleDeck[i].AttributeColor,nPer+"%");
-				UIEventTrigger eventTrg = tfTarget.GetComponent<UIEventTrigger>();
+				EventDelegate.Add(tfTarget.GetComponent<UIEventTrigger>().onClick, RemoveGuildBtlHero);
 			}
 		}
 	}

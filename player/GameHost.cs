@@ -161,6 +161,23 @@ public class GameHost
 				new[] { "button", "PanelAttend/Sprite/ButtonAttd", "AddGuildAttd" },
 				new[] { "button", "PanelAttend/Sprite/ButtonRcv", "ReceiveGuildAttdItem" },
 				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
+				// the guild battle panel: its tabs (SelectTab reads the tab button's name), the hero info's buttons
+				// (into the deck: the arrows that put it in a slot; out of it)
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton1", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton2", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton3", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/Bg/Sprite/TabButton4", "SelectTab" },
+				new[] { "button", "PanelGuildBattle/PanelHeroInfo/Bg/ButtonApp", "AppHero" },
+				new[] { "button", "PanelGuildBattle/PanelHeroInfo/Bg/ButtonExit", "DelGuildBtlHero" },
+				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow1", "AppGuildBtlHero" },
+				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow2", "AppGuildBtlHero" },
+				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow3", "AppGuildBtlHero" },
+			} },
+		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name)
+		{ "Gd_pvp_01", new[]
+			{
+				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton1", "ShuffleBtn" },
+				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton2", "ShuffleBtn" },
 			} },
 		// the tutorial's buttons, and its "Complete" banner that goes on to the next step when it has played
 		{ "a03_tutorial", new[]
@@ -199,7 +216,14 @@ public class GameHost
 		{ "jewel", JewelPanels() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
 		// and the PVP round's result goes on to the next state when its scale tween has played
-		{ "UI Root Pvp", new[] { PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" } } },
+		// and the fight order: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
+		{ "UI Root Pvp", new[]
+			{
+				PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" },
+				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
+				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
+				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero3", "UpdateOrder" },
+			} },
 		{ "a05_pvp", PvpPanels() },
 		{ "a05_pvp_01", PvpPanels() },
 	};
@@ -209,7 +233,7 @@ public class GameHost
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
 	}
 
-	// main: the chat windows; the PVP and team battle panels, hidden until opened, their tabs (SelectTab reads the
+	// main: the chat windows; the PVP and team battle panels, hidden until opened, their tabs (SelectTab, SelectTPvpTab read the
 	// tab button's name), the hero info's buttons and the arrows that put the chosen hero into a deck slot
 	private static string[][] MainPanels()
 	{
@@ -218,7 +242,10 @@ public class GameHost
 		wires.Add(new[] { "hidden", "PanelTeamPvp" });
 		for (int i = 1; i <= 4; i++)
 			wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/TabButton" + i, "SelectTab" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton1", "SelectTPvpTab" });
 		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton2", "SelectTPvpEmptyHero" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton3", "SelectTPvpTab" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton4", "SelectTPvpTab" });
 		wires.Add(new[] { "button", "PanelPvp/PanelHeroInfo/Bg/ButtonApp", "ChangePvpDeck" });
 		wires.Add(new[] { "button", "PanelPvp/PanelHeroInfo/Bg/ButtonExit", "RemovePvpDeck" });
 		wires.Add(new[] { "button", "PanelTeamPvp/PanelHeroInfo/Bg/ButtonApp", "ChangeTeamDeck" });

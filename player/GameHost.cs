@@ -458,8 +458,11 @@ public class GameHost
 				break;
 			case "send":
 				Need(args, 3);
-				Lookup(args[1]);
-				Engine.UnitySendMessage(args[1], args[2], args.Count > 3 ? args[3] : null);
+				object arg = Argument(Lookup(args[1]), args[2], args.Count > 3 ? args[3] : null);
+				if (arg is string || arg == null)
+					Engine.UnitySendMessage(args[1], args[2], (string)arg);
+				else
+					Lookup(args[1]).SendMessage(args[2], arg);
 				break;
 			case "wait":
 				Need(args, 2);
@@ -473,7 +476,7 @@ public class GameHost
 				return;
 			}
 		}
-		catch (ArgumentException e)
+		catch (Exception e) when (e is ArgumentException || e is FormatException)
 		{
 			m_output.WriteLine(e.Message);
 			return;
@@ -485,6 +488,23 @@ public class GameHost
 	{
 		if (args.Count < nCount)
 			throw new ArgumentException("usage: tree [path] | tap <path> | type <path> <text> | send <object> <method> [arg] | wait <seconds> | quit");
+	}
+
+	/// Unity's SendMessage hands one object: a true/false or number as the type of the method's one parameter (bool, int, float).
+	private static object Argument(GameObject go, string sMethod, string sArg)
+	{
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+		{
+			for (Type t = mb.GetType(); sArg != null && t != null; t = t.BaseType)
+			{
+				foreach (System.Reflection.MethodInfo m in t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (m.Name == sMethod && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsPrimitive)
+						return Convert.ChangeType(sArg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+		}
+		return sArg;
 	}
 
 	private GameObject Target(List<string> args, int nCount)

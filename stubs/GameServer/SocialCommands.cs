@@ -78,7 +78,7 @@ namespace AllStars.Server
 			// post: regNo|sender|itemCd|count|message|etc|seconds left|item name|expiry
 			acnt.Posts.Add(new string[]
 			{
-				(acnt.Posts.Count + 1).ToString(), "System", a[3], a[4], a[2] + " ROUND " + a[1], "", "604800", a[2],
+				(++m_lnNextNo).ToString(), "System", a[3], a[4], a[2] + " ROUND " + a[1], "", "604800", a[2],
 				DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
 			});
 			a[1] = (int.Parse(a[1]) + 1).ToString();

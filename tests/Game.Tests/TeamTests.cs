@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class TeamTests
@@ -82,6 +83,44 @@ public class TeamTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid1\"");
 			Assert.DoesNotContain("PostItem", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ThreePostsReceivedOneByOneGiveEachItsOwnItem()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			// the wings, then a reward posted after it (the achievements' gold), beside the diamonds
+			Steps.Go(host, "GoPost");
+			host.Run("tap \"UI Root/PanelView/Grid1/000:PostItem:1/Button\"");
+			host.Run("wait 2");
+			host.Run("send \"UI Root\" GoHome");
+			host.Run("wait 5");
+			Steps.Go(host, "GoAchieve");
+			host.Run("tap \"UI Root/PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds\"");
+			host.Run("wait 1");
+			host.Run("send \"UI Root\" GoPost");
+			host.Run("wait 5");
+			host.Run("tap \"UI Root/Panel/Tab4\"");
+			host.Run("wait 2");
+			// the second (the gold) first, then the first (the diamonds)
+			foreach (string[] post in new[] { new[] { "001", "Monster Hunter 獲得" }, new[] { "000", "ダイヤ 獲得" } })
+			{
+				output.GetStringBuilder().Clear();
+				host.Run("tree \"UI Root/PanelView/Grid4\"");
+				host.Run("tap \"UI Root/PanelView/Grid4/" + Regex.Match(output.ToString(), post[0] + ":PostItem:\\d+").Value + "/Button\"");
+				host.Run("wait 2");
+				output.GetStringBuilder().Clear();
+				host.Run("tree \"UI Root/PanelAcq\"");
+				Assert.Contains("Label \"" + post[1] + "\"", output.ToString());
+			}
 		}
 		finally
 		{

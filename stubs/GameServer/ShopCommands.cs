@@ -120,8 +120,7 @@ namespace AllStars.Server
 			return new object[] { FREE_GIFT_MAX, FreeGiftsToday(acnt), nSince };
 		}
 
-		// a gift drawn from the seed's [freegifts] (type|count|charNo|weight): a hero joins the account,
-		// gold, diamonds and social points go to the post box. body: purchaseCount, type, count, charcNo
+		// a gift drawn from the seed's [freegifts] (type|count|charNo|weight) goes to the post box (a hero too). body: purchaseCount, type, count, charcNo
 		private string PurchaseFreeGift(Account acnt, XElement body, ref string sMessage)
 		{
 			if (FreeGiftsToday(acnt) >= FREE_GIFT_MAX)
@@ -131,23 +130,18 @@ namespace AllStars.Server
 			}
 			string[] gift = Draw(m_seed.Rows("freegifts"));
 			int nType = int.Parse(gift[0]);
-			if (nType == 1)
+			// type 1 a hero (the post's item is its charNo), 2 wings, 3 crystals, 4 gold, 5 diamonds, 6 social points
+			string[] charc = BookCharacters().Find(c => c[2] == gift[2]);
+			if (nType == 1 && charc == null)
 			{
-				if (AddHero(acnt, gift[2]) == null)
-				{
-					sMessage = "no character " + gift[2];
-					return ERR_GIFT;
-				}
+				sMessage = "no character " + gift[2];
+				return ERR_GIFT;
 			}
-			else
-			{
-				// types 2 wings, 3 crystals, 4 gold, 5 diamonds, 6 social points
-				int[] arrItem = { 0, 0, ITEM_WING, 10000, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
-				string[] arrName = { "", "", "ウィング", "クリスタル", "ゴールド", "ダイヤ", "ソーシャルポイント" };
-				int nItemCd = arrItem[nType];
-				string sName = arrName[nType];
-				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", nItemCd.ToString(), gift[1], "ランダムゲット", "", "1", sName, "2099-12-31 23:59:59" });
-			}
+			int[] arrItem = { 0, 0, ITEM_WING, 10000, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
+			string[] arrName = { "", "", "ウィング", "クリスタル", "ゴールド", "ダイヤ", "ソーシャルポイント" };
+			string sItemCd = nType == 1 ? gift[2] : arrItem[nType].ToString();
+			string sName = nType == 1 ? charc[1] : arrName[nType];
+			acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", sItemCd, gift[1], "ランダムゲット", "", "1", sName, "2099-12-31 23:59:59" });
 			acnt.FreeGiftCount++;
 			acnt.FreeGiftLast = DateTime.Now;
 			body.SetAttributeValue("purchaseCount", acnt.FreeGiftCount);

@@ -152,12 +152,13 @@ namespace AllStars.Server
 		}
 
 		// itms: the posts' numbers (':' or ',' between them).
-		// rows: ret, alarms, account row, diamonds, new heroes (+empty), inventory (+empty), posts left,
+		// rows: ret, alarms, account row, diamonds, new heroes (64 fields each, +empty), inventory (+empty), posts left,
 		// posts (+empty), server time, received "itemCd:count:name" joined by '`'
 		private void ReceiveItems(Account acnt, XElement req, Rows rows)
 		{
 			string[] arrNo = ((string)req.Attribute("itms") ?? "").Split(new char[] { ':', ',' }, StringSplitOptions.RemoveEmptyEntries);
 			List<string> received = new List<string>();
+			List<string[]> heroes = new List<string[]>();
 			foreach (string sNo in arrNo)
 			{
 				string[] post = acnt.Posts.Find(p => p[0] == sNo);
@@ -170,12 +171,17 @@ namespace AllStars.Server
 			foreach (string sNo in arrNo)
 			{
 				string[] post = acnt.Posts.Find(p => p[0] == sNo);
-				Reward(acnt, int.Parse(post[2]), int.Parse(post[3]));
+				int nItemCd = int.Parse(post[2]);
+				// an item code below 1000 is a hero's character: the new heroes join the account
+				for (int i = 0; nItemCd > 0 && nItemCd < 1000 && i < int.Parse(post[3]); i++)
+					heroes.Add(HeroRowOf(acnt, AddHero(acnt, post[2])));
+				if (nItemCd <= 0 || nItemCd >= 1000)
+					Reward(acnt, nItemCd, int.Parse(post[3]));
 				acnt.Posts.Remove(post);
 				received.Add(post[2] + ":" + post[3] + ":" + post[7]);
 			}
 			rows.Add(RET_OK).Add(0).Add(acnt.Row()).Add(acnt.Diamond);
-			rows.List(None(), true);
+			rows.List(heroes, true);
 			rows.List(ItemRows(acnt), true);
 			rows.Add(acnt.Posts.Count);
 			rows.List(acnt.Posts, true);

@@ -110,8 +110,8 @@ public class TeamTests
 			host.Run("wait 5");
 			host.Run("tap \"UI Root/Panel/Tab4\"");
 			host.Run("wait 2");
-			// the second (the gold) first, then the first (the diamonds)
-			foreach (string[] post in new[] { new[] { "001", "Monster Hunter 獲得" }, new[] { "000", "ダイヤ 獲得" } })
+			// the last (the gold) first, then the first (the diamonds)
+			foreach (string[] post in new[] { new[] { "002", "Monster Hunter 獲得" }, new[] { "000", "ダイヤ 獲得" } })
 			{
 				output.GetStringBuilder().Clear();
 				host.Run("tree \"UI Root/PanelView/Grid4\"");
@@ -121,6 +121,34 @@ public class TeamTests
 				host.Run("tree \"UI Root/PanelAcq\"");
 				Assert.Contains("Label \"" + post[1] + "\"", output.ToString());
 			}
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AHeroPostJoinsTheHeroes()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoPost");
+		try
+		{
+			host.Run("tap \"UI Root/Panel/Tab4\"");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelView/Grid4/001:PostItem:3/Button\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAcq\"");
+			Assert.Contains("Label \"Priest 獲得\"", output.ToString());
+
+			host.Run("send \"UI Root\" GoHome");
+			host.Run("wait 5");
+			Steps.Go(host, "GoTeam");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid/003:Item:4\"");
+			Assert.Contains("Charc [001_priest]", output.ToString());
 		}
 		finally
 		{

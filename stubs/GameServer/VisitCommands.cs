@@ -28,6 +28,11 @@ namespace AllStars.Server
 			d["AddSPoint"] = AddSPoint;
 		}
 
+		partial void AddVisitXmlCommands(Dictionary<string, XmlHandler> d)
+		{
+			d["FriendRecomUsers"] = FriendRecomUsers;
+		}
+
 		#region Other accounts
 
 		// the accounts of the seed's [friends] and [players] join the server at the first look, with their [friendheroes]
@@ -191,6 +196,29 @@ namespace AllStars.Server
 			}
 			rows.Add(RET_OK);
 			rows.List(list, false);
+		}
+
+		// the friends tab 4's recommended users: maxCount accounts not yet friends, drawn anew at each ask.
+		// body: a friendRecomUser each (isFriend, acntNo, nickname, profileImg, loginTime, exp, guildCode, emb)
+		private string FriendRecomUsers(Account acnt, XElement req, XElement body, ref string sMessage)
+		{
+			SeedOthers();
+			List<Account> list = new List<Account>();
+			foreach (Account a in m_byNo.Values)
+			{
+				if (a != acnt && a.Nick.Length > 0 && FriendOf(acnt, a.No) == null)
+					list.Add(a);
+			}
+			Account[] arr = list.ToArray();
+			Random.Shared.Shuffle(arr);
+			foreach (Account a in arr[..Math.Min(arr.Length, Int(req, "maxCount"))])
+			{
+				Guild g = GuildOf(a);
+				body.Add(new XElement("friendRecomUser", new XAttribute("isFriend", false), new XAttribute("acntNo", a.No),
+					new XAttribute("nickname", a.Nick), new XAttribute("profileImg", a.ProfileImage), new XAttribute("loginTime", Now()),
+					new XAttribute("exp", a.Exp), new XAttribute("guildCode", g == null ? 0 : g.Code), new XAttribute("emb", g == null ? 0 : g.Emblem)));
+			}
+			return RET_OK;
 		}
 
 		// fno: the account to add. rows: ret, result (1 added, -1 already, -2 the list is full), relation, in, out, alarm

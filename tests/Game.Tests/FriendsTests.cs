@@ -28,4 +28,31 @@ public class FriendsTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void TheRecommendedUsersAreThoseNotYetFriendsAndTheRefreshAsksAgain()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("tap \"" + kFriends + "/Tab4\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel4\"");
+			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());
+			Assert.DoesNotContain("Aki", output.ToString());
+
+			// added, he is no longer recommended
+			host.Run("tap \"" + kFriends + "/Panel4/PanelView/Grid/FriendItem:0000/ButtonAdd\"");
+			host.Run("send \"UI Root\" RefreshRecomUsers");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel4\"");
+			Assert.DoesNotContain("Sora", output.ToString());
+			Assert.Contains("検索結果がありません。", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

@@ -114,6 +114,8 @@ public class GameHost
 		{ "Monster", new object[] { "Monster", typeof(CMonster) } },
 		// the free battle's monsters (Resources "FreeMonster", that each sector of the field makes)
 		{ "FreeMonster", new object[] { "Monster", typeof(CFreeMonster) } },
+		// the Mobblo friends' cell (Resources), that the friends tab 1's grid copies, awake before it joins the hidden list
+		{ "FriendMobbloCell", new object[] { "Untagged", typeof(FriendMobbloCell) } },
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a

@@ -55,4 +55,24 @@ public class FriendsTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void TheMobbloFriendsTabListsTheFriendsWhoPlay()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("tap \"" + kFriends + "/Tab1\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel1\"");
+			Assert.Contains("FriendItem:0000", output.ToString());
+			Assert.Contains("Nicknm \"フレンド1\"", output.ToString());
+			Assert.DoesNotContain("フレンド2", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

@@ -198,7 +198,7 @@ public class CFriendsController : MonoBehaviour
         {
             m_nAvbSPoint = (20 - nCnt) * 5;
             m_trnfRoot.Find("PanelFriends/Panel3/Bg/TodayCount").GetComponent<UILabel>().text = string.Format("今日の送付可能回数:{0}/{1} ", 20 - nCnt, 20);
-            CGameProxy.Instance.GetGameFriendList();
+            CGameProxy.Instance.GetGameFriendsList();
         }
         else if (nDv == 3)
         {

@@ -154,6 +154,8 @@ public class GameHost
 			{
 				new[] { "button", "PanelWindow/Account/AddFriend", "AddFriend" },
 				new[] { "button", "PanelWindow/Account/DelFriend", "DelFriend" },
+				new[] { "button", "PanelWindow/Menu/Summon", "SummonFriendHero" },
+				new[] { "button", "PanelWindow/Menu/Support", "SupportHero" },
 			} },
 		{ "guildMain", new[]
 			{

@@ -14,6 +14,10 @@ namespace AllStars.Server
 		private const int kSPointGift = 5;		// social points in a gift
 		private const int REL_FRIEND = 1;		// a friend (the heart ico_heart_1)
 		private const int REL_NONE = 3;		// not a friend (ico_heart_3; above 1 the visit offers "add")
+		public const string ERR_MERC = "60";		// no hire: not a friend, no hero in the team, or no use, rent or receipt left today
+
+		// the visit's hires: kind (M a summon of the owner's hero by the user, S the owner's hero supporting the user)|owner|user|heroNo|time
+		private readonly List<string[]> m_hires = new List<string[]>();
 
 		private bool m_bOthersSeeded;
 
@@ -26,6 +30,8 @@ namespace AllStars.Server
 			d["AddFriend"] = AddFriend;
 			d["DelFriend"] = DelFriend;
 			d["AddSPoint"] = AddSPoint;
+			d["SummonFriendHero"] = SummonFriendHero;
+			d["SupportHero"] = SupportHero;
 		}
 
 		partial void AddVisitXmlCommands(Dictionary<string, XmlHandler> d)
@@ -111,8 +117,8 @@ namespace AllStars.Server
 			}
 			rows.Add(RET_OK).Add(0).Add(other.Row()).Add(Relation(acnt, other));
 			rows.List(heroes, true);
-			rows.List(None(), true);
-			rows.Add("").Add("");
+			rows.List(MercUsers(acnt, other), true);
+			rows.Add(MercHero(other, acnt, "M")).Add(MercHero(acnt, other, "S"));
 		}
 
 		// fuid: the account number or userId of the visited; empty: a random account
@@ -165,6 +171,96 @@ namespace AllStars.Server
 				rows.Add("0");
 			rows.Add("0").Add(mine == null ? 0 : mine.Members.Count).Add(mine == null ? 0 : mine.MaxMembers).Add(0)
 				.Add(mine == null ? 0 : mine.Applicants.Count);
+		}
+
+		#endregion
+
+		#region Mercenaries of the visit
+
+		// today's hire of that kind of owner's hero by user, else null
+		private string[] HireOf(Account owner, Account user, string sKind)
+		{
+			string sDay = Now().Substring(0, 10);
+			return m_hires.Find(h => h[0] == sKind && h[1] == owner.No.ToString() && h[2] == user.No.ToString() && h[4].StartsWith(sDay));
+		}
+
+		// the hero of today's hire, as the visit's menu reads it (':' between): heroNo, charNo, owner, mark, used,
+		// enchant, level, name, image, max enchant, attribute; empty: none
+		private string MercHero(Account owner, Account user, string sKind)
+		{
+			string[] hire = HireOf(owner, user, sKind);
+			string[] h = hire == null ? null : owner.Heroes.Find(x => x[0] == hire[3]);
+			if (h == null)
+				return "";
+			string[] c = Character(h, "H");
+			return string.Join(":", h[0], h[2], owner.No, c[4], "N", Enchant(h), h[4], h[1], c[3], c[6], c[5]);
+		}
+
+		// the users of the owner's mercenaries today (傭兵利用者), as the visit reads them: acntNo`image`exp`hired at`relation
+		private List<string[]> MercUsers(Account acnt, Account owner)
+		{
+			List<string[]> list = new List<string[]>();
+			foreach (string[] h in m_hires)
+			{
+				Account user = Other(h[2]);
+				if (h[1] == owner.No.ToString() && HireOf(owner, user, h[0]) == h)
+					list.Add(new string[] { string.Join("`", user.No, user.ProfileImage, user.Exp, h[4], Relation(acnt, user)) });
+			}
+			return list;
+		}
+
+		// the day's limit of the account's level (field of [acntlevels]: 4 uses, 5 rents, 6 receipts)
+		private int LevelMax(Account a, int nField)
+		{
+			string[] l = m_seed.Rows("acntlevels").Find(x => int.Parse(x[0]) == AccountLevel(a.Exp));
+			return l == null ? 0 : int.Parse(l[nField]);
+		}
+
+		// a hire of the visit: M the visitor summons the first hero of the visited's team tidx (the visited rents it out),
+		// S the first hero of the visitor's active team supports the visited (who receives it); a use of the visitor's
+		private void Hire(Account acnt, XElement req, Rows rows, string sKind)
+		{
+			Account other = Other((string)req.Attribute("fno") ?? "");
+			if (other == null || FriendOf(acnt, other.No) == null)
+			{
+				rows.Add(ERR_MERC).Add("no friend " + (string)req.Attribute("fno"));
+				return;
+			}
+			Account owner = sKind == "M" ? other : acnt;
+			Account user = sKind == "M" ? acnt : other;
+			int nTeam = sKind == "M" ? Int(req, "tidx") : acnt.ActiveTeam;
+			int[][] teams = owner.TeamSlots();
+			int nHero = nTeam >= 0 && nTeam < teams.Length ? Array.Find(teams[nTeam], n => n > 0) : 0;
+			string sKey = sKind == "M" ? "merc rent" : "merc rcv";
+			Today(acnt);
+			Today(other);
+			if (nHero == 0 || HireOf(owner, user, sKind) != null || acnt.Daily("merc use") >= LevelMax(acnt, 4)
+				|| other.Daily(sKey) >= LevelMax(other, sKind == "M" ? 5 : 6))
+			{
+				rows.Add(ERR_MERC).Add("no hire of " + other.No);
+				return;
+			}
+			m_hires.Add(new string[] { sKind, owner.No.ToString(), user.No.ToString(), nHero.ToString(), Now() });
+			acnt.DailyCounts["merc use"] = acnt.Daily("merc use") + 1;
+			other.DailyCounts[sKey] = other.Daily(sKey) + 1;
+			rows.Add(RET_OK).Add(0).Add(acnt.Row()).Add(other.Row());
+			if (sKind == "M")
+				rows.Add(Relation(acnt, other));
+			rows.List(MercUsers(acnt, other), false);
+			rows.Add(MercHero(other, acnt, "M")).Add(MercHero(acnt, other, "S"));
+		}
+
+		// fno: the visited, tidx: its team shown. rows: ret, alarm, account row, the visited's row, relation,
+		// its mercenary users (no placeholder), in, out
+		private void SummonFriendHero(Account acnt, XElement req, Rows rows)
+		{
+			Hire(acnt, req, rows, "M");
+		}
+
+		// fno: the visited. rows: ret, alarm, account row, the visited's row, its mercenary users (no placeholder), in, out
+		private void SupportHero(Account acnt, XElement req, Rows rows)
+		{
+			Hire(acnt, req, rows, "S");
 		}
 
 		#endregion

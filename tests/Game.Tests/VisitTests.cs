@@ -107,4 +107,37 @@ public class VisitTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void AFriendsHeroIsSummonedAndSupportedFromTheVisitAndTheHireCounted()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelWindow/Menu/Summon\"");
+			host.Run("tap \"UI Root/PanelWindow/Menu/Support\"");
+			host.Run("wait 1");
+
+			// the visit again shows them from the server: Aki's knight in, mine out, one user of Aki's mercenaries
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			host.Run("tap \"" + kFriends + "/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelWindow\"");
+			string sTree = output.ToString();
+			Assert.Contains("Mark [ico_hero_h]", sTree);
+			Assert.Contains("Mark [ico_hero_out_h]", sTree);
+			Assert.Contains("Cnt \"8個\"", sTree);
+			Assert.Contains("Label \"0 / 1\"", sTree);
+			Assert.Contains("Label \"傭兵利用者:1人\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

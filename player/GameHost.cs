@@ -114,6 +114,8 @@ public class GameHost
 		{ "Monster", new object[] { "Monster", typeof(CMonster) } },
 		// the free battle's monsters (Resources "FreeMonster", that each sector of the field makes)
 		{ "FreeMonster", new object[] { "Monster", typeof(CFreeMonster) } },
+		// the Mobblo friends' cell (Resources), that the friends tab 1's grid copies, awake before it joins the hidden list
+		{ "FriendMobbloCell", new object[] { "Untagged", typeof(FriendMobbloCell) } },
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a
@@ -152,6 +154,8 @@ public class GameHost
 			{
 				new[] { "button", "PanelWindow/Account/AddFriend", "AddFriend" },
 				new[] { "button", "PanelWindow/Account/DelFriend", "DelFriend" },
+				new[] { "button", "PanelWindow/Menu/Summon", "SummonFriendHero" },
+				new[] { "button", "PanelWindow/Menu/Support", "SupportHero" },
 			} },
 		{ "guildMain", new[]
 			{
@@ -485,8 +489,11 @@ public class GameHost
 				break;
 			case "send":
 				Need(args, 3);
-				Lookup(args[1]);
-				Engine.UnitySendMessage(args[1], args[2], args.Count > 3 ? args[3] : null);
+				object arg = Argument(Lookup(args[1]), args[2], args.Count > 3 ? args[3] : null);
+				if (arg is string || arg == null)
+					Engine.UnitySendMessage(args[1], args[2], (string)arg);
+				else
+					Lookup(args[1]).SendMessage(args[2], arg);
 				break;
 			case "wait":
 				Need(args, 2);
@@ -500,7 +507,7 @@ public class GameHost
 				return;
 			}
 		}
-		catch (ArgumentException e)
+		catch (Exception e) when (e is ArgumentException || e is FormatException)
 		{
 			m_output.WriteLine(e.Message);
 			return;
@@ -512,6 +519,23 @@ public class GameHost
 	{
 		if (args.Count < nCount)
 			throw new ArgumentException("usage: tree [path] | tap <path> | type <path> <text> | send <object> <method> [arg] | wait <seconds> | quit");
+	}
+
+	/// Unity's SendMessage hands one object: a true/false or number as the type of the method's one parameter (bool, int, float).
+	private static object Argument(GameObject go, string sMethod, string sArg)
+	{
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+		{
+			for (Type t = mb.GetType(); sArg != null && t != null; t = t.BaseType)
+			{
+				foreach (System.Reflection.MethodInfo m in t.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (m.Name == sMethod && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsPrimitive)
+						return Convert.ChangeType(sArg, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+		}
+		return sArg;
 	}
 
 	private GameObject Target(List<string> args, int nCount)

@@ -14,6 +14,10 @@ namespace AllStars.Server
 		private const int kSPointGift = 5;		// social points in a gift
 		private const int REL_FRIEND = 1;		// a friend (the heart ico_heart_1)
 		private const int REL_NONE = 3;		// not a friend (ico_heart_3; above 1 the visit offers "add")
+		public const string ERR_MERC = "60";		// no hire: not a friend, no hero in the team, or no use, rent or receipt left today
+
+		// the visit's hires: kind (M a summon of the owner's hero by the user, S the owner's hero supporting the user)|owner|user|heroNo|time
+		private readonly List<string[]> m_hires = new List<string[]>();
 
 		private bool m_bOthersSeeded;
 		private readonly Dictionary<string, int[]> m_friendBtl = new Dictionary<string, int[]>();	// acntNo:friend's acntNo -> battles, wins
@@ -29,6 +33,13 @@ namespace AllStars.Server
 			d["AddSPoint"] = AddSPoint;
 			d["BattleWithFriend"] = BattleWithFriend;
 			d["SendFriendBattle"] = SendFriendBattle;
+			d["SummonFriendHero"] = SummonFriendHero;
+			d["SupportHero"] = SupportHero;
+		}
+
+		partial void AddVisitXmlCommands(Dictionary<string, XmlHandler> d)
+		{
+			d["FriendRecomUsers"] = FriendRecomUsers;
 		}
 
 		#region Other accounts
@@ -109,8 +120,8 @@ namespace AllStars.Server
 			}
 			rows.Add(RET_OK).Add(0).Add(other.Row()).Add(Relation(acnt, other));
 			rows.List(heroes, true);
-			rows.List(None(), true);
-			rows.Add("").Add("");
+			rows.List(MercUsers(acnt, other), true);
+			rows.Add(MercHero(other, acnt, "M")).Add(MercHero(acnt, other, "S"));
 		}
 
 		// fuid: the account number or userId of the visited; empty: a random account
@@ -167,6 +178,96 @@ namespace AllStars.Server
 
 		#endregion
 
+		#region Mercenaries of the visit
+
+		// today's hire of that kind of owner's hero by user, else null
+		private string[] HireOf(Account owner, Account user, string sKind)
+		{
+			string sDay = Now().Substring(0, 10);
+			return m_hires.Find(h => h[0] == sKind && h[1] == owner.No.ToString() && h[2] == user.No.ToString() && h[4].StartsWith(sDay));
+		}
+
+		// the hero of today's hire, as the visit's menu reads it (':' between): heroNo, charNo, owner, mark, used,
+		// enchant, level, name, image, max enchant, attribute; empty: none
+		private string MercHero(Account owner, Account user, string sKind)
+		{
+			string[] hire = HireOf(owner, user, sKind);
+			string[] h = hire == null ? null : owner.Heroes.Find(x => x[0] == hire[3]);
+			if (h == null)
+				return "";
+			string[] c = Character(h, "H");
+			return string.Join(":", h[0], h[2], owner.No, c[4], "N", Enchant(h), h[4], h[1], c[3], c[6], c[5]);
+		}
+
+		// the users of the owner's mercenaries today (傭兵利用者), as the visit reads them: acntNo`image`exp`hired at`relation
+		private List<string[]> MercUsers(Account acnt, Account owner)
+		{
+			List<string[]> list = new List<string[]>();
+			foreach (string[] h in m_hires)
+			{
+				Account user = Other(h[2]);
+				if (h[1] == owner.No.ToString() && HireOf(owner, user, h[0]) == h)
+					list.Add(new string[] { string.Join("`", user.No, user.ProfileImage, user.Exp, h[4], Relation(acnt, user)) });
+			}
+			return list;
+		}
+
+		// the day's limit of the account's level (field of [acntlevels]: 4 uses, 5 rents, 6 receipts)
+		private int LevelMax(Account a, int nField)
+		{
+			string[] l = m_seed.Rows("acntlevels").Find(x => int.Parse(x[0]) == AccountLevel(a.Exp));
+			return l == null ? 0 : int.Parse(l[nField]);
+		}
+
+		// a hire of the visit: M the visitor summons the first hero of the visited's team tidx (the visited rents it out),
+		// S the first hero of the visitor's active team supports the visited (who receives it); a use of the visitor's
+		private void Hire(Account acnt, XElement req, Rows rows, string sKind)
+		{
+			Account other = Other((string)req.Attribute("fno") ?? "");
+			if (other == null || FriendOf(acnt, other.No) == null)
+			{
+				rows.Add(ERR_MERC).Add("no friend " + (string)req.Attribute("fno"));
+				return;
+			}
+			Account owner = sKind == "M" ? other : acnt;
+			Account user = sKind == "M" ? acnt : other;
+			int nTeam = sKind == "M" ? Int(req, "tidx") : acnt.ActiveTeam;
+			int[][] teams = owner.TeamSlots();
+			int nHero = nTeam >= 0 && nTeam < teams.Length ? Array.Find(teams[nTeam], n => n > 0) : 0;
+			string sKey = sKind == "M" ? "merc rent" : "merc rcv";
+			Today(acnt);
+			Today(other);
+			if (nHero == 0 || HireOf(owner, user, sKind) != null || acnt.Daily("merc use") >= LevelMax(acnt, 4)
+				|| other.Daily(sKey) >= LevelMax(other, sKind == "M" ? 5 : 6))
+			{
+				rows.Add(ERR_MERC).Add("no hire of " + other.No);
+				return;
+			}
+			m_hires.Add(new string[] { sKind, owner.No.ToString(), user.No.ToString(), nHero.ToString(), Now() });
+			acnt.DailyCounts["merc use"] = acnt.Daily("merc use") + 1;
+			other.DailyCounts[sKey] = other.Daily(sKey) + 1;
+			rows.Add(RET_OK).Add(0).Add(acnt.Row()).Add(other.Row());
+			if (sKind == "M")
+				rows.Add(Relation(acnt, other));
+			rows.List(MercUsers(acnt, other), false);
+			rows.Add(MercHero(other, acnt, "M")).Add(MercHero(acnt, other, "S"));
+		}
+
+		// fno: the visited, tidx: its team shown. rows: ret, alarm, account row, the visited's row, relation,
+		// its mercenary users (no placeholder), in, out
+		private void SummonFriendHero(Account acnt, XElement req, Rows rows)
+		{
+			Hire(acnt, req, rows, "M");
+		}
+
+		// fno: the visited. rows: ret, alarm, account row, the visited's row, its mercenary users (no placeholder), in, out
+		private void SupportHero(Account acnt, XElement req, Rows rows)
+		{
+			Hire(acnt, req, rows, "S");
+		}
+
+		#endregion
+
 		#region Friends
 
 		// MakeFriendVO's 13 fields of another account: acntNo, nickname, profile image, last login, hearts (the relation),
@@ -194,6 +295,29 @@ namespace AllStars.Server
 			}
 			rows.Add(RET_OK);
 			rows.List(list, false);
+		}
+
+		// the friends tab 4's recommended users: maxCount accounts not yet friends, drawn anew at each ask.
+		// body: a friendRecomUser each (isFriend, acntNo, nickname, profileImg, loginTime, exp, guildCode, emb)
+		private string FriendRecomUsers(Account acnt, XElement req, XElement body, ref string sMessage)
+		{
+			SeedOthers();
+			List<Account> list = new List<Account>();
+			foreach (Account a in m_byNo.Values)
+			{
+				if (a != acnt && a.Nick.Length > 0 && FriendOf(acnt, a.No) == null)
+					list.Add(a);
+			}
+			Account[] arr = list.ToArray();
+			Random.Shared.Shuffle(arr);
+			foreach (Account a in arr[..Math.Min(arr.Length, Int(req, "maxCount"))])
+			{
+				Guild g = GuildOf(a);
+				body.Add(new XElement("friendRecomUser", new XAttribute("isFriend", false), new XAttribute("acntNo", a.No),
+					new XAttribute("nickname", a.Nick), new XAttribute("profileImg", a.ProfileImage), new XAttribute("loginTime", Now()),
+					new XAttribute("exp", a.Exp), new XAttribute("guildCode", g == null ? 0 : g.Code), new XAttribute("emb", g == null ? 0 : g.Emblem)));
+			}
+			return RET_OK;
 		}
 
 		// fno: the account to add. rows: ret, result (1 added, -1 already, -2 the list is full), relation, in, out, alarm

@@ -1,0 +1,78 @@
+using System.IO;
+using Xunit;
+
+public class FriendsTests
+{
+	private const string kFriends = "UI Root/PanelFriends";
+
+	[Fact]
+	public void AFriendIsDeletedByALongPress()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("send \"" + kFriends + "/Panel3/PanelView/Grid/FriendItem:0000\" OnPress True");
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			host.Run("tree \"" + kFriends + "/Panel3\"");
+			string sTree = output.ToString();
+			Assert.Contains("リストから削除しました。", sTree);
+			Assert.DoesNotContain("Aki", sTree);
+			Assert.Contains("Nicknm \"Lv2 Ren\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheRecommendedUsersAreThoseNotYetFriendsAndTheRefreshAsksAgain()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("tap \"" + kFriends + "/Tab4\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel4\"");
+			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());
+			Assert.DoesNotContain("Aki", output.ToString());
+
+			// added, he is no longer recommended
+			host.Run("tap \"" + kFriends + "/Panel4/PanelView/Grid/FriendItem:0000/ButtonAdd\"");
+			host.Run("send \"UI Root\" RefreshRecomUsers");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel4\"");
+			Assert.DoesNotContain("Sora", output.ToString());
+			Assert.Contains("検索結果がありません。", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheMobbloFriendsTabListsTheFriendsWhoPlay()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			host.Run("tap \"" + kFriends + "/Tab1\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel1\"");
+			Assert.Contains("FriendItem:0000", output.ToString());
+			Assert.Contains("Nicknm \"フレンド1\"", output.ToString());
+			Assert.DoesNotContain("フレンド2", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+}

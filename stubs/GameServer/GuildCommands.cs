@@ -23,6 +23,9 @@ namespace AllStars.Server
 			public List<long> Applicants = new List<long>();
 			public List<string[]> Notices = new List<string[]>();		// regNo|contents|date
 			public List<string[]> Buildings = new List<string[]>();	// seed [guildbuildings] rows
+			public List<long> Invited = new List<long>();		// accounts invited
+			public Dictionary<string, string[]> Acts = new Dictionary<string, string[]>();	// bdCd -> acntNo|expiry of its effect
+			public List<string[]> Themes;		// bdCd|bdNo|buyer acntNo|nickname (null: the buildings' own at the first look)
 		}
 
 		private const int kGuildMakeLevel = 10;
@@ -43,6 +46,9 @@ namespace AllStars.Server
 			d["GetGuildInfo"] = GetGuildInfo;
 			d["GetGuildMemList"] = GetGuildMemList;
 			d["GetGuildInvite"] = GetGuildInvite;
+			d["AddGuildInvite"] = AddGuildInvite;
+			d["AcceptGuildInvite"] = AcceptGuildInvite;
+			d["DelGuildInvite"] = DelGuildInvite;
 		}
 
 		#region State
@@ -157,13 +163,14 @@ namespace AllStars.Server
 		}
 
 		// MakeGuildBdVO (field 0 unread): guild, bdCd, level, reqPt, reqLvl, attr, actDia, actPt, name, func, maxLvl,
-		// description, expiry, next attr, building no, x, y, z
+		// description, expiry of its effect (past: none), next attr, building no, x, y, z
 		private static string[] BuildingRow(Guild g, string[] b)
 		{
 			string[] row = new string[18];
+			string[] act;
 			row[0] = g.Code.ToString();
 			Array.Copy(b, 0, row, 1, 11);
-			row[12] = "2000-01-01 00:00:00";
+			row[12] = g.Acts.TryGetValue(b[0], out act) ? act[1] : "2000-01-01 00:00:00";
 			Array.Copy(b, 11, row, 13, 5);
 			return row;
 		}
@@ -307,11 +314,63 @@ namespace AllStars.Server
 			rows.List(list, false);
 		}
 
-		// rows: ret, guilds that invited the account (none: inviting is not served, as GetGuildInviteCnt counts)
+		// rows: ret, guilds that invited the account (count, rows)
 		private void GetGuildInvite(Account acnt, XElement req, Rows rows)
 		{
 			rows.Add(RET_OK);
-			rows.List(None(), false);
+			rows.List(GuildRows(Guilds().FindAll(g => g.Invited.Contains(acnt.No))), false);
+		}
+
+		// a member invites the account acntinv. rows: ret (-3 in a guild, -2 full or not a member, -4 invited already)
+		private void AddGuildInvite(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = FindGuild(Int(req, "gcd"));
+			long lnInv = Int(req, "acntinv");
+			Account inv;
+			if (!m_byNo.TryGetValue(lnInv, out inv) || GuildOf(inv) != null)
+				rows.Add("-3");
+			else if (guild == null || Member(guild, acnt.No) == null || guild.Members.Count >= guild.MaxMembers)
+				rows.Add("-2");
+			else if (guild.Invited.Contains(lnInv))
+				rows.Add("-4");
+			else
+			{
+				guild.Invited.Add(lnInv);
+				rows.Add(RET_OK);
+			}
+		}
+
+		// the account joins the guild that invited it (grade 5), leaving its invitations and applications.
+		// rows: ret, the guild, else -5 (no such invitation) or -6 (full, or in a guild)
+		private void AcceptGuildInvite(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = FindGuild(Int(req, "gcd"));
+			if (guild == null || !guild.Invited.Contains(acnt.No))
+			{
+				rows.Add("-5");
+				return;
+			}
+			if (guild.Members.Count >= guild.MaxMembers || GuildOf(acnt) != null)
+			{
+				rows.Add("-6");
+				return;
+			}
+			guild.Members.Add(new string[] { acnt.No.ToString(), "5", "0", "", "" });
+			foreach (Guild g in Guilds())
+			{
+				g.Invited.Remove(acnt.No);
+				g.Applicants.Remove(acnt.No);
+			}
+			rows.Add(RET_OK).Add(GuildRow(guild));
+		}
+
+		// rows: ret, the invitations left (count, rows)
+		private void DelGuildInvite(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = FindGuild(Int(req, "gcd"));
+			if (guild != null)
+				guild.Invited.Remove(acnt.No);
+			GetGuildInvite(acnt, req, rows);
 		}
 
 		#endregion

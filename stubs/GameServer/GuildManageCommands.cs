@@ -23,6 +23,8 @@ namespace AllStars.Server
 			d["UpdGuildNotice"] = UpdGuildNotice;
 			d["ChangeNoticeTop"] = ChangeNoticeTop;
 			d["DeleteNotice"] = DeleteNotice;
+			d["ChangeGuild"] = ChangeGuild;
+			d["DismissGuild"] = DismissGuild;
 		}
 
 		#region Helpers
@@ -166,6 +168,52 @@ namespace AllStars.Server
 				nRet = -2;
 			else
 				guild.Members.Remove(Member(guild, acnt.No));
+			rows.Add(RET_OK).Add(nRet);
+		}
+
+		#endregion
+
+		#region The guild
+
+		// the master changes the name, emblem and intro.
+		// rows: ret, result (1 changed, -2 not master, -4 name taken, -7 intro not 2-30), the guild
+		private void ChangeGuild(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = FindGuild(Int(req, "gcd"));
+			string sName = ((string)req.Attribute("gnm") ?? "").Trim();
+			string sIntro = ((string)req.Attribute("intro") ?? "").Trim();
+			if (guild == null)
+			{
+				rows.Add(ERR_UNKNOWN).Add("no guild " + Int(req, "gcd"));
+				return;
+			}
+			int nRet = 1;
+			if (Grade(guild, acnt.No) != 0)
+				nRet = -2;
+			else if (Guilds().Exists(g => g != guild && g.Name == sName))
+				nRet = -4;
+			else if (!NoticeText(sIntro))
+				nRet = -7;
+			else
+			{
+				guild.Name = sName.Length > 0 ? sName : guild.Name;
+				guild.Emblem = Int(req, "emb") > 0 ? Int(req, "emb") : guild.Emblem;
+				guild.Intro = sIntro;
+			}
+			rows.Add(RET_OK).Add(nRet).Add(GuildRow(guild));
+		}
+
+		// the master dismisses a guild he is alone in. rows: ret, result (1 dismissed, -1 not master, -4 members left)
+		private void DismissGuild(Account acnt, XElement req, Rows rows)
+		{
+			Guild guild = FindGuild(Int(req, "gcd"));
+			int nRet = 1;
+			if (Grade(guild, acnt.No) != 0)
+				nRet = -1;
+			else if (guild.Members.Count > 1)
+				nRet = -4;
+			else
+				Guilds().Remove(guild);
 			rows.Add(RET_OK).Add(nRet);
 		}
 

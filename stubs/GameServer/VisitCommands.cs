@@ -158,7 +158,8 @@ namespace AllStars.Server
 				rows.Add(GuildRow(theirs));
 			else
 				rows.Add("0");
-			rows.Add("0").Add(mine == null ? 0 : mine.Members.Count).Add(mine == null ? 0 : mine.MaxMembers).Add(0)
+			rows.Add("0").Add(mine == null ? 0 : mine.Members.Count).Add(mine == null ? 0 : mine.MaxMembers)
+				.Add(mine != null && other != null && mine.Invited.Contains(other.No) ? 1 : 0)
 				.Add(mine == null ? 0 : mine.Applicants.Count);
 		}
 

@@ -152,6 +152,7 @@ public class GameHost
 			{
 				new[] { "button", "PanelWindow/Account/AddFriend", "AddFriend" },
 				new[] { "button", "PanelWindow/Account/DelFriend", "DelFriend" },
+				new[] { "button", "PanelWindow/Account/Button", "InviteGuild" },
 			} },
 		{ "guildMain", new[]
 			{
@@ -161,6 +162,15 @@ public class GameHost
 				new[] { "button", "PanelAttend/Sprite/ButtonAttd", "AddGuildAttd" },
 				new[] { "button", "PanelAttend/Sprite/ButtonRcv", "ReceiveGuildAttdItem" },
 				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
+				// the settings' tabs, a building's effect (ActivateGuildBd reads the button's name), the guild shop's tabs and its theme's apply
+				new[] { "button", "PanelSetting/Bg/Sprite/Tab1", "SelectSettingTabHandler" },
+				new[] { "button", "PanelSetting/Bg/Sprite/Tab2", "SelectSettingTabHandler" },
+				new[] { "button", "PanelBdInfo/Sprite/ButtonActDia", "ActivateGuildBd" },
+				new[] { "button", "PanelBdInfo/Sprite/ButtonActPt", "ActivateGuildBd" },
+				new[] { "button", "PanelShopInfo/Sprite/TabButton1", "SelectShopTabHandler" },
+				new[] { "button", "PanelShopInfo/Sprite/TabButton2", "SelectShopTabHandler" },
+				new[] { "button", "PanelShopInfo/PanelShop/Sprite/ButtonApp", "UpdGuildBdThemePoss" },
+				ChatWindows()[0], ChatWindows()[1],
 			} },
 		// the tutorial's buttons, and its "Complete" banner that goes on to the next step when it has played
 		{ "a03_tutorial", new[]

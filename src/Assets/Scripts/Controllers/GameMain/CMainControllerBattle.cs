@@ -177,5 +177,25 @@ public partial class CMainController : MonoBehaviour
 		m_nScene = 11;
 		m_trnfRoot.Find("PanelChat/PanelChannel").gameObject.SetActive(false);
 	}
+
+	// チャンネル変更 (入力したワールドチャンネルに入る)
+	public void ChangeChannel()
+	{
+		UIInput uiInput = m_trnfRoot.Find("PanelChat/PanelChannel/Bg/Sprite/Input").GetComponent<UIInput>();
+		int nChnlNo;
+		if (!int.TryParse(uiInput.value.Trim(), out nChnlNo) || !WorldChatChannel.IsValidWorldChannelNo(nChnlNo)
+			|| nChnlNo == ChatManager.instance.worldChannel.worldChannelNo)
+		{
+			CloseChannel();
+			return;
+		}
+		m_trnfRoot.Find("PanelIndicator2").gameObject.SetActive(true);
+		UpdateChannelNameLabel(nChnlNo);
+		if (ChatManager.instance.connected)
+			ChatManager.instance.worldChannel.Change(nChnlNo);
+		else
+			ChatManager.instance.Init(nChnlNo, ChatManager.instance.guildChannel.guildNo);
+		CloseChannel();
+	}
 	#endregion
 }

@@ -128,4 +128,59 @@ public class GuildManageTests
 			Game.settingsPath = null;
 		}
 	}
+
+	[Fact]
+	public void TheMasterChangesTheEmblemInTheSettings()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
+		try
+		{
+			Steps.FoundGuild(host);
+			host.Run("send \"UI Root\" OpenSetting");
+			host.Run("tap \"UI Root/PanelSetting/Bg/Sprite/Tab2\"");
+			host.Run("tap \"UI Root/PanelSetting/Bg/Sprite/Tab1\"");
+			host.Run("send \"UI Root\" OpenEmblemPopup");
+			host.Run("tap \"UI Root/PanelSetting/Bg/Sprite/EmblemPopup/Scroll View/Grid/EMB:12\"");
+			host.Run("send \"UI Root\" SelectEmblem");
+			host.Run("send \"UI Root\" ChangeGuild");
+			host.Run("wait 2");
+
+			// the guild screen anew shows the new emblem
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Steps.Go(host, "OpenGuildMessage");
+			host.Run("tree \"UI Root/PanelGuild/GuildInfo\"");
+			Assert.Contains("Emblem [emb_12]", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void TheMasterAloneDismissesTheGuildAndIsBackOnMainWithoutOne()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
+		try
+		{
+			Steps.FoundGuild(host);
+			host.Run("send \"UI Root\" OpenDismissGuildConfirm");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 5");
+			Steps.Go(host, "OpenGuildMessage");
+			host.Run("tree \"UI Root/PanelGuild/Panel1\"");
+			string sTree = output.ToString();
+			Assert.Contains("ButtonMake", sTree);
+			Assert.DoesNotContain("虹の応援団", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
 }

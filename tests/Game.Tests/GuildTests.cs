@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using MobbloGameLib;
 using Xunit;
 
@@ -54,6 +55,184 @@ public class GuildTests
 			Assert.Contains("Nm \"Lv10 Hiro\"", sTree);
 			Assert.Contains("Master", sTree);
 			Assert.Contains("メンバー 1/20", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	// the veteran founds a guild, on its main screen
+	private static GameHost FoundGuild(StringWriter output)
+	{
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
+		Steps.FoundGuild(host);
+		return host;
+	}
+
+	[Fact]
+	public void AMembersMainScreenShowsTheGuildTabAfterANewStart()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = FoundGuild(output);
+		try
+		{
+			Steps.RestartToMain(host);
+			host.Run("send \"" + Steps.kMain + "\" OpenChat");
+			host.Run("tree \"" + Steps.kMain + "/PanelChat/Chat Top\"");
+			Assert.Contains("ChatGuild", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	// Mika has an account; the veteran founds a guild, finds her by name, visits her and invites her; Mika sees the
+	// invitation counted on the guild screen's third tab; its item's ButtonApp opens it
+	private static GameHost Invite(StringWriter output)
+	{
+		GameHost host = new GameHost(output);
+		Game.settingsPath = null;
+		host.Boot();
+		Steps.SignIn(host, "Mika");
+		Game.settingsPath = Steps.ShippedSettings("mobblo-veteran.json");
+		host.Boot();
+		Steps.SignIn(host, "Hiro");
+		Steps.Go(host, "OpenGuildMessage");
+		Steps.FoundGuild(host);
+		host.Run("send \"UI Root\" GoBack");
+		host.Run("wait 5");
+		Steps.Go(host, "GoFriends");
+		host.Run("tap \"UI Root/PanelFriends/Tab4\"");
+		host.Run("type \"UI Root/PanelFriends/Panel4/Input\" Mika");
+		host.Run("send \"UI Root\" GetGameFriendsListByNickname");
+		host.Run("tap \"UI Root/PanelFriends/Panel4/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+		host.Run("wait 3");
+		host.Run("tap \"UI Root/PanelWindow/Account/Button\"");
+		host.Run("wait 1");
+		host.Run("tree \"UI Root/PanelAlert\"");
+		Assert.Contains("ギルド招待に成功しました。", output.ToString());
+
+		Game.settingsPath = null;
+		Steps.RestartToMain(host);
+		Steps.Go(host, "OpenGuildMessage");
+		host.Run("tap \"UI Root/PanelGuild/PanelBg/TabButton3\"");
+		host.Run("wait 1");
+		output.GetStringBuilder().Clear();
+		host.Run("tree \"UI Root/PanelGuild\"");
+		string sTree = output.ToString().Replace("\r", "");
+		Assert.Contains("TabButton3\n      Noti\n        Label \"1\"", sTree);
+		string sItem = Regex.Match(sTree, @"G:\d+:\d+(?=\s+EmbBg\s+Emb \S+\s+GuildNm ""Lv1 虹の応援団"")").Value;
+		Assert.NotEqual("", sItem);
+		host.Run("tap \"UI Root/PanelGuild/Panel3/PanelView/Grid/" + sItem + "/ButtonApp\"");
+		return host;
+	}
+
+	[Fact]
+	public void AnInvitedAccountAcceptsAndIsAMember()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Invite(output);
+		try
+		{
+			host.Run("send \"UI Root\" AppInviteGuild");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelGuild/GuildInfo\"");
+			string sTree = output.ToString();
+			Assert.Contains("Label \"Lv1 虹の応援団\"", sTree);
+			Assert.Contains("Label \"2/20\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void ADeletedInvitationLeavesTheList()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Invite(output);
+		try
+		{
+			host.Run("send \"UI Root\" DelInviteGuild");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelWindow\"");
+			host.Run("tree \"UI Root/PanelGuild/PanelBg\"");
+			string sTree = output.ToString();
+			Assert.Contains("招待されたギルドがありません。", sTree);
+			Assert.DoesNotContain("Noti", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void AMemberPutsABuildingsEffectIntoForceWithDiamonds()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = FoundGuild(output);
+		try
+		{
+			host.Run("send \"UI Root\" OpenGuildBdList");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelBuilding/Sprite/Bg/Scroll View/Grid/BD:01:2\"");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelBdInfo/Sprite/ButtonActDia\"");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			host.Run("tree \"UI Root/PanelBdInfo\"");
+			string sTree = output.ToString();
+			Assert.Contains("施設効果適用を開始しました。", sTree);
+			Assert.Contains("Nm \"Lv10 Hiro\"", sTree);
+			Assert.DoesNotContain("ButtonActDia", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void TheMasterBuysAThemeInTheGuildShopAndAppliesIt()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = FoundGuild(output);
+		const string kThemes = "UI Root/PanelShopInfo/PanelShop/Sprite/Bg/Scroll View/Grid";
+		try
+		{
+			host.Run("send \"UI Root\" OpenGuildBdList");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelBuilding/Sprite/Bg/Scroll View/Grid/BD:02:3\"");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelShopInfo/Sprite/TabButton2\"");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelShopInfo/Sprite/TapPanel2/Bg/Scroll View/Grid/BD:02:3/ButtonEquip\"");
+			host.Run("wait 1");
+			host.Run("tap \"" + kThemes + "/BD:3:2/SpriteBg/Button230\"");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonOk\"");
+			host.Run("tap \"" + kThemes + "/BD:3:2\"");
+			host.Run("tap \"UI Root/PanelShopInfo/PanelShop/Sprite/ButtonApp\"");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			host.Run("tree \"" + kThemes + "/BD:3:2\"");
+			string sTree = output.ToString();
+			Assert.Contains("テーマが適用されました。", sTree);
+			Assert.Contains("Buyername \"Hiro\"", sTree);
+			Assert.Contains("Check", sTree);
 		}
 		finally
 		{

@@ -42,7 +42,7 @@ namespace AllStars.Server
 		}
 
 		// the shop's themes of a building: bdCd|bdNo|name|headquarters level|diamonds, its own look first
-		private List<string[]> ThemesOf(Guild guild, string[] b)
+		private List<string[]> ThemesOf(string[] b)
 		{
 			List<string[]> list = m_seed.Rows("guildthemes").FindAll(t => t[0] == b[0]);
 			string sOwn = m_seed.Rows("guildbuildings").Find(x => x[0] == b[0])[12];
@@ -153,7 +153,7 @@ namespace AllStars.Server
 			foreach (string[] b in guild.Buildings)
 			{
 				buildings.Add(BuildingRow(guild, b));
-				themes.Add(ThemesOf(guild, b).Find(t => t[1] == b[12]) ?? new string[] { b[0], b[12], b[7] });
+				themes.Add(ThemesOf(b).Find(t => t[1] == b[12]));
 			}
 			rows.Add(RET_OK);
 			rows.List(buildings, false);
@@ -171,7 +171,7 @@ namespace AllStars.Server
 				return;
 			}
 			rows.Add(RET_OK);
-			rows.List(ThemesOf(guild, b), false);
+			rows.List(ThemesOf(b), false);
 			rows.List(ThemeRows(guild, b[0], null), false);
 			rows.List(ThemeRows(guild, b[0], b[12]), false);
 		}
@@ -184,7 +184,7 @@ namespace AllStars.Server
 			string[] b = Building(guild, req);
 			string sBdNo = Int(req, "bno").ToString();
 			string[] hq = guild == null ? null : guild.Buildings.Find(x => x[0] == "5");
-			string[] t = b == null ? null : ThemesOf(guild, b).Find(x => x[1] == sBdNo);
+			string[] t = b == null ? null : ThemesOf(b).Find(x => x[1] == sBdNo);
 			if (t == null || hq == null || int.Parse(hq[1]) < int.Parse(t[3]))
 				rows.Add("-6");
 			else if (ThemeRows(guild, b[0], sBdNo).Count > 0)

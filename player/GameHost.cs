@@ -156,6 +156,7 @@ public class GameHost
 				new[] { "button", "PanelWindow/Account/DelFriend", "DelFriend" },
 				new[] { "button", "PanelWindow/Menu/Summon", "SummonFriendHero" },
 				new[] { "button", "PanelWindow/Menu/Support", "SupportHero" },
+				new[] { "button", "PanelWindow/Account/Button", "InviteGuild" },
 			} },
 		{ "guildMain", new[]
 			{
@@ -176,6 +177,15 @@ public class GameHost
 				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow1", "AppGuildBtlHero" },
 				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow2", "AppGuildBtlHero" },
 				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow3", "AppGuildBtlHero" },
+				// the settings' tabs, a building's effect (ActivateGuildBd reads the button's name), the guild shop's tabs and its theme's apply
+				new[] { "button", "PanelSetting/Bg/Sprite/Tab1", "SelectSettingTabHandler" },
+				new[] { "button", "PanelSetting/Bg/Sprite/Tab2", "SelectSettingTabHandler" },
+				new[] { "button", "PanelBdInfo/Sprite/ButtonActDia", "ActivateGuildBd" },
+				new[] { "button", "PanelBdInfo/Sprite/ButtonActPt", "ActivateGuildBd" },
+				new[] { "button", "PanelShopInfo/Sprite/TabButton1", "SelectShopTabHandler" },
+				new[] { "button", "PanelShopInfo/Sprite/TabButton2", "SelectShopTabHandler" },
+				new[] { "button", "PanelShopInfo/PanelShop/Sprite/ButtonApp", "UpdGuildBdThemePoss" },
+				ChatWindows()[0], ChatWindows()[1],
 			} },
 		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name)
 		{ "Gd_pvp_01", new[]

@@ -388,6 +388,7 @@ public class GameHost
 		if (string.IsNullOrEmpty(sServer) && m_server == null)
 		{
 			m_server = new AllStars.Server.GameServer();
+			m_server.PlayPoints = MobbloGameLib.Game.AddPlayPoint;
 			CDefine.SERVER_URL = m_server.Start();
 		}
 		else if (!string.IsNullOrEmpty(sServer))

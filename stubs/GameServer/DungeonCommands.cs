@@ -70,8 +70,9 @@ namespace AllStars.Server
 			return list;
 		}
 
-		// entering a dungeon: takes the gold of the chosen boosters (picds "1:3", their order in [passives]).
-		// rows: ret, area, dungeon, play no, refill (0), diamonds, account row, stages (+empty), obstacles (+empty),
+		// entering a dungeon: takes the gold of the chosen boosters (picds "1:3", their order in [passives]) and
+		// spends a wing (the platform's play point); without one, a diamond (the map's offer, refill 1).
+		// rows: ret, area, dungeon, play no, refill (0: a wing), diamonds, account row, stages (+empty), obstacles (+empty),
 		// monsters (+empty), traps (+empty), stage monsters (+empty; a stage's first row names the stage), drop items (+empty), mercenaries
 		private void GetDungeonStageList(Account acnt, XElement req, Rows rows)
 		{
@@ -95,6 +96,17 @@ namespace AllStars.Server
 				rows.Add(ERR_MONEY).Add("not enough gold");
 				return;
 			}
+			int nRefill = 0;
+			if (!AddWings(acnt, -1))
+			{
+				if (acnt.Diamond < 1)
+				{
+					rows.Add(ERR_MONEY).Add("no wings");
+					return;
+				}
+				acnt.Diamond--;
+				nRefill = 1;
+			}
 			acnt.Gold -= nPrice;
 			acnt.PlayNo = ++m_lnNextNo;
 			acnt.PlayWon = false;
@@ -106,7 +118,7 @@ namespace AllStars.Server
 				stageMons.Add(m[0] != sStage ? Concat(new string[] { m[0], m[1], "1" }, pos) : Concat(new string[] { m[1], "1" }, pos));
 				sStage = m[0];
 			}
-			rows.Add(RET_OK).Add(nAreaCd).Add(nDgnCd).Add(acnt.PlayNo).Add(0).Add(acnt.Diamond).Add(acnt.Row());
+			rows.Add(RET_OK).Add(nAreaCd).Add(nDgnCd).Add(acnt.PlayNo).Add(nRefill).Add(acnt.Diamond).Add(acnt.Row());
 			rows.List(stages, true);
 			rows.List(None(), true);
 			rows.List(MonsterRows(), true);
@@ -133,7 +145,7 @@ namespace AllStars.Server
 			}
 		}
 
-		// a saved result (yn Y: won): adds the gold (gd) and jewels (itm, item 10000) the dungeon's monsters can give;
+		// a saved result (yn Y: won; a lost play returns its wing): adds the gold (gd) and jewels (itm, item 10000) the dungeon's monsters can give;
 		// each hero's exp (hros "1:2:3", expr their totals "e1:e2:e3") rises to the total sent, by at most the
 		// monsters' exp; the largest gain goes to the account; a won dungeon is cleared and the next one opens.
 		// rows: ret, alarms (0), gold ratio, the mercenary's account (used up; 0: none), last play (backquotes: area, dungeon, time,
@@ -188,6 +200,12 @@ namespace AllStars.Server
 				acnt.Cleared.Add(sDungeon);
 				acnt.CurArea = Math.Max(acnt.CurArea, nAreaCd * 100 + nDgnCd);
 				acnt.PlayWon = Int(req, "pno") == 0 || Int(req, "pno") == acnt.PlayNo;
+			}
+			else if (Int(req, "pno") == acnt.PlayNo)
+			{
+				// a play given up: its wing is returned ("返却ウィング")
+				AddWings(acnt, 1);
+				acnt.PlayNo = 0;
 			}
 			string sLvlUp = AccountLevel(acnt.Exp) > nOldLvl ? "Y" : "N";
 			string sTime = ((string)req.Attribute("ptm") ?? "0").Split('.')[0];

@@ -22,6 +22,16 @@ namespace AllStars.Server
 
 		public string Url { get; private set; }
 
+		/// The Mobblo platform's play points (the wings), that the platform keeps per user: adds n to the
+		/// user's (spends them when negative); false when they are too few. Unset (a server on its own): no
+		/// platform is reached and nothing is refused.
+		public Func<string, int, bool> PlayPoints;
+
+		private bool AddWings(Account acnt, int nWings)
+		{
+			return PlayPoints == null || PlayPoints(acnt.UserId, nWings);
+		}
+
 		/// Starts listening on a free loopback port; answers the base URL (ending in '/').
 		public string Start()
 		{

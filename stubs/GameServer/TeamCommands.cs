@@ -127,7 +127,7 @@ namespace AllStars.Server
 
 		#region Post box
 
-		// a post's reward reaches the account; the wings are the platform's play points (not kept here)
+		// a post's reward reaches the account; the wings go to the platform's play points
 		private void Reward(Account acnt, int nItemCd, int nCnt)
 		{
 			int nHave;
@@ -140,6 +140,7 @@ namespace AllStars.Server
 				acnt.Diamond += nCnt;
 				break;
 			case ITEM_WING:
+				AddWings(acnt, nCnt);
 				break;
 			case ITEM_SOCIAL:
 				acnt.SummonPoint += nCnt;

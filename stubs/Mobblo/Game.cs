@@ -316,6 +316,20 @@ namespace MobbloGameLib
 			Answer(call, json);
 		}
 
+		/// The platform's side of the game server: adds nPoint play points to the user (spends them when
+		/// negative); false when it is not the signed-in user or the points are too few.
+		public static bool AddPlayPoint(string sMuid, int nPoint)
+		{
+			Game game = Instance;
+			if (sMuid != game.m_sMuid)
+				return false;
+			game.Recharge();
+			if (game.m_nPoint + nPoint < 0)
+				return false;
+			game.m_nPoint += nPoint;
+			return true;
+		}
+
 		public void UpdGameUserPlaypointMax()
 		{
 			Dictionary<string, string> call = TakeParams();

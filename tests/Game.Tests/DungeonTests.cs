@@ -100,4 +100,34 @@ public class DungeonTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void AnEntrySpendsAWingAndAWingPostRefillsThem()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
+			host.Run("wait 10");
+			host.Run("send \"UI Root\" ConformHandler");
+			host.Run("wait 10");
+			host.Run("tree \"UI Root Area(Clone)/PanelWindow/TopUI/Wing\"");
+			// one wing spent, the recharge counting down
+			Assert.Contains("Label \"4/5\"", output.ToString());
+			Assert.Matches("Label2 \"[01][0-9]:[0-9]{2}\"", output.ToString());
+
+			// the new account's post of 5 wings
+			host.Run("send \"UI Root Area(Clone)\" GoPost");
+			host.Run("wait 5");
+			host.Run("tap \"UI Root/PanelView/Grid1/000:PostItem:1/Button\"");
+			host.Run("wait 2");
+			Assert.Equal(9, CGameProxy.Instance.CurrentWing);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

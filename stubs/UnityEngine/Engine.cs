@@ -601,17 +601,23 @@ namespace UnityEngine
 		{
 			Time.Advance(kFrameTime);
 			DeliverMessages();
-			foreach (GameObject go in Live())
+			// as Unity: what a Start makes starts in the same frame, before Update and the coroutines
+			for (bool bStarted = true; bStarted; )
 			{
-				if (!go.activeInHierarchy)
-					continue;
-				foreach (Component c in go.m_components.ToArray())
+				bStarted = false;
+				foreach (GameObject go in Live())
 				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb == null || mb.m_bDestroyed || !mb.enabled || mb.m_bStarted || !mb.m_bAwoken)
+					if (!go.activeInHierarchy)
 						continue;
-					mb.m_bStarted = true;
-					Message(mb, "Start");
+					foreach (Component c in go.m_components.ToArray())
+					{
+						MonoBehaviour mb = c as MonoBehaviour;
+						if (mb == null || mb.m_bDestroyed || !mb.enabled || mb.m_bStarted || !mb.m_bAwoken)
+							continue;
+						mb.m_bStarted = true;
+						bStarted = true;
+						Message(mb, "Start");
+					}
 				}
 			}
 			Each("FixedUpdate");

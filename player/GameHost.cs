@@ -193,7 +193,7 @@ public class GameHost
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
-		{ "UI Root Area", ChatWindows() },
+		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },
 		{ "team", JewelPanels() },
 		{ "jewel", JewelPanels() },
@@ -228,7 +228,35 @@ public class GameHost
 			wires.Add(new[] { "trigger", "PanelPvp/Bg/Sprite/Team/Arrow" + i, "AppPvpHero" });
 			wires.Add(new[] { "trigger", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i, "AppTPvpHero" });
 		}
+		wires.AddRange(KeyButtons());
+		// the guides' girl: her button goes on to the next step
+		wires.Add(new[] { "hidden", "PanelTutoGirl" });
+		wires.Add(new[] { "button", "PanelTutoGirl/Text/Button", "GoNextStep" });
 		return wires.ToArray();
+	}
+
+	// the area map: the chat windows and the treasure keys
+	private static string[][] AreaPanels()
+	{
+		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.AddRange(KeyButtons());
+		return wires.ToArray();
+	}
+
+	// the free battle panel's treasure keys (SelectKeyReward reads the key's item code after the ':' of the button's name),
+	// and the box's again and close buttons
+	private static string[][] KeyButtons()
+	{
+		return new[]
+		{
+			new[] { "button", "PanelField/Bg/MainSprite/SubBG3/Key/Gold:10101", "SelectKeyReward" },
+			new[] { "button", "PanelField/Bg/MainSprite/SubBG3/Key/Silver:10102", "SelectKeyReward" },
+			new[] { "button", "PanelField/Bg/MainSprite/SubBG3/Key/Bronze:10103", "SelectKeyReward" },
+			new[] { "button", "PanelBoxReward/Bg/ReButton", "ReSelectKeyReward" },
+			new[] { "button", "PanelBoxReward/Bg/CloseButton", "CloseKeyReward" },
+			new[] { "hidden", "PanelField" },
+			new[] { "hidden", "PanelBoxReward" },
+		};
 	}
 
 	// the team screen's jewel panels: the stones of the list (Jwl<colour><grade>: equip, sell), the making's

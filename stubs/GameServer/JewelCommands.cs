@@ -184,6 +184,8 @@ namespace AllStars.Server
 			}
 			if (nCost > 0)
 				acnt.Items[ITEM_JEWEL] = nHave - nCost;
+			if (!bPaid)
+				acnt.Missions[3] = "Y";		// the equipment tutorial done
 			MakeEquipment(acnt, hero, arrPrtct);
 			rows.Add(RET_OK).Add(0).Add(acnt.Row()).Add(HeroRowOf(acnt, hero));
 			rows.List(ItemRows(acnt), false);

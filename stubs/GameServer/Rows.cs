@@ -46,10 +46,10 @@ namespace AllStars.Server
 			return list.ToArray();
 		}
 
-		// 13 hero fields (the enchant of GrowthCommands, the green and yellow stones of JewelCommands) + character (13..38) + skill (39..63)
+		// 13 hero fields (the enchant of GrowthCommands, the green and yellow stones of JewelCommands, the buff skill of LobbyCommands) + character (13..38) + skill (39..63)
 		private string[] HeroRow(string[] h, int nUseIdx)
 		{
-			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], h[5], h[5], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", Stone(h, 1), Stone(h, 2), "1" };
+			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], h[5], h[5], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", Stone(h, 1), Stone(h, 2), Act(h) };
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 

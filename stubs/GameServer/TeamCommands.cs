@@ -95,7 +95,7 @@ namespace AllStars.Server
 
 		#region Team
 
-		// hero hno1 into slot rno of the active team (its old slot takes the slot's hero); rno -1 takes it out.
+		// hero hno1 into slot rno of the active team (its old slot takes the slot's hero); rno -1 takes it out; tt 1: the lobby guide's.
 		// rows: ret, account row, team rows (team, slot, heroNo)
 		private void ExchangeHeroes(Account acnt, XElement req, Rows rows)
 		{
@@ -119,6 +119,8 @@ namespace AllStars.Server
 					team[nOld] = team[nSlot];
 				team[nSlot] = nHeroNo;
 			}
+			if (Int(req, "tt") == 1)
+				acnt.Missions[0] = "Y";		// the lobby's guided swap
 			rows.Add(RET_OK).Add(acnt.Row());
 			rows.List(TeamRows(acnt), false);
 		}

@@ -107,4 +107,128 @@ public class BootTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void TheDaysFirstLoginShowsItsAttendanceAndPostsItsReward()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			host.Run("tree \"UI Root Main(Clone)/PanelAttend/Bg/AttendReward01\"");
+			Assert.Contains("SeqNo \"1\"", output.ToString());
+			Assert.Contains("Cover", output.ToString());
+
+			Steps.Go(host, "GoPost");
+			host.Run("tap \"UI Root/Panel/Tab4\"");
+			host.Run("wait 2");
+			host.Run("tree \"UI Root/PanelView/Grid4\"");
+			Assert.Contains("Msg \"出席報酬 1日目\"", output.ToString());
+
+			// the same day's next login shows no attendance
+			output.GetStringBuilder().Clear();
+			Steps.RestartToMain(host);
+			host.Run("tree \"UI Root Main(Clone)/PanelAttend\"");
+			Assert.Contains("no such object", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheSettingsAndTheBuffSkillGuideHoldAtTheNextLogin()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			Steps.Go(host, "OpenSettings", 1);
+			host.Run("tap \"" + Steps.kMain + "/PanelSettings/Bg/Sprite/BGM/ToggleOff\"");
+			host.Run("wait 1");
+			// the buff skills' guide, to its end
+			Steps.Go(host, "OpenActiveSkill", 3);
+			for (int i = 0; i < 4; i++)
+			{
+				host.Run("tap \"" + Steps.kMain + "/PanelTutoGirl/Text/Button\"");
+				host.Run("wait 3");
+			}
+
+			Steps.RestartToMain(host);
+			Assert.Equal("N", CGameProxy.Instance.BGM);
+			Steps.Go(host, "OpenActiveSkill", 3);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelTutoGirl\"");
+			Assert.DoesNotContain("バフスキル", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ABuffSkillsUpgradeRaisesItsLevelForADiamond()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			Steps.Go(host, "OpenActiveSkill", 3);
+			host.Run("tap \"" + Steps.kMain + "/PanelPlayerSkill/BgSprite/PanelView/Grid/ActiveItem:00/UpgradeButton\"");
+			host.Run("tap \"" + Steps.kMain + "/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelPlayerSkill/BgSprite/PanelView/Grid/ActiveItem:00\"");
+			host.Run("tree \"" + Steps.kMain + "/PanelWindow/TopUI/Diamond\"");
+			Assert.Contains("TitleLabel \"Lv2 Heal\"", output.ToString());
+			Assert.Contains("Label \"49\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ATreasureKeyOpensItsBox()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output, "mobblo-veteran.json");
+		try
+		{
+			Steps.Go(host, "OpenFreeBattle", 2);
+			host.Run("tap \"" + Steps.kMain + "/PanelField/Bg/MainSprite/SubBG3/Key/Gold:10101\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelBoxReward/Bg\"");
+			Assert.Contains("Label \"ダイヤ 5\"", output.ToString());
+			Assert.Contains("Text \"ゴールドキー\"", output.ToString());
+			Assert.Contains("Cnt \"0\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheServersMessageReachesTheWorldChat()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			// polled 300 s after the start, shown 10 s later
+			host.Run("wait 320");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelChat/Chat Window1/Chat Area\"");
+			Assert.Contains("フリフオールスターズへようこそ！", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

@@ -263,6 +263,7 @@ public partial class CMainController : MonoBehaviour
 			CGameProxy.Instance.GetAccountAchieveRewardsCountFinish += new CGameProxy.GetAccountAchieveRewardsCountFinishDelegate(GetAccountAchieveRewardsCountFinishHandler);	
 			CGameProxy.Instance.UseGoodsUpdate += new CGameProxy.UseGoodsUpdateDelegate(UseGoodsUpdateHandler);
 			CGameProxy.Instance.UpgradeActiveSkillFinish += new CGameProxy.UpgradeActiveSkillFinishDelegate(UpgradeActiveSkillFinishHandler);
+			CGameProxy.Instance.SelectKeyRewardFinish += new CGameProxy.SelectKeyRewardFinishDelegate(SelectKeyRewardFinishHandler);
 			CGameProxy.Instance.UpdMissionFinish += new CGameProxy.UpdMissionFinishDelegate(UpdMissionFinishHandler);
 			CGameProxy.Instance.UpdGuideFinish += new CGameProxy.UpdGuideFinishDelegate(UpdGuideFinishHandler);
 			
@@ -422,6 +423,7 @@ public partial class CMainController : MonoBehaviour
 			CGameProxy.Instance.UpdMissionFinish				-= UpdMissionFinishHandler;
 			
 			CGameProxy.Instance.UpgradeActiveSkillFinish		-= UpgradeActiveSkillFinishHandler;
+			CGameProxy.Instance.SelectKeyRewardFinish			-= SelectKeyRewardFinishHandler;
 			
 			CGameProxy.Instance.GetAccountAchieveRewardsCountFinish -= GetAccountAchieveRewardsCountFinishHandler;
 			

@@ -229,10 +229,19 @@ public class GameHost
 			wires.Add(new[] { "trigger", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i, "AppTPvpHero" });
 		}
 		wires.AddRange(KeyButtons());
-		// the guides' girl: her button goes on to the next step
-		wires.Add(new[] { "hidden", "PanelTutoGirl" });
-		wires.Add(new[] { "button", "PanelTutoGirl/Text/Button", "GoNextStep" });
+		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
+	}
+
+	// the guides' girl and the pointed button of a guide's step: each goes on to the next step
+	private static string[][] TutorialButtons()
+	{
+		return new[]
+		{
+			new[] { "hidden", "PanelTutoGirl" },
+			new[] { "button", "PanelTutoGirl/Text/Button", "GoNextStep" },
+			new[] { "button", "PanelTutorial/Button", "GoNextStep" },
+		};
 	}
 
 	// the area map: the chat windows and the treasure keys
@@ -278,6 +287,7 @@ public class GameHost
 		wires.Add(new[] { "button", "PanelJwlComp/PanelBg/JewelBg/Jwl00", "StartMakeStone" });
 		wires.Add(new[] { "hidden", "PanelJwl" });
 		wires.Add(new[] { "hidden", "PanelJwlComp" });
+		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
 	}
 

@@ -231,4 +231,32 @@ public class BootTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void TheLobbysGuidedSwapIsNotGuidedAgain()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			// the guide's steps: g the girl's button, b the pointed button; main's two, then the team screen's to the swap and back
+			string[] steps = { "g", "b", "", "g", "b", "b", "b", "g", "g", "b" };
+			for (int i = 0; i < steps.Length; i++)
+			{
+				string sRoot = i < 2 ? Steps.kMain : "UI Root";
+				if (steps[i] != "")
+					host.Run("tap \"" + sRoot + (steps[i] == "g" ? "/PanelTutoGirl/Text/Button\"" : "/PanelTutorial/Button\""));
+				host.Run("wait 3");
+			}
+			Steps.RestartToMain(host);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelTutoGirl\"");
+			Assert.DoesNotContain("ロビー", output.ToString());
+			Assert.Contains("スタート", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

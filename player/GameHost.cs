@@ -287,6 +287,8 @@ public class GameHost
 		wires.Add(new[] { "button", "PanelJwlComp/PanelBg/JewelBg/Jwl00", "StartMakeStone" });
 		wires.Add(new[] { "hidden", "PanelJwl" });
 		wires.Add(new[] { "hidden", "PanelJwlComp" });
+		// the buff skill popup's OK: a changed buff skill asks to pay for it
+		wires.Add(new[] { "button", "PanelActive/Bg/Button230", "CloseActiveItem" });
 		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
 	}

@@ -88,4 +88,31 @@ public class TeamTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void ChangingAHerosBuffSkillTakesItsDiamonds()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoTeam");
+		try
+		{
+			host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
+			host.Run("send \"UI Root\" OpenActiveItem");
+			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem02\"");
+			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+			// 15 diamonds (a five-star character) of 50; the popup opens on the new buff skill
+			host.Run("send \"UI Root\" OpenActiveItem");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelTopUI/TopUI/Diamond\"");
+			host.Run("tree \"UI Root/PanelActive/Bg/Des\"");
+			Assert.Contains("Label \"35\"", output.ToString());
+			Assert.Contains("Nm \"Guard\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

@@ -224,7 +224,7 @@ public class GameHost
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
-		{ "UI Root Area", ChatWindows() },
+		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },
 		{ "team", JewelPanels() },
 		{ "jewel", JewelPanels() },
@@ -269,7 +269,44 @@ public class GameHost
 			wires.Add(new[] { "trigger", "PanelPvp/Bg/Sprite/Team/Arrow" + i, "AppPvpHero" });
 			wires.Add(new[] { "trigger", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i, "AppTPvpHero" });
 		}
+		wires.AddRange(KeyButtons());
+		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
+	}
+
+	// the guides' girl and the pointed button of a guide's step: each goes on to the next step
+	private static string[][] TutorialButtons()
+	{
+		return new[]
+		{
+			new[] { "hidden", "PanelTutoGirl" },
+			new[] { "button", "PanelTutoGirl/Text/Button", "GoNextStep" },
+			new[] { "button", "PanelTutorial/Button", "GoNextStep" },
+		};
+	}
+
+	// the area map: the chat windows and the treasure keys
+	private static string[][] AreaPanels()
+	{
+		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.AddRange(KeyButtons());
+		return wires.ToArray();
+	}
+
+	// the free battle panel's treasure keys (SelectKeyReward reads the key's item code after the ':' of the button's name),
+	// and the box's again and close buttons
+	private static string[][] KeyButtons()
+	{
+		return new[]
+		{
+			new[] { "button", "PanelField/Bg/MainSprite/SubBG3/Key/Gold:10101", "SelectKeyReward" },
+			new[] { "button", "PanelField/Bg/MainSprite/SubBG3/Key/Silver:10102", "SelectKeyReward" },
+			new[] { "button", "PanelField/Bg/MainSprite/SubBG3/Key/Bronze:10103", "SelectKeyReward" },
+			new[] { "button", "PanelBoxReward/Bg/ReButton", "ReSelectKeyReward" },
+			new[] { "button", "PanelBoxReward/Bg/CloseButton", "CloseKeyReward" },
+			new[] { "hidden", "PanelField" },
+			new[] { "hidden", "PanelBoxReward" },
+		};
 	}
 
 	// the team screen's jewel panels: the stones of the list (Jwl<colour><grade>: equip, sell), the making's
@@ -291,6 +328,9 @@ public class GameHost
 		wires.Add(new[] { "button", "PanelJwlComp/PanelBg/JewelBg/Jwl00", "StartMakeStone" });
 		wires.Add(new[] { "hidden", "PanelJwl" });
 		wires.Add(new[] { "hidden", "PanelJwlComp" });
+		// the buff skill popup's OK: a changed buff skill asks to pay for it
+		wires.Add(new[] { "button", "PanelActive/Bg/Button230", "CloseActiveItem" });
+		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
 	}
 
@@ -429,6 +469,7 @@ public class GameHost
 		if (string.IsNullOrEmpty(sServer) && m_server == null)
 		{
 			m_server = new AllStars.Server.GameServer();
+			m_server.PlayPoints = MobbloGameLib.Game.AddPlayPoint;
 			CDefine.SERVER_URL = m_server.Start();
 		}
 		else if (!string.IsNullOrEmpty(sServer))

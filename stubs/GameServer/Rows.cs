@@ -57,11 +57,11 @@ namespace AllStars.Server
 			return new string[] { next != null ? next[1] : cur[1], cur[2] };
 		}
 
-		// 13 hero fields (the enchant of GrowthCommands, the green and yellow stones of JewelCommands) + character (13..38) + skill (39..63)
+		// 13 hero fields (the enchant of GrowthCommands, the green and yellow stones of JewelCommands, the buff skill of LobbyCommands) + character (13..38) + skill (39..63)
 		private string[] HeroRow(string[] h, int nUseIdx)
 		{
 			string[] lvl = LevelExp(h[4]);
-			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], lvl[0], lvl[1], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", Stone(h, 1), Stone(h, 2), "1" };
+			string[] hero = { h[0], h[1], h[5], nUseIdx.ToString(), h[4], lvl[0], lvl[1], Enchant(h).ToString(), EnchantPoint(h).ToString(), "30", Stone(h, 1), Stone(h, 2), Act(h) };
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 

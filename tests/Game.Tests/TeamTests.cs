@@ -111,7 +111,7 @@ public class TeamTests
 			host.Run("tap \"UI Root/Panel/Tab4\"");
 			host.Run("wait 2");
 			// the last (the gold) first, then the first (the diamonds)
-			foreach (string[] post in new[] { new[] { "002", "Monster Hunter 獲得" }, new[] { "000", "ダイヤ 獲得" } })
+			foreach (string[] post in new[] { new[] { "003", "Monster Hunter 獲得" }, new[] { "000", "ダイヤ 獲得" } })
 			{
 				output.GetStringBuilder().Clear();
 				host.Run("tree \"UI Root/PanelView/Grid4\"");

@@ -31,44 +31,44 @@ public class GameHost
 		// main shows its UI from a prefab: the lobby, or the area map (ExeLoadLevelAsync("areamap") goes to main)
 		{ "main", new[] { Obj("MainController", typeof(CMainSceneController)), Obj("Stage") } },
 		{ "areamap", new[] { Obj("MainController", typeof(CMainSceneController)), Obj("Stage") } },
-		{ "team", new[] { Obj("UI Root", typeof(CTeamController)) } },
-		{ "visit", new[] { Obj("UI Root", typeof(CVisitController)) } },
-		{ "post", new[] { Obj("UI Root", typeof(CPostBoxController)) } },
-		{ "shop", new[] { Obj("UI Root", typeof(CShopController)) } },
+		{ "team", new[] { Obj("UI Root", typeof(CTeamController), typeof(AudioSource)) } },
+		{ "visit", new[] { Obj("UI Root", typeof(CVisitController), typeof(AudioSource)) } },
+		{ "post", new[] { Obj("UI Root", typeof(CPostBoxController), typeof(AudioSource)) } },
+		{ "shop", new[] { Obj("UI Root", typeof(CShopController), typeof(AudioSource)) } },
 		// the main lobby's GoJewel: the jewels are the team screen's (CTeamController's PanelJwl), no shop's
-		{ "jewel", new[] { Obj("UI Root", typeof(CTeamController)) } },
+		{ "jewel", new[] { Obj("UI Root", typeof(CTeamController), typeof(AudioSource)) } },
 		{ "friend", new[] { Obj("UI Root", typeof(CFriendsController)) } },
 		{ "illu", new[] { Obj("UI Root", typeof(CIllustController)) } },
 		{ "achieve", new[] { Obj("UI Root", typeof(CAchieveController)) } },
 		{ "guild", new[] { Obj("UI Root", typeof(CGuildController)) } },
-		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController)) } },
-		{ "a", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
+		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController), typeof(AudioSource)) } },
+		{ "a", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
 		// the dungeon stages the server names (seed [stages]); the player brings the UI Root from the bundle
-		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
-		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
-		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
+		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
+		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
+		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
 		// the free battle's fields (a<area>_s<difficulty>): CFreeStageController adds CFreePlayer to FreePlayer
 		{ "a01_s01", FreeField() },
 		{ "a01_s02", FreeField() },
 		{ "a01_s03", FreeField() },
-		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Obj("Player", typeof(CTutoPlayer), typeof(CharacterController)) } },
-		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Obj("PVPPlayer", typeof(CPVPPlayer)), Obj("PVPEnemy", typeof(CPVPEnemy)) } },
-		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
-		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Obj("TPVPPlayer", typeof(CTPVPPlayer)), Obj("TPVPEnemy", typeof(CTPVPEnemy)) } },
+		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Fighter("Player", typeof(CTutoPlayer), typeof(CharacterController)) } },
+		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Fighter("PVPPlayer", typeof(CPVPPlayer)), Fighter("PVPEnemy", typeof(CPVPEnemy), typeof(SkinnedMeshRenderer)) } },
+		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Fighter("TPVPPlayer", typeof(CTPVPPlayer)), Fighter("TPVPEnemy", typeof(CTPVPEnemy)) } },
+		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Fighter("TPVPPlayer", typeof(CTPVPPlayer)), Fighter("TPVPEnemy", typeof(CTPVPEnemy)) } },
 		// the guild battle: CGuildBtlStage renames "UI Root GB" to "UI Root" at its Awake; three fighters a side
 		{ "Gd_pvp_01", new[]
 			{
 				Obj("UI Root GB", typeof(CGuildBtlUIController)), Obj("Stage", typeof(CGuildBtlStage)),
-				Obj("GuildBtlPlayer1", typeof(CGuildBtlPlayer)), Obj("GuildBtlPlayer2", typeof(CGuildBtlPlayer)), Obj("GuildBtlPlayer3", typeof(CGuildBtlPlayer)),
-				Obj("GuildBtlEnemy1", typeof(CGuildBtlEnemy)), Obj("GuildBtlEnemy2", typeof(CGuildBtlEnemy)), Obj("GuildBtlEnemy3", typeof(CGuildBtlEnemy)),
+				Fighter("GuildBtlPlayer1", typeof(CGuildBtlPlayer)), Fighter("GuildBtlPlayer2", typeof(CGuildBtlPlayer)), Fighter("GuildBtlPlayer3", typeof(CGuildBtlPlayer)),
+				Fighter("GuildBtlEnemy1", typeof(CGuildBtlEnemy)), Fighter("GuildBtlEnemy2", typeof(CGuildBtlEnemy)), Fighter("GuildBtlEnemy3", typeof(CGuildBtlEnemy)),
 			} },
 	};
 
 	// the prefabs the game instantiates as a whole screen, with the components they hold (tagged "UI Root")
 	private static readonly Dictionary<string, Type[]> s_prefabs = new Dictionary<string, Type[]>
 	{
-		{ "UI Root Main", new[] { typeof(CMainController) } },
-		{ "UI Root Area", new[] { typeof(CAreaMap) } },
+		{ "UI Root Main", new[] { typeof(CMainController), typeof(AudioSource) } },
+		{ "UI Root Area", new[] { typeof(CAreaMap), typeof(AudioSource) } },
 		// the interfaces of a dungeon and of PVP, that CPlayer and CPVPStage instantiate from UIRoots.unity3d
 		{ "UI Root", new[] { typeof(CUIController) } },
 		{ "UI Root Pvp", new[] { typeof(CPVPUIController) } },
@@ -76,10 +76,23 @@ public class GameHost
 		{ "UI Root Free", new[] { typeof(CFreeUIController) } },
 	};
 
+	// a fighter of a field: its scripts, with the NavMeshAgent it walks with, its AudioSource and the TweenPosition
+	// of its knock-back (still until the code plays it)
+	private static object[] Fighter(string sName, params Type[] components)
+	{
+		return Obj(sName, [.. components, typeof(NavMeshAgent), typeof(AudioSource), typeof(TweenPosition)]);
+	}
+
 	private static object[][] FreeField()
 	{
-		return new[] { Obj("Stage", typeof(CFreeStageController)), Obj("FreePlayer") };
+		return new[] { Obj("Stage", typeof(CFreeStageController)), Fighter("FreePlayer", typeof(CharacterController)) };
 	}
+
+	// the scene objects tagged other than by their name: the free battle's player is the field's "Player"
+	private static readonly Dictionary<string, string> s_tags = new Dictionary<string, string>
+	{
+		{ "FreePlayer", "Player" },
+	};
 
 	// content of a scene that the code takes as there: path, tag, position; a trigger, hidden until the code shows it
 	private static readonly Dictionary<string, object[][]> s_content = new Dictionary<string, object[][]>
@@ -110,10 +123,10 @@ public class GameHost
 	private static readonly Dictionary<string, object[]> s_tagged = new Dictionary<string, object[]>
 	{
 		// the monsters of the tutorial and of a dungeon (Resources), that the player's attacks find by their tag
-		{ "TutoMonster", new object[] { "Monster", typeof(CTutoMonster) } },
-		{ "Monster", new object[] { "Monster", typeof(CMonster) } },
+		{ "TutoMonster", new object[] { "Monster", typeof(CTutoMonster), typeof(AudioSource) } },
+		{ "Monster", new object[] { "Monster", typeof(CMonster), typeof(AudioSource), typeof(SkinnedMeshRenderer), typeof(TweenPosition) } },
 		// the free battle's monsters (Resources "FreeMonster", that each sector of the field makes)
-		{ "FreeMonster", new object[] { "Monster", typeof(CFreeMonster) } },
+		{ "FreeMonster", new object[] { "Monster", typeof(CFreeMonster), typeof(AudioSource), typeof(SkinnedMeshRenderer), typeof(TweenPosition) } },
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a
@@ -193,6 +206,8 @@ public class GameHost
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
+		// the free battle's interface: the attack button
+		{ "UI Root Free", new[] { new[] { "button", "Panel/Attack", "Attack" } } },
 		{ "UI Root Area", ChatWindows() },
 		{ "shop", ShopTabs() },
 		{ "team", JewelPanels() },
@@ -363,6 +378,13 @@ public class GameHost
 		return o;
 	}
 
+	// the tweens that a scene's object or a monster holds (a knock-back) play when the code enables them
+	private static void Still(GameObject go)
+	{
+		foreach (UITweener tween in go.GetComponents<UITweener>())
+			tween.enabled = false;
+	}
+
 	// returns the scene's "UI Root"
 	private static GameObject Build(object[][] objects)
 	{
@@ -372,7 +394,9 @@ public class GameHost
 			Type[] types = new Type[o.Length - 1];
 			Array.Copy(o, 1, types, 0, types.Length);
 			GameObject go = Engine.SceneObject((string)o[0], types);
-			go.tag = (string)o[0];
+			Still(go);
+			string sTag;
+			go.tag = s_tags.TryGetValue(go.name, out sTag) ? sTag : go.name;
 			if (go.name.StartsWith("UI Root"))
 				root = go;
 		}
@@ -413,7 +437,10 @@ public class GameHost
 		Engine.RegisterAbsent("NoWarp");
 		Engine.RegisterAbsent("Trap");
 		foreach (KeyValuePair<string, object[]> prefab in s_tagged)
+		{
 			Engine.RegisterPrefab(prefab.Key, (string)prefab.Value[0], Array.ConvertAll(prefab.Value[1..], o => (Type)o));
+			Engine.RegisterPrefabWiring(prefab.Key, Still);
+		}
 		Application.LoadLevel("Intro");
 		Settle(1);
 	}

@@ -77,6 +77,7 @@ namespace UnityEngine
 			if (!s_prefabs.TryGetValue(go.name, out prefab))
 				return;
 			go.tag = prefab.Key;
+			go.m_bScripted = true;
 			foreach (Type t in prefab.Value)
 				go.AddComponent(t);
 		}
@@ -151,20 +152,17 @@ namespace UnityEngine
 			return t;
 		}
 
-		/// An object of the scene being built, holding these components; the scene's content that
-		/// the code finds on it and that is not listed is made blank on demand, as for a placeholder,
-		/// but for scripts: an object listed with its scripts holds no other.
+		/// An object of the scene being built, holding these components and no other; the scene's
+		/// content that the code finds under it is made blank on demand, as for a placeholder.
 		/// While a level is built, the objects wake once all of them exist, as in a Unity scene.
 		public static GameObject SceneObject(string sName, params Type[] components)
 		{
 			GameObject go = new GameObject(sName);
 			go.m_bPlaceholder = true;
 			go.m_bActiveSelf = false;
+			go.m_bScripted = true;
 			foreach (Type t in components)
-			{
 				go.AddComponent(t);
-				go.m_bScripted |= typeof(MonoBehaviour).IsAssignableFrom(t);
-			}
 			if (s_sceneObjects != null)
 				s_sceneObjects.Add(go);
 			else

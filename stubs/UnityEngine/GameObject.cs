@@ -11,7 +11,7 @@ namespace UnityEngine
 		internal bool m_bActiveSelf = true;
 		internal bool m_bKeep;
 		internal bool m_bPlaceholder;
-		// a scene object built with its scripts: it holds no other of the game's scripts
+		// a scene object or a prefab's copy that the start built with its components: it holds no other
 		internal bool m_bScripted;
 		internal bool m_bAsset;
 		private Transform m_transform;
@@ -113,8 +113,7 @@ namespace UnityEngine
 				if (!c.m_bDestroyed && type.IsInstanceOfType(c))
 					return c;
 			// a placeholder holds what its prefab or scene would have held
-			if (m_bPlaceholder && typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(Behaviour)
-				&& !(m_bScripted && typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != typeof(MonoBehaviour).Assembly))
+			if (m_bPlaceholder && !m_bScripted && typeof(Component).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(Behaviour))
 			{
 				// of an abstract kind (a UITweener) the prefab held one of its kinds: the first by name
 				Type kind = type;

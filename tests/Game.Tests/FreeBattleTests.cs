@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using MobbloGameLib;
 using UnityEngine;
 using Xunit;
@@ -30,9 +31,15 @@ public class FreeBattleTests
 			Assert.Contains("Background [001_knight]", sTree);
 			Assert.Contains("Background [001_archer]", sTree);
 			Assert.Contains("Background [001_mage]", sTree);
+			// each hero once: one slot each, one model for the field's player
+			Assert.Single(Regex.Matches(sTree, "Char1:"));
+			Assert.Single(Regex.Matches(sTree, "Char3:"));
 			Assert.Contains("Sprite [field_mission_1]", sTree);
 			Assert.Contains("FreeMonster(Clone)", sTree);
 			Assert.Matches("001_(slime|goblin)\\(Clone\\)", sTree);
+			output.GetStringBuilder().Clear();
+			host.Run("tree FreePlayer");
+			Assert.Single(Regex.Matches(output.ToString(), "\\(Clone\\)"));
 		}
 		finally
 		{
@@ -56,6 +63,30 @@ public class FreeBattleTests
 			Assert.Contains("Time \"01:00 00\"", sTree);
 			Assert.Contains("Gold \"0\"", sTree);
 			Assert.Contains("Label \"9/10\"", sTree);
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheAttackButtonHitsTheFieldsMonstersAndDoesItsMission()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootVeteranToField(output);
+		try
+		{
+			// the field's mission is one monster: the player walks to the nearest and defeats it, and the field is won
+			host.Run("tap \"UI Root/Panel/Attack\"");
+			host.Run("wait 15");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel/Mission\"");
+			host.Run("tree \"UI Root/GameTextPanel/Result\"");
+			string sTree = output.ToString();
+			Assert.Contains("Cnt \"00\"", sTree);
+			Assert.Contains("Label \"Win!\"", sTree);
 		}
 		finally
 		{

@@ -229,6 +229,11 @@ public class GameHost
 	private static string[][] MainPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
+		// the free battle's field panel: its difficulties (toggles of group 1) and its boosters (ToggleFreePassiveItem reads the number)
+		for (int i = 1; i <= 3; i++)
+			wires.Add(new[] { "radio", "PanelField/Bg/MainSprite/SubBG4/Toggle" + i, "1" });
+		for (int i = 1; i <= 4; i++)
+			wires.Add(new[] { "trigger", "PanelField/Bg/MainSprite/SubBG1/PassiveItemSprite/Passive" + i, "ToggleFreePassiveItem" });
 		wires.Add(new[] { "hidden", "PanelPvp" });
 		wires.Add(new[] { "hidden", "PanelTeamPvp" });
 		for (int i = 1; i <= 4; i++)
@@ -329,6 +334,12 @@ public class GameHost
 			if (w[0] == "trigger")
 			{
 				EventDelegate.Add(go.AddComponent<UIEventTrigger>().onClick, new EventDelegate(target, w[2]));
+				continue;
+			}
+			if (w[0] == "radio")
+			{
+				// a toggle of the group w[2]
+				go.AddComponent<UIToggle>().group = int.Parse(w[2]);
 				continue;
 			}
 			if (w[0] == "hidden")

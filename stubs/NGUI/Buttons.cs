@@ -208,6 +208,8 @@ public class UIToggle : MonoBehaviour
 	private bool m_bStartsActive;
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	/// The inspector's group: one toggle of a group turned on turns the others off; a click does not turn it off.
+	public int group;
 
 	/// Set before Start, it is the starting state (onChange runs with it at Start, as NGUI does).
 	public bool value
@@ -217,7 +219,7 @@ public class UIToggle : MonoBehaviour
 		{
 			if (!m_bStarted)
 				m_bStartsActive = value;
-			else
+			else if (group == 0 || value)
 				Set(value);
 		}
 	}
@@ -233,6 +235,10 @@ public class UIToggle : MonoBehaviour
 	{
 		if (m_bActive == bState)
 			return;
+		if (bState && group != 0)
+			foreach (UIToggle other in FindObjectsOfType<UIToggle>())
+				if (other != this && other.group == group)
+					other.Set(false);
 		m_bActive = bState;
 		UIToggle before = current;
 		current = this;

@@ -94,4 +94,38 @@ public class FreeBattleTests
 			host.Stop();
 		}
 	}
+
+	[Fact]
+	public void AHarderFieldWithABoosterIsPlayedToItsSavedResult()
+	{
+		const string kField = "UI Root Main(Clone)/PanelField/Bg/MainSprite/";
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output, "mobblo-veteran.json");
+		try
+		{
+			// the second difficulty and the attack booster (100 gold), then the field
+			Steps.Go(host, "OpenFreeBattle", 2);
+			host.Run("tap \"" + kField + "SubBG4/Toggle2\"");
+			host.Run("tap \"" + kField + "SubBG1/PassiveItemSprite/Passive2\"");
+			Steps.Go(host, "GoFreeBattle");
+			Assert.Equal("a01_s02", Application.loadedLevelName);
+			Assert.Equal(150000 - 100, CGameProxy.Instance.CurrentGold);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel\"");
+			Assert.Contains("PI2 [pi_2]", output.ToString());
+			Assert.Contains("Sprite [field_mission_2]", output.ToString());
+			// won and saved: the harder field's clear gold
+			host.Run("tap \"UI Root/Panel/Attack\"");
+			host.Run("wait 15");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
+			Assert.Contains("Label \"9/10\"", output.ToString());
+			Assert.Equal(150000 - 100 + 200, CGameProxy.Instance.CurrentGold);
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using MobbloGameLib;
 using UnityEngine;
 using Xunit;
@@ -30,9 +31,15 @@ public class FreeBattleTests
 			Assert.Contains("Background [001_knight]", sTree);
 			Assert.Contains("Background [001_archer]", sTree);
 			Assert.Contains("Background [001_mage]", sTree);
+			// each hero once: one slot each, one model for the field's player
+			Assert.Single(Regex.Matches(sTree, "Char1:"));
+			Assert.Single(Regex.Matches(sTree, "Char3:"));
 			Assert.Contains("Sprite [field_mission_1]", sTree);
 			Assert.Contains("FreeMonster(Clone)", sTree);
 			Assert.Matches("001_(slime|goblin)\\(Clone\\)", sTree);
+			output.GetStringBuilder().Clear();
+			host.Run("tree FreePlayer");
+			Assert.Single(Regex.Matches(output.ToString(), "\\(Clone\\)"));
 		}
 		finally
 		{
@@ -56,6 +63,64 @@ public class FreeBattleTests
 			Assert.Contains("Time \"01:00 00\"", sTree);
 			Assert.Contains("Gold \"0\"", sTree);
 			Assert.Contains("Label \"9/10\"", sTree);
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheAttackButtonHitsTheFieldsMonstersAndDoesItsMission()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootVeteranToField(output);
+		try
+		{
+			// the field's mission is one monster: the player walks to the nearest and defeats it, and the field is won
+			host.Run("tap \"UI Root/Panel/Attack\"");
+			host.Run("wait 15");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel/Mission\"");
+			host.Run("tree \"UI Root/GameTextPanel/Result\"");
+			string sTree = output.ToString();
+			Assert.Contains("Cnt \"00\"", sTree);
+			Assert.Contains("Label \"Win!\"", sTree);
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AHarderFieldWithABoosterIsPlayedToItsSavedResult()
+	{
+		const string kField = "UI Root Main(Clone)/PanelField/Bg/MainSprite/";
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output, "mobblo-veteran.json");
+		try
+		{
+			// the second difficulty and the attack booster (100 gold), then the field
+			Steps.Go(host, "OpenFreeBattle", 2);
+			host.Run("tap \"" + kField + "SubBG4/Toggle2\"");
+			host.Run("tap \"" + kField + "SubBG1/PassiveItemSprite/Passive2\"");
+			Steps.Go(host, "GoFreeBattle");
+			Assert.Equal("a01_s02", Application.loadedLevelName);
+			Assert.Equal(150000 - 100, CGameProxy.Instance.CurrentGold);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel\"");
+			Assert.Contains("PI2 [pi_2]", output.ToString());
+			Assert.Contains("Sprite [field_mission_2]", output.ToString());
+			// won and saved: the harder field's clear gold
+			host.Run("tap \"UI Root/Panel/Attack\"");
+			host.Run("wait 15");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
+			Assert.Contains("Label \"9/10\"", output.ToString());
+			Assert.Equal(150000 - 100 + 200, CGameProxy.Instance.CurrentGold);
 		}
 		finally
 		{

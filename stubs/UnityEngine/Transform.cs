@@ -18,11 +18,14 @@ namespace UnityEngine
 			get { return m_parent; }
 			set
 			{
+				// as Unity's: the world position stays
+				Vector3 v3World = position;
 				if (m_parent != null)
 					m_parent.m_children.Remove(this);
 				m_parent = value;
 				if (value != null)
 					value.m_children.Add(this);
+				position = v3World;
 			}
 		}
 

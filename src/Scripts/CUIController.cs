@@ -2356,7 +2356,7 @@ public class CUIController : MonoBehaviour
 		// Panel の表示
 		(m_panelBg.gameObject).SetActive(true);
 		Transform trnfItem = m_trnfRwdSprt.Find("Item2");
-		DisplaySetItem(trnfItem,curDungeon.DropItemList[0]);
+		DisplaySetItem(trnfItem,CGameProxy.Instance.GetShowRewardsItem());
 		
         (m_trnfRwdSprt.parent.gameObject).SetActive(true);
 

@@ -1,6 +1,7 @@
 // The stand-in of the game server: the commands of the area map and the dungeons.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -15,16 +16,26 @@ namespace AllStars.Server
 			d["SaveGameResult"] = SaveGameResult;
 			d["SaveGameResult2"] = SaveGameResult;
 			d["ReceiveRewardsItem2"] = ReceiveRewardsItem2;
+			d["ReceiveRewardsItem"] = ReceiveRewardsItem;
+			d["ContinuePlay"] = ContinuePlay;
+			d["ReceiveAreaRewards"] = ReceiveAreaRewards;
+			d["GetEventDungeonRankList"] = GetEventDungeonRankList;
 		}
 
-		// rows: ret, new posts, event dungeons open now (+empty), the area and dungeon the account rules (0 0: none)
+		// the diamonds a continue costs in each area, as CUIController.GetConintuePlayDiaAcount shows them
+		// (area 6: 15 in its dungeons 5, 10 and 15); the other reward card's price
+		private static readonly int[] s_arrContinueDia = { 0, 3, 4, 5, 7, 10, 12 };
+		private const int ANOTHER_CARD_DIA = 10;
+
+		// rows: ret, new posts, event dungeons open now (+empty), the area and dungeon the account rules (the last of the map; 0 0: none)
 		private void GetRulerInfo(Account acnt, XElement req, Rows rows)
 		{
+			string[] ruled = m_seed.Rows("dungeons").FindLast(d => Ruler(int.Parse(d[0]), int.Parse(d[1])) == acnt);
 			rows.Add(RET_OK);
 			rows.Add(acnt.Posts.Count);
 			rows.List(EventDungeonRows(), true);
-			rows.Add(0);
-			rows.Add(0);
+			rows.Add(ruled == null ? "0" : ruled[0]);
+			rows.Add(ruled == null ? "0" : ruled[1]);
 		}
 
 		// the ruler of a dungeon: of the accounts that cleared it, the one with the most exp (null: none)
@@ -49,7 +60,7 @@ namespace AllStars.Server
 			if (ruler == null)
 				rows.Add(0, "", 0, "", 0);
 			else
-				rows.Add(ruler.No, ruler.Nick, 0, ruler.ProfileImage, ruler.Exp);
+				rows.Add(ruler.No, ruler.Nick, ruler.Times[nAreaCd + "/" + nDgnCd], ruler.ProfileImage, ruler.Exp);
 			rows.List(MercenaryRows(acnt), false);
 		}
 
@@ -98,6 +109,8 @@ namespace AllStars.Server
 			acnt.Gold -= nPrice;
 			acnt.PlayNo = ++m_lnNextNo;
 			acnt.PlayWon = false;
+			acnt.PlayDgn = nAreaCd * 100 + nDgnCd;
+			acnt.PlayAnother = false;
 			List<string[]> stageMons = new List<string[]>();
 			string sStage = null;
 			foreach (string[] m in DungeonRows("stagemonsters", nAreaCd, nDgnCd))
@@ -139,7 +152,8 @@ namespace AllStars.Server
 		// rows: ret, alarms (0), gold ratio, the mercenary's account (used up; 0: none), last play (backquotes: area, dungeon, time,
 		// gold, cleared, dead monsters, gained exps a:b:c, ruler, jewels, achievement, level up, guild gold, guild exp,
 		// first clear, 0, 0, mission, account exp gained), first clear, account row, updated heroes (13 fields),
-		// new heroes (+empty), inventory (+empty), area rewards
+		// new heroes (+empty), inventory (+empty), area rewards. The monsters defeated (dcnt) count for the account;
+		// a won play's time (ptm) is the dungeon's (and the event's, evt) best when shorter.
 		private void SaveGameResult(Account acnt, XElement req, Rows rows)
 		{
 			int nAreaCd = Int(req, "acd");
@@ -157,6 +171,7 @@ namespace AllStars.Server
 			int nGold = Math.Clamp(Int(req, "gd"), 0, nMaxGold);
 			int nJewel = Math.Clamp(Int(req, "itm"), 0, nMons);
 			acnt.Gold += nGold;
+			acnt.Kills += Math.Clamp(Int(req, "dcnt"), 0, nMons);
 			if (nJewel > 0)
 				acnt.Items[10000] = (acnt.Items.ContainsKey(10000) ? acnt.Items[10000] : 0) + nJewel;
 			List<string[]> updated = new List<string[]>();
@@ -188,6 +203,11 @@ namespace AllStars.Server
 				acnt.Cleared.Add(sDungeon);
 				acnt.CurArea = Math.Max(acnt.CurArea, nAreaCd * 100 + nDgnCd);
 				acnt.PlayWon = Int(req, "pno") == 0 || Int(req, "pno") == acnt.PlayNo;
+				double dTime;
+				double.TryParse((string)req.Attribute("ptm") ?? "0", NumberStyles.Any, CultureInfo.InvariantCulture, out dTime);
+				acnt.Times[sDungeon] = Math.Min(dTime, acnt.Times.GetValueOrDefault(sDungeon, dTime));
+				if (Int(req, "evt") > 0)
+					acnt.EventTimes[Int(req, "evt")] = Math.Min(dTime, acnt.EventTimes.GetValueOrDefault(Int(req, "evt"), dTime));
 			}
 			string sLvlUp = AccountLevel(acnt.Exp) > nOldLvl ? "Y" : "N";
 			string sTime = ((string)req.Attribute("ptm") ?? "0").Split('.')[0];
@@ -201,7 +221,7 @@ namespace AllStars.Server
 			rows.List(updated, false);
 			rows.List(None(), true);
 			rows.List(ItemRows(acnt), true);
-			rows.List(None(), false);
+			rows.List(AreaRewardRows(acnt), false);
 		}
 
 		// the reward of a won play (pno) chosen on the reward card (sno: 0 the set reward, 1 the random one):
@@ -214,19 +234,121 @@ namespace AllStars.Server
 				return;
 			}
 			acnt.PlayWon = false;
+			acnt.PlayAnother = true;
 			string sSel = Int(req, "sno").ToString();
 			string[] drop = DungeonRows("drops", Int(req, "acd"), Int(req, "dcd")).Find(r => r[2] == sSel);
 			if (drop != null)
-			{
-				int nItemCd = int.Parse(drop[0]);
-				int nCnt = int.Parse(drop[1]);
-				if (nItemCd == 0)
-					acnt.Gold += nCnt;
-				else if (nCnt > 0)
-					acnt.Items[nItemCd] = (acnt.Items.ContainsKey(nItemCd) ? acnt.Items[nItemCd] : 0) + nCnt;
-			}
+				Drop(acnt, int.Parse(drop[0]), int.Parse(drop[1]));
 			rows.Add(RET_OK).Add(0).Add(acnt.Row());
 			rows.List(ItemRows(acnt), false);
+		}
+
+		// a reward card's drop: gold (item 0) or a count of an item
+		private static void Drop(Account acnt, int nItemCd, int nCnt)
+		{
+			if (nItemCd == 0)
+				acnt.Gold += nCnt;
+			else if (nCnt > 0)
+				acnt.Items[nItemCd] = (acnt.Items.ContainsKey(nItemCd) ? acnt.Items[nItemCd] : 0) + nCnt;
+		}
+
+		// the other reward card of the won play (icd, cnt: one of its dungeon's drops), once, for 10 diamonds.
+		// rows: ret, over (0), account row, inventory
+		private void ReceiveRewardsItem(Account acnt, XElement req, Rows rows)
+		{
+			int nItemCd = Int(req, "icd");
+			int nCnt = Int(req, "cnt");
+			if (!acnt.PlayAnother || DungeonRows("drops", acnt.PlayDgn / 100, acnt.PlayDgn % 100).Find(r => r[0] == nItemCd.ToString() && r[1] == nCnt.ToString()) == null)
+			{
+				rows.Add(ERR_UNKNOWN).Add("no other card " + nItemCd + ":" + nCnt);
+				return;
+			}
+			if (acnt.Diamond < ANOTHER_CARD_DIA)
+			{
+				rows.Add(ERR_MONEY).Add("not enough diamonds");
+				return;
+			}
+			acnt.PlayAnother = false;
+			acnt.Diamond -= ANOTHER_CARD_DIA;
+			Drop(acnt, nItemCd, nCnt);
+			rows.Add(RET_OK).Add(0).Add(acnt.Row());
+			rows.List(ItemRows(acnt), false);
+		}
+
+		// the play under way goes on after a failure, for the diamonds of its area. rows: ret, play no, diamonds, account row
+		private void ContinuePlay(Account acnt, XElement req, Rows rows)
+		{
+			int nAreaCd = acnt.PlayDgn / 100;
+			int nDgnCd = acnt.PlayDgn % 100;
+			int nDia = nAreaCd < s_arrContinueDia.Length ? s_arrContinueDia[nAreaCd] : 0;
+			if (nAreaCd == 6 && nDgnCd % 5 == 0)
+				nDia = 15;
+			if (acnt.PlayNo == 0)
+			{
+				rows.Add(ERR_UNKNOWN).Add("no play under way");
+				return;
+			}
+			if (acnt.Diamond < nDia)
+			{
+				rows.Add(ERR_MONEY).Add("not enough diamonds");
+				return;
+			}
+			acnt.Diamond -= nDia;
+			rows.Add(RET_OK).Add(acnt.PlayNo).Add(acnt.Diamond).Add(acnt.Row());
+		}
+
+		// the areas whose every dungeon the account cleared: areaCd, received (Y/N)
+		private List<string[]> AreaRewardRows(Account acnt)
+		{
+			List<string[]> list = new List<string[]>();
+			foreach (string[] a in m_seed.Rows("areas"))
+			{
+				int nAreaCd = int.Parse(a[0]);
+				if (m_seed.Rows("dungeons").TrueForAll(d => d[0] != a[0] || acnt.Cleared.Contains(a[0] + "/" + d[1])))
+					list.Add(new string[] { a[0], acnt.AreaRewards.Contains(nAreaCd) ? "Y" : "N" });
+			}
+			return list;
+		}
+
+		// acd: a cleared area's reward, once: a hero of the area's character (charcNo), sent to the post box.
+		// rows: ret, area rewards (no empty row)
+		private void ReceiveAreaRewards(Account acnt, XElement req, Rows rows)
+		{
+			int nAreaCd = Int(req, "acd");
+			string[] area = m_seed.Rows("areas").Find(a => a[0] == nAreaCd.ToString());
+			string[] reward = AreaRewardRows(acnt).Find(r => r[0] == nAreaCd.ToString());
+			if (area == null || reward == null || reward[1] == "Y")
+			{
+				rows.Add(ERR_UNKNOWN).Add("no area reward " + nAreaCd);
+				return;
+			}
+			acnt.AreaRewards.Add(nAreaCd);
+			string[] charc = BookCharacters().Find(c => c[2] == area[2]);
+			acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", area[2], "1", "エリアクリア報酬", "", "1", charc == null ? "" : charc[1], "2099-12-31 23:59:59" });
+			rows.Add(RET_OK);
+			rows.List(AreaRewardRows(acnt), false);
+		}
+
+		// ecd: an event dungeon's ranking by the accounts' best times (and the seed's [eventrecords]), page pg of 10.
+		// rows: ret, the account's time (0: none), participants, ranks (acntNo, time, nickname, image, level)
+		private void GetEventDungeonRankList(Account acnt, XElement req, Rows rows)
+		{
+			int nEvtCd = Int(req, "ecd");
+			List<string[]> list = new List<string[]>();
+			foreach (string[] r in m_seed.Rows("eventrecords"))
+			{
+				if (r[0] == nEvtCd.ToString())
+					list.Add(r[1..]);
+			}
+			foreach (Account a in m_byNo.Values)
+			{
+				if (a.EventTimes.ContainsKey(nEvtCd))
+					list.Add(new string[] { a.No.ToString(), a.EventTimes[nEvtCd].ToString(CultureInfo.InvariantCulture), a.Nick, a.ProfileImage, AccountLevel(a.Exp).ToString() });
+			}
+			list.Sort((x, y) => double.Parse(x[1], CultureInfo.InvariantCulture).CompareTo(double.Parse(y[1], CultureInfo.InvariantCulture)));
+			int nFirst = Math.Max(0, Int(req, "pg") - 1) * 10;
+			rows.Add(RET_OK).Add(acnt.EventTimes.GetValueOrDefault(nEvtCd, 0)).Add(list.Count);
+			rows.List(list.GetRange(Math.Min(nFirst, list.Count), Math.Clamp(list.Count - nFirst, 0, 10)), false);
 		}
 	}
 }

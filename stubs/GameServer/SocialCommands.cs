@@ -30,11 +30,13 @@ namespace AllStars.Server
 			return acnt.Achieves;
 		}
 
-		// the count an achievement has reached: dungeons cleared, heroes owned, else its own count
+		// the count an achievement has reached: dungeons cleared, heroes owned, monsters defeated, else its own count
 		private static int AchieveCount(Account acnt, string[] a)
 		{
 			switch (a[6])
 			{
+			case "5":
+				return acnt.Kills;
 			case "2":
 				return acnt.Cleared.Count;
 			case "3":

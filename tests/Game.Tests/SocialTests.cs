@@ -10,19 +10,19 @@ public class SocialTests
 		GameHost host = Steps.BootToScreen(output, "GoAchieve");
 		try
 		{
-			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
-			Assert.Contains("Tit \"Monster Hunter\"", output.ToString());
-			Assert.Contains("Label \"12/10\"", output.ToString());
+			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem3\"");
+			Assert.Contains("Tit \"Hero Collector\"", output.ToString());
+			Assert.Contains("Label \"3/3\"", output.ToString());
 
 			output.GetStringBuilder().Clear();
-			host.Run("tap \"UI Root/PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds\"");
+			host.Run("tap \"UI Root/PanelAchieve/Panel3/MasterItem3/Stt/ButtonRewds\"");
 			host.Run("wait 1");
 			host.Run("tree \"UI Root/PanelAcq\"");
-			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
+			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem3\"");
 			string sTree = output.ToString();
-			Assert.Contains("Cnt \"1000\"", sTree);
+			Assert.Contains("Cnt \"3\"", sTree);
 			Assert.Contains("Lvl \"ROUND 2\"", sTree);
-			Assert.Contains("Label \"12/20\"", sTree);
+			Assert.Contains("Label \"3/6\"", sTree);
 		}
 		finally
 		{

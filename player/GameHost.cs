@@ -46,6 +46,7 @@ public class GameHost
 		// the dungeon stages the server names (seed [stages]); the player brings the UI Root from the bundle
 		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
+		{ "a01_02_2", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Obj("Player", typeof(CPlayer)) } },
 		// the free battle's fields (a<area>_s<difficulty>): CFreeStageController adds CFreePlayer to FreePlayer
 		{ "a01_s01", FreeField() },
@@ -81,11 +82,18 @@ public class GameHost
 		return new[] { Obj("Stage", typeof(CFreeStageController)), Obj("FreePlayer") };
 	}
 
-	// content of a scene that the code takes as there: path, tag, position; a trigger, hidden until the code shows it
+	// content of a scene that the code takes as there: path, tag, position, components; a trigger, hidden until the code
+	// shows it (untagged: there from the start)
 	private static readonly Dictionary<string, object[][]> s_content = new Dictionary<string, object[][]>
 	{
 		// the tutorial's portal, where CTutoStageController walks the player to (step 25)
 		{ "a03_tutorial", new[] { new object[] { "Stage/warpzone_03", "Warp", new Vector3(79.52661f, 2.8f, 71.44942f) } } },
+		// Forest 2's first stage: its portal to the second (the stage's to warp) and the portal trap on the way there
+		{ "a01_02", new[]
+			{
+				new object[] { "Stage/warpzone_01", "Warp", new Vector3(0f, 1.7f, 12f) },
+				new object[] { "Stage/portaltrap_01", null, new Vector3(0f, 1.7f, 9f), typeof(CPortalTrapController) },
+			} },
 	};
 
 	private static void Place(string sScene)
@@ -99,9 +107,13 @@ public class GameHost
 			string[] parts = ((string)c[0]).Split('/', 2);
 			GameObject root = Engine.Roots().FindLast(r => r.name == parts[0]);
 			GameObject go = root.transform.Find(parts[1]).gameObject;
-			go.tag = (string)c[1];
 			go.transform.position = (Vector3)c[2];
 			go.AddComponent<BoxCollider>().isTrigger = true;
+			for (int i = 3; i < c.Length; i++)
+				go.AddComponent((Type)c[i]);
+			if (c[1] == null)
+				continue;
+			go.tag = (string)c[1];
 			go.SetActive(false);
 		}
 	}
@@ -181,6 +193,9 @@ public class GameHost
 				new[] { "button", "GameTextPanel/PanelRewards/Sprite/ButtonOK", "CloseRewardsItemPopup" },
 				new[] { "button", "GameTextPanel/PanelSuccess/ButtonGomap", "ConformHandler" },
 				new[] { "button", "GameTextPanel/PanelFailure/ButtonGomap", "ConformHandler" },
+				// the failure's continue for diamonds; the attack button
+				new[] { "button", "GameTextPanel/PanelAlert/Bg/Sprite/ButtonContinue", "ContinuePlay" },
+				new[] { "button", "Panel/Attack", "Attack" },
 			} },
 		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items)
 		{ "post", new[]
@@ -193,7 +208,7 @@ public class GameHost
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
-		{ "UI Root Area", ChatWindows() },
+		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },
 		{ "team", JewelPanels() },
 		{ "jewel", JewelPanels() },
@@ -203,6 +218,15 @@ public class GameHost
 		{ "a05_pvp", PvpPanels() },
 		{ "a05_pvp_01", PvpPanels() },
 	};
+
+	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name)
+	private static string[][] AreaPanels()
+	{
+		List<string[]> wires = new List<string[]>(ChatWindows());
+		for (int i = 1; i <= 5; i++)
+			wires.Add(new[] { "trigger", "PanelDgnInfo/Bg/Sprite/PassiveItem" + i, "TogglePassiveItem" });
+		return wires.ToArray();
+	}
 
 	private static string[][] PvpPanels()
 	{
@@ -412,6 +436,13 @@ public class GameHost
 		// the game's name for "no warp" in a dungeon's stage, and the tag of the traps that only the stage's data makes
 		Engine.RegisterAbsent("NoWarp");
 		Engine.RegisterAbsent("Trap");
+		// the attack trap's model (seed [monsters] type T): its strike, as high as a hero, is a trigger
+		Engine.RegisterPrefabWiring("001_obs_1", copy =>
+		{
+			BoxCollider box = copy.AddComponent<BoxCollider>();
+			box.isTrigger = true;
+			box.size = new Vector3(1f, 5f, 1f);
+		});
 		foreach (KeyValuePair<string, object[]> prefab in s_tagged)
 			Engine.RegisterPrefab(prefab.Key, (string)prefab.Value[0], Array.ConvertAll(prefab.Value[1..], o => (Type)o));
 		Application.LoadLevel("Intro");

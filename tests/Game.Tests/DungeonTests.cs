@@ -100,4 +100,242 @@ public class DungeonTests
 			host.Stop();
 		}
 	}
+
+	// from the map: enters the dungeon D0<nDgn> (0: the area's event dungeon), then for nSeconds taps sTap each second
+	// ("Auto": once; null: none)
+	private static void Play(GameHost host, int nDgn, string sTap, int nSeconds)
+	{
+		host.Run(nDgn == 0 ? "send \"UI Root Area(Clone)\" OpenEventDungeon" : "tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D0" + nDgn + "\"");
+		host.Run("wait 1");
+		host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
+		host.Run("wait 10");
+		for (int i = 0; i < nSeconds; i++)
+		{
+			if (sTap != null && (sTap != "Auto" || i == 0))
+				host.Run("tap \"UI Root/Panel/" + sTap + "\"");
+			host.Run("wait 1");
+		}
+	}
+
+	// a won play's reward card, its result, back to the map
+	private static void BackToMap(GameHost host)
+	{
+		host.Run("tap \"UI Root/GameTextPanel/PanelRewards/Sprite/ButtonOK\"");
+		host.Run("wait 5");
+		host.Run("tap \"UI Root/GameTextPanel/PanelSuccess/ButtonGomap\"");
+		host.Run("wait 10");
+	}
+
+	[Fact]
+	public void AFailedPlayGoesOnForDiamonds()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			// the time runs out: the failure and its continue for 3 diamonds
+			Play(host, 1, null, 200);
+			host.Run("tree \"UI Root/GameTextPanel/PanelAlert\"");
+			Assert.Contains("Label \"x3\"", output.ToString());
+
+			output.GetStringBuilder().Clear();
+			host.Run("tap \"UI Root/GameTextPanel/PanelAlert/Bg/Sprite/ButtonContinue\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/GameTextPanel\"");
+			Assert.DoesNotContain("PanelFailure", output.ToString());
+			Assert.Equal(47, CGameProxy.Instance.Diamond);
+			Assert.Equal("a01_01", Application.loadedLevelName);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AWonPlaysOtherCardIsBoughtForTenDiamonds()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			Play(host, 1, "Auto", 60);
+			host.Run("send \"UI Root\" ReceiveAnotherItem");
+			host.Run("wait 5");
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
+			// the result shows the card taken and the other one
+			Assert.Contains("Item0", output.ToString());
+			Assert.Contains("Item1", output.ToString());
+			Assert.Equal(40, CGameProxy.Instance.Diamond);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ClearingEveryDungeonOfAnAreaGivesItsRewardOnce()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			Play(host, 1, "Auto", 60);
+			BackToMap(host);
+			host.Run("tree \"UI Root Area(Clone)/Header\"");
+			Assert.Contains("Label", output.ToString());
+			Assert.DoesNotContain("    Sprite", output.ToString());
+
+			// Forest 2 (Auto still on) clears the area: its reward waits on the header
+			Play(host, 2, null, 90);
+			BackToMap(host);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/Header/Rewards\"");
+			Assert.Contains("Sprite", output.ToString());
+
+			output.GetStringBuilder().Clear();
+			host.Run("send \"UI Root Area(Clone)\" ReceiveAreaRewards");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root Area(Clone)/PanelAcq2\"");
+			host.Run("tree \"UI Root Area(Clone)/Header\"");
+			string sTree = output.ToString();
+			Assert.Contains("Label \"エリアクリア報酬\"", sTree);
+			Assert.DoesNotContain("Rewards", sTree);
+			Assert.True(CGameProxy.Instance.IsNewPost);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ForestTwoWarpsToItsSecondStageAndItsTrapStrikes()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			Play(host, 1, "Auto", 60);
+			BackToMap(host);
+			// the goblin, then the way to the portal past the spike trap (it makes the hero bleed), then the second stage
+			Play(host, 2, null, 0);
+			bool bBled = false;
+			for (int i = 0; i < 40 && Application.loadedLevelName == "a01_02"; i++)
+			{
+				host.Run("wait 0.5");
+				bBled |= CGameProxy.Instance.BloodCount > 0;
+			}
+			Assert.True(bBled);
+			Assert.Equal("a01_02_2", Application.loadedLevelName);
+			host.Run("tree \"UI Root/Panel/Area\"");
+			Assert.Contains("Label \"1 - 2\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheEventDungeonRanksTheUsersTime()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			// the event opens when the area's first dungeon is cleared
+			Play(host, 1, "Auto", 60);
+			BackToMap(host);
+			Play(host, 0, "Attack", 40);
+			host.Run("send \"UI Root\" ConformHandler");
+			host.Run("wait 10");
+			host.Run("send \"UI Root Area(Clone)\" OpenEventDungeon");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelEvtDgnInfo/Bg/Sprite\"");
+			string sTree = output.ToString();
+			Match my = Regex.Match(sTree, "My\\s+Label \"(00:[0-9]{2} [0-9]{2})\"");
+			Assert.True(my.Success, sTree);
+			Assert.Contains("Label \"Lv1  Hiro\"", sTree);
+			Assert.Contains("Label \"" + my.Groups[1].Value + "\"", sTree.Substring(sTree.IndexOf("Hiro")));
+			Assert.Contains("Label \"Lv3  Aki\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void AClearByAttackTapsMakesTheUserItsRulerWithTheTime()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			Play(host, 1, "Attack", 40);
+			BackToMap(host);
+			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/ROD\"");
+			string sTree = output.ToString();
+			Assert.Contains("Nickname \"Lv1 Hiro\"", sTree);
+			Assert.Matches("PlayTime \"00:[0-9]{2} [0-9]{2}\"", sTree);
+			Assert.DoesNotContain("PlayTime \"00:00 00\"", sTree);
+
+			// closing the popup asks again: the crown on the dungeon
+			output.GetStringBuilder().Clear();
+			host.Run("send \"UI Root Area(Clone)\" CloseDungeonPopup");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			Assert.Contains("Sprite", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ABoosterIsChosenByTap()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			host.Run("tap \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/PassiveItem1\"");
+			host.Run("tree \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite\"");
+			string sTree = output.ToString();
+			Assert.Contains("Check", sTree.Substring(0, sTree.IndexOf("PassiveItem2")));
+			Assert.Contains("Price \"100\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void DefeatedMonstersCountForTheMonsterHunter()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			Play(host, 1, "Auto", 60);
+			BackToMap(host);
+			host.Run("send \"UI Root Area(Clone)\" PrevScene");
+			host.Run("wait 5");
+			Steps.Go(host, "GoAchieve");
+			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
+			Assert.Contains("Label \"3/10\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 }

@@ -272,12 +272,13 @@ public class GameHost
 		{ "a05_pvp_01", PvpPanels() },
 	};
 
-	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name)
+	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name); the keys
 	private static string[][] AreaPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
 		for (int i = 1; i <= 5; i++)
 			wires.Add(new[] { "trigger", "PanelDgnInfo/Bg/Sprite/PassiveItem" + i, "TogglePassiveItem" });
+		wires.AddRange(KeyButtons());
 		return wires.ToArray();
 	}
 
@@ -330,13 +331,6 @@ public class GameHost
 	}
 
 	// the area map: the chat windows and the treasure keys
-	private static string[][] AreaPanels()
-	{
-		List<string[]> wires = new List<string[]>(ChatWindows());
-		wires.AddRange(KeyButtons());
-		return wires.ToArray();
-	}
-
 	// the free battle panel's treasure keys (SelectKeyReward reads the key's item code after the ':' of the button's name),
 	// and the box's again and close buttons
 	private static string[][] KeyButtons()

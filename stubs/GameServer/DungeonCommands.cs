@@ -223,9 +223,8 @@ namespace AllStars.Server
 			}
 			else if (Int(req, "pno") == acnt.PlayNo)
 			{
-				// a play given up: its wing is returned ("返却ウィング")
+				// a lost play: its wing is returned ("返却ウィング"); the play may still go on (ContinuePlay)
 				AddWings(acnt, 1);
-				acnt.PlayNo = 0;
 			}
 			string sLvlUp = AccountLevel(acnt.Exp) > nOldLvl ? "Y" : "N";
 			string sTime = ((string)req.Attribute("ptm") ?? "0").Split('.')[0];

@@ -91,58 +91,33 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void ThreePostsReceivedOneByOneGiveEachItsOwnItem()
+	public void PostsReceivedOneByOneGiveEachItsOwnItemAndAHeroJoinsTheHeroes()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			// the wings, then a reward posted after it (the achievements' gold), beside the diamonds
+			// the wings and the day's attendance, then a reward posted after them (the achievements' crystals), beside the hero
 			Steps.Go(host, "GoPost");
 			host.Run("tap \"UI Root/PanelView/Grid1/000:PostItem:1/Button\"");
+			host.Run("tap \"UI Root/Panel/Tab4\"");
 			host.Run("wait 2");
+			Receive(host, output, "Grid4/002", "ゴールド 獲得");
 			host.Run("send \"UI Root\" GoHome");
 			host.Run("wait 5");
 			Steps.Go(host, "GoAchieve");
-			host.Run("tap \"UI Root/PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds\"");
+			host.Run("tap \"UI Root/PanelAchieve/Panel3/MasterItem3/Stt/ButtonRewds\"");
 			host.Run("wait 1");
 			host.Run("send \"UI Root\" GoPost");
 			host.Run("wait 5");
+			host.Run("tap \"UI Root/Panel/Tab3\"");
+			host.Run("wait 2");
+			Receive(host, output, "Grid3/000", "Hero Collector 獲得");
 			host.Run("tap \"UI Root/Panel/Tab4\"");
 			host.Run("wait 2");
-			// the last (the gold) first, then the first (the diamonds)
-			foreach (string[] post in new[] { new[] { "003", "Monster Hunter 獲得" }, new[] { "000", "ダイヤ 獲得" } })
-			{
-				output.GetStringBuilder().Clear();
-				host.Run("tree \"UI Root/PanelView/Grid4\"");
-				host.Run("tap \"UI Root/PanelView/Grid4/" + Regex.Match(output.ToString(), post[0] + ":PostItem:\\d+").Value + "/Button\"");
-				host.Run("wait 2");
-				output.GetStringBuilder().Clear();
-				host.Run("tree \"UI Root/PanelAcq\"");
-				Assert.Contains("Label \"" + post[1] + "\"", output.ToString());
-			}
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
+			Receive(host, output, "Grid4/001", "Priest 獲得");
 
-	[Fact]
-	public void AHeroPostJoinsTheHeroes()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoPost");
-		try
-		{
-			host.Run("tap \"UI Root/Panel/Tab4\"");
-			host.Run("wait 2");
-			host.Run("tap \"UI Root/PanelView/Grid4/001:PostItem:3/Button\"");
-			host.Run("wait 2");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelAcq\"");
-			Assert.Contains("Label \"Priest 獲得\"", output.ToString());
-
+			// the hero post's hero joins the heroes
 			host.Run("send \"UI Root\" GoHome");
 			host.Run("wait 5");
 			Steps.Go(host, "GoTeam");
@@ -154,6 +129,19 @@ public class TeamTests
 		{
 			host.Stop();
 		}
+	}
+
+	// taps the post at sGridItem (grid/index) and finds sLabel on the received card
+	private static void Receive(GameHost host, StringWriter output, string sGridItem, string sLabel)
+	{
+		output.GetStringBuilder().Clear();
+		string sGrid = sGridItem.Split('/')[0];
+		host.Run("tree \"UI Root/PanelView/" + sGrid + "\"");
+		host.Run("tap \"UI Root/PanelView/" + sGrid + "/" + Regex.Match(output.ToString(), sGridItem.Split('/')[1] + ":PostItem:\\d+").Value + "/Button\"");
+		host.Run("wait 2");
+		output.GetStringBuilder().Clear();
+		host.Run("tree \"UI Root/PanelAcq\"");
+		Assert.Contains("Label \"" + sLabel + "\"", output.ToString());
 	}
 
 	[Fact]

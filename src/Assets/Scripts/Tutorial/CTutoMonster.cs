@@ -136,7 +136,7 @@ public class CTutoMonster : CCharacter
 		}
 
 		CTutoPlayer player = m_trnfTarget.GetComponent<CTutoPlayer>();
-		float fDmg = player.Hero.AttackPoint * skDmg.skillVO.incRatio;
+		float fDmg = player.Hero.AttackTotalPoint * skDmg.skillVO.skillAttackPoint;
 		int nDmg = (int)Mathf.Ceil(fDmg * ((1000f + 20 * m_mon.Level) / (1000f + 20 * m_mon.Level + m_mon.DefencePoint)));
 		ApplyDamage(Mathf.Max(nDmg, 1));
 	}

@@ -6,13 +6,14 @@ using Xunit;
 public class GrowthTests
 {
 	[Fact]
-	public void AnEnchantRaisesTheHerosStarsAndTakesTheMaterialAndTheGold()
+	public void TwoEnchantsRaiseTheHerosStarsAndTakeTheChosenMaterialsAndTheGold()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
 		try
 		{
-			host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
+			// the grid sorted by grade: the Knight (hero 1) last, the other Knight (4) before it
+			host.Run("tap \"UI Root/PanelView/Grid/005:Item:1\"");
 			host.Run("send \"UI Root\" OpenEnchant");
 			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/004:Item:4\"");
 			host.Run("send \"UI Root\" EnchantHero");
@@ -22,19 +23,28 @@ public class GrowthTests
 			Assert.Contains("S1 [ico_star]", output.ToString());
 			Assert.Contains("S2 [ico_star_bg]", output.ToString());
 
-			// 2,000 gold for one material, which leaves the grid; the hero's cell shows its star
+			// the material grid, sorted again, names each cell after its hero: the second enchant takes the Archer 5
+			host.Run("send \"UI Root\" CloseEnchantResult");
+			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/002:Item:5\"");
+			host.Run("send \"UI Root\" EnchantHero");
+			host.Run("wait 6");
 			host.Run("send \"UI Root\" CloseEnchantResult");
 			host.Run("send \"UI Root\" CloseEnchant");
 			host.Run("send \"UI Root\" ClosePopup");
 			host.Run("wait 1");
+
+			// 2,000 then 3,250 gold; the team's heroes stay, the materials left the grid; the hero's cell shows two stars
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelTopUI/TopUI/Gold\"");
-			Assert.Contains("Label \"148,000\"", output.ToString());
+			Assert.Contains("Label \"144,750\"", output.ToString());
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid\"");
-			string sTree = output.ToString();
+			string sTree = output.ToString().Replace("\r", "");
 			Assert.DoesNotContain(":Item:4", sTree);
-			Assert.Contains("000:Item:1\n    Charc [001_knight]\n      Lv \"Lv1\"\n      Num1 [team_adventure]\n      S1 [ico_star]", sTree.Replace("\r", ""));
+			Assert.DoesNotContain(":Item:5", sTree);
+			Assert.Contains(":Item:2", sTree);
+			Assert.Contains(":Item:3", sTree);
+			Assert.Contains(":Item:1\n    Charc [001_knight]\n      Lv \"Lv1\"\n      Num1 [team_adventure]\n      S1 [ico_star]\n      S2 [ico_star]\n      S3 [ico_star_bg]", sTree);
 		}
 		finally
 		{
@@ -50,7 +60,7 @@ public class GrowthTests
 		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
 		try
 		{
-			host.Run("tap \"UI Root/PanelView/Grid/005:Item:6\"");
+			host.Run("tap \"UI Root/PanelView/Grid/000:Item:6\"");
 			host.Run("send \"UI Root\" ConfirmSellHero");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
 			host.Run("wait 2");

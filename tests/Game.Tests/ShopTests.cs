@@ -22,14 +22,14 @@ public class ShopTests
 			Assert.Matches("Nm \"\\[f7a60a\\]Lv1\\[-\\] (Dragon|Priest)\"", sTree);
 			Assert.Contains("Label \"20\"", sTree);
 
-			// the team screen lists it as a fourth hero
+			// the team screen lists it as a fourth hero, first by grade
 			host.Run("send \"UI Root\" CloseSummonResult");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Steps.Go(host, "GoTeam");
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelView/Grid/003:Item:4\"");
+			host.Run("tree \"UI Root/PanelView/Grid/000:Item:4\"");
 			Assert.Matches("Charc \\[001_(dragon|priest)\\]", output.ToString());
 		}
 		finally

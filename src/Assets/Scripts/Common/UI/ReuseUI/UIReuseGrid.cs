@@ -164,6 +164,7 @@ public class UIReuseGrid : MonoBehaviour
 		CheckInit () ;
 		m_listData.Sort (comparison) ;
 		ResetIndex () ;
+		UpdateAllCellData () ;
 	}
 
 	// 番号を並び順に振り直す

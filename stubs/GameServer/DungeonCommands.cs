@@ -134,8 +134,8 @@ namespace AllStars.Server
 		}
 
 		// a saved result (yn Y: won): adds the gold (gd) and jewels (itm, item 10000) the dungeon's monsters can give;
-		// each hero's exp (hros "1:2:3", expr their totals "e1:e2:e3") rises to the total sent, by at most the
-		// monsters' exp; the largest gain goes to the account; a won dungeon is cleared and the next one opens.
+		// each hero's exp (hros "1:2:3", expr the exps gained in the play "e1:e2:e3") rises by the gain sent, at most the
+		// monsters' exp, and its level with it; the largest gain goes to the account; a won dungeon is cleared and the next one opens.
 		// rows: ret, alarms (0), gold ratio, the mercenary's account (used up; 0: none), last play (backquotes: area, dungeon, time,
 		// gold, cleared, dead monsters, gained exps a:b:c, ruler, jewels, achievement, level up, guild gold, guild exp,
 		// first clear, 0, 0, mission, account exp gained), first clear, account row, updated heroes (13 fields),
@@ -164,12 +164,12 @@ namespace AllStars.Server
 			int nTopGain = 0;
 			for (int i = 0; i < arrHero.Length && i < arrExp.Length && bWin; i++)
 			{
-				int nTotal;
+				int nGain;
 				string[] hero = acnt.Heroes.Find(h => h[0] == arrHero[i]);
-				if (hero == null || !int.TryParse(arrExp[i], out nTotal))
+				if (hero == null || !int.TryParse(arrExp[i], out nGain))
 					continue;
 				int nOld = int.Parse(hero[5]);
-				int nNew = Math.Clamp(nTotal, nOld, nOld + nMaxExp);
+				int nNew = nOld + Math.Clamp(nGain, 0, nMaxExp);
 				if (i < gains.Length)
 					gains[i] = (nNew - nOld).ToString();
 				nTopGain = Math.Max(nTopGain, nNew - nOld);

@@ -42,6 +42,15 @@ namespace AllStars.Server
 				foreach (string sCharNo in v[2].Split(':', StringSplitOptions.RemoveEmptyEntries))
 					AddHero(acnt, sCharNo);
 			}
+			// heroes grown up (seed [veterangrown]: userId|charNo|level|enchant)
+			foreach (string[] g in m_seed.Rows("veterangrown"))
+			{
+				if (g[0] != acnt.UserId)
+					continue;
+				string[] hero = AddHero(acnt, g[1]);
+				hero[4] = g[2];
+				SetEnchant(acnt, hero, int.Parse(g[3]), 0);
+			}
 		}
 
 		#endregion

@@ -2,7 +2,8 @@ using System.IO;
 using MobbloGameLib;
 using Xunit;
 
-// the seed's veteran (six heroes, the enchant and compose tutorials done, 150,000 gold) on the team screen
+// the seed's veteran (eight heroes, two at their maximum level and enchant; the enchant and compose tutorials done;
+// 150,000 gold, 100 diamonds) on the team screen
 public class GrowthTests
 {
 	[Fact]
@@ -13,9 +14,9 @@ public class GrowthTests
 		try
 		{
 			// the grid sorted by grade: the Knight (hero 1) last, the other Knight (4) before it
-			host.Run("tap \"UI Root/PanelView/Grid/005:Item:1\"");
+			host.Run("tap \"UI Root/PanelView/Grid/007:Item:1\"");
 			host.Run("send \"UI Root\" OpenEnchant");
-			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/004:Item:4\"");
+			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/006:Item:4\"");
 			host.Run("send \"UI Root\" EnchantHero");
 			host.Run("wait 6");
 			output.GetStringBuilder().Clear();
@@ -25,7 +26,7 @@ public class GrowthTests
 
 			// the material grid, sorted again, names each cell after its hero: the second enchant takes the Archer 5
 			host.Run("send \"UI Root\" CloseEnchantResult");
-			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/002:Item:5\"");
+			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/004:Item:5\"");
 			host.Run("send \"UI Root\" EnchantHero");
 			host.Run("wait 6");
 			host.Run("send \"UI Root\" CloseEnchantResult");
@@ -60,7 +61,7 @@ public class GrowthTests
 		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
 		try
 		{
-			host.Run("tap \"UI Root/PanelView/Grid/000:Item:6\"");
+			host.Run("tap \"UI Root/PanelView/Grid/002:Item:6\"");
 			host.Run("send \"UI Root\" ConfirmSellHero");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
 			host.Run("wait 2");

@@ -9,7 +9,7 @@ public class JewelTests
 	private static GameHost BootVeteranToTeam(StringWriter output)
 	{
 		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
-		host.Run("tap \"UI Root/PanelView/Grid/005:Item:1\"");
+		host.Run("tap \"UI Root/PanelView/Grid/007:Item:1\"");
 		host.Run("send \"UI Root\" OpenJewel");
 		return host;
 	}

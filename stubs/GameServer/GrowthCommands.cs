@@ -19,6 +19,13 @@ namespace AllStars.Server
 		// jewels (100 make a stone) and the stones 100XX: X the colour, the last digit the grade (1..3)
 		private const int ITEM_JEWEL = 10000;
 
+		// every hero's maximum level (HeroRow's) and the diamonds a compose's cancel costs for a ★5 hero (the result's price)
+		private const int MAX_LEVEL = 30;
+		private const int COMPOSE_CANCEL_DIA = 30;
+
+		// a compose not yet closed, by account no: the new hero's no, then the two heroes it took (a cancel gives them back)
+		private readonly Dictionary<long, List<string[]>> m_composes = new Dictionary<long, List<string[]>>();
+
 		partial void AddGrowthCommands(Dictionary<string, Handler> d)
 		{
 			d["EnchantHero"] = EnchantHero;
@@ -26,6 +33,9 @@ namespace AllStars.Server
 			d["ComposeHero"] = ComposeHero;
 			d["ComposeHero2"] = ComposeHero2;
 			d["SellHero"] = SellHero;
+			d["RandomLevelUp"] = RandomLevelUp;
+			d["AddComposeHeroComplete"] = AddComposeHeroComplete;
+			d["CancelComposedHero"] = CancelComposedHero;
 			d["MakeStone"] = MakeStone;
 		}
 
@@ -245,6 +255,7 @@ namespace AllStars.Server
 				rows.Add(ERR_HERO).Add("no character to compose");
 				return;
 			}
+			m_composes[acnt.No] = new List<string[]> { new string[] { hero[0] }, h1, h2 };
 			rows.Add(RET_OK).Add(0).Add(h1[0]).Add(h2[0]).Add(acnt.Row());
 			rows.List(NewHeroRows(acnt, hero), false);
 			rows.List(None(), true);
@@ -264,6 +275,77 @@ namespace AllStars.Server
 			acnt.Missions[2] = "Y";
 			rows.Add(RET_OK).Add(1).Add(0).Add(acnt.Row());
 			rows.List(NewHeroRows(acnt, hero), false);
+		}
+
+		// hno: the compose's new hero, kept (its result closed). rows: ret
+		private void AddComposeHeroComplete(Account acnt, XElement req, Rows rows)
+		{
+			List<string[]> compose;
+			if (m_composes.TryGetValue(acnt.No, out compose) && compose[0][0] == Int(req, "hno").ToString())
+				m_composes.Remove(acnt.No);
+			rows.Add(RET_OK);
+		}
+
+		// hno: the compose's new hero, given back for diamonds: the two heroes it took return.
+		// rows: ret, diamonds left, the hero removed, the first hero's no, heroes back (64 fields each)
+		private void CancelComposedHero(Account acnt, XElement req, Rows rows)
+		{
+			List<string[]> compose;
+			string[] hero = FindHero(acnt, Int(req, "hno"));
+			if (hero == null || !m_composes.TryGetValue(acnt.No, out compose) || compose[0][0] != hero[0])
+			{
+				rows.Add(ERR_HERO).Add("no compose of hero " + Int(req, "hno"));
+				return;
+			}
+			if (acnt.Diamond < COMPOSE_CANCEL_DIA)
+			{
+				rows.Add(ERR_MONEY).Add("not enough diamonds");
+				return;
+			}
+			acnt.Diamond -= COMPOSE_CANCEL_DIA;
+			m_composes.Remove(acnt.No);
+			RemoveHero(acnt, hero);
+			List<string[]> back = new List<string[]>();
+			for (int i = 1; i < compose.Count; i++)
+			{
+				acnt.Heroes.Add(compose[i]);
+				back.Add(HeroRowOf(acnt, compose[i]));
+			}
+			rows.Add(RET_OK).Add(acnt.Diamond).Add(hero[0]).Add(compose[1][0]);
+			rows.List(back, false);
+		}
+
+		#endregion
+
+		#region Random level up
+
+		// the diamonds a random level up costs at a level (CHeroVO.RandomLevelUpDiaCount)
+		private static int RandomLevelUpDia(int nLevel)
+		{
+			return nLevel < 10 ? 5 : nLevel < 20 ? 10 : nLevel < 30 ? 50 : nLevel < 40 ? 150 : 300;
+		}
+
+		// hno rises 1..9 levels (up to MAX_LEVEL) for diamonds.
+		// rows: ret, alarm, diamonds, levels risen, 1 when at the maximum level, heroNo, hero row
+		private void RandomLevelUp(Account acnt, XElement req, Rows rows)
+		{
+			string[] hero = FindHero(acnt, Int(req, "hno"));
+			if (hero == null || int.Parse(hero[4]) >= MAX_LEVEL)
+			{
+				rows.Add(ERR_HERO).Add("no level up of hero " + Int(req, "hno"));
+				return;
+			}
+			int nLevel = int.Parse(hero[4]);
+			int nDia = RandomLevelUpDia(nLevel);
+			if (acnt.Diamond < nDia)
+			{
+				rows.Add(ERR_MONEY).Add("not enough diamonds");
+				return;
+			}
+			acnt.Diamond -= nDia;
+			int nNew = Math.Min(nLevel + m_random.Next(1, 10), MAX_LEVEL);
+			hero[4] = nNew.ToString();
+			rows.Add(RET_OK).Add(0).Add(acnt.Diamond).Add(nNew - nLevel).Add(nNew == MAX_LEVEL ? 1 : 0).Add(hero[0]).Add(HeroRowOf(acnt, hero));
 		}
 
 		#endregion

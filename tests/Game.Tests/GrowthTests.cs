@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using MobbloGameLib;
 using Xunit;
 
@@ -75,6 +76,81 @@ public class GrowthTests
 			host.Run("tree \"UI Root/PanelView/Grid\"");
 			Assert.DoesNotContain(":Item:6", output.ToString());
 			Assert.Contains(":Item:5", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void ARandomLevelUpRaisesTheHerosLevelForDiamonds()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
+		try
+		{
+			host.Run("tap \"UI Root/PanelView/Grid/007:Item:1\"");
+			host.Run("send \"UI Root\" RandomLevelUpConfirm");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+
+			// Lv1 rises by 1..9 for 5 diamonds
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelRandom\"");
+			host.Run("tree \"UI Root/PanelEnchResult/Bg/Result/HeroBg\"");
+			host.Run("tree \"UI Root/PanelTopUI/TopUI/Diamond\"");
+			string sTree = output.ToString();
+			Match up = Regex.Match(sTree, "Label \"Level UP \\+([1-9])\"");
+			Assert.True(up.Success, sTree);
+			Assert.Contains("Nm \"[f7a60a]Lv" + (1 + int.Parse(up.Groups[1].Value)) + "[-] Knight\"", sTree);
+			Assert.Contains("Label \"95\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void AComposeOfTwoGrownHeroesMakesANewHeroAndItsCancelGivesThemBack()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
+		try
+		{
+			// the Mage (7) and the Archer (8), Lv30 and ★5, first by grade
+			host.Run("tap \"UI Root/PanelView/Grid/000:Item:7\"");
+			host.Run("send \"UI Root\" OpenCompose");
+			host.Run("tap \"UI Root/PanelComp/PanelView/Grid/001:Item:8\"");
+			host.Run("send \"UI Root\" ConfirmComposeHero");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelCompResult/Bg/Result\"");
+			Assert.Matches("Nm \"\\[f7a60a\\]Lv1\\[-\\] (Dragon|Priest)\"", output.ToString());
+			Assert.Contains("Label \"x30\"", output.ToString());
+
+			// the cancel, for 30 diamonds, brings back the compose panel with the Mage
+			host.Run("send \"UI Root\" ConfirmCancelComposedHero");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelComp/PanelBg/HeroBg/CompHero\"");
+			host.Run("tree \"UI Root/PanelTopUI/TopUI/Diamond\"");
+			Assert.Contains("Charc [001_mage]\n    Lv \"Lv30\"", output.ToString().Replace("\r", ""));
+			Assert.Contains("Label \"70\"", output.ToString());
+
+			// back on the team screen: the Archer (8) too, and no new hero
+			host.Run("send \"UI Root\" CloseCompose");
+			host.Run("send \"UI Root\" ClosePopup");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid\"");
+			Assert.Contains(":Item:8", output.ToString());
+			Assert.DoesNotContain(":Item:9", output.ToString());
 		}
 		finally
 		{

@@ -17,6 +17,16 @@ public class GrowthTests
 			// the grid sorted by grade: the Knight (hero 1) last, the other Knight (4) before it
 			host.Run("tap \"UI Root/PanelView/Grid/007:Item:1\"");
 			host.Run("send \"UI Root\" OpenEnchant");
+
+			// the enchant's item panel names the two potions, none owned
+			host.Run("send \"UI Root\" OpenEnchantItem");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelEnch/PanelEnchItem/Sprite\"");
+			Assert.Contains("Label \"Enchant Potion\"", output.ToString());
+			Assert.Contains("Label \"Enchant Potion Ex\"", output.ToString());
+			Assert.Contains("ButtonShop", output.ToString());
+			host.Run("send \"UI Root\" CloseEnchantItem");
+
 			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/006:Item:4\"");
 			host.Run("send \"UI Root\" EnchantHero");
 			host.Run("wait 6");

@@ -20,6 +20,7 @@ namespace AllStars.Server
 		{
 			d["GetCharacterList"] = GetCharacterList;
 			d["GetCharacterSkillList"] = GetCharacterSkillList;
+			d["BuyCharacter"] = BuyCharacter;
 			d["ExchangeHeroes"] = ExchangeHeroes;
 			d["ReceiveItems"] = ReceiveItems;
 			d["ReceivePostAllItems"] = ReceivePostAllItems;
@@ -89,6 +90,34 @@ namespace AllStars.Server
 				skills.Add(Skill(charc[9]));
 			rows.Add(RET_OK).Add(nCharcNo);
 			rows.List(skills, false);
+		}
+
+		// cno: an owned character bought again, a Lv1 hero, for the diamonds of goods 10600 + its max enchant
+		// (CCharacterVO.price). rows: ret, diamonds left, the new hero's rows (64 fields)
+		private void BuyCharacter(Account acnt, XElement req, Rows rows)
+		{
+			string sCharNo = Int(req, "cno").ToString();
+			string[] gds = Goods(10600 + MAX_ENCHANT);
+			if (gds == null || acnt.Heroes.Find(h => h[2] == sCharNo) == null)
+			{
+				rows.Add(ERR_HERO).Add("no re-buy of character " + sCharNo);
+				return;
+			}
+			if (acnt.Heroes.Count >= acnt.MaxSlot)
+			{
+				rows.Add(ERR_SLOT).Add("no free hero slot");
+				return;
+			}
+			int nPrice = DiamondPrice(10600 + MAX_ENCHANT);
+			if (acnt.Diamond < nPrice)
+			{
+				rows.Add(ERR_MONEY).Add("not enough diamonds");
+				return;
+			}
+			acnt.Diamond -= nPrice;
+			string[] hero = AddHero(acnt, sCharNo);
+			rows.Add(RET_OK).Add(acnt.Diamond);
+			rows.List(NewHeroRows(acnt, hero), false);
 		}
 
 		#endregion

@@ -29,6 +29,37 @@ public class TeamTests
 	}
 
 	[Fact]
+	public void AnOwnedCharacterIsBoughtAgainInTheIllustratedBookForItsDiamonds()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			Steps.Go(host, "GoIllust");
+			host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
+			host.Run("send \"UI Root\" OpenConfirmBuyCharc");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert/Bg/Sprite\"");
+			host.Run("tree \"UI Root/PanelWindow/TopUI/Diamond\"");
+			Assert.Contains("Label \"ヒーローを購入しました。\"", output.ToString());
+			Assert.Contains("Label \"20\"", output.ToString());
+
+			// 20 diamonds do not buy it again
+			host.Run("send \"UI Root\" CloseAlert");
+			host.Run("send \"UI Root\" OpenConfirmBuyCharc");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert/Bg/Sprite\"");
+			Assert.Contains("Label \"ダイヤが不足しています。\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
 	public void AHeroWithdrawnFromTheTeamStaysOutAfterARestart()
 	{
 		StringWriter output = new StringWriter();

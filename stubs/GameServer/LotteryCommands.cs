@@ -20,6 +20,7 @@ namespace AllStars.Server
 			d["HeroLotteryInfo"] = HeroLotteryInfo;
 			d["EnterHeroLottery"] = EnterHeroLottery;
 			d["ReissueHeroLottery"] = ReissueHeroLottery;
+			d["PurchaseHeroUpgradeChanceBooster"] = PurchaseHeroUpgradeChanceBooster;		// the shop's, in ShopCommands
 		}
 
 		// a new deck of the seed's targets, no card drawn

@@ -1,7 +1,9 @@
-// The stand-in of the game server: the shop's commands beyond buying goods: the hero summon and the daily free gift.
+// The stand-in of the game server: the shop's commands beyond buying goods: the hero summon, the daily free gift,
+// the goods in use, the daily diamonds' transaction and the enchant potions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -11,12 +13,17 @@ namespace AllStars.Server
 		public const string ERR_SLOT = "22";
 		public const string ERR_GIFT = "23";
 		public const int FREE_GIFT_MAX = 5;		// free gifts a day
+		private const int DAILY_DIA_GDS = 60;		// the daily diamonds: 50 at once, then 30 a day for 30 days
 
 		private readonly Random m_random = new Random();
 
 		partial void AddShopCommands(Dictionary<string, Handler> d)
 		{
 			d["SummonHero"] = SummonHero;
+			d["GetUseGoodsList"] = GetUseGoodsList;
+			d["AddBuyDiaTran"] = AddBuyDiaTran;
+			d["UpdUseDiaTran"] = UpdUseDiaTran;
+			d["GetEventsInfo"] = GetEventsInfo;
 		}
 
 		// one row of the rows whose last field is a weight, drawn by those weights
@@ -154,6 +161,124 @@ namespace AllStars.Server
 			body.SetAttributeValue("type", nType);
 			body.SetAttributeValue("count", gift[1]);
 			body.SetAttributeValue("charcNo", gift[2]);
+			return RET_OK;
+		}
+
+		#endregion
+
+		#region Goods in use
+
+		// the goods gdsNo in use up to dtEnd (again: from now on)
+		private static void Use(Account acnt, string sGdsNo, DateTime dtEnd)
+		{
+			acnt.UseGoods.RemoveAll(u => u[0] == sGdsNo);
+			acnt.UseGoods.Add(new string[] { sGdsNo, dtEnd.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) });
+		}
+
+		// the goods still in use (those run out leave): gdsNo, end, seconds left, name
+		private List<string[]> UseGoodsRows(Account acnt)
+		{
+			List<string[]> list = new List<string[]>();
+			acnt.UseGoods.RemoveAll(u => DateTime.ParseExact(u[1], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) <= DateTime.Now);
+			foreach (string[] u in acnt.UseGoods)
+			{
+				int nSec = (int)(DateTime.ParseExact(u[1], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) - DateTime.Now).TotalSeconds;
+				list.Add(new string[] { u[0], u[1], nSec.ToString(), Goods(int.Parse(u[0]))[2] });
+			}
+			return list;
+		}
+
+		// rows: ret, server time, goods in use
+		private void GetUseGoodsList(Account acnt, XElement req, Rows rows)
+		{
+			rows.Add(RET_OK).Add(Now());
+			rows.List(UseGoodsRows(acnt), false);
+		}
+
+		#endregion
+
+		#region The daily diamonds
+
+		// gds: the daily diamonds (cash goods) bought through the billing: a transaction. rows: ret, 0, transaction no
+		private void AddBuyDiaTran(Account acnt, XElement req, Rows rows)
+		{
+			int nGds = Int(req, "gds");
+			string[] gds = Goods(nGds);
+			if (gds == null || gds[3] != "C")
+			{
+				rows.Add(ERR_GOODS).Add("no cash goods " + nGds);
+				return;
+			}
+			long lnTran = ++m_lnNextNo;
+			acnt.Purchases[lnTran] = nGds;
+			rows.Add(RET_OK).Add(0).Add(lnTran);
+		}
+
+		// trn: the transaction the billing answered (rslt 1 paid, else failed); it is closed. A paid one: 50 diamonds
+		// to the post box and 30 days in use. rows: ret, 1 paid / 0 failed, diamonds bought, bonus diamonds
+		private void UpdUseDiaTran(Account acnt, XElement req, Rows rows)
+		{
+			long lnTran;
+			int nGds;
+			long.TryParse((string)req.Attribute("trn") ?? "0", out lnTran);
+			if (!acnt.Purchases.TryGetValue(lnTran, out nGds))
+			{
+				rows.Add(ERR_GOODS).Add("no transaction " + lnTran);
+				return;
+			}
+			acnt.Purchases.Remove(lnTran);
+			bool bPaid = (string)req.Attribute("rslt") == "1";
+			if (bPaid)
+			{
+				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", ITEM_DIAMOND.ToString(), "50", "ダイヤパッケージ", "", "1", "ダイヤ", "2099-12-31 23:59:59" });
+				Use(acnt, nGds.ToString(), DateTime.Now.AddDays(30));
+			}
+			rows.Add(RET_OK).Add(bPaid ? 1 : 0).Add(bPaid ? 50 : 0).Add(0);
+		}
+
+		// rows: ret, the daily diamonds in use (event no, from, to, days, bonus; empty: none)
+		private void GetEventsInfo(Account acnt, XElement req, Rows rows)
+		{
+			UseGoodsRows(acnt);
+			string[] use = acnt.UseGoods.Find(u => u[0] == DAILY_DIA_GDS.ToString());
+			rows.Add(RET_OK);
+			if (use == null)
+				rows.Add("");
+			else
+				rows.Add(DAILY_DIA_GDS, Now(), use[1], 30, 0);
+		}
+
+		#endregion
+
+		#region The enchant potions
+
+		// goodsNo: 30 or 38, bought with diamonds, the enchant potion 10301 or 10302 (CTeamController.OpenEnchantItem).
+		// body: acntDia, inventoryData (base64 of the inventory rows)
+		private string PurchaseHeroUpgradeChanceBooster(Account acnt, XElement req, XElement body, ref string sMessage)
+		{
+			int nGds = Int(req, "goodsNo");
+			int nItem = nGds == 30 ? ITEM_ENCH_POTION1 : nGds == 38 ? ITEM_ENCH_POTION2 : 0;
+			string[] gds = Goods(nGds);
+			if (nItem == 0 || gds == null)
+			{
+				sMessage = "no enchant potion goods " + nGds;
+				return ERR_GOODS;
+			}
+			int nPrice = DiamondPrice(nGds);
+			if (acnt.Diamond < nPrice)
+			{
+				sMessage = "not enough diamonds";
+				return ERR_MONEY;
+			}
+			acnt.Diamond -= nPrice;
+			int nHave;
+			acnt.Items.TryGetValue(nItem, out nHave);
+			acnt.Items[nItem] = nHave + int.Parse(gds[5]);
+			List<string> items = new List<string>();
+			foreach (string[] r in ItemRows(acnt))
+				items.Add(string.Join(SECOND.ToString(), r));
+			body.SetAttributeValue("acntDia", acnt.Diamond);
+			body.SetAttributeValue("inventoryData", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Join(TOP.ToString(), items))));
 			return RET_OK;
 		}
 

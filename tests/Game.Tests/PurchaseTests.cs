@@ -47,7 +47,7 @@ public class PurchaseTests
 			// goods bought with gold or diamonds are not sold through the billing
 			begin = new BeginDiamondPurchaseCommand();
 			begin.accountNo = lnAccountNo;
-			begin.goodsNo = 1;
+			begin.goodsNo = 13;
 			Assert.False(Send(host, begin).isAllOK);
 		}
 		finally

@@ -1,4 +1,5 @@
 using System.IO;
+using MobbloGameLib;
 using Xunit;
 
 public class ShopTests
@@ -57,6 +58,93 @@ public class ShopTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelAlert2/Bg/Sprite\"");
 			Assert.Contains("今日の受け取り可能数 4/5[-]\\nまだ受け取ることができません。", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	private static string Tree(GameHost host, StringWriter output, string sPath)
+	{
+		output.GetStringBuilder().Clear();
+		host.Run("tree \"" + sPath + "\"");
+		return output.ToString();
+	}
+
+	// a goods' buy button, then the Yes of its confirm sAlert
+	private static void Buy(GameHost host, string sItem, string sAlert = "PanelAlert2")
+	{
+		host.Run("tap \"UI Root/PanelView/Grid/" + sItem + "/SpriteBg/Button230\"");
+		host.Run("tap \"UI Root/" + sAlert + "/Bg/Sprite/ButtonYes\"");
+		host.Run("wait 3");
+	}
+
+	[Fact]
+	public void CrystalsAndAHeroSlotExtensionAreBoughtWithDiamondsInTheirTabs()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			host.Run("tap \"UI Root/PanelWindow/Tab5\"");
+			Buy(host, "ShopItem:00003:41");
+			Assert.Contains("Label \"クリスタル1,000個を購入しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"1,000/5\"", Tree(host, output, "UI Root/PanelWindow/Background/cristal"));
+			host.Run("send \"UI Root\" CloseAlert");
+
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			Buy(host, "ShopItem:00006:32");
+			Assert.Contains("Label \"ヒーロースロットを拡張しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"10\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheExpBoosterIsInUseOnMainAndTheEnchantPotionIsBought()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop", "mobblo-veteran.json");
+		try
+		{
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			Buy(host, "ShopItem:00037:30");
+			Assert.Contains("Label \"Enchant Potionを購入しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			host.Run("send \"UI Root\" CloseAlert");
+			Buy(host, "ShopItem:00007:35");
+			Assert.Contains("Label \"EXP増加効果が適用されました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"75\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+
+			host.Run("send \"UI Root\" CloseAlert");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account"));
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void TheDailyDiamondsAndAPackageEndInTheFailureAlertWithTheBillingUnpaid()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			Buy(host, "ShopItem:00018:60", "PanelAlert3");
+			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			host.Run("send \"UI Root\" CloseAlert");
+			Buy(host, "ShopItem:00019:11101", "PanelAlert6");
+			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"50\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
 		}
 		finally
 		{

@@ -175,6 +175,16 @@ namespace AllStars.Server
 			acnt.UseGoods.Add(new string[] { sGdsNo, dtEnd.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) });
 		}
 
+		// a veteran's goods in use since before this server (seed [veteranusegoods]: userId|gdsNo|seconds left at the first login)
+		private void VeteranUseGoods(Account acnt)
+		{
+			foreach (string[] u in m_seed.Rows("veteranusegoods"))
+			{
+				if (u[0] == acnt.UserId)
+					Use(acnt, u[1], DateTime.Now.AddSeconds(int.Parse(u[2])));
+			}
+		}
+
 		// the goods still in use (those run out leave): gdsNo, end, seconds left, name
 		private List<string[]> UseGoodsRows(Account acnt)
 		{

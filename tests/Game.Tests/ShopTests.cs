@@ -1,4 +1,6 @@
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using MobbloGameLib;
 using Xunit;
 
@@ -108,7 +110,7 @@ public class ShopTests
 	public void TheExpBoosterIsInUseOnMainAndTheEnchantPotionIsBought()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoShop", "mobblo-veteran.json");
+		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
 			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
@@ -117,13 +119,41 @@ public class ShopTests
 			host.Run("send \"UI Root\" CloseAlert");
 			Buy(host, "ShopItem:00007:35");
 			Assert.Contains("Label \"EXP増加効果が適用されました。\"", Tree(host, output, "UI Root/PanelAlert"));
-			Assert.Contains("Label \"75\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+			Assert.Contains("Label \"25\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
 
 			host.Run("send \"UI Root\" CloseAlert");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheVeteransExpBoosterRunsOutOnMain()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop", "mobblo-veteran.json");
+		try
+		{
+			// back on main, in use for the 10 seconds it had left at the first login
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35"));
+
+			// the game checks the end each second by the clock; the server's list no longer holds it
+			Stopwatch watch = Stopwatch.StartNew();
+			while (watch.Elapsed.TotalSeconds < 20 && !Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35").Contains("use35_off"))
+			{
+				Thread.Sleep(500);
+				host.Run("wait 1");
+			}
+			Assert.Contains("Use35 [use35_off]", Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35"));
 		}
 		finally
 		{

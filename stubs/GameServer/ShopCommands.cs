@@ -22,6 +22,7 @@ namespace AllStars.Server
 			d["SummonHero"] = SummonHero;
 			d["GetUseGoodsList"] = GetUseGoodsList;
 			d["AddBuyDiaTran"] = AddBuyDiaTran;
+			d["AddUseDiaTran"] = AddUseDiaTran;
 			d["UpdUseDiaTran"] = UpdUseDiaTran;
 			d["GetEventsInfo"] = GetEventsInfo;
 		}
@@ -224,8 +225,24 @@ namespace AllStars.Server
 			rows.Add(RET_OK).Add(0).Add(lnTran);
 		}
 
-		// trn: the transaction the billing answered (rslt 1 paid, else failed); it is closed. A paid one: 50 diamonds
-		// to the post box and 30 days in use. rows: ret, 1 paid / 0 failed, diamonds bought, bonus diamonds
+		// gds: the wing bag (31), paid in Mobblo cash: a transaction. rows: ret, goods, transaction no
+		private void AddUseDiaTran(Account acnt, XElement req, Rows rows)
+		{
+			int nGds = Int(req, "gds");
+			string[] gds = Goods(nGds);
+			if (gds == null || gds[3] != "D")
+			{
+				rows.Add(ERR_GOODS).Add("no goods " + nGds);
+				return;
+			}
+			long lnTran = ++m_lnNextNo;
+			acnt.Purchases[lnTran] = nGds;
+			rows.Add(RET_OK).Add(nGds).Add(lnTran);
+		}
+
+		// trn: the transaction the billing or Mobblo's cash answered (rslt 1 paid, else failed); it is closed.
+		// The daily diamonds, paid: 50 diamonds to the post box and 30 days in use; rows: ret, 1 paid / 0 failed,
+		// diamonds bought, bonus diamonds. The wing bag's rows: ret, 1 paid / 0 failed, goods, diamonds, account row
 		private void UpdUseDiaTran(Account acnt, XElement req, Rows rows)
 		{
 			long lnTran;
@@ -238,6 +255,11 @@ namespace AllStars.Server
 			}
 			acnt.Purchases.Remove(lnTran);
 			bool bPaid = (string)req.Attribute("rslt") == "1";
+			if (Goods(nGds)[3] != "C")
+			{
+				rows.Add(RET_OK).Add(bPaid ? 1 : 0).Add(nGds).Add(acnt.Diamond).Add(acnt.Row());
+				return;
+			}
 			if (bPaid)
 			{
 				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", ITEM_DIAMOND.ToString(), "50", "ダイヤパッケージ", "", "1", "ダイヤ", "2099-12-31 23:59:59" });

@@ -83,7 +83,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void CrystalsAndAHeroSlotExtensionAreBoughtWithDiamondsInTheirTabs()
+	public void CrystalsAndSlotExtensionsAreBoughtInTheirTabs()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoShop");
@@ -98,6 +98,12 @@ public class ShopTests
 			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
 			Buy(host, "ShopItem:00006:32");
 			Assert.Contains("Label \"ヒーロースロットを拡張しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"10\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+
+			// the wing bag is paid in Mobblo cash, which the user has none of: its transaction closes unpaid, the diamonds stay
+			host.Run("send \"UI Root\" CloseAlert");
+			Buy(host, "ShopItem:00038:31");
+			Assert.Contains("PanelDim", Tree(host, output, "UI Root/PanelDim"));
 			Assert.Contains("Label \"10\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
 		}
 		finally

@@ -57,6 +57,43 @@ public class DungeonTests
 		}
 	}
 
+	// on the area map: Forest 1 entered and played by itself up to its reward card (the auto play, once tapped, stays on)
+	private static void PlayForest1(GameHost host, bool bTapAuto = true)
+	{
+		host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+		host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
+		host.Run("wait 10");
+		host.Run("send Player StartPlayGameHandler");
+		if (bTapAuto)
+			host.Run("tap \"UI Root/Panel/Auto\"");
+		host.Run("wait 60");
+	}
+
+	[Fact]
+	public void TheHeroesExpAddsUpOverTwoWonDungeons()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			int[] arrExp = new int[2];
+			for (int i = 0; i < 2; i++)
+			{
+				PlayForest1(host, i == 0);
+				host.Run("tap \"UI Root/GameTextPanel/PanelRewards/Sprite/ButtonOK\"");
+				host.Run("wait 5");
+				host.Run("tap \"UI Root/GameTextPanel/PanelSuccess/ButtonGomap\"");
+				host.Run("wait 10");
+				arrExp[i] = CGameProxy.Instance.TeamList[0].TotalExperience;
+			}
+			Assert.True(arrExp[0] > 0 && arrExp[1] > arrExp[0], arrExp[0] + " then " + arrExp[1]);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
 	[Fact]
 	public void AWonDungeonAddsItsGoldAndOpensTheNextDungeon()
 	{
@@ -64,12 +101,7 @@ public class DungeonTests
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
-			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
-			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
-			host.Run("wait 10");
-			host.Run("send Player StartPlayGameHandler");
-			host.Run("tap \"UI Root/Panel/Auto\"");
-			host.Run("wait 60");
+			PlayForest1(host);
 			// the win's banner has slid in and gone on by itself to the reward card, which has turned
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");

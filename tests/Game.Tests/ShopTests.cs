@@ -1,4 +1,7 @@
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using MobbloGameLib;
 using Xunit;
 
 public class ShopTests
@@ -22,14 +25,14 @@ public class ShopTests
 			Assert.Matches("Nm \"\\[f7a60a\\]Lv1\\[-\\] (Dragon|Priest)\"", sTree);
 			Assert.Contains("Label \"20\"", sTree);
 
-			// the team screen lists it as a fourth hero
+			// the team screen lists it as a fourth hero, first by grade
 			host.Run("send \"UI Root\" CloseSummonResult");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Steps.Go(host, "GoTeam");
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelView/Grid/003:Item:4\"");
+			host.Run("tree \"UI Root/PanelView/Grid/000:Item:4\"");
 			Assert.Matches("Charc \\[001_(dragon|priest)\\]", output.ToString());
 		}
 		finally
@@ -57,6 +60,127 @@ public class ShopTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelAlert2/Bg/Sprite\"");
 			Assert.Contains("今日の受け取り可能数 4/5[-]\\nまだ受け取ることができません。", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	private static string Tree(GameHost host, StringWriter output, string sPath)
+	{
+		output.GetStringBuilder().Clear();
+		host.Run("tree \"" + sPath + "\"");
+		return output.ToString();
+	}
+
+	// a goods' buy button, then the Yes of its confirm sAlert
+	private static void Buy(GameHost host, string sItem, string sAlert = "PanelAlert2")
+	{
+		host.Run("tap \"UI Root/PanelView/Grid/" + sItem + "/SpriteBg/Button230\"");
+		host.Run("tap \"UI Root/" + sAlert + "/Bg/Sprite/ButtonYes\"");
+		host.Run("wait 3");
+	}
+
+	[Fact]
+	public void CrystalsAndSlotExtensionsAreBoughtInTheirTabs()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			host.Run("tap \"UI Root/PanelWindow/Tab5\"");
+			Buy(host, "ShopItem:00003:41");
+			Assert.Contains("Label \"クリスタル1,000個を購入しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"1,000/5\"", Tree(host, output, "UI Root/PanelWindow/Background/cristal"));
+			host.Run("send \"UI Root\" CloseAlert");
+
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			Buy(host, "ShopItem:00006:32");
+			Assert.Contains("Label \"ヒーロースロットを拡張しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"10\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+
+			// the wing bag is paid in Mobblo cash, which the user has none of: its transaction closes unpaid, the diamonds stay
+			host.Run("send \"UI Root\" CloseAlert");
+			Buy(host, "ShopItem:00038:31");
+			Assert.Contains("PanelDim", Tree(host, output, "UI Root/PanelDim"));
+			Assert.Contains("Label \"10\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheExpBoosterIsInUseOnMainAndTheEnchantPotionIsBought()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			Buy(host, "ShopItem:00037:30");
+			Assert.Contains("Label \"Enchant Potionを購入しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			host.Run("send \"UI Root\" CloseAlert");
+			Buy(host, "ShopItem:00007:35");
+			Assert.Contains("Label \"EXP増加効果が適用されました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"25\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+
+			host.Run("send \"UI Root\" CloseAlert");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheVeteransExpBoosterRunsOutOnMain()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop", "mobblo-veteran.json");
+		try
+		{
+			// back on main, in use for the 10 seconds it had left at the first login
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35"));
+
+			// the game checks the end each second by the clock; the server's list no longer holds it
+			Stopwatch watch = Stopwatch.StartNew();
+			while (watch.Elapsed.TotalSeconds < 20 && !Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35").Contains("use35_off"))
+			{
+				Thread.Sleep(500);
+				host.Run("wait 1");
+			}
+			Assert.Contains("Use35 [use35_off]", Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35"));
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void TheDailyDiamondsAndAPackageEndInTheFailureAlertWithTheBillingUnpaid()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			Buy(host, "ShopItem:00018:60", "PanelAlert3");
+			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			host.Run("send \"UI Root\" CloseAlert");
+			Buy(host, "ShopItem:00019:11101", "PanelAlert6");
+			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"50\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
 		}
 		finally
 		{

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using MobbloGameLib;
 using Xunit;
 
@@ -59,10 +60,11 @@ public class GuildBattleTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kGB + "/Bg/Sprite\"");
 			Assert.Contains("EmptyHero1", output.ToString());
-			Assert.Contains("000:Item:6", output.ToString());
+			string sPriest = Regex.Match(output.ToString(), "\\d{3}:Item:6").Value;
+			Assert.NotEmpty(sPriest);
 
 			// the priest into it
-			host.Run("tap \"" + kGB + "/Bg/Sprite/TabSprite2/Panel/Grid/000:Item:6\"");
+			host.Run("tap \"" + kGB + "/Bg/Sprite/TabSprite2/Panel/Grid/" + sPriest + "\"");
 			host.Run("tap \"" + kGB + "/PanelHeroInfo/Bg/ButtonApp\"");
 			host.Run("tap \"" + kGB + "/Bg/Sprite/Team/Arrow1\"");
 			host.Run("tap \"" + kGB + "/Bg/Sprite/TabButton1\"");

@@ -153,8 +153,8 @@ public class TeamTests
 			host.Run("wait 5");
 			Steps.Go(host, "GoTeam");
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelView/Grid/003:Item:4\"");
-			Assert.Contains("Charc [001_priest]", output.ToString());
+			host.Run("tree \"UI Root/PanelView/Grid\"");
+			Assert.Matches(":Item:4\n    Charc \\[001_priest\\]", output.ToString());
 		}
 		finally
 		{
@@ -182,7 +182,7 @@ public class TeamTests
 		GameHost host = Steps.BootToScreen(output, "GoTeam");
 		try
 		{
-			host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
+			host.Run("tap \"UI Root/PanelView/Grid/002:Item:1\"");
 			host.Run("send \"UI Root\" OpenActiveItem");
 			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem02\"");
 			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");

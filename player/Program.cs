@@ -7,7 +7,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		// PlayerPrefs and the download cache stay between runs
-		UnityEngine.Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "allstars");
+		UnityEngine.Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "allstars");
 		GameHost host = new GameHost(Console.Out);
 		host.Boot();
 		string sLine;

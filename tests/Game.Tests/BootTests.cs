@@ -47,28 +47,6 @@ public class BootTests
 	}
 
 	[Fact]
-	public void TheLobbysDungeonButtonShowsTheAreaMap()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = BootNewAccount(output);
-		try
-		{
-			Steps.EnterNickname(host, "Hiro");
-			Steps.TapTitle(host);
-
-			Steps.Go(host, "GoDungeon");
-			host.Run("tree \"UI Root Area(Clone)/PanelWorld\"");
-
-			Assert.Contains("Sprite [worldmap]", output.ToString());
-			Assert.DoesNotContain("no such object: UI Root Main(Clone)", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
-
-	[Fact]
 	public void ANicknameOfOneCharacterIsRefusedWithTheGamesMessage()
 	{
 		StringWriter output = new StringWriter();

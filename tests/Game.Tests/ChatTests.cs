@@ -6,23 +6,34 @@ public class ChatTests
 	private const string kMain = "UI Root Main(Clone)";
 	private const string kArea = "UI Root Area(Clone)";
 
+	// a world channel other than the chat's (the start enters one at random)
+	private static string OtherChannel()
+	{
+		return (ChatManager.instance.worldChannel.worldChannelNo % WorldChatChannel.MAX_CHANNEL_NO + 1).ToString();
+	}
+
 	[Fact]
-	public void EnteringAWorldChannelShowsTheChannelMessage()
+	public void MainAndTheAreaMapEnterAnotherWorldChannel()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			Steps.Go(host, "GoDungeon");
-			host.Run("send \"" + kArea + "\" OpenChat");
-			host.Run("send \"" + kArea + "\" OpenChannel");
-			host.Run("type \"" + kArea + "/PanelChat/PanelChannel/Bg/Sprite/Input\" 7");
-			host.Run("send \"" + kArea + "\" ChangeChannel");
-			host.Run("wait 1");
-			host.Run("tree \"" + kArea + "/PanelChat\"");
-
-			Assert.Contains("Ch.7に入場しました。", output.ToString());
-			Assert.Contains("Label \"Ch.7\"", output.ToString());
+			foreach (string sRoot in new[] { kMain, kArea })
+			{
+				if (sRoot == kArea)
+					Steps.Go(host, "GoDungeon");
+				string sCh = OtherChannel();
+				host.Run("send \"" + sRoot + "\" OpenChat");
+				host.Run("send \"" + sRoot + "\" OpenChannel");
+				host.Run("type \"" + sRoot + "/PanelChat/PanelChannel/Bg/Sprite/Input\" " + sCh);
+				host.Run("send \"" + sRoot + "\" ChangeChannel");
+				host.Run("wait 1");
+				output.GetStringBuilder().Clear();
+				host.Run("tree \"" + sRoot + "/PanelChat\"");
+				Assert.Contains("Ch." + sCh + "に入場しました。", output.ToString());
+				Assert.Contains("Label \"Ch." + sCh + "\"", output.ToString());
+			}
 		}
 		finally
 		{
@@ -83,28 +94,6 @@ public class ChatTests
 		{
 			host.Stop();
 			MobbloGameLib.Game.settingsPath = null;
-		}
-	}
-
-	[Fact]
-	public void MainChangesTheWorldChannel()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToMain(output);
-		try
-		{
-			host.Run("send \"" + kMain + "\" OpenChat");
-			host.Run("send \"" + kMain + "\" OpenChannel");
-			host.Run("type \"" + kMain + "/PanelChat/PanelChannel/Bg/Sprite/Input\" 9");
-			host.Run("send \"" + kMain + "\" ChangeChannel");
-			host.Run("wait 1");
-			host.Run("tree \"" + kMain + "/PanelChat\"");
-			Assert.Contains("Ch.9に入場しました。", output.ToString());
-			Assert.Contains("Label \"Ch.9\"", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
 		}
 	}
 }

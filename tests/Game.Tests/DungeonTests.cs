@@ -17,6 +17,11 @@ public class DungeonTests
 			Assert.Contains("Label \"1.Forest\"", sTree);
 			Assert.Contains("D01 [blank]", sTree);
 			Assert.Contains("D02 [button_lock]", sTree);
+			Assert.Contains("Sprite [worldmap]", sTree);
+			Assert.Contains("Label \"Slime Festival\"", sTree);
+			// main's screen has made way for it
+			host.Run("tree \"" + Steps.kMain + "\"");
+			Assert.Contains("no such object: " + Steps.kMain, output.ToString());
 
 			output.GetStringBuilder().Clear();
 			host.Run("send \"UI Root Area(Clone)\" GoNextArea");
@@ -31,7 +36,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void EnteringADungeonLoadsItsStage()
+	public void ThePopupsBoosterAndMercenariesAndTheChosenMercenaryJoinsThePlay()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
@@ -39,54 +44,37 @@ public class DungeonTests
 		{
 			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
 			host.Run("wait 1");
+			host.Run("tap \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/PassiveItem1\"");
 			host.Run("tree \"UI Root Area(Clone)/PanelDgnInfo\"");
-			Assert.Contains("DgnName \"Forest 1\"", output.ToString());
+			string sTree = output.ToString();
+			Assert.Contains("DgnName \"Forest 1\"", sTree);
+			Assert.Contains("Check", sTree.Substring(0, sTree.IndexOf("PassiveItem2")));
+			Assert.Contains("Price \"100\"", sTree);
+			// the friends' heroes: chosen, Aki's Paladin (level 3, the most exp); listed, Ren's Squire
+			Assert.Matches(new Regex("SelHero\\s+Charc \\[001_knight\\]\\s+Lv \"Lv3\""), sTree);
+			Assert.Matches(new Regex("M:01\\s+Charc \\[001_knight\\]\\s+Lv \"Lv1\""), sTree);
 
 			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
 			host.Run("wait 10");
-
 			Assert.Equal("a01_01", Application.loadedLevelName);
 			output.GetStringBuilder().Clear();
 			host.Run("tree");
 			Assert.Contains("Label \"1 - 1\"", output.ToString());
 			Assert.Contains("001_slime(Clone)", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
 
-	// on the area map: Forest 1 entered and played by itself up to its reward card (the auto play, once tapped, stays on)
-	private static void PlayForest1(GameHost host, bool bTapAuto = true)
-	{
-		host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
-		host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
-		host.Run("wait 10");
-		host.Run("send Player StartPlayGameHandler");
-		if (bTapAuto)
-			host.Run("tap \"UI Root/Panel/Auto\"");
-		host.Run("wait 60");
-	}
-
-	[Fact]
-	public void TheHeroesExpAddsUpOverTwoWonDungeons()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			int[] arrExp = new int[2];
-			for (int i = 0; i < 2; i++)
-			{
-				PlayForest1(host, i == 0);
-				host.Run("tap \"UI Root/GameTextPanel/PanelRewards/Sprite/ButtonOK\"");
-				host.Run("wait 5");
-				host.Run("tap \"UI Root/GameTextPanel/PanelSuccess/ButtonGomap\"");
-				host.Run("wait 10");
-				arrExp[i] = CGameProxy.Instance.TeamList[0].TotalExperience;
-			}
-			Assert.True(arrExp[0] > 0 && arrExp[1] > arrExp[0], arrExp[0] + " then " + arrExp[1]);
+			// the battle banner has started the play: the summon button calls the mercenary in, once
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel\"");
+			Assert.Matches(new Regex("SummonButton\\r?\\n"), output.ToString());
+			host.Run("send \"UI Root\" Summon");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree Summon");
+			Assert.Contains("001_knight(Clone)", output.ToString());
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel\"");
+			Assert.Contains("SummonButton (disabled)", output.ToString());
 		}
 		finally
 		{
@@ -95,13 +83,13 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void AWonDungeonAddsItsGoldAndOpensTheNextDungeon()
+	public void WonDungeonsAddTheirGoldExpAndMonstersAndOpenTheNextDungeon()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
-			PlayForest1(host);
+			Play(host, 1, "Auto", 60);
 			// the win's banner has slid in and gone on by itself to the reward card, which has turned
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");
@@ -126,6 +114,29 @@ public class DungeonTests
 			Assert.True(gold.Success, sTree);
 			Assert.True(int.Parse(gold.Groups[1].Value.Replace(",", "")) > 5100, sTree);
 			Assert.Contains("D02 [blank]", sTree);
+			int nExp = CGameProxy.Instance.TeamList[0].TotalExperience;
+			Assert.True(nExp > 0);
+
+			// a second win (the auto play stays on): the heroes' exp adds up; the other card too, for 10 diamonds
+			Play(host, 1, null, 60);
+			host.Run("send \"UI Root\" ReceiveAnotherItem");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
+			Assert.Contains("Item0", output.ToString());
+			Assert.Contains("Item1", output.ToString());
+			Assert.Equal(40, CGameProxy.Instance.Diamond);
+			host.Run("tap \"UI Root/GameTextPanel/PanelSuccess/ButtonGomap\"");
+			host.Run("wait 10");
+			Assert.True(CGameProxy.Instance.TeamList[0].TotalExperience > nExp);
+
+			// the defeated monsters count for the Monster Hunter
+			host.Run("send \"UI Root Area(Clone)\" PrevScene");
+			host.Run("wait 5");
+			Steps.Go(host, "GoAchieve");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
+			Assert.Contains("Label \"6/10\"", output.ToString());
 		}
 		finally
 		{
@@ -215,29 +226,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void AWonPlaysOtherCardIsBoughtForTenDiamonds()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			Play(host, 1, "Auto", 60);
-			host.Run("send \"UI Root\" ReceiveAnotherItem");
-			host.Run("wait 5");
-			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
-			// the result shows the card taken and the other one
-			Assert.Contains("Item0", output.ToString());
-			Assert.Contains("Item1", output.ToString());
-			Assert.Equal(40, CGameProxy.Instance.Diamond);
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
-
-	[Fact]
-	public void ClearingEveryDungeonOfAnAreaGivesItsRewardOnce()
+	public void ForestTwoWarpsPastItsTrapAndClearingTheAreaGivesItsRewardOnce()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
@@ -249,8 +238,23 @@ public class DungeonTests
 			Assert.Contains("Label", output.ToString());
 			Assert.DoesNotContain("    Sprite", output.ToString());
 
-			// Forest 2 (Auto still on) clears the area: its reward waits on the header
-			Play(host, 2, null, 90);
+			// Forest 2 (Auto still on): the goblin, then the way to the portal past the spike trap (it makes the hero bleed),
+			// then the second stage
+			Play(host, 2, null, 0);
+			bool bBled = false;
+			for (int i = 0; i < 40 && Application.loadedLevelName == "a01_02"; i++)
+			{
+				host.Run("wait 0.5");
+				bBled |= CGameProxy.Instance.BloodCount > 0;
+			}
+			Assert.True(bBled);
+			Assert.Equal("a01_02_2", Application.loadedLevelName);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel/Area\"");
+			Assert.Contains("Label \"1 - 2\"", output.ToString());
+
+			// its clear clears the area: the reward waits on the header
+			host.Run("wait 80");
 			BackToMap(host);
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root Area(Clone)/Header/Rewards\"");
@@ -273,65 +277,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void ForestTwoWarpsToItsSecondStageAndItsTrapStrikes()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			Play(host, 1, "Auto", 60);
-			BackToMap(host);
-			// the goblin, then the way to the portal past the spike trap (it makes the hero bleed), then the second stage
-			Play(host, 2, null, 0);
-			bool bBled = false;
-			for (int i = 0; i < 40 && Application.loadedLevelName == "a01_02"; i++)
-			{
-				host.Run("wait 0.5");
-				bBled |= CGameProxy.Instance.BloodCount > 0;
-			}
-			Assert.True(bBled);
-			Assert.Equal("a01_02_2", Application.loadedLevelName);
-			host.Run("tree \"UI Root/Panel/Area\"");
-			Assert.Contains("Label \"1 - 2\"", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
-
-	[Fact]
-	public void TheEventDungeonRanksTheUsersTime()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			// the event opens when the area's first dungeon is cleared
-			Play(host, 1, "Auto", 60);
-			BackToMap(host);
-			Play(host, 0, "Attack", 40);
-			host.Run("send \"UI Root\" ConformHandler");
-			host.Run("wait 10");
-			host.Run("send \"UI Root Area(Clone)\" OpenEventDungeon");
-			host.Run("wait 1");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root Area(Clone)/PanelEvtDgnInfo/Bg/Sprite\"");
-			string sTree = output.ToString();
-			Match my = Regex.Match(sTree, "My\\s+Label \"(00:[0-9]{2} [0-9]{2})\"");
-			Assert.True(my.Success, sTree);
-			Assert.Contains("Label \"Lv1  Hiro\"", sTree);
-			Assert.Contains("Label \"" + my.Groups[1].Value + "\"", sTree.Substring(sTree.IndexOf("Hiro")));
-			Assert.Contains("Label \"Lv3  Aki\"", sTree);
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
-
-	[Fact]
-	public void AClearByAttackTapsMakesTheUserItsRulerWithTheTime()
+	public void AClearByAttackTapsMakesTheUserItsRulerAndTheEventDungeonRanksTheTime()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
@@ -353,47 +299,21 @@ public class DungeonTests
 			host.Run("wait 1");
 			host.Run("tree \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
 			Assert.Contains("Sprite", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
 
-	[Fact]
-	public void ABoosterIsChosenByTap()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
-			host.Run("tap \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/PassiveItem1\"");
-			host.Run("tree \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite\"");
-			string sTree = output.ToString();
-			Assert.Contains("Check", sTree.Substring(0, sTree.IndexOf("PassiveItem2")));
-			Assert.Contains("Price \"100\"", sTree);
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
-
-	[Fact]
-	public void DefeatedMonstersCountForTheMonsterHunter()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			Play(host, 1, "Auto", 60);
-			BackToMap(host);
-			host.Run("send \"UI Root Area(Clone)\" PrevScene");
-			host.Run("wait 5");
-			Steps.Go(host, "GoAchieve");
-			host.Run("tree \"UI Root/PanelAchieve/Panel3/MasterItem1\"");
-			Assert.Contains("Label \"3/10\"", output.ToString());
+			// the event, open now the area's first dungeon is cleared, ranks the user's time
+			Play(host, 0, "Attack", 40);
+			host.Run("send \"UI Root\" ConformHandler");
+			host.Run("wait 10");
+			host.Run("send \"UI Root Area(Clone)\" OpenEventDungeon");
+			host.Run("wait 1");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelEvtDgnInfo/Bg/Sprite\"");
+			sTree = output.ToString();
+			Match my = Regex.Match(sTree, "My\\s+Label \"(00:[0-9]{2} [0-9]{2})\"");
+			Assert.True(my.Success, sTree);
+			Assert.Contains("Label \"Lv1  Hiro\"", sTree);
+			Assert.Contains("Label \"" + my.Groups[1].Value + "\"", sTree.Substring(sTree.IndexOf("Hiro")));
+			Assert.Contains("Label \"Lv3  Aki\"", sTree);
 		}
 		finally
 		{

@@ -30,25 +30,51 @@ public class FriendsTests
 	}
 
 	[Fact]
-	public void TheRecommendedUsersAreThoseNotYetFriendsAndTheRefreshAsksAgain()
+	public void ARecommendedUserIsAddedListedVisitedAndDeleted()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoFriends");
 		try
 		{
+			// the recommended users: those not yet friends
 			host.Run("tap \"" + kFriends + "/Tab4\"");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kFriends + "/Panel4\"");
 			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());
 			Assert.DoesNotContain("Aki", output.ToString());
-
-			// added, he is no longer recommended
 			host.Run("tap \"" + kFriends + "/Panel4/PanelView/Grid/FriendItem:0000/ButtonAdd\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/PanelToast\"");
+			Assert.Contains("フレンド:Soraさん", output.ToString());
+
+			// added, he is no longer recommended; the friends screen again lists him
 			host.Run("send \"UI Root\" RefreshRecomUsers");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kFriends + "/Panel4\"");
 			Assert.DoesNotContain("Sora", output.ToString());
 			Assert.Contains("検索結果がありません。", output.ToString());
+			host.Run("send \"UI Root\" GoHome");
+			host.Run("wait 5");
+			Steps.Go(host, "GoFriends");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel3\"");
+			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());
+
+			// visit him (the list's first: the latest login) and delete him
+			host.Run("tap \"" + kFriends + "/Panel3/PanelView/Grid/FriendItem:0000/ButtonVst\"");
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelWindow/Account/DelFriend\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			Assert.Contains("リストから削除しました。", output.ToString());
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel3\"");
+			string sTree = output.ToString();
+			Assert.DoesNotContain("Sora", sTree);
+			Assert.Contains("Nicknm \"Lv3 Aki\"", sTree);
+			Assert.Contains("Nicknm \"Lv2 Ren\"", sTree);
 		}
 		finally
 		{

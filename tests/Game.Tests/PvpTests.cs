@@ -2,33 +2,62 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
+// main's battle popup: the PVP panel and the team battle panel (tabs, deck), and their fights
 public class PvpTests
 {
-	// a new account up to the main screen's PVP panel
-	private static GameHost BootToPvpPanel(StringWriter output)
+	private const string kPvp = Steps.kMain + "/PanelPvp";
+	private const string kTeam = Steps.kMain + "/PanelTeamPvp";
+
+	// on main: the battle popup's PVP (bTeam: its team battle) panel
+	private static void Open(GameHost host, bool bTeam)
 	{
-		GameHost host = Steps.BootToMain(output);
-		host.Run("send \"UI Root Main(Clone)\" OpenBattlePopup");
-		host.Run("send \"UI Root Main(Clone)\" OpenAreaPvp");
+		host.Run("send \"" + Steps.kMain + "\" OpenBattlePopup");
+		host.Run(bTeam ? "send GameController AddTeamBtlInfo" : "send \"" + Steps.kMain + "\" OpenAreaPvp");
 		host.Run("wait 2");
-		return host;
+	}
+
+	private static string Tree(GameHost host, StringWriter output, string sPath)
+	{
+		output.GetStringBuilder().Clear();
+		host.Run("tree \"" + sPath + "\"");
+		return output.ToString();
 	}
 
 	[Fact]
-	public void ThePvpPanelShowsTheAccountsPvpInfo()
+	public void ThePvpAndTeamBattleTabsShowTheInfoRankingsAndRewards()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToPvpPanel(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root Main(Clone)/PanelPvp/Bg/Sprite/TabSprite1\"");
-			string sTree = output.ToString();
+			Open(host, false);
+			string sTree = Tree(host, output, kPvp + "/Bg/Sprite/TabSprite1");
 			Assert.Contains("LabelLarge1 \"10 / 10\"", sTree);
 			Assert.Contains("Score \"1,000点\"", sTree);
-			// the seeded rival Kai has more points
 			Assert.Contains("Rank \"2位\"", sTree);
 			Assert.Contains("Win \"0勝 / 0戦\"", sTree);
+
+			// the ranking: the seeded rivals Kai (1,050) and Mio (940) around the new account (1,000), the best first
+			host.Run("tap \"" + kPvp + "/Bg/Sprite/TabButton3\"");
+			host.Run("wait 2");
+			sTree = Tree(host, output, kPvp + "/Bg/Sprite/TabSprite3/Panel/Grid");
+			Assert.Matches(@"(?s)Nm ""Lv3 Kai"".*Nm ""Lv1 Hiro"".*Nm ""Lv2 Mio""", sTree);
+			Assert.Contains("Score \"1,050点\"", sTree);
+			Assert.Contains("Score \"940点\"", sTree);
+			Assert.Contains("Rank \"3位\"", sTree);
+
+			// the team battle's ranking (all at 1,000 points) and rewards
+			host.Run("send \"" + Steps.kMain + "\" CloseAreaPvp");
+			Open(host, true);
+			host.Run("tap \"" + kTeam + "/Bg/Sprite/TabButton3\"");
+			sTree = Tree(host, output, kTeam + "/Bg/Sprite");
+			Assert.DoesNotContain("TabSprite1", sTree);
+			Assert.Matches(@"(?s)Rank ""1位"".*Nm ""Lv1 Hiro"".*My.*Rank ""2位"".*Nm ""Lv3 Kai""", sTree);
+			host.Run("tap \"" + kTeam + "/Bg/Sprite/TabButton4\"");
+			sTree = Tree(host, output, kTeam + "/Bg/Sprite");
+			Assert.DoesNotContain("TabSprite3", sTree);
+			Assert.Contains("Ranking \"2位 ~ 10位\"", sTree);
+			Assert.Contains("RewardTitle \"80 diamonds\"", sTree);
 		}
 		finally
 		{
@@ -37,17 +66,29 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void ADeckHerosInfoShowsItsExpPercent()
+	public void ADeckHeroShowsItsExpAndIsSwappedForAnother()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToPvpPanel(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			host.Run("tap \"UI Root Main(Clone)/PanelPvp/Bg/Sprite/Team/Hero1\"");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root Main(Clone)/PanelPvp/PanelHeroInfo/Bg/Progress Bar\"");
-			// a new hero: no exp of the 100 its level needs
-			Assert.Contains("Label \"0%\"", output.ToString());
+			Open(host, true);
+			// the knight of the first slot: a new hero, no exp of the 100 its level needs
+			host.Run("tap \"" + kTeam + "/Bg/Sprite/Team/Hero1\"");
+			Assert.Contains("Label \"0%\"", Tree(host, output, kTeam + "/PanelHeroInfo/Bg/Progress Bar"));
+
+			// out of the first slot, then from the hero tab into the second, in the archer's place
+			host.Run("tap \"" + kTeam + "/PanelHeroInfo/Bg/ButtonExit\"");
+			host.Run("tap \"" + kTeam + "/Bg/Sprite/TabButton2\"");
+			host.Run("tap \"" + kTeam + "/Bg/Sprite/TabSprite2/Panel/Grid/000:Item:1\"");
+			host.Run("tap \"" + kTeam + "/PanelHeroInfo/Bg/ButtonApp\"");
+			host.Run("tap \"" + kTeam + "/Bg/Sprite/Team/Arrow2\"");
+			host.Run("wait 2");
+			string sTree = Tree(host, output, kTeam + "/Bg/Sprite");
+			Assert.Contains("EmptyHero1", sTree);
+			Assert.Matches("Hero2\\s+Charc \\[001_knight\\]", sTree);
+			// the archer is back in the hero list
+			Assert.Contains("000:Item:2", sTree);
 		}
 		finally
 		{
@@ -56,18 +97,16 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void StartingAMatchLoadsTheArenaWithTheEnemyTeam()
+	public void APvpMatchShowsTheEnemyTeamTakesTheFightOrderAndSavesItsResult()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = BootToPvpPanel(output);
+		GameHost host = Steps.BootToMain(output);
 		try
 		{
+			Open(host, false);
 			Steps.Go(host, "GoPvp");
 			Assert.Equal("a01_pvp", Application.loadedLevelName);
-
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelPvpEnter/Bg/Sprite\"");
-			string sTree = output.ToString();
+			string sTree = Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite");
 			Assert.Contains("NickName \"Lv3 Kai\"", sTree);
 			Assert.Contains("PvpPoint \"1,050点\"", sTree);
 			Assert.Contains("EnemyHero3", sTree);
@@ -76,9 +115,58 @@ public class PvpTests
 			// the fight order: the second hero first, the third second, the first last
 			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero2\"");
 			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero3\"");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam\"");
-			Assert.Matches(@"(?s)Hero1.*number_3.*Hero2.*number_1.*Hero3.*number_2", output.ToString());
+			Assert.Matches(@"(?s)Hero1.*number_3.*Hero2.*number_1.*Hero3.*number_2", Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite/MyTeam"));
+
+			// the rounds, to the score of 1,000 after a lost (-10) or won (+20) match
+			host.Run("send \"UI Root\" StartPvp");
+			host.Run("wait 90");
+			Assert.Matches("Scr \"(990|1,?020)\"", Tree(host, output, "UI Root/PanelResult/ResultInfo"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ATeamBattleLoadsBothTeamsAndEndsWithItsResultSaved()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			Open(host, true);
+			string sTree = Tree(host, output, kTeam + "/Bg/Sprite/TabSprite1");
+			Assert.Contains("Label \"Slash\"", sTree);
+			Assert.Contains("LabelLarge1 \"10 / 10\"", sTree);
+
+			host.Run("send \"" + Steps.kMain + "\" UseTPvpDia");
+			host.Run("wait 5");
+			Assert.Equal("a05_pvp_01", Application.loadedLevelName);
+			sTree = Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite");
+			Assert.Contains("NickName \"Lv3 Kai\"", sTree);
+			Assert.Contains("EnemyHero3", sTree);
+			Assert.Contains("NickName \"Lv1 Hiro\"", sTree);
+			Assert.Contains("Hero3", sTree);
+
+			// the three rounds, to the result the server saved
+			host.Run("send \"UI Root\" StartPvp");
+			host.Run("wait 60");
+			sTree = Tree(host, output, "UI Root/PanelResult");
+			Assert.Contains("Nickname \"Lv3 Kai\"", sTree);
+			Assert.Matches("SP \"(10|2)\"", sTree);
+			Assert.Matches("BP \"(20|-10)\"", sTree);
+			Assert.Matches("Label \".*(Win!!|Lose)", sTree);
+
+			host.Run("send \"UI Root\" GoAreaMap");
+			host.Run("wait 5");
+			Assert.Equal("main", Application.loadedLevelName);
+
+			// the battle took a ticket; the next one counts down from 30 minutes
+			Open(host, true);
+			sTree = Tree(host, output, kTeam + "/Bg/Sprite/TabSprite1/Sprite");
+			Assert.Contains("LabelLarge1 \"9 / 10\"", sTree);
+			Assert.Matches("LabelLarge2 \"29 : [0-5][0-9]\"", sTree);
 		}
 		finally
 		{

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using MobbloGameLib;
 using Xunit;
@@ -113,19 +114,25 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TheExpBoosterIsInUseOnMainAndTheEnchantPotionIsBought()
+	public void GoldAndTheEnchantPotionAreBoughtAndTheExpBoosterIsInUseOnMain()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
+			// gold (tab 5) for 10 diamonds, then the potion and the booster (tab 3)
+			host.Run("tap \"UI Root/PanelWindow/Tab5\"");
+			Buy(host, "ShopItem:00009:11");
+			Assert.Contains("10,000ゴールドを購入しました。", Tree(host, output, "UI Root/PanelAlert"));
+			Assert.Contains("Label \"15,000\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Gold"));
+			host.Run("send \"UI Root\" CloseAlert");
 			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
 			Buy(host, "ShopItem:00037:30");
 			Assert.Contains("Label \"Enchant Potionを購入しました。\"", Tree(host, output, "UI Root/PanelAlert"));
 			host.Run("send \"UI Root\" CloseAlert");
 			Buy(host, "ShopItem:00007:35");
 			Assert.Contains("Label \"EXP増加効果が適用されました。\"", Tree(host, output, "UI Root/PanelAlert"));
-			Assert.Contains("Label \"25\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+			Assert.Contains("Label \"15\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
 
 			host.Run("send \"UI Root\" CloseAlert");
 			host.Run("send \"UI Root\" GoBack");
@@ -169,18 +176,56 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TheDailyDiamondsAndAPackageEndInTheFailureAlertWithTheBillingUnpaid()
+	public void DiamondsTheDailyDiamondsAndAPackageEndInTheFailureAlertWithTheBillingUnpaid()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoShop");
 		try
 		{
+			// each opens its transaction; the billing's unpaid answer closes it failed (only then the alert), the diamonds stay
 			Buy(host, "ShopItem:00018:60", "PanelAlert3");
 			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
 			host.Run("send \"UI Root\" CloseAlert");
 			Buy(host, "ShopItem:00019:11101", "PanelAlert6");
 			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
+			host.Run("send \"UI Root\" CloseAlert");
+			host.Run("tap \"UI Root/PanelWindow/Tab6\"");
+			Buy(host, Regex.Match(Tree(host, output, "UI Root/PanelView/Grid"), "ShopItem:\\d+:83").Value);
+			Assert.Contains("Label \"決済に失敗しました。\"", Tree(host, output, "UI Root/PanelAlert"));
 			Assert.Contains("Label \"50\"", Tree(host, output, "UI Root/PanelWindow/TopUI/Diamond"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheSevenGachaShowsItsDeckAndTheCardDrawn()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			// the summon tab's Seven Gacha, shuffled, then a card of the third slot for 40 diamonds
+			host.Run("tap \"UI Root/PanelWindow/Tab2\"");
+			host.Run("tap \"UI Root/PanelView/Grid/ShopItem:00000:00/SpriteBg/Button230\"");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelSelectCard/Bg/ButtonList/Set2/AgainButton\"");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelSelectCard/Bg/CardSlot/CardSlot:3\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelSelectCard/Bg/CardSlotOpen\"");
+			host.Run("tree \"UI Root/PanelSelectResult/Bg/Result/HeroBg\"");
+			host.Run("tree \"UI Root/PanelWindow/TopUI/Diamond\"");
+			string sTree = output.ToString();
+			// the card drawn is one of the deck's heroes; the six others show their targets' attributes
+			Match drawn = Regex.Match(sTree, "CardOpen:3\\s+SelectedCard\\s+Label \"(Knight|Archer|Mage|Priest|Dragon)\"");
+			Assert.True(drawn.Success, sTree);
+			Assert.Contains("Nm \"[f7a60a]Lv1[-] " + drawn.Groups[1].Value + "\"", sTree);
+			Assert.Equal(6, Regex.Matches(sTree, "attr \\[attr_\\d\\]").Count);
+			Assert.Contains("Label \"10\"", sTree);
 		}
 		finally
 		{

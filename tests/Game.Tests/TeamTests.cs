@@ -5,38 +5,23 @@ using Xunit;
 public class TeamTests
 {
 	[Fact]
-	public void TheIllustratedBookListsOwnedAndMissingCharacters()
+	public void TheIllustratedBookDimsMissingCharactersAndSellsAnOwnedOneAgainForItsDiamonds()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToMain(output);
 		try
 		{
 			Steps.Go(host, "GoIllust");
+			// a character the account does not own is dimmed
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid/000:Item:1\"");
 			Assert.Contains("Charc [001_knight]", output.ToString());
 			Assert.DoesNotContain("Dim", output.ToString());
-
-			// a character the account does not own is dimmed
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid/004:Item:5\"");
 			Assert.Contains("Charc [001_dragon]", output.ToString());
 			Assert.Contains("Dim", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
 
-	[Fact]
-	public void AnOwnedCharacterIsBoughtAgainInTheIllustratedBookForItsDiamonds()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToMain(output);
-		try
-		{
-			Steps.Go(host, "GoIllust");
 			host.Run("tap \"UI Root/PanelView/Grid/000:Item:1\"");
 			host.Run("send \"UI Root\" OpenConfirmBuyCharc");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
@@ -90,7 +75,7 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void ReceivingAPostShowsItsRewardAndTakesItFromTheBox()
+	public void ReceivedPostsShowTheirRewardsAndLeaveTheBox()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToMain(output);
@@ -108,12 +93,24 @@ public class TeamTests
 			Assert.Contains("Label \"ウィング 獲得\"", output.ToString());
 			Assert.Contains("Cnt \"5\"", output.ToString());
 
-			// the box, read again from the server, no longer holds it
+			// the diamonds' tab: its post raises the diamonds by 10
+			host.Run("tap \"UI Root/Panel/Tab4\"");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelView/Grid4/000:PostItem:2/Button\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PopupWindow/TopUI/Diamond\"");
+			Assert.Contains("Label \"60\"", output.ToString());
+
+			// the box, read again from the server, no longer holds them
 			host.Run("send \"UI Root\" GoPost");
 			host.Run("wait 5");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid1\"");
-			Assert.DoesNotContain("PostItem", output.ToString());
+			host.Run("tap \"UI Root/Panel/Tab4\"");
+			host.Run("wait 2");
+			host.Run("tree \"UI Root/PanelView/Grid4\"");
+			Assert.DoesNotMatch(":PostItem:[12]\\b", output.ToString());
 		}
 		finally
 		{

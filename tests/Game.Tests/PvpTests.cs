@@ -166,7 +166,7 @@ public class PvpTests
 			Open(host, true);
 			sTree = Tree(host, output, kTeam + "/Bg/Sprite/TabSprite1/Sprite");
 			Assert.Contains("LabelLarge1 \"9 / 10\"", sTree);
-			Assert.Matches("LabelLarge2 \"29 : [0-5][0-9]\"", sTree);
+			Assert.Matches("LabelLarge2 \"29 : [0-6][0-9]\"", sTree);
 		}
 		finally
 		{

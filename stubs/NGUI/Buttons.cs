@@ -20,12 +20,6 @@ public class UIButtonColor : MonoBehaviour
 	public Color pressed = new Color(0.72f, 0.72f, 0.72f, 1f);
 	public Color disabledColor = Color.grey;
 
-	public State state
-	{
-		get { return m_state; }
-		set { SetState(value, false); }
-	}
-
 	/// The colour of the widget in the normal state (taken from the widget until set).
 	public Color defaultColor
 	{

@@ -75,7 +75,6 @@ public class UILabel : UIWidget
 		None,
 		Shadow,
 		Outline,
-		Outline8,
 	}
 
 	public string text = "";
@@ -95,7 +94,6 @@ public class UISprite : UIWidget
 		Sliced,
 		Tiled,
 		Filled,
-		Advanced,
 	}
 
 	private float m_fFillAmount = 1f;

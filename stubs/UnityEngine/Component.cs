@@ -34,7 +34,6 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
 		// a copy as Unity makes it: its serialized lists and arrays are its own
 		internal virtual Component Copy()
@@ -56,7 +55,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-		public Component GetComponent(string sType) { return m_gameObject.GetComponent(sType); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
@@ -65,9 +63,6 @@ namespace UnityEngine
 		public bool CompareTag(string sTag) { return m_gameObject.CompareTag(sTag); }
 		public void SendMessage(string sMethod) { m_gameObject.SendMessage(sMethod); }
 		public void SendMessage(string sMethod, object arg) { m_gameObject.SendMessage(sMethod, arg); }
-		public void SendMessage(string sMethod, object arg, SendMessageOptions options) { m_gameObject.SendMessage(sMethod, arg); }
-		public void BroadcastMessage(string sMethod) { m_gameObject.BroadcastMessage(sMethod); }
-		public void BroadcastMessage(string sMethod, object arg) { m_gameObject.BroadcastMessage(sMethod, arg); }
 	}
 
 	public class Behaviour : Component
@@ -114,34 +109,14 @@ namespace UnityEngine
 			Engine.StopCoroutines(this, sMethod);
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Engine.StopCoroutine(this, routine);
-		}
-
-		public void Invoke(string sMethod, float fTime)
-		{
-			Engine.Invoke(this, sMethod, fTime, -1f);
-		}
-
-		public void InvokeRepeating(string sMethod, float fTime, float fRepeatRate)
-		{
-			Engine.Invoke(this, sMethod, fTime, fRepeatRate);
-		}
-
-		public void CancelInvoke()
-		{
-			Engine.CancelInvoke(this, null);
-		}
-
+		// nothing here starts an Invoke: none is pending to cancel
 		public void CancelInvoke(string sMethod)
 		{
-			Engine.CancelInvoke(this, sMethod);
 		}
 
 		public bool IsInvoking(string sMethod)
 		{
-			return Engine.IsInvoking(this, sMethod);
+			return false;
 		}
 
 	}

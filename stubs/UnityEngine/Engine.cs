@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: simulated frames and time, lifecycle messages, coroutines,
-// Invoke, SendMessage, destruction, scene loading and blank placeholders for missing scene content.
+// SendMessage, destruction, scene loading and blank placeholders for missing scene content.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace UnityEngine
 
 		internal static List<GameObject> s_objects = new List<GameObject>();
 		private static List<Routine> s_routines = new List<Routine>();
-		private static List<Invocation> s_invokes = new List<Invocation>();
 		private static List<KeyValuePair<Object, float>> s_destroys = new List<KeyValuePair<Object, float>>();
 		private static Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		private static Dictionary<string, KeyValuePair<string, Type[]>> s_prefabs = new Dictionary<string, KeyValuePair<string, Type[]>>();
@@ -31,14 +30,6 @@ namespace UnityEngine
 			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			public object wait;
 			public Coroutine handle;
-		}
-
-		private class Invocation
-		{
-			public MonoBehaviour owner;
-			public string method;
-			public float time;
-			public float repeat;
 		}
 
 		/// Registers how a scene is built when the game loads it by name.
@@ -93,7 +84,6 @@ namespace UnityEngine
 			}
 			s_objects.Clear();
 			s_routines.Clear();
-			s_invokes.Clear();
 			s_destroys.Clear();
 			s_scenes.Clear();
 			s_prefabs.Clear();
@@ -314,7 +304,6 @@ namespace UnityEngine
 				if (mb.m_bAwoken)
 					Message(mb, "OnDestroy");
 				StopCoroutines(mb, null);
-				CancelInvoke(mb, null);
 			}
 			Component comp = o as Component;
 			if (comp != null && !(comp is Transform))
@@ -409,15 +398,11 @@ namespace UnityEngine
 
 		#region Messages
 
-		internal static void Send(GameObject go, string sMethod, object[] args, bool bBroadcast)
+		internal static void Send(GameObject go, string sMethod, object[] args)
 		{
 			foreach (Component c in go.m_components.ToArray())
 				if (c is MonoBehaviour && !c.m_bDestroyed)
 					Call(c, sMethod, args);
-			if (bBroadcast)
-				foreach (Transform t in go.transform.Children())
-					if (t.gameObject.activeInHierarchy)
-						Send(t.gameObject, sMethod, args, true);
 		}
 
 		private static List<string[]> s_messages = new List<string[]>();
@@ -468,15 +453,6 @@ namespace UnityEngine
 				}
 		}
 
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Routine r in s_routines.ToArray())
-				if (r.owner == (object)owner && r.stack.Contains(routine))
-				{
-					r.handle.m_bDone = true;
-					s_routines.Remove(r);
-				}
-		}
 
 		// Runs a routine until it yields something to wait for.
 		private static void Step(Routine r)
@@ -556,26 +532,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Invoke(MonoBehaviour owner, string sMethod, float fTime, float fRepeat)
-		{
-			Invocation inv = new Invocation();
-			inv.owner = owner;
-			inv.method = sMethod;
-			inv.time = Time.time + fTime;
-			inv.repeat = fRepeat;
-			s_invokes.Add(inv);
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string sMethod)
-		{
-			s_invokes.RemoveAll(i => i.owner == (object)owner && (sMethod == null || i.method == sMethod));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string sMethod)
-		{
-			return s_invokes.Exists(i => i.owner == (object)owner && i.method == sMethod);
-		}
-
 		/// Whether a coroutine waits on a request or a scene load that is not finished.
 		public static bool Busy()
 		{
@@ -623,17 +579,6 @@ namespace UnityEngine
 			Each("Update");
 			Animator.Step();
 			NavMeshAgent.Step();
-			foreach (Invocation inv in s_invokes.ToArray())
-			{
-				if (inv.time > Time.time || !s_invokes.Contains(inv))
-					continue;
-				if (inv.repeat >= 0f)
-					inv.time += Math.Max(inv.repeat, kFrameTime);
-				else
-					s_invokes.Remove(inv);
-				if (!inv.owner.m_bDestroyed)
-					Call(inv.owner, inv.method, null);
-			}
 			// requests are answered within the frame: simulated time does not run ahead of the network
 			foreach (Routine r in s_routines.ToArray())
 				if (r.wait is WWW)

@@ -28,12 +28,6 @@ namespace UnityEngine
 			Engine.s_objects.Add(this);
 		}
 
-		public GameObject(string sName, params Type[] components) : this(sName)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
-
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public Transform transform { get { return m_transform; } }
@@ -47,12 +41,6 @@ namespace UnityEngine
 			get { return m_bActiveSelf && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
 		}
 
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool bValue)
 		{
 			if (m_bActiveSelf == bValue)
@@ -61,13 +49,6 @@ namespace UnityEngine
 			m_bActiveSelf = bValue;
 			if (bWas != activeInHierarchy)
 				Engine.ActiveChanged(this, !bWas);
-		}
-
-		public void SetActiveRecursively(bool bValue)
-		{
-			SetActive(bValue);
-			foreach (Transform t in m_transform.Children())
-				t.gameObject.SetActiveRecursively(bValue);
 		}
 
 		public bool CompareTag(string sTag)
@@ -95,11 +76,6 @@ namespace UnityEngine
 			Attach(c);
 			Engine.Added(c);
 			return c;
-		}
-
-		public Component AddComponent(string sType)
-		{
-			return AddComponent(Engine.FindType(sType));
 		}
 
 		public T GetComponent<T>()
@@ -154,11 +130,6 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>()
-		{
-			return GetComponentsInChildren<T>(false);
-		}
-
 		public T[] GetComponentsInChildren<T>(bool bIncludeInactive)
 		{
 			List<T> list = new List<T>();
@@ -188,37 +159,22 @@ namespace UnityEngine
 
 		public void SendMessage(string sMethod)
 		{
-			Engine.Send(this, sMethod, null, false);
+			Engine.Send(this, sMethod, null);
 		}
 
 		public void SendMessage(string sMethod, object arg)
 		{
-			Engine.Send(this, sMethod, new[] { arg }, false);
+			Engine.Send(this, sMethod, new[] { arg });
 		}
 
 		public void SendMessage(string sMethod, object arg, SendMessageOptions options)
 		{
-			Engine.Send(this, sMethod, new[] { arg }, false);
+			Engine.Send(this, sMethod, new[] { arg });
 		}
 
 		public void SendMessage(string sMethod, SendMessageOptions options)
 		{
-			Engine.Send(this, sMethod, null, false);
-		}
-
-		public void BroadcastMessage(string sMethod)
-		{
-			Engine.Send(this, sMethod, null, true);
-		}
-
-		public void BroadcastMessage(string sMethod, object arg)
-		{
-			Engine.Send(this, sMethod, new[] { arg }, true);
-		}
-
-		public void BroadcastMessage(string sMethod, object arg, SendMessageOptions options)
-		{
-			Engine.Send(this, sMethod, new[] { arg }, true);
+			Engine.Send(this, sMethod, null);
 		}
 
 		public static GameObject Find(string sName)

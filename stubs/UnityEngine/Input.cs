@@ -5,9 +5,6 @@ namespace UnityEngine
 	{
 		Began = 0,
 		Moved = 1,
-		Stationary = 2,
-		Ended = 3,
-		Canceled = 4,
 	}
 
 	public enum KeyCode
@@ -19,7 +16,6 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public TouchPhase phase { get; set; }
-		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 	}

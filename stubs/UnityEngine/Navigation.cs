@@ -37,11 +37,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void Stop()
-		{
-			Stop(false);
-		}
-
 		public void Stop(bool bStopUpdates)
 		{
 			m_bMoving = false;

@@ -42,7 +42,6 @@ namespace UnityEngine
 	{
 		Force = 0,
 		Impulse = 1,
-		VelocityChange = 2,
 		Acceleration = 5,
 	}
 
@@ -177,9 +176,9 @@ namespace UnityEngine
 			{
 				if (pair.Key.m_bDestroyed || pair.Value.m_bDestroyed)
 					continue;
-				Engine.Send(pair.Key.gameObject, "OnTriggerEnter", new object[] { pair.Value }, false);
+				Engine.Send(pair.Key.gameObject, "OnTriggerEnter", new object[] { pair.Value });
 				if (!pair.Value.m_bDestroyed && !pair.Key.m_bDestroyed)
-					Engine.Send(pair.Value.gameObject, "OnTriggerEnter", new object[] { pair.Key }, false);
+					Engine.Send(pair.Value.gameObject, "OnTriggerEnter", new object[] { pair.Key });
 			}
 		}
 	}

@@ -79,8 +79,6 @@ namespace UnityEngine
 	{
 		private Material[] m_materials;
 
-		public bool enabled { get; set; } = true;
-
 		// a copied renderer has its own copies of the materials, as Unity's renderer.material gives
 		internal override Component Copy()
 		{

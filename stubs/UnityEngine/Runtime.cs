@@ -73,7 +73,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 
 	public class TextAsset : Object
@@ -88,7 +87,6 @@ namespace UnityEngine
 		}
 
 		public string text { get { return m_sText; } }
-		public byte[] bytes { get { return m_bytes; } }
 	}
 
 	public static class Resources
@@ -111,11 +109,6 @@ namespace UnityEngine
 		public static T Load<T>(string sPath) where T : Object
 		{
 			return (T)Load(sPath, typeof(T));
-		}
-
-		public static Object Load(string sPath)
-		{
-			return Load(sPath, typeof(GameObject));
 		}
 
 		public static Object Load(string sPath, Type type)

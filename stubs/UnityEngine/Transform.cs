@@ -81,32 +81,15 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return localScale; } }
 
 		public Vector3 forward { get { return localRotation * Vector3.forward; } }
-		public Vector3 right { get { return localRotation * Vector3.right; } }
-		public Vector3 up { get { return localRotation * Vector3.up; } }
-
-		public void Translate(Vector3 v)
-		{
-			localPosition += v;
-		}
 
 		public void Translate(Vector3 v, Space relativeTo)
 		{
 			localPosition += relativeTo == Space.Self ? localRotation * v : v;
 		}
 
-		public void Translate(float x, float y, float z)
-		{
-			localPosition += new Vector3(x, y, z);
-		}
-
 		public void Rotate(Vector3 euler)
 		{
 			eulerAngles = eulerAngles + euler;
-		}
-
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
 		}
 
 		public void LookAt(Vector3 target)

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using LitJson;
 
 /// <summary>
 /// 友達招待(Mobblo)一覧のCellのデータ
@@ -8,8 +7,6 @@ using LitJson;
 public class FriendAddMobbloCellData : IReuseCellData
 {
 	public int		m_Index ;
-	public JsonData		jFriend ;
-	public EventDelegate	onClickInvite ;		// 招待ボタン
 
 	public static string	sIds = string.Empty ;	// 招待を送った muid (` 区切り)
 

@@ -31,14 +31,6 @@ public abstract class Command
 	}
 
 	/// <summary>
-	/// 通信エラー（なければnull）
-	/// </summary>
-	public string error
-	{
-		get { return m_sError; }
-	}
-
-	/// <summary>
 	/// 通信が正常（応答を受け取った）
 	/// </summary>
 	public bool isOK

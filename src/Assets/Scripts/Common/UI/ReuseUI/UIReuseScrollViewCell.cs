@@ -10,19 +10,6 @@ public class UIReuseScrollViewCell : MonoBehaviour
 	protected IReuseCellData	m_cellData ;		// 表示中のデータ
 	#endregion
 
-	#region Properties
-	/// <summary>
-	/// 表示中のデータ
-	/// </summary>
-	public IReuseCellData CellData
-	{
-		get
-		{
-			return m_cellData ;
-		}
-	}
-	#endregion
-
 	#region Methods
 	/// <summary>
 	/// グリッドからデータを受け取る

@@ -81,6 +81,20 @@ namespace AllStars.Server
 			return list;
 		}
 
+		// a dungeon's stage monsters: stage, monster, 1, position (the stage only on a stage's first row)
+		private List<string[]> StageMonsterRows(int nAreaCd, int nDgnCd)
+		{
+			List<string[]> list = new List<string[]>();
+			string sStage = null;
+			foreach (string[] m in DungeonRows("stagemonsters", nAreaCd, nDgnCd))
+			{
+				string[] pos = m[2..];
+				list.Add(m[0] != sStage ? Concat(new string[] { m[0], m[1], "1" }, pos) : Concat(new string[] { m[1], "1" }, pos));
+				sStage = m[0];
+			}
+			return list;
+		}
+
 		// entering a dungeon: takes the gold of the chosen boosters (picds "1:3", their order in [passives]) and
 		// spends a wing (the platform's play point); without one, a diamond (the map's offer, refill 1).
 		// rows: ret, area, dungeon, play no, refill (0: a wing), diamonds, account row, stages (+empty), obstacles (+empty),
@@ -123,20 +137,12 @@ namespace AllStars.Server
 			acnt.PlayWon = false;
 			acnt.PlayDgn = nAreaCd * 100 + nDgnCd;
 			acnt.PlayAnother = false;
-			List<string[]> stageMons = new List<string[]>();
-			string sStage = null;
-			foreach (string[] m in DungeonRows("stagemonsters", nAreaCd, nDgnCd))
-			{
-				string[] pos = m[2..];
-				stageMons.Add(m[0] != sStage ? Concat(new string[] { m[0], m[1], "1" }, pos) : Concat(new string[] { m[1], "1" }, pos));
-				sStage = m[0];
-			}
 			rows.Add(RET_OK).Add(nAreaCd).Add(nDgnCd).Add(acnt.PlayNo).Add(nRefill).Add(acnt.Diamond).Add(acnt.Row());
 			rows.List(stages, true);
 			rows.List(None(), true);
 			rows.List(MonsterRows(), true);
 			rows.List(None(), true);
-			rows.List(stageMons, true);
+			rows.List(StageMonsterRows(nAreaCd, nDgnCd), true);
 			rows.List(DungeonRows("drops", nAreaCd, nDgnCd), true);
 			rows.List(MercenaryRows(acnt), false);
 		}
@@ -185,7 +191,7 @@ namespace AllStars.Server
 			acnt.Gold += nGold;
 			acnt.Kills += Math.Clamp(Int(req, "dcnt"), 0, nMons);
 			if (nJewel > 0)
-				acnt.Items[10000] = (acnt.Items.ContainsKey(10000) ? acnt.Items[10000] : 0) + nJewel;
+				acnt.AddItem(ITEM_JEWEL, nJewel);
 			List<string[]> updated = new List<string[]>();
 			string[] gains = { "0", "0", "0" };
 			int nTopGain = 0;
@@ -202,7 +208,7 @@ namespace AllStars.Server
 				nTopGain = Math.Max(nTopGain, nNew - nOld);
 				hero[5] = nNew.ToString();
 				hero[4] = Level(nNew).ToString();
-				string[] row = HeroRow(hero, acnt.Heroes.IndexOf(hero));
+				string[] row = HeroRowOf(acnt, hero);
 				Array.Resize(ref row, 13);
 				updated.Add(row);
 			}
@@ -266,7 +272,7 @@ namespace AllStars.Server
 			if (nItemCd == 0)
 				acnt.Gold += nCnt;
 			else if (nCnt > 0)
-				acnt.Items[nItemCd] = (acnt.Items.ContainsKey(nItemCd) ? acnt.Items[nItemCd] : 0) + nCnt;
+				acnt.AddItem(nItemCd, nCnt);
 		}
 
 		// the other reward card of the won play (icd, cnt: one of its dungeon's drops), once, for 10 diamonds.
@@ -341,7 +347,7 @@ namespace AllStars.Server
 			}
 			acnt.AreaRewards.Add(nAreaCd);
 			string[] charc = BookCharacters().Find(c => c[2] == area[2]);
-			acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", area[2], "1", "エリアクリア報酬", "", "1", charc == null ? "" : charc[1], "2099-12-31 23:59:59" });
+			SendPost(acnt, "運営", area[2], "1", "エリアクリア報酬", charc == null ? "" : charc[1]);
 			rows.Add(RET_OK);
 			rows.List(AreaRewardRows(acnt), false);
 		}

@@ -7,9 +7,8 @@ namespace AllStars.Server
 {
 	public partial class GameServer
 	{
-		// a field's ticket (the client takes one at GetSceneInfo) and the jewels (magic) a result adds
+		// a field's ticket (the client takes one at GetSceneInfo)
 		private const int FREE_TICKET = 10200;
-		private const int JEWEL = 10000;
 
 		partial void AddFreeBattleCommands(Dictionary<string, Handler> d)
 		{
@@ -139,9 +138,9 @@ namespace AllStars.Server
 			acnt.FreeNo = 0;
 			acnt.Gold += nGold + nBonus;
 			if (nJewels > 0)
-				acnt.Items[JEWEL] = (acnt.Items.TryGetValue(JEWEL, out int nJw) ? nJw : 0) + nJewels;
+				acnt.AddItem(ITEM_JEWEL, nJewels);
 			if (nKey > 0)
-				acnt.Items[nKey] = (acnt.Items.TryGetValue(nKey, out int nKy) ? nKy : 0) + 1;
+				acnt.AddItem(nKey, 1);
 			rows.Add(RET_OK).Add(0).Add(bWon ? "Y" : "N").Add(nKey).Add(nGold).Add(nJewels).Add(0).Add(nBonus);
 			rows.Add(acnt.Row());
 			rows.List(ItemRows(acnt), false);

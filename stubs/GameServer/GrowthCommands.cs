@@ -77,14 +77,22 @@ namespace AllStars.Server
 			return h.Length > 11 ? int.Parse(h[11]) : 0;
 		}
 
+		// the hero's seed row with at least nLen fields (the new ones "0") in its place in the account
+		private static string[] Grown(Account acnt, string[] h, int nLen)
+		{
+			string[] grown = new string[Math.Max(h.Length, nLen)];
+			for (int i = 0; i < grown.Length; i++)
+				grown[i] = i < h.Length ? h[i] : "0";
+			acnt.Heroes[acnt.Heroes.IndexOf(h)] = grown;
+			return grown;
+		}
+
 		// the hero's enchant and bonus points, kept at [10] and [11]
 		private static string[] SetEnchant(Account acnt, string[] h, int nEnch, int nPoint)
 		{
-			string[] grown = new string[Math.Max(h.Length, 12)];
-			h.CopyTo(grown, 0);
+			string[] grown = Grown(acnt, h, 12);
 			grown[10] = nEnch.ToString();
 			grown[11] = nPoint.ToString();
-			acnt.Heroes[acnt.Heroes.IndexOf(h)] = grown;
 			return grown;
 		}
 
@@ -99,20 +107,18 @@ namespace AllStars.Server
 			int nHeroNo = int.Parse(h[0]);
 			acnt.Heroes.Remove(h);
 			foreach (int[] team in acnt.TeamSlots())
-			{
-				for (int i = 0; i < team.Length; i++)
-				{
-					if (team[i] == nHeroNo)
-						team[i] = 0;
-				}
-			}
+				TakeOut(team, nHeroNo);
 			if (acnt.PvpDeck != null)
+				TakeOut(acnt.PvpDeck, nHeroNo);
+		}
+
+		// the hero leaves every slot of a team or deck that held it
+		private static void TakeOut(int[] deck, int nHeroNo)
+		{
+			for (int i = 0; i < deck.Length; i++)
 			{
-				for (int i = 0; i < acnt.PvpDeck.Length; i++)
-				{
-					if (acnt.PvpDeck[i] == nHeroNo)
-						acnt.PvpDeck[i] = 0;
-				}
+				if (deck[i] == nHeroNo)
+					deck[i] = 0;
 			}
 		}
 
@@ -399,10 +405,7 @@ namespace AllStars.Server
 			int nMade = bJewel ? ITEM_JEWEL + (m_random.Next(3) + 1) * 10 + 1 : nItem + 1;
 			bool bSuccess = bJewel || m_random.Next(2) == 0;
 			if (bSuccess)
-			{
-				acnt.Items.TryGetValue(nMade, out nHave);
-				acnt.Items[nMade] = nHave + 1;
-			}
+				acnt.AddItem(nMade, 1);
 			rows.Add(RET_OK).Add(bSuccess ? "Y" : "N").Add(nItem).Add(bSuccess ? nMade : nItem);
 			rows.List(ItemRows(acnt), false);
 		}

@@ -56,11 +56,6 @@ namespace AllStars.Server
 
 		#region State
 
-		private static string Today()
-		{
-			return DateTime.Now.ToString("yyyy-MM-dd");
-		}
-
 		private static int Get(Dictionary<long, int> dict, long lnKey)
 		{
 			int n;
@@ -134,7 +129,7 @@ namespace AllStars.Server
 			{
 				foreach (int n in GuildBtlDeckOf(a))
 				{
-					string[] h = a.Heroes.Find(x => x[0] == n.ToString());
+					string[] h = FindHero(a, n);
 					if (h != null)
 						list.Add(h);
 				}
@@ -198,6 +193,13 @@ namespace AllStars.Server
 				rows.Add(i, deck[i] > 0 ? deck[i] : -1);
 		}
 
+		// the member's record: battles, battles left, "", "", points, wins, losses
+		private object[] BtlRecordRow(Account acnt)
+		{
+			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
+			return new object[] { mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins };
+		}
+
 		// MakeGuildBtlAcntVO: regNo, slot, acntNo, nickname, photo, level
 		private string[] BtlAcntRow(Guild guild, string[] m, int nSlot)
 		{
@@ -210,15 +212,7 @@ namespace AllStars.Server
 		{
 			List<string[]> deck = MemberDeck(m);
 			for (int j = 0; j < deck.Count; j++)
-			{
-				string[] h = HeroRow(deck[j], j);
-				string[] row = new string[66];
-				Array.Copy(h, 0, row, 0, 39);
-				row[39] = nFighter.ToString();
-				row[40] = j.ToString();
-				Array.Copy(h, 39, row, 41, 25);
-				heroes.Add(row);
-			}
+				heroes.Add(SlotHeroRow(deck[j], j, nFighter.ToString(), j.ToString()));
 		}
 
 		// a side: its fighters' rows, then the count and the heroes
@@ -257,10 +251,7 @@ namespace AllStars.Server
 				rows.Add(-1);
 				return;
 			}
-			List<string[]> list = new List<string[]>();
-			foreach (string[] b in guild.Buildings)
-				list.Add(BuildingRow(guild, b));
-			rows.List(list, false);
+			rows.List(BuildingRows(guild), false);
 		}
 
 		// the master raises a building a level with the guild's points (the castle raises the guild's level);
@@ -268,7 +259,7 @@ namespace AllStars.Server
 		private void UpgradeGuildBd(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = MyGuild(acnt, req);
-			string[] b = guild == null ? null : guild.Buildings.Find(x => x[0] == Int(req, "bcd").ToString());
+			string[] b = Building(guild, req);
 			if (b == null)
 			{
 				rows.Add(ERR_UNKNOWN).Add("no building " + Int(req, "bcd"));
@@ -349,7 +340,7 @@ namespace AllStars.Server
 			if (guild != null && Attended(acnt.No) && !(m_attdRewardDay.TryGetValue(acnt.No, out sDay) && sDay == Today()))
 			{
 				m_attdRewardDay[acnt.No] = Today();
-				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), guild.Name, "20001", AttendReward(guild).ToString(), "ギルド出席報酬", "", "1", "ダイヤ", "2099-12-31 23:59:59" });
+				SendPost(acnt, guild.Name, ITEM_DIAMOND.ToString(), AttendReward(guild).ToString(), "ギルド出席報酬", "ダイヤ");
 			}
 			AttendRows(acnt, guild, 2, rows);
 		}
@@ -370,11 +361,10 @@ namespace AllStars.Server
 			}
 			GuildBtlRecord r = Record(m_guildBtl, guild.Code);
 			int nRank = BtlRank(guild);
-			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
 			rows.Add(RET_OK).Add(nRank);
 			GuildBtlDeckRows(acnt, rows);
 			rows.Add(r.Battles, r.Points).Add(nRank).Add(Guilds().Count);
-			rows.Add(mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins).Add(nRank - 1);
+			rows.Add(BtlRecordRow(acnt)).Add(nRank - 1);
 		}
 
 		// puts a hero of the account in a slot. rows: ret, the deck (3 rows); -3 when the hero is in the deck already
@@ -383,7 +373,7 @@ namespace AllStars.Server
 			int[] deck = GuildBtlDeckOf(acnt);
 			int nIdx = Int(req, "idx");
 			int nHeroNo = Int(req, "hno");
-			if (nIdx < 0 || nIdx > 2 || acnt.Heroes.Find(h => h[0] == nHeroNo.ToString()) == null)
+			if (nIdx < 0 || nIdx > 2 || FindHero(acnt, nHeroNo) == null)
 			{
 				rows.Add(ERR_UNKNOWN).Add("no hero " + nHeroNo);
 				return;
@@ -573,9 +563,8 @@ namespace AllStars.Server
 				rows.Add("");
 				return;
 			}
-			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
 			rows.Add(Record(m_guildBtl, guild.Code).Battles);
-			rows.Add(mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins);
+			rows.Add(BtlRecordRow(acnt));
 			List<string[]> members = new List<string[]>(guild.Members);
 			members.Sort((x, y) => Record(m_acntBtl, long.Parse(y[0])).Points.CompareTo(Record(m_acntBtl, long.Parse(x[0])).Points));
 			foreach (string[] m in members)

@@ -148,15 +148,11 @@ namespace AllStars.Server
 				rows.Add(ERR_UNKNOWN).Add("not in guild " + Int(req, "gcd"));
 				return;
 			}
-			List<string[]> buildings = new List<string[]>();
 			List<string[]> themes = new List<string[]>();
 			foreach (string[] b in guild.Buildings)
-			{
-				buildings.Add(BuildingRow(guild, b));
 				themes.Add(ThemesOf(b).Find(t => t[1] == b[12]));
-			}
 			rows.Add(RET_OK);
-			rows.List(buildings, false);
+			rows.List(BuildingRows(guild), false);
 			rows.List(themes, false);
 		}
 

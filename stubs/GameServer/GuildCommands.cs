@@ -2,7 +2,6 @@
 // those of the seed (made by other accounts) and those the accounts make; members, applications, notices, buildings.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -175,6 +174,14 @@ namespace AllStars.Server
 			return row;
 		}
 
+		private static List<string[]> BuildingRows(Guild g)
+		{
+			List<string[]> list = new List<string[]>();
+			foreach (string[] b in g.Buildings)
+				list.Add(BuildingRow(g, b));
+			return list;
+		}
+
 		#endregion
 
 		#region Commands
@@ -285,11 +292,8 @@ namespace AllStars.Server
 				rows.Add(ERR_UNKNOWN).Add("no guild " + Int(req, "gcd"));
 				return;
 			}
-			List<string[]> buildings = new List<string[]>();
-			foreach (string[] b in guild.Buildings)
-				buildings.Add(BuildingRow(guild, b));
 			rows.Add(RET_OK).Add(GuildRow(guild));
-			rows.List(buildings, false);
+			rows.List(BuildingRows(guild), false);
 			rows.List(guild.Notices, true);
 			string[] m = Member(guild, acnt.No);
 			if (m != null)
@@ -307,11 +311,8 @@ namespace AllStars.Server
 				rows.Add(ERR_UNKNOWN).Add("no guild " + Int(req, "gcd"));
 				return;
 			}
-			List<string[]> list = new List<string[]>();
-			foreach (string[] m in guild.Members)
-				list.Add(MemberRow(guild, m));
 			rows.Add(RET_OK);
-			rows.List(list, false);
+			rows.List(MemberRows(guild), false);
 		}
 
 		// rows: ret, guilds that invited the account (count, rows)

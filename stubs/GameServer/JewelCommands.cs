@@ -68,15 +68,8 @@ namespace AllStars.Server
 				return;
 			}
 			acnt.Items[nItem] = nHave - 1;
-			string[] grown = new string[Math.Max(hero.Length, 15)];
-			hero.CopyTo(grown, 0);
-			for (int i = 10; i < grown.Length; i++)
-			{
-				if (grown[i] == null)
-					grown[i] = "0";
-			}
+			string[] grown = Grown(acnt, hero, 15);
 			grown[11 + nColour] = nItem.ToString();
-			acnt.Heroes[acnt.Heroes.IndexOf(hero)] = grown;
 			rows.Add(RET_OK).Add(nItem).Add(HeroRowOf(acnt, grown));
 		}
 

@@ -33,7 +33,7 @@ namespace AllStars.Server
 			acnt.AttendCount = acnt.AttendCount % Math.Max(1, rewards.Count) + 1;
 			string[] r = rewards.Find(x => x[0] == acnt.AttendCount.ToString());
 			if (r != null)
-				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", r[1], r[2], "出席報酬 " + r[0] + "日目", "", "1", r[4], "2099-12-31 23:59:59" });
+				SendPost(acnt, "運営", r[1], r[2], "出席報酬 " + r[0] + "日目", r[4]);
 			return 1;
 		}
 
@@ -140,12 +140,9 @@ namespace AllStars.Server
 				return;
 			}
 			acnt.Diamond -= nCost;
-			string[] changed = new string[Math.Max(h.Length, 16)];
-			for (int i = 0; i < changed.Length; i++)
-				changed[i] = i < h.Length ? h[i] : "0";
+			string[] changed = Grown(acnt, h, 16);
 			changed[15] = nItemCd.ToString();
-			acnt.Heroes[acnt.Heroes.IndexOf(h)] = changed;
-			string[] row = HeroRow(changed, acnt.Heroes.IndexOf(changed));
+			string[] row = HeroRowOf(acnt, changed);
 			Array.Resize(ref row, 13);
 			rows.Add(RET_OK).Add(acnt.Diamond).Add(nCost).Add(acnt.Row()).Add(row);
 		}

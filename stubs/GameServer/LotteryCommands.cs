@@ -107,7 +107,7 @@ namespace AllStars.Server
 			acnt.Diamond -= nPrice;
 			string[] entry = { nSlot.ToString(), target[0], hero[0] };
 			acnt.LotteryEntries.Add(entry);
-			string sHero = string.Join(SECOND.ToString(), HeroRow(hero, acnt.Heroes.Count - 1));
+			string sHero = string.Join(SECOND.ToString(), HeroRowOf(acnt, hero));
 			body.SetAttributeValue("acntDia", acnt.Diamond);
 			body.SetAttributeValue("heroData", Convert.ToBase64String(Encoding.UTF8.GetBytes(sHero)));
 			body.SetAttributeValue("alarm", "false");

@@ -45,7 +45,7 @@ namespace AllStars.Server
 		{
 			foreach (int n in PvpDeckOf(acnt))
 			{
-				if (n <= 0 || acnt.Heroes.Find(h => h[0] == n.ToString()) == null)
+				if (n <= 0 || FindHero(acnt, n) == null)
 					return false;
 			}
 			return true;
@@ -95,33 +95,42 @@ namespace AllStars.Server
 			}
 		}
 
-		// the accounts in the ranking: those with a full deck, the best score first
-		private List<Account> Contenders()
+		// the accounts (the seed's rivals too) in a ranking, the best score first (PVP's and the team battle's)
+		private List<Account> Ranked(Predicate<Account> fnIn, Func<Account, int> fnScore)
 		{
 			Rivals();
-			List<Account> list = new List<Account>();
-			foreach (Account a in m_byNo.Values)
-			{
-				if (FullDeck(a))
-					list.Add(a);
-			}
-			list.Sort((x, y) => x.PvpScore != y.PvpScore ? y.PvpScore.CompareTo(x.PvpScore) : x.No.CompareTo(y.No));
+			List<Account> list = new List<Account>(m_byNo.Values).FindAll(fnIn);
+			list.Sort((x, y) => fnScore(x) != fnScore(y) ? fnScore(y).CompareTo(fnScore(x)) : x.No.CompareTo(y.No));
 			return list;
 		}
 
-		// 1 + the contenders with a better score (0: not ranked)
-		private int PvpRank(Account acnt)
+		// 1 + the accounts of the ranking with a better score (0: not ranked)
+		private static int Rank(List<Account> list, Account acnt, Func<Account, int> fnScore)
 		{
-			List<Account> list = Contenders();
 			if (!list.Contains(acnt))
 				return 0;
-			int nRank = 1;
-			foreach (Account a in list)
+			return 1 + list.FindAll(a => fnScore(a) > fnScore(acnt)).Count;
+		}
+
+		// a ranking row: area, no, acntNo, score, ranking, nickname, profile image, ranking score, exp
+		private static string[] RankRow(string sArea, Account a, int nScore, int nRank)
+		{
+			return new string[]
 			{
-				if (a.PvpScore > acnt.PvpScore)
-					nRank++;
-			}
-			return nRank;
+				sArea, a.No.ToString(), a.No.ToString(), nScore.ToString(), nRank.ToString(),
+				a.Nick, a.ProfileImage, nScore.ToString(), a.Exp.ToString(),
+			};
+		}
+
+		// the accounts in the ranking: those with a full deck
+		private List<Account> Contenders()
+		{
+			return Ranked(FullDeck, a => a.PvpScore);
+		}
+
+		private int PvpRank(Account acnt)
+		{
+			return Rank(Contenders(), acnt, a => a.PvpScore);
 		}
 
 		// the tickets now: the base count nApp at dtApp and one more for each PVP_APP_MIN passed, up to PVP_MAX_APP
@@ -157,34 +166,16 @@ namespace AllStars.Server
 			};
 		}
 
-		// the opponent: the contender nearest in score, not the account itself (null: none)
-		private Account PvpOpponent(Account acnt)
+		// the opponent: the contender nearest in a score (PVP's or the team battle's), not the account itself (null: none)
+		private Account Opponent(Account acnt, Func<Account, int> fnScore)
 		{
 			Account enemy = null;
 			foreach (Account a in Contenders())
 			{
-				if (a != acnt && (enemy == null || Math.Abs(a.PvpScore - acnt.PvpScore) < Math.Abs(enemy.PvpScore - acnt.PvpScore)))
+				if (a != acnt && (enemy == null || Math.Abs(fnScore(a) - fnScore(acnt)) < Math.Abs(fnScore(enemy) - fnScore(acnt))))
 					enemy = a;
 			}
 			return enemy;
-		}
-
-		// an enemy's hero rows: 39 hero and character fields, heroNo, slot, 25 skill fields
-		private List<string[]> PvpEnemyRows(Account enemy)
-		{
-			List<string[]> list = new List<string[]>();
-			int[] deck = PvpDeckOf(enemy);
-			for (int i = 0; i < deck.Length; i++)
-			{
-				string[] hero = enemy.Heroes.Find(h => h[0] == deck[i].ToString());
-				string[] row = HeroRow(hero, i);
-				string[] head = new string[39];
-				string[] skill = new string[row.Length - 39];
-				Array.Copy(row, head, 39);
-				Array.Copy(row, 39, skill, 0, skill.Length);
-				list.Add(Concat(head, new string[] { hero[0], i.ToString() }, skill));
-			}
-			return list;
 		}
 
 		#endregion
@@ -216,7 +207,7 @@ namespace AllStars.Server
 				rows.Add(ERR_PVP_DIA).Add(nUseDia == 1 ? "not enough diamonds" : "no ticket");
 				return;
 			}
-			Account enemy = PvpOpponent(acnt);
+			Account enemy = Opponent(acnt, a => a.PvpScore);
 			rows.Add(RET_OK).Add(nUseDia);
 			if (enemy == null)
 			{
@@ -232,7 +223,7 @@ namespace AllStars.Server
 			rows.Add(acnt.Row());
 			rows.Add(PvpRow(acnt, nAreaCd));
 			rows.Add(PvpRow(enemy, nAreaCd));
-			rows.List(PvpEnemyRows(enemy), false);
+			rows.List(TBtlHeroRows(enemy, PvpDeckOf(enemy)), false);
 		}
 
 		// the match's end: wyn Y won (score +20, summon points +10), else lost (score -10, summon points +2).
@@ -277,17 +268,13 @@ namespace AllStars.Server
 		{
 			int nIdx = Int(req, "idx");
 			int nHeroNo = Int(req, "hno");
-			if (nIdx < 0 || nIdx > 2 || acnt.Heroes.Find(h => h[0] == nHeroNo.ToString()) == null)
+			if (nIdx < 0 || nIdx > 2 || FindHero(acnt, nHeroNo) == null)
 			{
 				rows.Add(ERR_HERO).Add("no hero " + nHeroNo + " for slot " + nIdx);
 				return;
 			}
 			int[] deck = PvpDeckOf(acnt);
-			for (int i = 0; i < deck.Length; i++)
-			{
-				if (deck[i] == nHeroNo)
-					deck[i] = 0;
-			}
+			TakeOut(deck, nHeroNo);
 			deck[nIdx] = nHeroNo;
 			rows.Add(RET_OK).Add(nIdx).Add(nHeroNo);
 		}
@@ -314,11 +301,7 @@ namespace AllStars.Server
 			{
 				if (list.Count == 100)
 					break;
-				list.Add(new string[]
-				{
-					nAreaCd.ToString(), a.No.ToString(), a.No.ToString(), a.PvpScore.ToString(), PvpRank(a).ToString(),
-					a.Nick, a.ProfileImage, a.PvpScore.ToString(), a.Exp.ToString(),
-				});
+				list.Add(RankRow(nAreaCd.ToString(), a, a.PvpScore, PvpRank(a)));
 			}
 			rows.Add(RET_OK);
 			rows.List(list, false);

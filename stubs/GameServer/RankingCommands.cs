@@ -23,23 +23,7 @@ namespace AllStars.Server
 		// the accounts with a full team battle deck (the seed's rivals too), the best score first
 		private List<Account> TBtlContenders()
 		{
-			Rivals();
-			List<Account> list = new List<Account>();
-			foreach (Account a in m_byNo.Values)
-			{
-				if (TBtlDeckRows(a).TrueForAll(d => d[1] != "-1"))
-					list.Add(a);
-			}
-			list.Sort((x, y) => x.TBtlScore != y.TBtlScore ? y.TBtlScore.CompareTo(x.TBtlScore) : x.No.CompareTo(y.No));
-			return list;
-		}
-
-		// 1 + the contenders with a better score (0: not ranked)
-		private static int TBtlRank(List<Account> list, Account acnt)
-		{
-			if (!list.Contains(acnt))
-				return 0;
-			return 1 + list.FindAll(a => a.TBtlScore > acnt.TBtlScore).Count;
+			return Ranked(a => TBtlDeckRows(a).TrueForAll(d => d[1] != "-1"), a => a.TBtlScore);
 		}
 
 		#endregion
@@ -51,17 +35,13 @@ namespace AllStars.Server
 		{
 			int nSlot = Int(req, "sno");
 			int nHeroNo = Int(req, "hno");
-			if (nSlot < 0 || nSlot > 2 || acnt.Heroes.Find(h => h[0] == nHeroNo.ToString()) == null)
+			if (nSlot < 0 || nSlot > 2 || FindHero(acnt, nHeroNo) == null)
 			{
 				rows.Add(ERR_HERO).Add("no hero " + nHeroNo + " for slot " + nSlot);
 				return;
 			}
 			int[] deck = TBtlDeckOf(acnt);
-			for (int i = 0; i < deck.Length; i++)
-			{
-				if (deck[i] == nHeroNo)
-					deck[i] = 0;
-			}
+			TakeOut(deck, nHeroNo);
 			deck[nSlot] = nHeroNo;
 			rows.Add(RET_OK);
 			rows.List(TBtlDeckRows(acnt), false);
@@ -93,13 +73,9 @@ namespace AllStars.Server
 			{
 				if (list.Count == TBTL_RANK_MAX)
 					break;
-				list.Add(new string[]
-				{
-					"0", a.No.ToString(), a.No.ToString(), a.TBtlScore.ToString(), TBtlRank(contenders, a).ToString(),
-					a.Nick, a.ProfileImage, a.TBtlScore.ToString(), a.Exp.ToString(),
-				});
+				list.Add(RankRow("0", a, a.TBtlScore, Rank(contenders, a, x => x.TBtlScore)));
 			}
-			rows.Add(RET_OK).Add(TBtlRank(contenders, acnt));
+			rows.Add(RET_OK).Add(Rank(contenders, acnt, x => x.TBtlScore));
 			rows.List(list, false);
 		}
 

@@ -65,6 +65,13 @@ namespace AllStars.Server
 			return Concat(hero, Character(h, "H"), Skill(h[9]));
 		}
 
+		// a hero row with two fields after its 39 hero and character fields (team or heroNo or fighter, then slot), as the visit and the battles read it
+		private string[] SlotHeroRow(string[] h, int nIdx, string sFirst, string sSlot)
+		{
+			string[] row = HeroRow(h, nIdx);
+			return Concat(row[..39], new string[] { sFirst, sSlot }, row[39..]);
+		}
+
 		// 10 monster fields (type N, or the seed's: B a boss) + character (10..35) + skill (36..60)
 		private string[] MonsterRow(string[] m)
 		{

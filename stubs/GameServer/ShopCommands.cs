@@ -100,11 +100,9 @@ namespace AllStars.Server
 				acnt.Diamond -= nPrice;
 			else
 				acnt.SummonPoint -= nPrice;
-			List<string[]> added = new List<string[]>();
-			added.Add(HeroRow(hero, acnt.Heroes.Count - 1));
 			acnt.SummonNo = ++m_lnNextNo;
 			rows.Add(RET_OK).Add(0).Add(acnt.SummonNo).Add(nGds).Add(acnt.Diamond).Add(acnt.Row());
-			rows.List(added, false);
+			rows.List(NewHeroRows(acnt, hero), false);
 		}
 
 		#region The daily free gift
@@ -112,10 +110,9 @@ namespace AllStars.Server
 		// today's free gifts: the count restarts each day
 		private static int FreeGiftsToday(Account acnt)
 		{
-			string sToday = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-			if (acnt.FreeGiftDay != sToday)
+			if (acnt.FreeGiftDay != Today())
 			{
-				acnt.FreeGiftDay = sToday;
+				acnt.FreeGiftDay = Today();
 				acnt.FreeGiftCount = 0;
 			}
 			return acnt.FreeGiftCount;
@@ -145,11 +142,11 @@ namespace AllStars.Server
 				sMessage = "no character " + gift[2];
 				return ERR_GIFT;
 			}
-			int[] arrItem = { 0, 0, ITEM_WING, 10000, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
+			int[] arrItem = { 0, 0, ITEM_WING, ITEM_JEWEL, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
 			string[] arrName = { "", "", "ウィング", "クリスタル", "ゴールド", "ダイヤ", "ソーシャルポイント" };
 			string sItemCd = nType == 1 ? gift[2] : arrItem[nType].ToString();
 			string sName = nType == 1 ? charc[1] : arrName[nType];
-			acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", sItemCd, gift[1], "ランダムゲット", "", "1", sName, "2099-12-31 23:59:59" });
+			SendPost(acnt, "運営", sItemCd, gift[1], "ランダムゲット", sName);
 			acnt.FreeGiftCount++;
 			acnt.FreeGiftLast = DateTime.Now;
 			body.SetAttributeValue("purchaseCount", acnt.FreeGiftCount);
@@ -256,7 +253,7 @@ namespace AllStars.Server
 			}
 			if (bPaid)
 			{
-				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", ITEM_DIAMOND.ToString(), "50", "ダイヤパッケージ", "", "1", "ダイヤ", "2099-12-31 23:59:59" });
+				SendPost(acnt, "運営", ITEM_DIAMOND.ToString(), "50", "ダイヤパッケージ", "ダイヤ");
 				Use(acnt, nGds.ToString(), DateTime.Now.AddDays(30));
 			}
 			rows.Add(RET_OK).Add(bPaid ? 1 : 0).Add(bPaid ? 50 : 0).Add(0);
@@ -297,9 +294,7 @@ namespace AllStars.Server
 				return ERR_MONEY;
 			}
 			acnt.Diamond -= nPrice;
-			int nHave;
-			acnt.Items.TryGetValue(nItem, out nHave);
-			acnt.Items[nItem] = nHave + int.Parse(gds[5]);
+			acnt.AddItem(nItem, int.Parse(gds[5]));
 			List<string> items = new List<string>();
 			foreach (string[] r in ItemRows(acnt))
 				items.Add(string.Join(SECOND.ToString(), r));

@@ -21,13 +21,19 @@ namespace AllStars.Server
 		// the account's master achievements: achvNo|round|title|itemCd|itemCnt|contents|type|condition|target|count
 		private List<string[]> Achieves(Account acnt)
 		{
-			if (acnt.Achieves == null)
+			return FirstLook(ref acnt.Achieves, "achieves");
+		}
+
+		// the account's own copy of a seed section's rows, taken at the first look
+		private List<string[]> FirstLook(ref List<string[]> list, string sSection)
+		{
+			if (list == null)
 			{
-				acnt.Achieves = new List<string[]>();
-				foreach (string[] a in m_seed.Rows("achieves"))
-					acnt.Achieves.Add((string[])a.Clone());
+				list = new List<string[]>();
+				foreach (string[] r in m_seed.Rows(sSection))
+					list.Add((string[])r.Clone());
 			}
-			return acnt.Achieves;
+			return list;
 		}
 
 		// the count an achievement has reached: dungeons cleared, heroes owned, monsters defeated, else its own count
@@ -77,12 +83,7 @@ namespace AllStars.Server
 				rows.Add(ERR_GOODS).Add("no reward waits for achievement " + Int(req, "ano"));
 				return;
 			}
-			// post: regNo|sender|itemCd|count|message|etc|seconds left|item name|expiry
-			acnt.Posts.Add(new string[]
-			{
-				(++m_lnNextNo).ToString(), "System", a[3], a[4], a[2] + " ROUND " + a[1], "", "604800", a[2],
-				DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
-			});
+			PostReward(acnt, a[3], a[4], a[2] + " ROUND " + a[1], a[2]);
 			a[1] = (int.Parse(a[1]) + 1).ToString();
 			a[8] = (int.Parse(a[8]) * 2).ToString();
 			rows.Add(RET_OK).Add(a[3]).Add(a[4]);
@@ -96,13 +97,7 @@ namespace AllStars.Server
 		// the account's game friends: acntNo|nickname|exp|userId|minutes since the last login
 		private List<string[]> Friends(Account acnt)
 		{
-			if (acnt.Friends == null)
-			{
-				acnt.Friends = new List<string[]>();
-				foreach (string[] f in m_seed.Rows("friends"))
-					acnt.Friends.Add((string[])f.Clone());
-			}
-			return acnt.Friends;
+			return FirstLook(ref acnt.Friends, "friends");
 		}
 
 		// rows: ret, server time, friends (MakeFriendVO's 13 fields: acntNo, nickname, profile image, last login,

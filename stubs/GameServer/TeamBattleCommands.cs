@@ -39,21 +39,18 @@ namespace AllStars.Server
 			int[] deck = TBtlDeckOf(acnt);
 			for (int i = 0; i < deck.Length; i++)
 			{
-				bool bHero = deck[i] > 0 && acnt.Heroes.Find(h => h[0] == deck[i].ToString()) != null;
+				bool bHero = deck[i] > 0 && FindHero(acnt, deck[i]) != null;
 				list.Add(new string[] { i.ToString(), bHero ? deck[i].ToString() : "-1" });
 			}
 			return list;
 		}
 
-		// a team's hero rows: 39 hero and character fields, heroNo, slot, 25 skill fields
+		// a team's hero rows (StartPvp's enemy's too): 39 hero and character fields, heroNo, slot, 25 skill fields
 		private List<string[]> TBtlHeroRows(Account acnt, int[] deck)
 		{
 			List<string[]> list = new List<string[]>();
 			for (int i = 0; i < deck.Length; i++)
-			{
-				string[] row = HeroRow(acnt.Heroes.Find(h => h[0] == deck[i].ToString()), i);
-				list.Add(Concat(row[..39], new string[] { deck[i].ToString(), i.ToString() }, row[39..]));
-			}
+				list.Add(SlotHeroRow(FindHero(acnt, deck[i]), i, deck[i].ToString(), i.ToString()));
 			return list;
 		}
 
@@ -107,12 +104,7 @@ namespace AllStars.Server
 				rows.Add(bDia ? ERR_TBTL_DIA : ERR_TBTL_APP).Add(bDia ? "not enough diamonds" : "no ticket");
 				return;
 			}
-			Account enemy = null;
-			foreach (Account a in Contenders())
-			{
-				if (a != acnt && (enemy == null || Math.Abs(a.TBtlScore - acnt.TBtlScore) < Math.Abs(enemy.TBtlScore - acnt.TBtlScore)))
-					enemy = a;
-			}
+			Account enemy = Opponent(acnt, a => a.TBtlScore);
 			if (enemy == null)
 			{
 				rows.Add(ERR_TBTL_ENEMY).Add("no enemy");
@@ -151,14 +143,12 @@ namespace AllStars.Server
 			{
 				nScore = PVP_WIN_SCORE;
 				nSPt = PVP_WIN_SPT;
-				acnt.TBtlWin++;
 				acnt.TBtlSWin++;
 			}
 			else
 			{
 				nScore = -Math.Min(PVP_LOSE_SCORE, acnt.TBtlScore);
 				nSPt = PVP_LOSE_SPT;
-				acnt.TBtlLose++;
 				acnt.TBtlSWin = 0;
 			}
 			acnt.TBtlScore += nScore;
@@ -179,7 +169,6 @@ namespace AllStars.Server
 			acnt.TBtlLog = 0;
 			acnt.TBtlEnemy = 0;
 			acnt.TBtlScore -= Math.Min(PVP_LOSE_SCORE, acnt.TBtlScore);
-			acnt.TBtlLose++;
 			acnt.TBtlSWin = 0;
 			rows.Add(RET_OK);
 		}

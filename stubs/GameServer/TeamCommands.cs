@@ -131,7 +131,7 @@ namespace AllStars.Server
 			int nHeroNo = Int(req, "hno1");
 			int nSlot = Int(req, "rno");
 			int[] team = acnt.TeamSlots()[acnt.ActiveTeam];
-			if (acnt.Heroes.Find(h => h[0] == nHeroNo.ToString()) == null || nSlot < -1 || nSlot >= team.Length)
+			if (FindHero(acnt, nHeroNo) == null || nSlot < -1 || nSlot >= team.Length)
 			{
 				rows.Add(ERR_HERO).Add("no hero " + nHeroNo + " or slot " + nSlot);
 				return;
@@ -161,7 +161,6 @@ namespace AllStars.Server
 		// a post's reward reaches the account; the wings go to the platform's play points
 		private void Reward(Account acnt, int nItemCd, int nCnt)
 		{
-			int nHave;
 			switch (nItemCd)
 			{
 			case ITEM_GOLD:
@@ -177,8 +176,7 @@ namespace AllStars.Server
 				acnt.SummonPoint += nCnt;
 				break;
 			default:
-				acnt.Items.TryGetValue(nItemCd, out nHave);
-				acnt.Items[nItemCd] = nHave + nCnt;
+				acnt.AddItem(nItemCd, nCnt);
 				break;
 			}
 		}
@@ -225,7 +223,7 @@ namespace AllStars.Server
 		// rows: ret, server time, count received, account row, inventory (+empty), posts
 		private void ReceivePostAllItems(Account acnt, XElement req, Rows rows)
 		{
-			int[] arrTab = { ITEM_WING, ITEM_SOCIAL, 10000 };
+			int[] arrTab = { ITEM_WING, ITEM_SOCIAL, ITEM_JEWEL };
 			int nTab = Int(req, "idx");
 			if (nTab < 0 || nTab >= arrTab.Length)
 			{

@@ -32,21 +32,13 @@ namespace AllStars.Server
 				rows.Add(ERR_UNKNOWN).Add("no tutorial dungeon " + nAreaCd + "-" + nDgnCd);
 				return;
 			}
-			List<string[]> stageMons = new List<string[]>();
-			string sStage = null;
-			foreach (string[] m in DungeonRows("stagemonsters", nAreaCd, nDgnCd))
-			{
-				string[] pos = m[2..];
-				stageMons.Add(m[0] != sStage ? Concat(new string[] { m[0], m[1], "1" }, pos) : Concat(new string[] { m[1], "1" }, pos));
-				sStage = m[0];
-			}
 			rows.Add(RET_OK);
 			rows.List(HeroRows(acnt), false);
 			rows.List(stages, true);
 			rows.List(None(), true);
 			rows.List(MonsterRows(), true);
 			rows.List(None(), true);
-			rows.List(stageMons, true);
+			rows.List(StageMonsterRows(nAreaCd, nDgnCd), true);
 			rows.List(None(), false);
 		}
 

@@ -2,7 +2,6 @@
 // search, adding and deleting friends, and the social points (SP) given to friends, once a day each.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -20,7 +19,6 @@ namespace AllStars.Server
 		private readonly List<string[]> m_hires = new List<string[]>();
 
 		private bool m_bOthersSeeded;
-		private readonly Dictionary<string, int[]> m_friendBtl = new Dictionary<string, int[]>();	// acntNo:friend's acntNo -> battles, wins
 
 		partial void AddVisitCommands(Dictionary<string, Handler> d)
 		{
@@ -114,8 +112,7 @@ namespace AllStars.Server
 					int nIdx = other.Heroes.FindIndex(h => h[0] == teams[t][i].ToString());
 					if (teams[t][i] == 0 || nIdx < 0)
 						continue;
-					string[] row = HeroRow(other.Heroes[nIdx], nIdx);
-					heroes.Add(Concat(row[..39], new string[] { t.ToString(), i.ToString() }, row[39..]));
+					heroes.Add(SlotHeroRow(other.Heroes[nIdx], nIdx, t.ToString(), i.ToString()));
 				}
 			}
 			rows.Add(RET_OK).Add(0).Add(other.Row()).Add(Relation(acnt, other));
@@ -184,8 +181,7 @@ namespace AllStars.Server
 		// today's hire of that kind of owner's hero by user, else null
 		private string[] HireOf(Account owner, Account user, string sKind)
 		{
-			string sDay = Now().Substring(0, 10);
-			return m_hires.Find(h => h[0] == sKind && h[1] == owner.No.ToString() && h[2] == user.No.ToString() && h[4].StartsWith(sDay));
+			return m_hires.Find(h => h[0] == sKind && h[1] == owner.No.ToString() && h[2] == user.No.ToString() && h[4].StartsWith(Today()));
 		}
 
 		// the hero of today's hire, as the visit's menu reads it (':' between): heroNo, charNo, owner, mark, used,
@@ -358,10 +354,9 @@ namespace AllStars.Server
 		// the userIds given social points (dv 1) or invited (dv 2) today; a new day starts both lists again
 		private List<string> SentToday(Account acnt, int nDv)
 		{
-			string sDay = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-			if (acnt.SentDay != sDay)
+			if (acnt.SentDay != Today())
 			{
-				acnt.SentDay = sDay;
+				acnt.SentDay = Today();
 				acnt.SPointSent.Clear();
 				acnt.InviteSent.Clear();
 			}
@@ -405,19 +400,9 @@ namespace AllStars.Server
 			rows.Add(RET_OK).Add(0);
 		}
 
-		// the match's end against fno (win Y: won): the record of the two. rows: ret
+		// the match's end against fno (win Y: won); a practice match keeps no record. rows: ret
 		private void SendFriendBattle(Account acnt, XElement req, Rows rows)
 		{
-			string sKey = acnt.No + ":" + (string)req.Attribute("fno");
-			int[] rec;
-			if (!m_friendBtl.TryGetValue(sKey, out rec))
-			{
-				rec = new int[2];
-				m_friendBtl[sKey] = rec;
-			}
-			rec[0]++;
-			if ((string)req.Attribute("win") == "Y")
-				rec[1]++;
 			rows.Add(RET_OK);
 		}
 

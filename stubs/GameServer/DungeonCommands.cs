@@ -207,7 +207,7 @@ namespace AllStars.Server
 					gains[i] = (nNew - nOld).ToString();
 				nTopGain = Math.Max(nTopGain, nNew - nOld);
 				hero[5] = nNew.ToString();
-				hero[4] = Level(nNew).ToString();
+				hero[4] = Level("levels", nNew).ToString();
 				string[] row = HeroRowOf(acnt, hero);
 				Array.Resize(ref row, 13);
 				updated.Add(row);

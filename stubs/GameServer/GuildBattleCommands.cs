@@ -56,12 +56,6 @@ namespace AllStars.Server
 
 		#region State
 
-		private static int Get(Dictionary<long, int> dict, long lnKey)
-		{
-			int n;
-			return dict.TryGetValue(lnKey, out n) ? n : 0;
-		}
-
 		private static GuildBtlRecord Record(Dictionary<long, GuildBtlRecord> dict, long lnKey)
 		{
 			GuildBtlRecord r;
@@ -86,6 +80,12 @@ namespace AllStars.Server
 			return m_attdDay.TryGetValue(lnAcnt, out sDay) && sDay == Today();
 		}
 
+		private bool RewardTaken(long lnAcnt)
+		{
+			string sDay;
+			return m_attdRewardDay.TryGetValue(lnAcnt, out sDay) && sDay == Today();
+		}
+
 		private int AttendedToday(Guild guild)
 		{
 			int n = 0;
@@ -108,7 +108,7 @@ namespace AllStars.Server
 		// the attendance reward: (tier + 1) x ceil(level / 2) diamonds, a tier each 10 attendances of the guild (up to 4)
 		private int AttendReward(Guild guild)
 		{
-			int nTier = Math.Min(Get(m_guildAttd, guild.Code) / 10, 3);
+			int nTier = Math.Min(m_guildAttd.GetValueOrDefault(guild.Code) / 10, 3);
 			return (nTier + 1) * (int)Math.Ceiling(guild.Level / 2.0);
 		}
 
@@ -283,65 +283,60 @@ namespace AllStars.Server
 
 		#region Attendance
 
-		// rows: ret, check type (empty: not in that guild), now, attended today (0/1), the member's attendances,
+		// rows (after ret): check type (empty: not in that guild), now, attended today (0/1), the member's attendances,
 		// members attended today, the guild's attendances, rewards taken today, the member's row
 		private void AttendRows(Account acnt, Guild guild, int nType, Rows rows)
 		{
-			rows.Add(RET_OK);
 			if (guild == null)
 			{
 				rows.Add("");
 				return;
 			}
-			rows.Add(nType).Add(Now()).Add(Attended(acnt.No) ? 1 : 0).Add(Get(m_attdCount, acnt.No));
-			rows.Add(AttendedToday(guild)).Add(Get(m_guildAttd, guild.Code));
-			string sDay;
-			rows.Add(m_attdRewardDay.TryGetValue(acnt.No, out sDay) && sDay == Today() ? 1 : 0);
+			rows.Add(nType).Add(Now()).Add(Attended(acnt.No) ? 1 : 0).Add(m_attdCount.GetValueOrDefault(acnt.No));
+			rows.Add(AttendedToday(guild)).Add(m_guildAttd.GetValueOrDefault(guild.Code));
+			rows.Add(RewardTaken(acnt.No) ? 1 : 0);
 			rows.Add(AttendMemberRow(guild, acnt));
 		}
 
 		private void GetGuildAttend(Account acnt, XElement req, Rows rows)
 		{
+			rows.Add(RET_OK);
 			AttendRows(acnt, MyGuild(acnt, req), 0, rows);
 		}
 
-		// once a day: the member and the guild get their points. rows: ret, alarms (0), troop (1: attended, empty:
-		// not in that guild), now, attended today, the member's attendances, members attended today,
-		// the guild's attendances, rewards taken today, the member's row; -2 when attended already
+		// once a day: the member and the guild get their points. rows: ret, alarms (0), then as GetGuildAttend (type 1;
+		// no reward taken yet today); -2 when attended already
 		private void AddGuildAttd(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = MyGuild(acnt, req);
-			if (guild == null)
+			if (guild != null)
 			{
-				rows.Add(RET_OK).Add(0).Add("");
-				return;
+				if (Attended(acnt.No))
+				{
+					rows.Add("-2");
+					return;
+				}
+				m_attdDay[acnt.No] = Today();
+				m_attdCount[acnt.No] = m_attdCount.GetValueOrDefault(acnt.No) + 1;
+				m_guildAttd[guild.Code] = m_guildAttd.GetValueOrDefault(guild.Code) + 1;
+				string[] m = Member(guild, acnt.No);
+				m[2] = (int.Parse(m[2]) + kGuildAttdPoint).ToString();
+				guild.Point += kGuildAttdPoint;
 			}
-			if (Attended(acnt.No))
-			{
-				rows.Add("-2");
-				return;
-			}
-			m_attdDay[acnt.No] = Today();
-			m_attdCount[acnt.No] = Get(m_attdCount, acnt.No) + 1;
-			m_guildAttd[guild.Code] = Get(m_guildAttd, guild.Code) + 1;
-			string[] m = Member(guild, acnt.No);
-			m[2] = (int.Parse(m[2]) + kGuildAttdPoint).ToString();
-			guild.Point += kGuildAttdPoint;
-			rows.Add(RET_OK).Add(0).Add(1).Add(Now()).Add(1).Add(Get(m_attdCount, acnt.No));
-			rows.Add(AttendedToday(guild)).Add(Get(m_guildAttd, guild.Code)).Add(0);
-			rows.Add(AttendMemberRow(guild, acnt));
+			rows.Add(RET_OK).Add(0);
+			AttendRows(acnt, guild, 1, rows);
 		}
 
 		// an attended member takes the day's reward once: diamonds sent to the post box. Rows as GetGuildAttend (type 2)
 		private void ReceiveGuildAttdItem(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = MyGuild(acnt, req);
-			string sDay;
-			if (guild != null && Attended(acnt.No) && !(m_attdRewardDay.TryGetValue(acnt.No, out sDay) && sDay == Today()))
+			if (guild != null && Attended(acnt.No) && !RewardTaken(acnt.No))
 			{
 				m_attdRewardDay[acnt.No] = Today();
 				SendPost(acnt, guild.Name, ITEM_DIAMOND.ToString(), AttendReward(guild).ToString(), "ギルド出席報酬", "ダイヤ");
 			}
+			rows.Add(RET_OK);
 			AttendRows(acnt, guild, 2, rows);
 		}
 

@@ -36,6 +36,13 @@ namespace AllStars.Server
 			return m == null ? -1 : int.Parse(m[1]);
 		}
 
+		// the master or a sub-master: sees the applications, writes the notices
+		private static bool Manages(Guild guild, long lnAcnt)
+		{
+			int nGrd = Grade(guild, lnAcnt);
+			return nGrd == 0 || nGrd == 1;
+		}
+
 		// MakeGuildAppVO: guild, acntNo, level, nickname, last login, photo
 		private List<string[]> AppRows(Guild guild)
 		{
@@ -71,9 +78,8 @@ namespace AllStars.Server
 		private void GetGuildAppList(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
-			int nGrd = Grade(guild, acnt.No);
 			rows.Add(RET_OK);
-			rows.List(nGrd == 0 || nGrd == 1 ? AppRows(guild) : None(), false);
+			rows.List(Manages(guild, acnt.No) ? AppRows(guild) : None(), false);
 		}
 
 		// the applicant becomes a member (grade 5) and leaves his other applications.
@@ -82,10 +88,9 @@ namespace AllStars.Server
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
 			long lnApp = Int(req, "ano");
-			int nGrd = Grade(guild, acnt.No);
 			Account app;
 			int nRet = 1;
-			if (nGrd != 0 && nGrd != 1)
+			if (!Manages(guild, acnt.No))
 				nRet = -1;
 			else if (!guild.Applicants.Contains(lnApp) || !m_byNo.TryGetValue(lnApp, out app))
 				nRet = -2;
@@ -108,9 +113,8 @@ namespace AllStars.Server
 		private void RejectGuildMember(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
-			int nGrd = Grade(guild, acnt.No);
 			int nRet = 1;
-			if (nGrd != 0 && nGrd != 1)
+			if (!Manages(guild, acnt.No))
 				nRet = -1;
 			else if (!guild.Applicants.Remove(Int(req, "ano")))
 				nRet = -2;
@@ -238,9 +242,8 @@ namespace AllStars.Server
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
 			string sCnts = ((string)req.Attribute("cnts") ?? "").Trim();
-			int nGrd = Grade(guild, acnt.No);
 			int nRet = 1;
-			if (nGrd != 0 && nGrd != 1)
+			if (!Manages(guild, acnt.No))
 				nRet = -1;
 			else if (guild.Notices.Count >= kGuildMaxNotices)
 				nRet = 4;
@@ -260,9 +263,8 @@ namespace AllStars.Server
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
 			string sCnts = ((string)req.Attribute("cnts") ?? "").Trim();
-			int nGrd = Grade(guild, acnt.No);
 			int nRet = 1;
-			if (nGrd != 0 && nGrd != 1)
+			if (!Manages(guild, acnt.No))
 				nRet = -1;
 			else if (Notice(guild, req) == null)
 				nRet = -2;
@@ -277,25 +279,25 @@ namespace AllStars.Server
 		private void ChangeNoticeTop(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
-			int nGrd = Grade(guild, acnt.No);
-			string[] n = nGrd == 0 || nGrd == 1 ? Notice(guild, req) : null;
+			bool bMgr = Manages(guild, acnt.No);
+			string[] n = bMgr ? Notice(guild, req) : null;
 			if (n != null)
 			{
 				guild.Notices.Remove(n);
 				guild.Notices.Insert(0, n);
 			}
-			NoticeAnswer(guild, nGrd != 0 && nGrd != 1 ? -1 : n == null ? -2 : 1, rows);
+			NoticeAnswer(guild, !bMgr ? -1 : n == null ? -2 : 1, rows);
 		}
 
 		// answered as ChangeNoticeTop (the client reads both with OnChangeNoticeTop)
 		private void DeleteNotice(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = FindGuild(Int(req, "gcd"));
-			int nGrd = Grade(guild, acnt.No);
-			string[] n = nGrd == 0 || nGrd == 1 ? Notice(guild, req) : null;
+			bool bMgr = Manages(guild, acnt.No);
+			string[] n = bMgr ? Notice(guild, req) : null;
 			if (n != null)
 				guild.Notices.Remove(n);
-			NoticeAnswer(guild, nGrd != 0 && nGrd != 1 ? -1 : n == null ? -2 : 1, rows);
+			NoticeAnswer(guild, !bMgr ? -1 : n == null ? -2 : 1, rows);
 		}
 
 		#endregion

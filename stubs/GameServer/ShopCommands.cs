@@ -201,34 +201,37 @@ namespace AllStars.Server
 
 		#region The daily diamonds
 
+		// an open transaction for goods of that payment (C cash, D diamonds): its no, 0 when the goods are not such
+		private long OpenPurchase(Account acnt, int nGds, string sPayment)
+		{
+			string[] gds = Goods(nGds);
+			if (gds == null || gds[3] != sPayment)
+				return 0;
+			long lnTran = ++m_lnNextNo;
+			acnt.Purchases[lnTran] = nGds;
+			return lnTran;
+		}
+
 		// gds: the daily diamonds (cash goods) bought through the billing: a transaction. rows: ret, 0, transaction no
 		private void AddBuyDiaTran(Account acnt, XElement req, Rows rows)
 		{
 			int nGds = Int(req, "gds");
-			string[] gds = Goods(nGds);
-			if (gds == null || gds[3] != "C")
-			{
+			long lnTran = OpenPurchase(acnt, nGds, "C");
+			if (lnTran == 0)
 				rows.Add(ERR_GOODS).Add("no cash goods " + nGds);
-				return;
-			}
-			long lnTran = ++m_lnNextNo;
-			acnt.Purchases[lnTran] = nGds;
-			rows.Add(RET_OK).Add(0).Add(lnTran);
+			else
+				rows.Add(RET_OK).Add(0).Add(lnTran);
 		}
 
 		// gds: the wing bag (31), paid in Mobblo cash: a transaction. rows: ret, goods, transaction no
 		private void AddUseDiaTran(Account acnt, XElement req, Rows rows)
 		{
 			int nGds = Int(req, "gds");
-			string[] gds = Goods(nGds);
-			if (gds == null || gds[3] != "D")
-			{
+			long lnTran = OpenPurchase(acnt, nGds, "D");
+			if (lnTran == 0)
 				rows.Add(ERR_GOODS).Add("no goods " + nGds);
-				return;
-			}
-			long lnTran = ++m_lnNextNo;
-			acnt.Purchases[lnTran] = nGds;
-			rows.Add(RET_OK).Add(nGds).Add(lnTran);
+			else
+				rows.Add(RET_OK).Add(nGds).Add(lnTran);
 		}
 
 		// trn: the transaction the billing or Mobblo's cash answered (rslt 1 paid, else failed); it is closed.
@@ -239,12 +242,11 @@ namespace AllStars.Server
 			long lnTran;
 			int nGds;
 			long.TryParse((string)req.Attribute("trn") ?? "0", out lnTran);
-			if (!acnt.Purchases.TryGetValue(lnTran, out nGds))
+			if (!acnt.Purchases.Remove(lnTran, out nGds))
 			{
 				rows.Add(ERR_GOODS).Add("no transaction " + lnTran);
 				return;
 			}
-			acnt.Purchases.Remove(lnTran);
 			bool bPaid = (string)req.Attribute("rslt") == "1";
 			if (Goods(nGds)[3] != "C")
 			{

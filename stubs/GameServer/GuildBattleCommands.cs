@@ -80,6 +80,7 @@ namespace AllStars.Server
 			return m_attdDay.TryGetValue(lnAcnt, out sDay) && sDay == Today();
 		}
 
+		// the attendance reward taken today
 		private bool RewardTaken(long lnAcnt)
 		{
 			string sDay;

@@ -174,6 +174,7 @@ namespace AllStars.Server
 			return row;
 		}
 
+		// the guild's buildings, a BuildingRow each
 		private static List<string[]> BuildingRows(Guild g)
 		{
 			List<string[]> list = new List<string[]>();

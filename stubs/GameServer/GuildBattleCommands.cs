@@ -56,17 +56,6 @@ namespace AllStars.Server
 
 		#region State
 
-		private static string Today()
-		{
-			return DateTime.Now.ToString("yyyy-MM-dd");
-		}
-
-		private static int Get(Dictionary<long, int> dict, long lnKey)
-		{
-			int n;
-			return dict.TryGetValue(lnKey, out n) ? n : 0;
-		}
-
 		private static GuildBtlRecord Record(Dictionary<long, GuildBtlRecord> dict, long lnKey)
 		{
 			GuildBtlRecord r;
@@ -91,6 +80,13 @@ namespace AllStars.Server
 			return m_attdDay.TryGetValue(lnAcnt, out sDay) && sDay == Today();
 		}
 
+		// the attendance reward taken today
+		private bool RewardTaken(long lnAcnt)
+		{
+			string sDay;
+			return m_attdRewardDay.TryGetValue(lnAcnt, out sDay) && sDay == Today();
+		}
+
 		private int AttendedToday(Guild guild)
 		{
 			int n = 0;
@@ -113,7 +109,7 @@ namespace AllStars.Server
 		// the attendance reward: (tier + 1) x ceil(level / 2) diamonds, a tier each 10 attendances of the guild (up to 4)
 		private int AttendReward(Guild guild)
 		{
-			int nTier = Math.Min(Get(m_guildAttd, guild.Code) / 10, 3);
+			int nTier = Math.Min(m_guildAttd.GetValueOrDefault(guild.Code) / 10, 3);
 			return (nTier + 1) * (int)Math.Ceiling(guild.Level / 2.0);
 		}
 
@@ -134,7 +130,7 @@ namespace AllStars.Server
 			{
 				foreach (int n in GuildBtlDeckOf(a))
 				{
-					string[] h = a.Heroes.Find(x => x[0] == n.ToString());
+					string[] h = FindHero(a, n);
 					if (h != null)
 						list.Add(h);
 				}
@@ -198,6 +194,13 @@ namespace AllStars.Server
 				rows.Add(i, deck[i] > 0 ? deck[i] : -1);
 		}
 
+		// the member's record: battles, battles left, "", "", points, wins, losses
+		private object[] BtlRecordRow(Account acnt)
+		{
+			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
+			return new object[] { mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins };
+		}
+
 		// MakeGuildBtlAcntVO: regNo, slot, acntNo, nickname, photo, level
 		private string[] BtlAcntRow(Guild guild, string[] m, int nSlot)
 		{
@@ -210,15 +213,7 @@ namespace AllStars.Server
 		{
 			List<string[]> deck = MemberDeck(m);
 			for (int j = 0; j < deck.Count; j++)
-			{
-				string[] h = HeroRow(deck[j], j);
-				string[] row = new string[66];
-				Array.Copy(h, 0, row, 0, 39);
-				row[39] = nFighter.ToString();
-				row[40] = j.ToString();
-				Array.Copy(h, 39, row, 41, 25);
-				heroes.Add(row);
-			}
+				heroes.Add(SlotHeroRow(deck[j], j, nFighter.ToString(), j.ToString()));
 		}
 
 		// a side: its fighters' rows, then the count and the heroes
@@ -257,10 +252,7 @@ namespace AllStars.Server
 				rows.Add(-1);
 				return;
 			}
-			List<string[]> list = new List<string[]>();
-			foreach (string[] b in guild.Buildings)
-				list.Add(BuildingRow(guild, b));
-			rows.List(list, false);
+			rows.List(BuildingRows(guild), false);
 		}
 
 		// the master raises a building a level with the guild's points (the castle raises the guild's level);
@@ -268,7 +260,7 @@ namespace AllStars.Server
 		private void UpgradeGuildBd(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = MyGuild(acnt, req);
-			string[] b = guild == null ? null : guild.Buildings.Find(x => x[0] == Int(req, "bcd").ToString());
+			string[] b = Building(guild, req);
 			if (b == null)
 			{
 				rows.Add(ERR_UNKNOWN).Add("no building " + Int(req, "bcd"));
@@ -292,65 +284,60 @@ namespace AllStars.Server
 
 		#region Attendance
 
-		// rows: ret, check type (empty: not in that guild), now, attended today (0/1), the member's attendances,
+		// rows (after ret): check type (empty: not in that guild), now, attended today (0/1), the member's attendances,
 		// members attended today, the guild's attendances, rewards taken today, the member's row
 		private void AttendRows(Account acnt, Guild guild, int nType, Rows rows)
 		{
-			rows.Add(RET_OK);
 			if (guild == null)
 			{
 				rows.Add("");
 				return;
 			}
-			rows.Add(nType).Add(Now()).Add(Attended(acnt.No) ? 1 : 0).Add(Get(m_attdCount, acnt.No));
-			rows.Add(AttendedToday(guild)).Add(Get(m_guildAttd, guild.Code));
-			string sDay;
-			rows.Add(m_attdRewardDay.TryGetValue(acnt.No, out sDay) && sDay == Today() ? 1 : 0);
+			rows.Add(nType).Add(Now()).Add(Attended(acnt.No) ? 1 : 0).Add(m_attdCount.GetValueOrDefault(acnt.No));
+			rows.Add(AttendedToday(guild)).Add(m_guildAttd.GetValueOrDefault(guild.Code));
+			rows.Add(RewardTaken(acnt.No) ? 1 : 0);
 			rows.Add(AttendMemberRow(guild, acnt));
 		}
 
 		private void GetGuildAttend(Account acnt, XElement req, Rows rows)
 		{
+			rows.Add(RET_OK);
 			AttendRows(acnt, MyGuild(acnt, req), 0, rows);
 		}
 
-		// once a day: the member and the guild get their points. rows: ret, alarms (0), troop (1: attended, empty:
-		// not in that guild), now, attended today, the member's attendances, members attended today,
-		// the guild's attendances, rewards taken today, the member's row; -2 when attended already
+		// once a day: the member and the guild get their points. rows: ret, alarms (0), then as GetGuildAttend (type 1;
+		// no reward taken yet today); -2 when attended already
 		private void AddGuildAttd(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = MyGuild(acnt, req);
-			if (guild == null)
+			if (guild != null)
 			{
-				rows.Add(RET_OK).Add(0).Add("");
-				return;
+				if (Attended(acnt.No))
+				{
+					rows.Add("-2");
+					return;
+				}
+				m_attdDay[acnt.No] = Today();
+				m_attdCount[acnt.No] = m_attdCount.GetValueOrDefault(acnt.No) + 1;
+				m_guildAttd[guild.Code] = m_guildAttd.GetValueOrDefault(guild.Code) + 1;
+				string[] m = Member(guild, acnt.No);
+				m[2] = (int.Parse(m[2]) + kGuildAttdPoint).ToString();
+				guild.Point += kGuildAttdPoint;
 			}
-			if (Attended(acnt.No))
-			{
-				rows.Add("-2");
-				return;
-			}
-			m_attdDay[acnt.No] = Today();
-			m_attdCount[acnt.No] = Get(m_attdCount, acnt.No) + 1;
-			m_guildAttd[guild.Code] = Get(m_guildAttd, guild.Code) + 1;
-			string[] m = Member(guild, acnt.No);
-			m[2] = (int.Parse(m[2]) + kGuildAttdPoint).ToString();
-			guild.Point += kGuildAttdPoint;
-			rows.Add(RET_OK).Add(0).Add(1).Add(Now()).Add(1).Add(Get(m_attdCount, acnt.No));
-			rows.Add(AttendedToday(guild)).Add(Get(m_guildAttd, guild.Code)).Add(0);
-			rows.Add(AttendMemberRow(guild, acnt));
+			rows.Add(RET_OK).Add(0);
+			AttendRows(acnt, guild, 1, rows);
 		}
 
 		// an attended member takes the day's reward once: diamonds sent to the post box. Rows as GetGuildAttend (type 2)
 		private void ReceiveGuildAttdItem(Account acnt, XElement req, Rows rows)
 		{
 			Guild guild = MyGuild(acnt, req);
-			string sDay;
-			if (guild != null && Attended(acnt.No) && !(m_attdRewardDay.TryGetValue(acnt.No, out sDay) && sDay == Today()))
+			if (guild != null && Attended(acnt.No) && !RewardTaken(acnt.No))
 			{
 				m_attdRewardDay[acnt.No] = Today();
-				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), guild.Name, "20001", AttendReward(guild).ToString(), "ギルド出席報酬", "", "1", "ダイヤ", "2099-12-31 23:59:59" });
+				SendPost(acnt, guild.Name, ITEM_DIAMOND.ToString(), AttendReward(guild).ToString(), "ギルド出席報酬", "ダイヤ");
 			}
+			rows.Add(RET_OK);
 			AttendRows(acnt, guild, 2, rows);
 		}
 
@@ -370,11 +357,10 @@ namespace AllStars.Server
 			}
 			GuildBtlRecord r = Record(m_guildBtl, guild.Code);
 			int nRank = BtlRank(guild);
-			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
 			rows.Add(RET_OK).Add(nRank);
 			GuildBtlDeckRows(acnt, rows);
 			rows.Add(r.Battles, r.Points).Add(nRank).Add(Guilds().Count);
-			rows.Add(mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins).Add(nRank - 1);
+			rows.Add(BtlRecordRow(acnt)).Add(nRank - 1);
 		}
 
 		// puts a hero of the account in a slot. rows: ret, the deck (3 rows); -3 when the hero is in the deck already
@@ -383,7 +369,7 @@ namespace AllStars.Server
 			int[] deck = GuildBtlDeckOf(acnt);
 			int nIdx = Int(req, "idx");
 			int nHeroNo = Int(req, "hno");
-			if (nIdx < 0 || nIdx > 2 || acnt.Heroes.Find(h => h[0] == nHeroNo.ToString()) == null)
+			if (nIdx < 0 || nIdx > 2 || FindHero(acnt, nHeroNo) == null)
 			{
 				rows.Add(ERR_UNKNOWN).Add("no hero " + nHeroNo);
 				return;
@@ -573,9 +559,8 @@ namespace AllStars.Server
 				rows.Add("");
 				return;
 			}
-			GuildBtlRecord mine = Record(m_acntBtl, acnt.No);
 			rows.Add(Record(m_guildBtl, guild.Code).Battles);
-			rows.Add(mine.Battles, BtlLeft(acnt.No), "", "", mine.Points, mine.Wins, mine.Battles - mine.Wins);
+			rows.Add(BtlRecordRow(acnt));
 			List<string[]> members = new List<string[]>(guild.Members);
 			members.Sort((x, y) => Record(m_acntBtl, long.Parse(y[0])).Points.CompareTo(Record(m_acntBtl, long.Parse(x[0])).Points));
 			foreach (string[] m in members)

@@ -100,11 +100,9 @@ namespace AllStars.Server
 				acnt.Diamond -= nPrice;
 			else
 				acnt.SummonPoint -= nPrice;
-			List<string[]> added = new List<string[]>();
-			added.Add(HeroRow(hero, acnt.Heroes.Count - 1));
 			acnt.SummonNo = ++m_lnNextNo;
 			rows.Add(RET_OK).Add(0).Add(acnt.SummonNo).Add(nGds).Add(acnt.Diamond).Add(acnt.Row());
-			rows.List(added, false);
+			rows.List(NewHeroRows(acnt, hero), false);
 		}
 
 		#region The daily free gift
@@ -112,10 +110,9 @@ namespace AllStars.Server
 		// today's free gifts: the count restarts each day
 		private static int FreeGiftsToday(Account acnt)
 		{
-			string sToday = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-			if (acnt.FreeGiftDay != sToday)
+			if (acnt.FreeGiftDay != Today())
 			{
-				acnt.FreeGiftDay = sToday;
+				acnt.FreeGiftDay = Today();
 				acnt.FreeGiftCount = 0;
 			}
 			return acnt.FreeGiftCount;
@@ -145,11 +142,11 @@ namespace AllStars.Server
 				sMessage = "no character " + gift[2];
 				return ERR_GIFT;
 			}
-			int[] arrItem = { 0, 0, ITEM_WING, 10000, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
+			int[] arrItem = { 0, 0, ITEM_WING, ITEM_JEWEL, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
 			string[] arrName = { "", "", "ウィング", "クリスタル", "ゴールド", "ダイヤ", "ソーシャルポイント" };
 			string sItemCd = nType == 1 ? gift[2] : arrItem[nType].ToString();
 			string sName = nType == 1 ? charc[1] : arrName[nType];
-			acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", sItemCd, gift[1], "ランダムゲット", "", "1", sName, "2099-12-31 23:59:59" });
+			SendPost(acnt, "運営", sItemCd, gift[1], "ランダムゲット", sName);
 			acnt.FreeGiftCount++;
 			acnt.FreeGiftLast = DateTime.Now;
 			body.SetAttributeValue("purchaseCount", acnt.FreeGiftCount);
@@ -204,34 +201,37 @@ namespace AllStars.Server
 
 		#region The daily diamonds
 
+		// an open transaction for goods of that payment (C cash, D diamonds): its no, 0 when the goods are not such
+		private long OpenPurchase(Account acnt, int nGds, string sPayment)
+		{
+			string[] gds = Goods(nGds);
+			if (gds == null || gds[3] != sPayment)
+				return 0;
+			long lnTran = ++m_lnNextNo;
+			acnt.Purchases[lnTran] = nGds;
+			return lnTran;
+		}
+
 		// gds: the daily diamonds (cash goods) bought through the billing: a transaction. rows: ret, 0, transaction no
 		private void AddBuyDiaTran(Account acnt, XElement req, Rows rows)
 		{
 			int nGds = Int(req, "gds");
-			string[] gds = Goods(nGds);
-			if (gds == null || gds[3] != "C")
-			{
+			long lnTran = OpenPurchase(acnt, nGds, "C");
+			if (lnTran == 0)
 				rows.Add(ERR_GOODS).Add("no cash goods " + nGds);
-				return;
-			}
-			long lnTran = ++m_lnNextNo;
-			acnt.Purchases[lnTran] = nGds;
-			rows.Add(RET_OK).Add(0).Add(lnTran);
+			else
+				rows.Add(RET_OK).Add(0).Add(lnTran);
 		}
 
 		// gds: the wing bag (31), paid in Mobblo cash: a transaction. rows: ret, goods, transaction no
 		private void AddUseDiaTran(Account acnt, XElement req, Rows rows)
 		{
 			int nGds = Int(req, "gds");
-			string[] gds = Goods(nGds);
-			if (gds == null || gds[3] != "D")
-			{
+			long lnTran = OpenPurchase(acnt, nGds, "D");
+			if (lnTran == 0)
 				rows.Add(ERR_GOODS).Add("no goods " + nGds);
-				return;
-			}
-			long lnTran = ++m_lnNextNo;
-			acnt.Purchases[lnTran] = nGds;
-			rows.Add(RET_OK).Add(nGds).Add(lnTran);
+			else
+				rows.Add(RET_OK).Add(nGds).Add(lnTran);
 		}
 
 		// trn: the transaction the billing or Mobblo's cash answered (rslt 1 paid, else failed); it is closed.
@@ -242,12 +242,11 @@ namespace AllStars.Server
 			long lnTran;
 			int nGds;
 			long.TryParse((string)req.Attribute("trn") ?? "0", out lnTran);
-			if (!acnt.Purchases.TryGetValue(lnTran, out nGds))
+			if (!acnt.Purchases.Remove(lnTran, out nGds))
 			{
 				rows.Add(ERR_GOODS).Add("no transaction " + lnTran);
 				return;
 			}
-			acnt.Purchases.Remove(lnTran);
 			bool bPaid = (string)req.Attribute("rslt") == "1";
 			if (Goods(nGds)[3] != "C")
 			{
@@ -256,7 +255,7 @@ namespace AllStars.Server
 			}
 			if (bPaid)
 			{
-				acnt.Posts.Add(new string[] { (++m_lnNextNo).ToString(), "運営", ITEM_DIAMOND.ToString(), "50", "ダイヤパッケージ", "", "1", "ダイヤ", "2099-12-31 23:59:59" });
+				SendPost(acnt, "運営", ITEM_DIAMOND.ToString(), "50", "ダイヤパッケージ", "ダイヤ");
 				Use(acnt, nGds.ToString(), DateTime.Now.AddDays(30));
 			}
 			rows.Add(RET_OK).Add(bPaid ? 1 : 0).Add(bPaid ? 50 : 0).Add(0);
@@ -297,9 +296,7 @@ namespace AllStars.Server
 				return ERR_MONEY;
 			}
 			acnt.Diamond -= nPrice;
-			int nHave;
-			acnt.Items.TryGetValue(nItem, out nHave);
-			acnt.Items[nItem] = nHave + int.Parse(gds[5]);
+			acnt.AddItem(nItem, int.Parse(gds[5]));
 			List<string> items = new List<string>();
 			foreach (string[] r in ItemRows(acnt))
 				items.Add(string.Join(SECOND.ToString(), r));

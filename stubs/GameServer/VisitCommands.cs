@@ -19,6 +19,7 @@ namespace AllStars.Server
 		private readonly List<string[]> m_hires = new List<string[]>();
 
 		private bool m_bOthersSeeded;
+		private readonly Dictionary<string, int[]> m_friendBtl = new Dictionary<string, int[]>();	// acntNo:friend's acntNo -> battles, wins
 
 		partial void AddVisitCommands(Dictionary<string, Handler> d)
 		{
@@ -400,9 +401,19 @@ namespace AllStars.Server
 			rows.Add(RET_OK).Add(0);
 		}
 
-		// the match's end against fno (win Y: won); a practice match keeps no record. rows: ret
+		// the match's end against fno (win Y: won): the record of the two. rows: ret
 		private void SendFriendBattle(Account acnt, XElement req, Rows rows)
 		{
+			string sKey = acnt.No + ":" + (string)req.Attribute("fno");
+			int[] rec;
+			if (!m_friendBtl.TryGetValue(sKey, out rec))
+			{
+				rec = new int[2];
+				m_friendBtl[sKey] = rec;
+			}
+			rec[0]++;
+			if ((string)req.Attribute("win") == "Y")
+				rec[1]++;
 			rows.Add(RET_OK);
 		}
 

@@ -48,7 +48,6 @@ public class CAccountVO
 	private Vector3 m_vLastPos;
 	private string m_sBGM;
 	private string m_sSND;
-	private string m_sOpt;
 	#endregion
 
 	public CAccountVO(long lnAcntNo, string sUsrId, int nAccExpr, int nGold, int nDiamond, int nSmnPt, int nMaxSlot, int nMaxTeam, int nPostNo, int nMercUseCnt
@@ -100,7 +99,6 @@ public class CAccountVO
 		this.m_vLastPos = new Vector3(fPosX, fPosY, fPosZ);
 		this.m_sBGM = sBGM;
 		this.m_sSND = sSND;
-		this.m_sOpt = sOpt;
 	}
 
 	public bool IsGoodsPurchased(int nGdsNo)

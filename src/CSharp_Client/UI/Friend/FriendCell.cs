@@ -119,7 +119,8 @@ public class FriendCell : UIReuseScrollViewCell
 		}
 	}
 
-	private IEnumerator LoadImage (UITexture uiTexure, string sUrl)
+	// プロフィール画像 (端末に保存済みならそれ、無ければURLから) (FriendMobbloCell も使う)
+	public static IEnumerator LoadImage (UITexture uiTexure, string sUrl)
 	{
 		string[] sArrImg = sUrl.Split ('/') ;
 		WWW bmp = new WWW ("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]) ;

@@ -69,7 +69,7 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 			m_trnf.Find ("Texture").gameObject.SetActive (true) ;
 			if (gameObject.activeInHierarchy)
 			{
-				StartCoroutine (LoadImage (m_trnf.Find ("Texture").GetComponent<UITexture> (), sImageURL)) ;
+				StartCoroutine (FriendCell.LoadImage (m_trnf.Find ("Texture").GetComponent<UITexture> (), sImageURL)) ;
 			}
 		}
 
@@ -89,22 +89,5 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 			}
 		}
 		m_trnfBtnSp.GetComponent<UIButton> ().isEnabled = !bSent ;
-	}
-
-	private IEnumerator LoadImage (UITexture uiTexure, string sUrl)
-	{
-		string[] sArrImg = sUrl.Split ('/') ;
-		WWW bmp = new WWW ("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]) ;
-		yield return bmp ;
-
-		if (bmp.error != null)
-		{
-			bmp = new WWW (sUrl) ;
-			yield return bmp ;
-		}
-		if (bmp.error == null)
-		{
-			uiTexure.mainTexture = (Texture)bmp.texture ;
-		}
 	}
 }

@@ -49,35 +49,6 @@ public class PvPCell : UIReuseScrollViewCell
 		if (null != guildCtrl)
 		{
 			guildCtrl.DisplayHero (trnfCharc, heroVO, true) ;
-			return ;
-		}
-
-		// 属性フレーム
-		trnfCharc.parent.Find ("Frame").GetComponent<UISprite> ().spriteName = "team_slot_fram_" + heroVO.AttributeType ;
-
-		// キャラアイコン
-		trnfCharc.GetComponent<UISprite> ().spriteName = heroVO.ImageName ;
-
-		// NEW
-		trnfCharc.Find ("New").gameObject.SetActive (heroVO.IsNew) ;
-
-		// Lv表示
-		trnfCharc.Find ("Lv").gameObject.SetActive (true) ;
-		trnfCharc.Find ("Lv").GetComponent<UILabel> ().text = "Lv" + heroVO.Level ;
-
-		// 星
-		for (int i = 0; i < 7; i++)
-		{
-			Transform trnfStar = trnfCharc.Find ("S" + (i + 1)) ;
-			if (i < heroVO.MaxEnchant)
-			{
-				trnfStar.gameObject.SetActive (true) ;
-				trnfStar.GetComponent<UISprite> ().spriteName = (i < heroVO.Enchant) ? "ico_star" : "ico_star_bg" ;
-			}
-			else
-			{
-				trnfStar.gameObject.SetActive (false) ;
-			}
 		}
 	}
 }

@@ -20,11 +20,6 @@ public abstract class Command
 		m_sName = sName;
 	}
 
-	public string name
-	{
-		get { return m_sName; }
-	}
-
 	public Response response
 	{
 		get { return m_response; }

@@ -9,10 +9,8 @@ public abstract class Response
 {
 	public const string kResult_OK = "0";
 
-	protected XElement m_xeResponse;
 	protected XElement m_xeBody;
 	private string m_sResult;
-	private string m_sMessage;
 
 	public bool isOK
 	{
@@ -24,17 +22,11 @@ public abstract class Response
 		get { return m_sResult; }
 	}
 
-	public string message
-	{
-		get { return m_sMessage; }
-	}
-
 	public void Parse(string sXml)
 	{
-		m_xeResponse = XElement.Parse(sXml);
-		m_sResult = (string) m_xeResponse.Attribute("result");
-		m_sMessage = (string) m_xeResponse.Attribute("message");
-		m_xeBody = m_xeResponse.Element("body");
+		XElement xeResponse = XElement.Parse(sXml);
+		m_sResult = (string) xeResponse.Attribute("result");
+		m_xeBody = xeResponse.Element("body");
 		if (isOK)
 		{
 			HandleBodyXml();

@@ -10,10 +10,7 @@ public class UIReuseGrid : MonoBehaviour
 {
 	#region Fields
 	public Type			m_CellType ;					// セルのコンポーネント型
-	public GameObject	m_goCellPrefab ;				// セルのプレハブ (無ければ型名で読み込む)
-	public float		m_fCellWidth	= 100.0f ;		// セルの幅
 	public float		m_fCellHeight	= 100.0f ;		// セルの高さ
-	public int			m_nMaxPerLine	= 0 ;			// 1行のセル数 (0:縦一列)
 
 	private List<IReuseCellData>		m_listData ;		// データ一覧
 	private List<UIReuseScrollViewCell>	m_listCell ;		// 作ったセル
@@ -35,7 +32,7 @@ public class UIReuseGrid : MonoBehaviour
 
 	#region Init
 	/// <summary>
-	/// 初期化 (最初のデータ一覧を渡せる)
+	/// 初期化 (データは AddItem で足す)
 	/// </summary>
 	public void InitData (List<IReuseCellData> listData = null)
 	{
@@ -45,13 +42,6 @@ public class UIReuseGrid : MonoBehaviour
 			m_listCell = new List<UIReuseScrollViewCell> () ;
 		}
 		m_bInit = true ;
-
-		if (null != listData)
-		{
-			m_listData.AddRange (listData) ;
-			ResetIndex () ;
-			UpdateAllCellData () ;
-		}
 	}
 
 	/// <summary>
@@ -194,9 +184,9 @@ public class UIReuseGrid : MonoBehaviour
 			}
 
 			Transform trnfCell = cell.transform ;
-			trnfCell.localPosition = GetCellPosition (i) ;
+			trnfCell.localPosition = new Vector3 (0.0f, -m_fCellHeight * i, 0.0f) ;
 			cell.gameObject.SetActive (true) ;
-			cell.SetData (m_listData[i]) ;
+			cell.UpdateData (m_listData[i]) ;
 		}
 
 		for (int i = m_listData.Count; i < m_listCell.Count; i++)
@@ -214,11 +204,7 @@ public class UIReuseGrid : MonoBehaviour
 			return null ;
 		}
 
-		GameObject goPrefab = m_goCellPrefab ;
-		if (null == goPrefab)
-		{
-			goPrefab = Resources.Load (m_CellType.Name, typeof(GameObject)) as GameObject ;
-		}
+		GameObject goPrefab = Resources.Load (m_CellType.Name, typeof(GameObject)) as GameObject ;
 
 		GameObject goCell = (null != goPrefab) ? Instantiate (goPrefab) as GameObject : new GameObject (m_CellType.Name) ;
 		Transform trnfCell = goCell.transform ;
@@ -232,18 +218,6 @@ public class UIReuseGrid : MonoBehaviour
 		}
 		m_listCell.Add (cell) ;
 		return cell ;
-	}
-
-	// セルの位置
-	private Vector3 GetCellPosition (int nIndex)
-	{
-		if (m_nMaxPerLine <= 0)
-		{
-			return new Vector3 (0.0f, -m_fCellHeight * nIndex, 0.0f) ;
-		}
-		int nX = nIndex % m_nMaxPerLine ;
-		int nY = nIndex / m_nMaxPerLine ;
-		return new Vector3 (m_fCellWidth * nX, -m_fCellHeight * nY, 0.0f) ;
 	}
 	#endregion
 }

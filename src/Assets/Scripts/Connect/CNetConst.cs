@@ -1,11 +1,11 @@
 /// <summary>
 /// Separators of the server's answer rows.
-/// The same characters as CHttpDelegate.SPLIT_TOP / SPLIT_SECOND.
+/// CHttpDelegate.SPLIT_TOP / SPLIT_SECOND as chars.
 /// </summary>
 public class CNetConst
 {
 	#region Separators
-	public const char GS = '\u0001';	// between rows (group)
-	public const char US = '\u0002';	// between the fields of one row (unit)
+	public const char GS = (char)CHttpDelegate.SPLIT_TOP;	// between rows (group)
+	public const char US = (char)CHttpDelegate.SPLIT_SECOND;	// between the fields of one row (unit)
 	#endregion
 }

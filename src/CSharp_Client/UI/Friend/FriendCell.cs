@@ -63,15 +63,6 @@ public class FriendCell : UIReuseScrollViewCell
 		m_oldIndex = data.Index ;
 	}
 
-	// 空ならコールバックを登録する
-	private void AddCallback (List<EventDelegate> list, EventDelegate del)
-	{
-		if (0 == list.Count  &&  null != del)
-		{
-			EventDelegate.Add (list, del) ;
-		}
-	}
-
 	/// <summary>
 	/// フレンド情報を表示する
 	/// </summary>

@@ -36,16 +36,8 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 		name = string.Format ("FriendItem:{0:000#}", data.Index) ;
 
 		// コールバック登録
-		List<EventDelegate>	onClickVstList = m_trnfBtnVst.GetComponent<UIButton> ().onClick ;
-		if (0 == onClickVstList.Count  &&  null != data.onClickVst)
-		{
-			EventDelegate.Add (onClickVstList, data.onClickVst) ;
-		}
-		List<EventDelegate>	onClickSpList = m_trnfBtnSp.GetComponent<UIButton> ().onClick ;
-		if (0 == onClickSpList.Count  &&  null != data.onClickBtn)
-		{
-			EventDelegate.Add (onClickSpList, data.onClickBtn) ;
-		}
+		AddCallback (m_trnfBtnVst.GetComponent<UIButton> ().onClick, data.onClickVst) ;
+		AddCallback (m_trnfBtnSp.GetComponent<UIButton> ().onClick, data.onClickBtn) ;
 
 		DisplayGameFriendInfo (data.jFriend) ;
 	}

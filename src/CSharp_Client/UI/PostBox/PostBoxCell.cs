@@ -33,10 +33,7 @@ public class PostBoxCell : UIReuseScrollViewCell
 
 		// コールバック登録
 		UIButton	uiBtn = m_trnfBtnRcv.GetComponent<UIButton> () ;
-		if (0 == uiBtn.onClick.Count  &&  null != data.onClickReceive)
-		{
-			EventDelegate.Add (uiBtn.onClick, data.onClickReceive) ;
-		}
+		AddCallback (uiBtn.onClick, data.onClickReceive) ;
 		uiBtn.isEnabled = true ;
 
 		DisplayPostItem (data.postItemVO) ;

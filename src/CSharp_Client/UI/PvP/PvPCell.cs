@@ -25,11 +25,7 @@ public class PvPCell : UIReuseScrollViewCell
 		Transform	trnfCell = transform ;
 
 		// コールバック登録
-		List<EventDelegate>	onClickList = trnfCell.GetComponent<UIEventTrigger> ().onClick ;
-		if (0 == onClickList.Count  &&  null != data.onClickHero)
-		{
-			EventDelegate.Add (onClickList, data.onClickHero) ;
-		}
+		AddCallback (trnfCell.GetComponent<UIEventTrigger> ().onClick, data.onClickHero) ;
 
 		DisplayHero (trnfCell.Find ("Charc"), data.heroVO) ;
 	}

@@ -25,11 +25,7 @@ public class TeamCell : UIReuseScrollViewCell
 		Transform	trnfCell = transform ;
 
 		// コールバック登録
-		List<EventDelegate>	onClickList = trnfCell.GetComponent<UIEventTrigger> ().onClick ;
-		if (0 == onClickList.Count  &&  null != data.sEventClickMethod)
-		{
-			EventDelegate.Add (onClickList, data.sEventClickMethod) ;
-		}
+		AddCallback (trnfCell.GetComponent<UIEventTrigger> ().onClick, data.sEventClickMethod) ;
 
 		DisplayHero (trnfCell.Find ("Charc"), data.heroVO) ;
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,6 +13,15 @@ public class UIReuseScrollViewCell : MonoBehaviour
 	/// </summary>
 	public virtual void UpdateData (IReuseCellData CellData)
 	{
+	}
+
+	// 空ならコールバックを登録する (セルは使い回すので1回だけ)
+	protected void AddCallback (List<EventDelegate> list, EventDelegate del)
+	{
+		if (0 == list.Count  &&  null != del)
+		{
+			EventDelegate.Add (list, del) ;
+		}
 	}
 	#endregion
 }

@@ -63,15 +63,6 @@ public class FriendCell : UIReuseScrollViewCell
 		m_oldIndex = data.Index ;
 	}
 
-	// 空ならコールバックを登録する
-	private void AddCallback (List<EventDelegate> list, EventDelegate del)
-	{
-		if (0 == list.Count  &&  null != del)
-		{
-			EventDelegate.Add (list, del) ;
-		}
-	}
-
 	/// <summary>
 	/// フレンド情報を表示する
 	/// </summary>
@@ -119,7 +110,8 @@ public class FriendCell : UIReuseScrollViewCell
 		}
 	}
 
-	private IEnumerator LoadImage (UITexture uiTexure, string sUrl)
+	// プロフィール画像 (端末に保存済みならそれ、無ければURLから) (FriendMobbloCell も使う)
+	public static IEnumerator LoadImage (UITexture uiTexure, string sUrl)
 	{
 		string[] sArrImg = sUrl.Split ('/') ;
 		WWW bmp = new WWW ("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]) ;

@@ -36,16 +36,8 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 		name = string.Format ("FriendItem:{0:000#}", data.Index) ;
 
 		// コールバック登録
-		List<EventDelegate>	onClickVstList = m_trnfBtnVst.GetComponent<UIButton> ().onClick ;
-		if (0 == onClickVstList.Count  &&  null != data.onClickVst)
-		{
-			EventDelegate.Add (onClickVstList, data.onClickVst) ;
-		}
-		List<EventDelegate>	onClickSpList = m_trnfBtnSp.GetComponent<UIButton> ().onClick ;
-		if (0 == onClickSpList.Count  &&  null != data.onClickBtn)
-		{
-			EventDelegate.Add (onClickSpList, data.onClickBtn) ;
-		}
+		AddCallback (m_trnfBtnVst.GetComponent<UIButton> ().onClick, data.onClickVst) ;
+		AddCallback (m_trnfBtnSp.GetComponent<UIButton> ().onClick, data.onClickBtn) ;
 
 		DisplayGameFriendInfo (data.jFriend) ;
 	}
@@ -69,7 +61,7 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 			m_trnf.Find ("Texture").gameObject.SetActive (true) ;
 			if (gameObject.activeInHierarchy)
 			{
-				StartCoroutine (LoadImage (m_trnf.Find ("Texture").GetComponent<UITexture> (), sImageURL)) ;
+				StartCoroutine (FriendCell.LoadImage (m_trnf.Find ("Texture").GetComponent<UITexture> (), sImageURL)) ;
 			}
 		}
 
@@ -89,22 +81,5 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 			}
 		}
 		m_trnfBtnSp.GetComponent<UIButton> ().isEnabled = !bSent ;
-	}
-
-	private IEnumerator LoadImage (UITexture uiTexure, string sUrl)
-	{
-		string[] sArrImg = sUrl.Split ('/') ;
-		WWW bmp = new WWW ("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]) ;
-		yield return bmp ;
-
-		if (bmp.error != null)
-		{
-			bmp = new WWW (sUrl) ;
-			yield return bmp ;
-		}
-		if (bmp.error == null)
-		{
-			uiTexure.mainTexture = (Texture)bmp.texture ;
-		}
 	}
 }

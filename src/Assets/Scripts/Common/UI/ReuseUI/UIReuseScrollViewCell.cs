@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,25 +7,21 @@ using UnityEngine;
 /// </summary>
 public class UIReuseScrollViewCell : MonoBehaviour
 {
-	#region Fields
-	protected IReuseCellData	m_cellData ;		// 表示中のデータ
-	#endregion
-
 	#region Methods
 	/// <summary>
-	/// グリッドからデータを受け取る
-	/// </summary>
-	public void SetData (IReuseCellData CellData)
-	{
-		m_cellData = CellData ;
-		UpdateData (CellData) ;
-	}
-
-	/// <summary>
-	/// データ更新 (各セルで表示する)
+	/// データ更新 (グリッドから、各セルで表示する)
 	/// </summary>
 	public virtual void UpdateData (IReuseCellData CellData)
 	{
+	}
+
+	// 空ならコールバックを登録する (セルは使い回すので1回だけ)
+	protected void AddCallback (List<EventDelegate> list, EventDelegate del)
+	{
+		if (0 == list.Count  &&  null != del)
+		{
+			EventDelegate.Add (list, del) ;
+		}
 	}
 	#endregion
 }

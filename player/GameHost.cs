@@ -139,8 +139,6 @@ public class GameHost
 		{ "Monster", new object[] { "Monster", typeof(CMonster), typeof(AudioSource), typeof(SkinnedMeshRenderer), typeof(TweenPosition) } },
 		// the free battle's monsters (Resources "FreeMonster", that each sector of the field makes)
 		{ "FreeMonster", new object[] { "Monster", typeof(CFreeMonster), typeof(AudioSource), typeof(SkinnedMeshRenderer), typeof(TweenPosition) } },
-		// the Mobblo friends' cell (Resources), that the friends tab 1's grid copies, awake before it joins the hidden list
-		{ "FriendMobbloCell", new object[] { "Untagged", typeof(FriendMobbloCell) } },
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a
@@ -183,8 +181,8 @@ public class GameHost
 				new[] { "button", "PanelWindow/Menu/Support", "SupportHero" },
 				new[] { "button", "PanelWindow/Account/Button", "InviteGuild" },
 			} },
-		{ "guildMain", new[]
-			{
+		{ "guildMain",
+			[
 				new[] { "button", "PanelGuild/Button/Member", "OpenGuildMembers" },
 				new[] { "button", "PanelMember/Sprite/Tab1", "SelectMemberTabHandler" },
 				new[] { "button", "PanelMember/Sprite/Tab2", "SelectMemberTabHandler" },
@@ -210,8 +208,8 @@ public class GameHost
 				new[] { "button", "PanelShopInfo/Sprite/TabButton1", "SelectShopTabHandler" },
 				new[] { "button", "PanelShopInfo/Sprite/TabButton2", "SelectShopTabHandler" },
 				new[] { "button", "PanelShopInfo/PanelShop/Sprite/ButtonApp", "UpdGuildBdThemePoss" },
-				ChatWindows()[0], ChatWindows()[1],
-			} },
+				.. ChatWindows(),
+			] },
 		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name)
 		{ "Gd_pvp_01", new[]
 			{
@@ -261,13 +259,13 @@ public class GameHost
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
 		// and the PVP round's result goes on to the next state when its scale tween has played
 		// and the fight order: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
-		{ "UI Root Pvp", new[]
-			{
-				PvpPanels()[0], PvpPanels()[1], new[] { "scale", "Panel/Result", "FinishResult" },
+		{ "UI Root Pvp",
+			[
+				.. PvpPanels(), new[] { "scale", "Panel/Result", "FinishResult" },
 				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
 				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
 				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero3", "UpdateOrder" },
-			} },
+			] },
 		{ "a05_pvp", PvpPanels() },
 		{ "a05_pvp_01", PvpPanels() },
 	};
@@ -330,7 +328,6 @@ public class GameHost
 		};
 	}
 
-	// the area map: the chat windows and the treasure keys
 	// the free battle panel's treasure keys (SelectKeyReward reads the key's item code after the ':' of the button's name),
 	// and the box's again and close buttons
 	private static string[][] KeyButtons()
@@ -400,8 +397,8 @@ public class GameHost
 	{
 		return new[]
 		{
-			new[] { "field", "PanelChat/Chat Window1/Chat Input", "CChatInput.textList", "PanelChat/Chat Window1/Chat Area" },
-			new[] { "field", "PanelChat/Chat Window2/Chat Input", "CChatInput.textList", "PanelChat/Chat Window2/Chat Area" },
+			new[] { "field", "PanelChat/Chat Window1/Chat Input", "PanelChat/Chat Window1/Chat Area" },
+			new[] { "field", "PanelChat/Chat Window2/Chat Input", "PanelChat/Chat Window2/Chat Area" },
 		};
 	}
 
@@ -411,28 +408,19 @@ public class GameHost
 		string[][] wires;
 		if (root == null || !s_wiring.TryGetValue(sScene, out wires))
 			return;
-		MonoBehaviour[] scripts = root.GetComponents<MonoBehaviour>();
-		MonoBehaviour target = scripts.Length > 0 ? scripts[0] : null;
+		MonoBehaviour target = Held<MonoBehaviour>(root.transform);
 		foreach (string[] w in wires)
 		{
 			GameObject go = root.transform.Find(w[1]).gameObject;
 			if (w[0] == "field")
 			{
-				// a component's public field ("Type.field") pointing at the component of its type found at a path
-				string[] parts = w[2].Split('.');
-				Component owner = go.GetComponent(parts[0]);
-				System.Reflection.FieldInfo field = owner.GetType().GetField(parts[1]);
-				field.SetValue(owner, root.transform.Find(w[3]).gameObject.GetComponent(field.FieldType));
+				// a chat input showing the text list found at a path
+				go.GetComponent<CChatInput>().textList = root.transform.Find(w[2]).gameObject.GetComponent<UITextList>();
 				continue;
 			}
-			if (w[0] == "button")
+			if (w[0] == "button" || w[0] == "trigger")
 			{
-				EventDelegate.Add(go.AddComponent<UIButton>().onClick, new EventDelegate(target, w[2]));
-				continue;
-			}
-			if (w[0] == "trigger")
-			{
-				EventDelegate.Add(go.AddComponent<UIEventTrigger>().onClick, new EventDelegate(target, w[2]));
+				EventDelegate.Add(w[0] == "button" ? go.AddComponent<UIButton>().onClick : go.AddComponent<UIEventTrigger>().onClick, new EventDelegate(target, w[2]));
 				continue;
 			}
 			if (w[0] == "radio")
@@ -460,18 +448,12 @@ public class GameHost
 				EventDelegate.Add(scale.onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
-			if (w[0] == "slide")
+			if (w[0] == "slide" || w[0] == "tween")
 			{
-				// a banner that slides in when the code shows it
+				// a banner: hidden, its tween plays when the code shows it (it slides in, or fades in)
 				go.SetActive(false);
-				EventDelegate.Add(go.AddComponent<TweenPosition>().onFinished, new EventDelegate(target, w[2]));
-				continue;
-			}
-			if (w[0] == "tween")
-			{
-				// a banner: hidden, its tween plays when the code shows it
-				go.SetActive(false);
-				EventDelegate.Add(go.AddComponent<TweenAlpha>().onFinished, new EventDelegate(target, w[2]));
+				UITweener tween = w[0] == "slide" ? go.AddComponent<TweenPosition>() : go.AddComponent<TweenAlpha>();
+				EventDelegate.Add(tween.onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
 			UIToggle toggle = go.AddComponent<UIToggle>();
@@ -715,22 +697,29 @@ public class GameHost
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.Append(' ', nDepth * 2).Append(t.name);
-		UILabel label = t.gameObject.GetComponents<UILabel>().Length > 0 ? t.gameObject.GetComponents<UILabel>()[0] : null;
+		UILabel label = Held<UILabel>(t);
 		if (label != null && !string.IsNullOrEmpty(label.text))
 			sb.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
-		UISprite sprite = t.gameObject.GetComponents<UISprite>().Length > 0 ? t.gameObject.GetComponents<UISprite>()[0] : null;
+		UISprite sprite = Held<UISprite>(t);
 		if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
 			sb.Append(" [").Append(sprite.spriteName).Append(']');
-		UIInput input = t.gameObject.GetComponents<UIInput>().Length > 0 ? t.gameObject.GetComponents<UIInput>()[0] : null;
+		UIInput input = Held<UIInput>(t);
 		if (input != null)
 			sb.Append(" <").Append(input.value).Append('>');
-		UIButton button = t.gameObject.GetComponents<UIButton>().Length > 0 ? t.gameObject.GetComponents<UIButton>()[0] : null;
+		UIButton button = Held<UIButton>(t);
 		if (button != null && !button.isEnabled)
 			sb.Append(" (disabled)");
 		m_output.WriteLine(sb.ToString());
 		foreach (Transform c in t)
 			if (c.gameObject.activeSelf)
 				Print(c, nDepth + 1);
+	}
+
+	// the component the object holds, without making one on a placeholder
+	private static T Held<T>(Transform t) where T : class
+	{
+		T[] all = t.gameObject.GetComponents<T>();
+		return all.Length > 0 ? all[0] : null;
 	}
 
 	private static List<string> Split(string sLine)

@@ -232,13 +232,19 @@ namespace UnityEngine
 				Wake(mb);
 		}
 
-		private static void Wake(MonoBehaviour mb)
+		internal static void Awake(Component c)
 		{
-			if (!mb.m_bAwoken)
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb != null && !mb.m_bAwoken)
 			{
 				mb.m_bAwoken = true;
 				Message(mb, "Awake");
 			}
+		}
+
+		private static void Wake(MonoBehaviour mb)
+		{
+			Awake(mb);
 			if (mb.enabled && !mb.m_bDestroyed)
 				Message(mb, "OnEnable");
 		}
@@ -327,7 +333,10 @@ namespace UnityEngine
 			if (place != null)
 				place(copy.transform);
 			if (copy.activeInHierarchy)
+			{
+				copy.m_bWoken = true;
 				WakeTree(copy);
+			}
 			return original is GameObject ? (Object)copy : map[original];
 		}
 

@@ -14,6 +14,8 @@ namespace UnityEngine
 		// a scene object or a prefab's copy that the start built with its components: it holds no other
 		internal bool m_bScripted;
 		internal bool m_bAsset;
+		// a copy of a prefab that woke when it was made: the components its prefab held are awake
+		internal bool m_bWoken;
 		private Transform m_transform;
 
 		public GameObject() : this("New Game Object")
@@ -101,7 +103,12 @@ namespace UnityEngine
 							kind = t;
 				}
 				if (kind != null)
-					return AddComponent(kind);
+				{
+					Component c = AddComponent(kind);
+					if (m_bWoken)
+						Engine.Awake(c);
+					return c;
+				}
 			}
 			return null;
 		}

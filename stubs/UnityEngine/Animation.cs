@@ -71,7 +71,6 @@ namespace UnityEngine
 			string sState = State();
 			AnimatorStateInfo info = new AnimatorStateInfo();
 			info.nameHash = StringToHash("Base Layer." + sState);
-			info.normalizedTime = sState == m_sState ? m_fTime : 0f;
 			return info;
 		}
 
@@ -94,7 +93,7 @@ namespace UnityEngine
 			return "Idle";
 		}
 
-		/// One frame: a state lasts one second at speed 1; normalizedTime counts its plays.
+		/// One frame: a state lasts one second at speed 1.
 		internal static void Step()
 		{
 			foreach (Object o in Engine.AllObjects(typeof(Animator)))
@@ -143,6 +142,5 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public int nameHash { get; internal set; }
-		public float normalizedTime { get; internal set; }
 	}
 }

@@ -40,8 +40,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool isQuitting { get; private set; }
-
 		public static void LoadLevel(string sName)
 		{
 			Engine.LoadLevel(sName);
@@ -55,7 +53,6 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
-			isQuitting = true;
 		}
 	}
 }

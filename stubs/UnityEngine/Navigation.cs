@@ -11,7 +11,6 @@ namespace UnityEngine
 	public class NavMeshPath
 	{
 		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-		public Vector3[] corners { get; internal set; } = new Vector3[0];
 	}
 
 	public class NavMeshAgent : Behaviour
@@ -45,7 +44,6 @@ namespace UnityEngine
 
 		public bool CalculatePath(Vector3 target, NavMeshPath path)
 		{
-			path.corners = new[] { transform.position, target };
 			path.status = NavMeshPathStatus.PathComplete;
 			return true;
 		}

@@ -42,13 +42,11 @@ namespace UnityEngine
 	{
 		Force = 0,
 		Impulse = 1,
-		Acceleration = 5,
 	}
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-		public float mass { get; set; } = 1f;
 
 		public void AddForce(Vector3 force)
 		{
@@ -62,25 +60,16 @@ namespace UnityEngine
 
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force * (Time.fixedDeltaTime / mass); break;
-				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
+			// of a mass of 1: a force acts over one physics step, an impulse at once
+			velocity += mode == ForceMode.Impulse ? force : force * Time.fixedDeltaTime;
 		}
 	}
 
+	// nothing reads a ray back: Raycast has no scene geometry to hit
 	public struct Ray
 	{
-		public Vector3 origin;
-		public Vector3 direction;
-
 		public Ray(Vector3 origin, Vector3 direction)
 		{
-			this.origin = origin;
-			this.direction = direction.normalized;
 		}
 	}
 

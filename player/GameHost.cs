@@ -577,7 +577,8 @@ public class GameHost
 				Tree(args.Count > 1 ? args[1] : null);
 				break;
 			case "tap":
-				Target(args, 2).SendMessage("OnClick");
+				Need(args, 2);
+				Lookup(args[1]).SendMessage("OnClick");
 				break;
 			case "type":
 				Need(args, 3);
@@ -585,11 +586,12 @@ public class GameHost
 				break;
 			case "send":
 				Need(args, 3);
-				object arg = Argument(Lookup(args[1]), args[2], args.Count > 3 ? args[3] : null);
+				GameObject go = Lookup(args[1]);
+				object arg = Argument(go, args[2], args.Count > 3 ? args[3] : null);
 				if (arg is string || arg == null)
 					Engine.UnitySendMessage(args[1], args[2], (string)arg);
 				else
-					Lookup(args[1]).SendMessage(args[2], arg);
+					go.SendMessage(args[2], arg);
 				break;
 			case "wait":
 				Need(args, 2);
@@ -632,12 +634,6 @@ public class GameHost
 			}
 		}
 		return sArg;
-	}
-
-	private GameObject Target(List<string> args, int nCount)
-	{
-		Need(args, nCount);
-		return Lookup(args[1]);
 	}
 
 	/// An input field: under an active object (the nearest on its path), as the scene would hold it.

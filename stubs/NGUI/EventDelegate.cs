@@ -135,18 +135,13 @@ public class EventDelegate
 
 	public static void Add(List<EventDelegate> list, EventDelegate ev)
 	{
-		Add(list, ev, ev != null && ev.oneShot);
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool bOneShot)
-	{
 		if (list == null || ev == null)
 			return;
 		foreach (EventDelegate del in list)
 			if (del != null && del.Same(ev))
 				return;
 		EventDelegate copy = ev.m_callback != null ? new EventDelegate(ev.m_callback) : new EventDelegate(ev.m_target, ev.m_sMethodName);
-		copy.oneShot = bOneShot;
+		copy.oneShot = ev.oneShot;
 		list.Add(copy);
 	}
 

@@ -96,7 +96,7 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Execute(m_lnRunning);
 		foreach (EventDelegate del in m_lnRunning)
 			if (del != null && !del.oneShot)
-				EventDelegate.Add(onFinished, del, del.oneShot);
+				EventDelegate.Add(onFinished, del);
 		m_lnRunning = null;
 		current = before;
 	}

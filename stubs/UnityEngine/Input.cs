@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's input and screen: no key or button is ever down; touches and mouse position are as the host sets them.
+// Stand-in for the Unity engine's input and screen: no key or button is ever down, no finger touches, the mouse rests at the origin.
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -22,17 +22,11 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		private static Touch[] s_touches = new Touch[0];
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-		public static Vector3 mousePosition { get; set; }
+		public static Touch[] touches { get { return new Touch[0]; } }
 
-		public static Touch[] touches
-		{
-			get { return (Touch[])s_touches.Clone(); }
-			set { s_touches = value ?? new Touch[0]; }
-		}
-
-		public static int touchCount { get { return s_touches.Length; } }
+		public static int touchCount { get { return 0; } }
 
 		/// No keyboard: no key is ever pressed.
 		public static bool GetKeyDown(KeyCode key)

@@ -19,11 +19,10 @@ namespace LitJson
 			}
 		}
 
+		/// The game reads JsonData only (ToObject<JsonData>).
 		public static T ToObject<T>(string sJson)
 		{
-			if (typeof(T) == typeof(JsonData))
-				return (T)(object)ToObject(sJson);
-			return JsonSerializer.Deserialize<T>(sJson, new JsonSerializerOptions { IncludeFields = true });
+			return (T)(object)ToObject(sJson);
 		}
 	}
 }

@@ -4,11 +4,10 @@ using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour
 {
+	// the states the game sets: no pointer hovers or presses here
 	public enum State
 	{
 		Normal,
-		Hover,
-		Pressed,
 		Disabled,
 	}
 
@@ -16,8 +15,6 @@ public class UIButtonColor : MonoBehaviour
 	private Color m_defaultColor = Color.white;
 	protected State m_state = State.Normal;
 
-	public Color hover = new Color(0.88f, 0.88f, 0.88f, 1f);
-	public Color pressed = new Color(0.72f, 0.72f, 0.72f, 1f);
 	public Color disabledColor = Color.grey;
 
 	/// The colour of the widget in the normal state (taken from the widget until set).
@@ -60,13 +57,7 @@ public class UIButtonColor : MonoBehaviour
 		m_state = state;
 		if (w == null)
 			return;
-		switch (state)
-		{
-			case State.Hover: w.color = hover; break;
-			case State.Pressed: w.color = pressed; break;
-			case State.Disabled: w.color = disabledColor; break;
-			default: w.color = m_defaultColor; break;
-		}
+		w.color = state == State.Disabled ? disabledColor : m_defaultColor;
 	}
 }
 
@@ -79,6 +70,7 @@ public class UIButton : UIButtonColor
 	private string m_sNormalSprite;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
+	// the game sets the hover and pressed sprites too; nothing hovers or presses
 	public string hoverSprite;
 	public string pressedSprite;
 	public string disabledSprite;
@@ -142,13 +134,7 @@ public class UIButton : UIButtonColor
 		if (m_sNormalSprite == null && sprite != null)
 			m_sNormalSprite = sprite.spriteName;
 		base.SetState(state, bImmediate);
-		switch (state)
-		{
-			case State.Hover: SetSprite(string.IsNullOrEmpty(hoverSprite) ? m_sNormalSprite : hoverSprite); break;
-			case State.Pressed: SetSprite(pressedSprite); break;
-			case State.Disabled: SetSprite(disabledSprite); break;
-			default: SetSprite(m_sNormalSprite); break;
-		}
+		SetSprite(state == State.Disabled ? disabledSprite : m_sNormalSprite);
 	}
 
 	/// A click, as NGUI delivers it: runs onClick with current set to this button.

@@ -42,20 +42,20 @@ public class GameHost
 		{ "achieve", new[] { Obj("UI Root", typeof(CAchieveController)) } },
 		{ "guild", new[] { Obj("UI Root", typeof(CGuildController)) } },
 		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController), typeof(AudioSource)) } },
-		{ "a", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
+		{ "a", DungeonField() },
 		// the dungeon stages the server names (seed [stages]); the player brings the UI Root from the bundle
-		{ "a01_01", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
-		{ "a01_02", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
-		{ "a01_02_2", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
-		{ "a02_01", new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) } },
+		{ "a01_01", DungeonField() },
+		{ "a01_02", DungeonField() },
+		{ "a01_02_2", DungeonField() },
+		{ "a02_01", DungeonField() },
 		// the free battle's fields (a<area>_s<difficulty>): CFreeStageController adds CFreePlayer to FreePlayer
 		{ "a01_s01", FreeField() },
 		{ "a01_s02", FreeField() },
 		{ "a01_s03", FreeField() },
 		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Fighter("Player", typeof(CTutoPlayer), typeof(CharacterController)) } },
 		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Fighter("PVPPlayer", typeof(CPVPPlayer)), Fighter("PVPEnemy", typeof(CPVPEnemy), typeof(SkinnedMeshRenderer)) } },
-		{ "a05_pvp", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Fighter("TPVPPlayer", typeof(CTPVPPlayer)), Fighter("TPVPEnemy", typeof(CTPVPEnemy)) } },
-		{ "a05_pvp_01", new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Fighter("TPVPPlayer", typeof(CTPVPPlayer)), Fighter("TPVPEnemy", typeof(CTPVPEnemy)) } },
+		{ "a05_pvp", TeamPvpField() },
+		{ "a05_pvp_01", TeamPvpField() },
 		// the guild battle: CGuildBtlStage renames "UI Root GB" to "UI Root" at its Awake; three fighters a side
 		{ "Gd_pvp_01", new[]
 			{
@@ -82,6 +82,16 @@ public class GameHost
 	private static object[] Fighter(string sName, params Type[] components)
 	{
 		return Obj(sName, [.. components, typeof(NavMeshAgent), typeof(AudioSource), typeof(TweenPosition)]);
+	}
+
+	private static object[][] DungeonField()
+	{
+		return new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) };
+	}
+
+	private static object[][] TeamPvpField()
+	{
+		return new[] { Obj("Stage", typeof(CTeamPvpStage)), Obj("UI Root TeamPvp", typeof(CTPVPUIController)), Fighter("TPVPPlayer", typeof(CTPVPPlayer)), Fighter("TPVPEnemy", typeof(CTPVPEnemy)) };
 	}
 
 	private static object[][] FreeField()

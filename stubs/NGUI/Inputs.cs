@@ -20,7 +20,6 @@ public class UIInput : MonoBehaviour
 				m_label = transform.Find("Label").GetComponent<UILabel>();
 			return m_label;
 		}
-		set { m_label = value; }
 	}
 
 	public string value

@@ -432,7 +432,7 @@ namespace UnityEngine
 
 		#endregion
 
-		#region Coroutines and Invoke
+		#region Coroutines
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string sMethod)
 		{
@@ -559,7 +559,7 @@ namespace UnityEngine
 		#region Frames
 
 		/// One frame of the player loop: Start, FixedUpdate, physics, Update, animators and agents,
-		/// Invoke, coroutines, LateUpdate, end-of-frame coroutines, destruction, scene loading.
+		/// coroutines, LateUpdate, end-of-frame coroutines, destruction, scene loading.
 		public static void Frame()
 		{
 			Time.Advance(kFrameTime);

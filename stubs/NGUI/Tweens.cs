@@ -7,7 +7,6 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style
 	{
 		Once,
-		Loop,
 		PingPong,
 	}
 
@@ -56,12 +55,7 @@ public abstract class UITweener : MonoBehaviour
 		if (Time.time < m_fStartTime)
 			return;
 		m_fFactor += amountPerDelta * Time.deltaTime;
-		if (style == Style.Loop)
-		{
-			if (m_fFactor > 1f)
-				m_fFactor -= Mathf.Floor(m_fFactor);
-		}
-		else if (style == Style.PingPong)
+		if (style == Style.PingPong)
 		{
 			if (m_fFactor > 1f)
 			{

@@ -26,6 +26,8 @@ namespace AllStars.Server
 		// (area 6: 15 in its dungeons 5, 10 and 15); the other reward card's price
 		private static readonly int[] s_arrContinueDia = { 0, 3, 4, 5, 7, 10, 12 };
 		private const int ANOTHER_CARD_DIA = 10;
+		// the exp booster (goods 35) in use: each hero's gain counts this many times, as CGameProxy's m_fIncExpr
+		private const double EXP_BOOSTER = 1.3;
 
 		// rows: ret, new posts, event dungeons open now (+empty), the area and dungeon the account rules (the last of the map; 0 0: none)
 		private void GetRulerInfo(Account acnt, XElement req, Rows rows)
@@ -137,6 +139,7 @@ namespace AllStars.Server
 			acnt.PlayWon = false;
 			acnt.PlayDgn = nAreaCd * 100 + nDgnCd;
 			acnt.PlayAnother = false;
+			acnt.PlayWingBack = false;
 			rows.Add(RET_OK).Add(nAreaCd).Add(nDgnCd).Add(acnt.PlayNo).Add(nRefill).Add(acnt.Diamond).Add(acnt.Row());
 			rows.List(stages, true);
 			rows.List(None(), true);
@@ -195,6 +198,7 @@ namespace AllStars.Server
 			List<string[]> updated = new List<string[]>();
 			string[] gains = { "0", "0", "0" };
 			int nTopGain = 0;
+			double dBoost = UseGoodsRows(acnt).Exists(u => u[0] == "35") ? EXP_BOOSTER : 1;
 			for (int i = 0; i < arrHero.Length && i < arrExp.Length && bWin; i++)
 			{
 				int nGain;
@@ -202,7 +206,7 @@ namespace AllStars.Server
 				if (hero == null || !int.TryParse(arrExp[i], out nGain))
 					continue;
 				int nOld = int.Parse(hero[5]);
-				int nNew = nOld + Math.Clamp(nGain, 0, nMaxExp);
+				int nNew = nOld + (int)(Math.Clamp(nGain, 0, nMaxExp) * dBoost);
 				if (i < gains.Length)
 					gains[i] = (nNew - nOld).ToString();
 				nTopGain = Math.Max(nTopGain, nNew - nOld);
@@ -227,10 +231,11 @@ namespace AllStars.Server
 				if (Int(req, "evt") > 0)
 					acnt.EventTimes[Int(req, "evt")] = Math.Min(dTime, acnt.EventTimes.GetValueOrDefault(Int(req, "evt"), dTime));
 			}
-			else if (Int(req, "pno") == acnt.PlayNo)
+			else if (Int(req, "pno") == acnt.PlayNo && !acnt.PlayWingBack)
 			{
-				// a lost play: its wing is returned ("返却ウィング"); the play may still go on (ContinuePlay)
+				// a lost play: its wing is returned ("返却ウィング") once; the play may still go on (ContinuePlay)
 				AddWings(acnt, 1);
+				acnt.PlayWingBack = true;
 			}
 			string sLvlUp = AccountLevel(acnt.Exp) > nOldLvl ? "Y" : "N";
 			string sTime = ((string)req.Attribute("ptm") ?? "0").Split('.')[0];
@@ -320,14 +325,15 @@ namespace AllStars.Server
 			rows.Add(RET_OK).Add(acnt.PlayNo).Add(acnt.Diamond).Add(acnt.Row());
 		}
 
-		// the areas whose every dungeon the account cleared: areaCd, received (Y/N)
+		// the areas whose every dungeon the account cleared (the map opens them one after another: up to the last cleared,
+		// CurArea): areaCd, received (Y/N)
 		private List<string[]> AreaRewardRows(Account acnt)
 		{
 			List<string[]> list = new List<string[]>();
 			foreach (string[] a in m_seed.Rows("areas"))
 			{
 				int nAreaCd = int.Parse(a[0]);
-				if (m_seed.Rows("dungeons").TrueForAll(d => d[0] != a[0] || acnt.Cleared.Contains(a[0] + "/" + d[1])))
+				if (m_seed.Rows("dungeons").TrueForAll(d => d[0] != a[0] || acnt.CurArea >= nAreaCd * 100 + int.Parse(d[1])))
 					list.Add(new string[] { a[0], acnt.AreaRewards.Contains(nAreaCd) ? "Y" : "N" });
 			}
 			return list;

@@ -158,7 +158,7 @@ namespace AllStars.Server
 
 		#region Post box
 
-		// a post's reward reaches the account; the wings go to the platform's play points
+		// a post's reward reaches the account; the wings go to the platform's play points (the day's wing present received)
 		private void Reward(Account acnt, int nItemCd, int nCnt)
 		{
 			switch (nItemCd)
@@ -171,6 +171,8 @@ namespace AllStars.Server
 				break;
 			case ITEM_WING:
 				AddWings(acnt, nCnt);
+				Today(acnt);
+				acnt.DailyCounts["wing post"] = 1;
 				break;
 			case ITEM_SOCIAL:
 				acnt.SummonPoint += nCnt;

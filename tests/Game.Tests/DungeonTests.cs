@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using MobbloGameLib;
 using UnityEngine;
 using Xunit;
 
@@ -145,7 +146,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void AnEntrySpendsAWingAndAWingPostRefillsThem()
+	public void AnEntrySpendsAWingAWingPostRefillsThemAndAtNoneTheAlertOffersADiamond()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
@@ -167,6 +168,19 @@ public class DungeonTests
 			host.Run("tap \"UI Root/PanelView/Grid1/000:PostItem:1/Button\"");
 			host.Run("wait 2");
 			Assert.Equal(9, CGameProxy.Instance.CurrentWing);
+
+			// the nine spent, the alert offers a diamond now the wing present was received (before it: the post box)
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			for (int i = 0; i < 9; i++)
+			{
+				Play(host, 1, null, 0);
+				host.Run("send \"UI Root\" ConformHandler");
+				host.Run("wait 10");
+			}
+			Play(host, 1, null, 0);
+			host.Run("tree \"UI Root Area(Clone)/PanelAlert\"");
+			Assert.Contains("ダイヤ1個を消費して挑戦しますか？", output.ToString());
 		}
 		finally
 		{
@@ -174,11 +188,11 @@ public class DungeonTests
 		}
 	}
 
-	// from the map: enters the dungeon D0<nDgn> (0: the area's event dungeon), then for nSeconds taps sTap each second
+	// from the map: enters the dungeon D<nDgn, two digits> (0: the area's event dungeon), then for nSeconds taps sTap each second
 	// ("Auto": once; null: none)
 	private static void Play(GameHost host, int nDgn, string sTap, int nSeconds)
 	{
-		host.Run(nDgn == 0 ? "send \"UI Root Area(Clone)\" OpenEventDungeon" : "tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D0" + nDgn + "\"");
+		host.Run(nDgn == 0 ? "send \"UI Root Area(Clone)\" OpenEventDungeon" : "tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D" + nDgn.ToString("00") + "\"");
 		host.Run("wait 1");
 		host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
 		host.Run("wait 10");
@@ -218,6 +232,15 @@ public class DungeonTests
 			Assert.DoesNotContain("PanelFailure", output.ToString());
 			Assert.Equal(47, CGameProxy.Instance.Diamond);
 			Assert.Equal("a01_01", Application.loadedLevelName);
+
+			// lost again and given up: the play's wing came back once
+			host.Run("wait 200");
+			host.Run("send \"UI Root\" CloseAlert");
+			host.Run("tap \"UI Root/GameTextPanel/PanelFailure/ButtonGomap\"");
+			host.Run("wait 10");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelWindow/TopUI/Wing\"");
+			Assert.Contains("Label \"5/5\"", output.ToString());
 		}
 		finally
 		{
@@ -226,7 +249,7 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void ForestTwoWarpsPastItsTrapAndClearingTheAreaGivesItsRewardOnce()
+	public void ForestTwoWarpsPastItsTrap()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
@@ -252,10 +275,33 @@ public class DungeonTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/Panel/Area\"");
 			Assert.Contains("Label \"1 - 2\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
 
-			// its clear clears the area: the reward waits on the header
-			host.Run("wait 80");
+	[Fact]
+	public void ClearingForestsFifteenthOpensDesertsFirstAndTheAreasRewardOnce()
+	{
+		// the seed's veteran has cleared Forest up to its 14th
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon", "mobblo-veteran.json");
+		try
+		{
+			Play(host, 15, "Auto", 60);
 			BackToMap(host);
+			host.Run("send \"UI Root Area(Clone)\" GoNextArea");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelWindow/DungeonBg\"");
+			Assert.Contains("D01 [blank]", output.ToString());
+			Assert.Contains("D02 [button_lock]", output.ToString());
+
+			// the cleared area's reward waits on its header
+			host.Run("send \"UI Root Area(Clone)\" GoPrevArea");
+			host.Run("wait 3");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root Area(Clone)/Header/Rewards\"");
 			Assert.Contains("Sprite", output.ToString());
@@ -269,6 +315,38 @@ public class DungeonTests
 			Assert.Contains("Label \"エリアクリア報酬\"", sTree);
 			Assert.DoesNotContain("Rewards", sTree);
 			Assert.True(CGameProxy.Instance.IsNewPost);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void TheExpBoosterRaisesTheHeroesExp()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			host.Run("tap \"UI Root/PanelView/Grid/ShopItem:00007:35/SpriteBg/Button230\"");
+			host.Run("tap \"UI Root/PanelAlert2/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+			host.Run("send \"UI Root\" CloseAlert");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Steps.Go(host, "GoDungeon");
+
+			// Forest 1's monsters give each hero 30 exp, 39 with the booster
+			Play(host, 1, "Auto", 60);
+			host.Run("tap \"UI Root/GameTextPanel/PanelRewards/Sprite/ButtonOK\"");
+			host.Run("wait 5");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess/Result1\"");
+			Assert.Contains("AcqExpr \"39\"", output.ToString());
 		}
 		finally
 		{

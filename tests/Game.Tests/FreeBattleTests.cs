@@ -96,6 +96,34 @@ public class FreeBattleTests
 	}
 
 	[Fact]
+	public void TheAreaMapsFreeBattleShowsItsKeysAndOpensOne()
+	{
+		const string kMap = "UI Root Area(Clone)/";
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon", "mobblo-veteran.json");
+		try
+		{
+			// the veteran's keys: a gold, two silver, three bronze; the silver box holds 10 crystals
+			host.Run("send \"UI Root Area(Clone)\" OpenFreeBattle");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kMap + "PanelField/Bg/MainSprite/SubBG3/Key/SilverSprite\"");
+			Assert.Contains("CntLabel \"2\"", output.ToString());
+			host.Run("tap \"" + kMap + "PanelField/Bg/MainSprite/SubBG3/Key/Silver:10102\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kMap + "PanelBoxReward/Bg\"");
+			Assert.Contains("Label \"クリスタル 10\"", output.ToString());
+			Assert.Contains("Text \"シルバーキー\"", output.ToString());
+		}
+		finally
+		{
+			Game.settingsPath = null;
+			host.Stop();
+		}
+	}
+
+	[Fact]
 	public void AHarderFieldWithABoosterIsPlayedToItsSavedResult()
 	{
 		const string kField = "UI Root Main(Clone)/PanelField/Bg/MainSprite/";

@@ -5,7 +5,7 @@ using Xunit;
 
 public class JewelTests
 {
-	// the seed's veteran (area 1-05 cleared, 250 jewels, five red stones and two green ones) up to the team screen
+	// the seed's veteran (area 1-14 cleared, 250 jewels, five red stones and two green ones) up to the team screen
 	private static GameHost BootVeteranToTeam(StringWriter output)
 	{
 		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
@@ -41,6 +41,24 @@ public class JewelTests
 			string sBefore = made.Groups[1].Value == "1" ? "5" : made.Groups[1].Value == "2" ? "2" : "0";
 			string sCnt = Tree(host, output, "UI Root/PanelJwlComp/PanelBg/JewelBg/Jwl" + made.Groups[1].Value + "1/Cnt");
 			Assert.Contains("Cnt \"(" + (int.Parse(sBefore) + 1) + " / 5)\"", sCnt);
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void SellingAStoneNamesIt()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = BootVeteranToTeam(output);
+		try
+		{
+			host.Run("tap \"UI Root/PanelJwl/PanelView/Grid/Jwl11/ButtonSell\"");
+			host.Run("wait 2");
+			Assert.Contains("売却:レッドジェム Lv1", Tree(host, output, "UI Root/PanelAlert"));
 		}
 		finally
 		{

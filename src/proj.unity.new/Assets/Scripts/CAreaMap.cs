@@ -287,6 +287,7 @@ public class CAreaMap : MonoBehaviour
 		CGameProxy.Instance.SelectKeyRewardFinish += new CGameProxy.SelectKeyRewardFinishDelegate(SelectKeyRewardFinishHandler);		
 		CGameProxy.Instance.ReceiveAreaRewardsFinish += new CGameProxy.ReceiveAreaRewardsFinishDelegate(ReceiveAreaRewardsFinishHandler);
 		CGameProxy.Instance.GetEventDungeonRankListFinish += new CGameProxy.GetEventDungeonRankListFinishDelegate(GetEventDungeonRankListFinishHandler);
+		CGameProxy.Instance.GetFreeBattleInfoFinish += new CGameProxy.GetFreeBattleInfoFinishDelegate(GetFreeBattleInfoFinishHandler);
 				
         UpdateResourceHandler();
 
@@ -307,6 +308,7 @@ public class CAreaMap : MonoBehaviour
 	{
 		if (CGameProxy.Instance != null)
 		{		
+			CGameProxy.Instance.GetFreeBattleInfoFinish -= new CGameProxy.GetFreeBattleInfoFinishDelegate(GetFreeBattleInfoFinishHandler);
 			CGameProxy.Instance.GetEventDungeonRankListFinish -= new CGameProxy.GetEventDungeonRankListFinishDelegate(GetEventDungeonRankListFinishHandler);
 			CGameProxy.Instance.ReceiveAreaRewardsFinish -= new CGameProxy.ReceiveAreaRewardsFinishDelegate(ReceiveAreaRewardsFinishHandler);
 			CGameProxy.Instance.SelectKeyRewardFinish -= new CGameProxy.SelectKeyRewardFinishDelegate(SelectKeyRewardFinishHandler);

@@ -98,14 +98,6 @@ namespace AllStars.Server
 			return n;
 		}
 
-		// the member row with the attendance of today
-		private string[] AttendMemberRow(Guild guild, Account acnt)
-		{
-			string[] row = MemberRow(guild, Member(guild, acnt.No));
-			row[5] = Attended(acnt.No) ? "Y" : "N";
-			return row;
-		}
-
 		// the attendance reward: (tier + 1) x ceil(level / 2) diamonds, a tier each 10 attendances of the guild (up to 4)
 		private int AttendReward(Guild guild)
 		{
@@ -296,7 +288,7 @@ namespace AllStars.Server
 			rows.Add(nType).Add(Now()).Add(Attended(acnt.No) ? 1 : 0).Add(m_attdCount.GetValueOrDefault(acnt.No));
 			rows.Add(AttendedToday(guild)).Add(m_guildAttd.GetValueOrDefault(guild.Code));
 			rows.Add(RewardTaken(acnt.No) ? 1 : 0);
-			rows.Add(AttendMemberRow(guild, acnt));
+			rows.Add(MemberRow(guild, Member(guild, acnt.No)));
 		}
 
 		private void GetGuildAttend(Account acnt, XElement req, Rows rows)
@@ -320,9 +312,7 @@ namespace AllStars.Server
 				m_attdDay[acnt.No] = Today();
 				m_attdCount[acnt.No] = m_attdCount.GetValueOrDefault(acnt.No) + 1;
 				m_guildAttd[guild.Code] = m_guildAttd.GetValueOrDefault(guild.Code) + 1;
-				string[] m = Member(guild, acnt.No);
-				m[2] = (int.Parse(m[2]) + kGuildAttdPoint).ToString();
-				guild.Point += kGuildAttdPoint;
+				AddMemberPoint(guild, Member(guild, acnt.No), kGuildAttdPoint);
 			}
 			rows.Add(RET_OK).Add(0);
 			AttendRows(acnt, guild, 1, rows);
@@ -484,7 +474,7 @@ namespace AllStars.Server
 			r.Points += nGP;
 			mine.Points += nGP;
 			Guild guild = FindGuild(log[0]);
-			guild.Point += nGP;
+			AddMemberPoint(guild, Member(guild, acnt.No), nGP);
 			acnt.SummonPoint += nSP;
 			rows.Add(RET_OK).Add(r.Streak).Add(nGP).Add(nSP).Add(r.Points);
 		}

@@ -2,6 +2,7 @@
 // those of the seed (made by other accounts) and those the accounts make; members, applications, notices, buildings.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -18,7 +19,7 @@ namespace AllStars.Server
 			public int Point;
 			public int MaxMembers = 20;
 			public int Background = 1;
-			public List<string[]> Members = new List<string[]>();		// acntNo|grade (0 master)|point|level|nickname
+			public List<string[]> Members = new List<string[]>();		// acntNo|grade (0 master)|point|level|nickname|day of the point|last login
 			public List<long> Applicants = new List<long>();
 			public List<string[]> Notices = new List<string[]>();		// regNo|contents|date
 			public List<string[]> Buildings = new List<string[]>();	// seed [guildbuildings] rows
@@ -52,7 +53,8 @@ namespace AllStars.Server
 
 		#region State
 
-		// the guilds, at the first look made from the seed's [guilds], [guildmembers], [guildnotices]
+		// the guilds, at the first look made from the seed's [guilds], [guildmembers] (the day of their points and their
+		// last login counted back from now), [guildnotices]
 		private List<Guild> Guilds()
 		{
 			if (m_guilds != null)
@@ -68,7 +70,9 @@ namespace AllStars.Server
 				foreach (string[] m in m_seed.Rows("guildmembers"))
 				{
 					if (m[0] == g[0])
-						guild.Members.Add(new string[] { m[1], m[2], m[3], m[4], m[5] });
+						guild.Members.Add(new string[] { m[1], m[2], m[3], m[4], m[5],
+							DateTime.Now.AddDays(-int.Parse(m[6])).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+							DateTime.Now.AddMinutes(-int.Parse(m[7])).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) });
 				}
 				foreach (string[] n in m_seed.Rows("guildnotices"))
 				{
@@ -145,20 +149,33 @@ namespace AllStars.Server
 		}
 
 		// MakeGuildMemVO: acntNo, grade, guild, point, point date, attended (Y/N), attend date, level, nickname,
-		// last login, photo; an account of this server shows its own level and nickname
+		// last login, photo; an account of this server shows its own level, nickname and last login
 		private string[] MemberRow(Guild g, string[] m)
 		{
 			string sLevel = m[3];
 			string sNick = m[4];
+			string sLogin = m[6];
 			string sPhoto = "";
+			string sAttd = m_attdDay.GetValueOrDefault(long.Parse(m[0]), "");
 			Account acnt;
 			if (m_byNo.TryGetValue(long.Parse(m[0]), out acnt))
 			{
 				sLevel = AccountLevel(acnt.Exp).ToString();
 				sNick = acnt.Nick;
+				sLogin = LastLogin(acnt);
 				sPhoto = acnt.ProfileImage;
 			}
-			return new string[] { m[0], m[1], g.Code.ToString(), m[2], Now(), "N", Now(), sLevel, sNick, Now(), sPhoto };
+			return new string[] { m[0], m[1], g.Code.ToString(), m[2], m[5], sAttd.Length > 0 ? "Y" : "N", sAttd, sLevel, sNick, sLogin, sPhoto };
+		}
+
+		// the member brings the guild nPt points: his points are the day's (a new day starts them anew)
+		private static void AddMemberPoint(Guild g, string[] m, int nPt)
+		{
+			if (m[5] != Today())
+				m[2] = "0";
+			m[2] = (int.Parse(m[2]) + nPt).ToString();
+			m[5] = Today();
+			g.Point += nPt;
 		}
 
 		// MakeGuildBdVO (field 0 unread): guild, bdCd, level, reqPt, reqLvl, attr, actDia, actPt, name, func, maxLvl,
@@ -246,7 +263,7 @@ namespace AllStars.Server
 			}
 			acnt.Gold -= kGuildMakeGold;
 			Guild guild = NewGuild(++m_lnNextNo, sName, nEmblem, sIntro);
-			guild.Members.Add(new string[] { acnt.No.ToString(), "0", "0", "", "" });
+			guild.Members.Add(new string[] { acnt.No.ToString(), "0", "0", "", "", "", "" });
 			foreach (Guild g in Guilds())
 				g.Applicants.Remove(acnt.No);
 			Guilds().Add(guild);
@@ -357,7 +374,7 @@ namespace AllStars.Server
 				rows.Add("-6");
 				return;
 			}
-			guild.Members.Add(new string[] { acnt.No.ToString(), "5", "0", "", "" });
+			guild.Members.Add(new string[] { acnt.No.ToString(), "5", "0", "", "", "", "" });
 			foreach (Guild g in Guilds())
 			{
 				g.Invited.Remove(acnt.No);

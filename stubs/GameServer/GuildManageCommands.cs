@@ -51,7 +51,7 @@ namespace AllStars.Server
 			{
 				Account app;
 				if (m_byNo.TryGetValue(lnNo, out app))
-					list.Add(new string[] { guild.Code.ToString(), lnNo.ToString(), AccountLevel(app.Exp).ToString(), app.Nick, Now(), app.ProfileImage });
+					list.Add(new string[] { guild.Code.ToString(), lnNo.ToString(), AccountLevel(app.Exp).ToString(), app.Nick, LastLogin(app), app.ProfileImage });
 			}
 			return list;
 		}
@@ -100,7 +100,7 @@ namespace AllStars.Server
 				nRet = -4;
 			else
 			{
-				guild.Members.Add(new string[] { lnApp.ToString(), "5", "0", "", "" });
+				guild.Members.Add(new string[] { lnApp.ToString(), "5", "0", "", "", "", "" });
 				foreach (Guild g in Guilds())
 					g.Applicants.Remove(lnApp);
 			}

@@ -80,6 +80,7 @@ namespace AllStars.Server
 				a.PvpScore = int.Parse(r[3]);
 				a.PvpWin = int.Parse(r[4]);
 				a.PvpLose = int.Parse(r[5]);
+				a.LastLogin = DateTime.Now.AddMinutes(-int.Parse(r[7]));
 				string[] arrHero = r[6].Split(':');
 				a.PvpDeck = new int[3];
 				for (int i = 0; i < arrHero.Length && i < 3; i++)

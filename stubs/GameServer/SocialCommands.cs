@@ -1,7 +1,5 @@
 // The stand-in of the game server: the commands of the achievement and friend screens.
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -109,8 +107,7 @@ namespace AllStars.Server
 			for (int i = 0; i < friends.Count; i++)
 			{
 				string[] f = friends[i];
-				string sLast = DateTime.Now.AddMinutes(-int.Parse(f[4])).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-				list.Add(new string[] { f[0], f[1], "", sLast, "1", (i + 1).ToString(), "F", "Y", f[2], "1:2:3", f[3], "0", "0" });
+				list.Add(new string[] { f[0], f[1], "", LastLogin(Other(f[0])), "1", (i + 1).ToString(), "F", "Y", f[2], "1:2:3", f[3], "0", "0" });
 			}
 			rows.Add(RET_OK).Add(Now());
 			rows.List(list, false);

@@ -2,6 +2,7 @@
 // search, adding and deleting friends, and the social points (SP) given to friends, once a day each.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace AllStars.Server
@@ -61,6 +62,7 @@ namespace AllStars.Server
 				a.UserId = r[3];
 				a.Nick = r[1];
 				a.Exp = int.Parse(r[2]);
+				a.LastLogin = DateTime.Now.AddMinutes(-int.Parse(r[4]));
 				a.Tutorial = "Y";
 				a.MaxSlot = m_seed.Int("maxslot", 20);
 				a.MaxTeam = m_seed.Int("maxteam", 3);
@@ -83,6 +85,12 @@ namespace AllStars.Server
 			if (long.TryParse(sId, out lnNo) && m_byNo.TryGetValue(lnNo, out a))
 				return a;
 			return m_byUser.TryGetValue(sId, out a) ? a : null;
+		}
+
+		// an account's last login as the rows carry it
+		private static string LastLogin(Account a)
+		{
+			return a.LastLogin.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		}
 
 		private string[] FriendOf(Account acnt, long lnNo)
@@ -275,7 +283,7 @@ namespace AllStars.Server
 			Guild g = GuildOf(other);
 			return new string[]
 			{
-				other.No.ToString(), other.Nick, other.ProfileImage, Now(), Relation(acnt, other).ToString(), (nIdx + 1).ToString(),
+				other.No.ToString(), other.Nick, other.ProfileImage, LastLogin(other), Relation(acnt, other).ToString(), (nIdx + 1).ToString(),
 				"F", "Y", other.Exp.ToString(), "1:2:3", other.UserId, g == null ? "0" : g.Code.ToString(), g == null ? "0" : g.Emblem.ToString(),
 			};
 		}
@@ -312,7 +320,7 @@ namespace AllStars.Server
 			{
 				Guild g = GuildOf(a);
 				body.Add(new XElement("friendRecomUser", new XAttribute("isFriend", false), new XAttribute("acntNo", a.No),
-					new XAttribute("nickname", a.Nick), new XAttribute("profileImg", a.ProfileImage), new XAttribute("loginTime", Now()),
+					new XAttribute("nickname", a.Nick), new XAttribute("profileImg", a.ProfileImage), new XAttribute("loginTime", LastLogin(a)),
 					new XAttribute("exp", a.Exp), new XAttribute("guildCode", g == null ? 0 : g.Code), new XAttribute("emb", g == null ? 0 : g.Emblem)));
 			}
 			return RET_OK;
@@ -333,7 +341,7 @@ namespace AllStars.Server
 			else if (Friends(acnt).Count >= kMaxFriends)
 				nRet = -2;
 			else
-				Friends(acnt).Add(new string[] { other.No.ToString(), other.Nick, other.Exp.ToString(), other.UserId, "0" });
+				Friends(acnt).Add(new string[] { other.No.ToString(), other.Nick, other.Exp.ToString(), other.UserId, ((int)(DateTime.Now - other.LastLogin).TotalMinutes).ToString() });
 			rows.Add(RET_OK).Add(nRet).Add(Relation(acnt, other)).Add("").Add("").Add(0);
 		}
 

@@ -36,11 +36,11 @@ public class FriendsTests
 		GameHost host = Steps.BootToScreen(output, "GoFriends");
 		try
 		{
-			// the recommended users: those not yet friends
+			// the recommended users: those not yet friends, with their last login
 			host.Run("tap \"" + kFriends + "/Tab4\"");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kFriends + "/Panel4\"");
-			Assert.Contains("Nicknm \"Lv4 Sora\"", output.ToString());
+			Assert.Matches("Nicknm \"Lv4 Sora\"\\s+Label \"最終ログイン30分前\"", output.ToString());
 			Assert.DoesNotContain("Aki", output.ToString());
 			host.Run("tap \"" + kFriends + "/Panel4/PanelView/Grid/FriendItem:0000/ButtonAdd\"");
 			host.Run("wait 1");
@@ -75,6 +75,41 @@ public class FriendsTests
 			Assert.DoesNotContain("Sora", sTree);
 			Assert.Contains("Nicknm \"Lv3 Aki\"", sTree);
 			Assert.Contains("Nicknm \"Lv2 Ren\"", sTree);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ADeletedFriendFoundAndAddedAgainKeepsHisLastLogin()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			// Ren (the second: the lower level) deleted, then found by his nickname and added again
+			host.Run("send \"" + kFriends + "/Panel3/PanelView/Grid/FriendItem:0001\" OnPress True");
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("tap \"" + kFriends + "/Tab4\"");
+			host.Run("type \"" + kFriends + "/Panel4/Input\" Ren");
+			host.Run("send \"UI Root\" GetGameFriendsListByNickname");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel4/PanelView/Grid\"");
+			Assert.Matches("Nicknm \"Lv2 Ren\"\\s+Label \"最終ログイン1時間 30分前\"", output.ToString());
+			host.Run("tap \"" + kFriends + "/Panel4/PanelView/Grid/FriendItem:0000/ButtonAdd\"");
+			host.Run("wait 1");
+			host.Run("tree \"UI Root/PanelToast\"");
+			Assert.Contains("フレンド:Renさん", output.ToString());
+
+			host.Run("send \"UI Root\" GoHome");
+			host.Run("wait 5");
+			Steps.Go(host, "GoFriends");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kFriends + "/Panel3\"");
+			Assert.Matches("Nicknm \"Lv2 Ren\"\\s+Label \"最終ログイン1時間 30分前\"", output.ToString());
 		}
 		finally
 		{

@@ -88,6 +88,32 @@ public class GuildManageTests
 	}
 
 	[Fact]
+	public void TheMembersAttendanceShowsAsHisPointsOfTheDayInTheMemberList()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
+		try
+		{
+			Steps.FoundGuild(host);
+			host.Run("send \"UI Root\" OpenAttendPopup");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelAttend/Sprite/ButtonAttd\"");
+			host.Run("wait 2");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonOk\"");
+			host.Run("tap \"UI Root/PanelGuild/Button/Member\"");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kMembers + "\"");
+			Assert.Matches("Nm \"Lv10 Hiro\"\\s+Label \"最終ログイン\\d+秒前\"\\s+Point \"10pt\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
 	public void AMemberWhoLeavesIsGoneFromTheMemberList()
 	{
 		StringWriter output = new StringWriter();

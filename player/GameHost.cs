@@ -152,7 +152,7 @@ public class GameHost
 	};
 
 	// the inspector's wiring the scenes hold under "UI Root": a button's onClick, a toggle's onChange or a tween's onFinished calls a
-	// method of the scene's controller; a toggle marked on starts checked (NGUI runs its onChange at Start)
+	// method of the scene's controller; a toggle marked on starts checked (NGUI runs its onChange at Start), a tab's toggle names its group
 	private static readonly Dictionary<string, string[][]> s_wiring = new Dictionary<string, string[][]>
 	{
 		{ "achieve", new[]
@@ -166,10 +166,10 @@ public class GameHost
 			} },
 		{ "friend", new[]
 			{
-				new[] { "toggle", "PanelFriends/Tab1", "SelectTabHandler" },
-				new[] { "toggle", "PanelFriends/Tab2", "SelectTabHandler" },
-				new[] { "toggle on", "PanelFriends/Tab3", "SelectTabHandler" },
-				new[] { "toggle", "PanelFriends/Tab4", "SelectTabHandler" },
+				new[] { "toggle", "PanelFriends/Tab1", "SelectTabHandler", "2" },
+				new[] { "toggle", "PanelFriends/Tab2", "SelectTabHandler", "2" },
+				new[] { "toggle on", "PanelFriends/Tab3", "SelectTabHandler", "2" },
+				new[] { "toggle", "PanelFriends/Tab4", "SelectTabHandler", "2" },
 			} },
 		{ "guild", new[]
 			{
@@ -210,13 +210,19 @@ public class GameHost
 				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow1", "AppGuildBtlHero" },
 				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow2", "AppGuildBtlHero" },
 				new[] { "trigger", "PanelGuildBattle/Bg/Sprite/Team/Arrow3", "AppGuildBtlHero" },
-				// the settings' tabs, a building's effect (ActivateGuildBd reads the button's name), the guild shop's tabs and its theme's apply
+				// the settings' tabs, a building's effect (ActivateGuildBd reads the button's name), the guild shop's tabs (buttons of one
+				// toggle group: CloseHousingPopup reads the second's toggle) and its theme's apply
 				new[] { "button", "PanelSetting/Bg/Sprite/Tab1", "SelectSettingTabHandler" },
 				new[] { "button", "PanelSetting/Bg/Sprite/Tab2", "SelectSettingTabHandler" },
 				new[] { "button", "PanelBdInfo/Sprite/ButtonActDia", "ActivateGuildBd" },
 				new[] { "button", "PanelBdInfo/Sprite/ButtonActPt", "ActivateGuildBd" },
 				new[] { "button", "PanelShopInfo/Sprite/TabButton1", "SelectShopTabHandler" },
 				new[] { "button", "PanelShopInfo/Sprite/TabButton2", "SelectShopTabHandler" },
+				new[] { "radio", "PanelShopInfo/Sprite/TabButton1", "3" },
+				new[] { "radio", "PanelShopInfo/Sprite/TabButton2", "3" },
+				// a building's upgrade (the shop's on its first tab)
+				new[] { "button", "PanelBdInfo/Sprite/ButtonUpg", "UpgradeGuildBd" },
+				new[] { "button", "PanelShopInfo/Sprite/TapPanel1/ButtonUpg", "UpgradeGuildBd" },
 				new[] { "button", "PanelShopInfo/PanelShop/Sprite/ButtonApp", "UpdGuildBdThemePoss" },
 				.. ChatWindows(),
 			] },
@@ -248,6 +254,11 @@ public class GameHost
 				// the failure's continue for diamonds; the attack button
 				new[] { "button", "GameTextPanel/PanelAlert/Bg/Sprite/ButtonContinue", "ContinuePlay" },
 				new[] { "button", "Panel/Attack", "Attack" },
+				// the reward card, the result's panels and the continue, hidden until the result shows them
+				new[] { "hidden", "GameTextPanel/PanelRewards" },
+				new[] { "hidden", "GameTextPanel/PanelSuccess" },
+				new[] { "hidden", "GameTextPanel/PanelFailure" },
+				new[] { "hidden", "GameTextPanel/PanelAlert" },
 			} },
 		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items)
 		{ "post", new[]
@@ -264,8 +275,8 @@ public class GameHost
 		{ "UI Root Free", new[] { new[] { "button", "Panel/Attack", "Attack" } } },
 		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },
-		{ "team", JewelPanels() },
-		{ "jewel", JewelPanels() },
+		{ "team", TeamPanels() },
+		{ "jewel", TeamPanels() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
 		// and the PVP round's result goes on to the next state when its scale tween has played
 		// and the fight order: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
@@ -280,13 +291,14 @@ public class GameHost
 		{ "a05_pvp_01", PvpPanels() },
 	};
 
-	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name); the keys
+	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name); the keys; the guide
 	private static string[][] AreaPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
 		for (int i = 1; i <= 5; i++)
 			wires.Add(new[] { "trigger", "PanelDgnInfo/Bg/Sprite/PassiveItem" + i, "TogglePassiveItem" });
 		wires.AddRange(KeyButtons());
+		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
 	}
 
@@ -324,18 +336,36 @@ public class GameHost
 		}
 		wires.AddRange(KeyButtons());
 		wires.AddRange(TutorialButtons());
+		// the slide menu's button (MoveSlideMenu swaps its sprite) and the help of the panels (OpenHelp reads the name after the ':');
+		// the buff skills' panel hidden until opened
+		wires.Add(new[] { "button", "SMenu/Sprite/Button", "MoveSlideMenu", "BtnSub01" });
+		wires.Add(new[] { "button", "PanelPlayerSkill/BgSprite/ButtonHelp:Skill", "OpenHelp" });
+		wires.Add(new[] { "hidden", "PanelPlayerSkill" });
+		wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/ButtonHelp:Pvp", "OpenHelp" });
+		wires.Add(new[] { "button", "PanelField/Bg/MainSprite/ButtonHelp:Fld", "OpenHelp" });
+		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/ButtonHelp:TPvp", "OpenHelp" });
 		return wires.ToArray();
 	}
 
-	// the guides' girl and the pointed button of a guide's step: each goes on to the next step
-	private static string[][] TutorialButtons()
+	// the guides' girl, hidden until a guide shows her: her button goes on to the next step
+	private static string[][] GuideGirl()
 	{
 		return new[]
 		{
 			new[] { "hidden", "PanelTutoGirl" },
 			new[] { "button", "PanelTutoGirl/Text/Button", "GoNextStep" },
-			new[] { "button", "PanelTutorial/Button", "GoNextStep" },
 		};
+	}
+
+	// the girl and the pointed button of a guide's step, hidden until a step points: each goes on to the next step
+	private static string[][] TutorialButtons()
+	{
+		return
+		[
+			.. GuideGirl(),
+			new[] { "button", "PanelTutorial/Button", "GoNextStep" },
+			new[] { "hidden", "PanelTutorial/Button" },
+		];
 	}
 
 	// the free battle panel's treasure keys (SelectKeyReward reads the key's item code after the ':' of the button's name),
@@ -354,9 +384,9 @@ public class GameHost
 		};
 	}
 
-	// the team screen's jewel panels: the stones of the list (Jwl<colour><grade>: equip, sell), the making's
-	// jewels and stones (Jwl00, Jwl<colour><grade>, the third grade made only), both panels hidden until opened
-	private static string[][] JewelPanels()
+	// the team screen's panels (the jewel screen's too): the jewel panels: the stones of the list (Jwl<colour><grade>: equip, sell),
+	// the making's jewels and stones (Jwl00, Jwl<colour><grade>, the third grade made only), both panels hidden until opened
+	private static string[][] TeamPanels()
 	{
 		List<string[]> wires = new List<string[]>();
 		for (int nColour = 1; nColour <= 3; nColour++)
@@ -375,18 +405,29 @@ public class GameHost
 		wires.Add(new[] { "hidden", "PanelJwlComp" });
 		// the buff skill popup's OK: a changed buff skill asks to pay for it
 		wires.Add(new[] { "button", "PanelActive/Bg/Button230", "CloseActiveItem" });
+		// the swap buttons that DisplaySelectButton shows (ExchangeHeroes reads the button's parent Charc<n>)
+		for (int i = 1; i <= 3; i++)
+		{
+			wires.Add(new[] { "button", "PanelWindow/Charc" + i + "/Button", "ExchangeHeroes" });
+			wires.Add(new[] { "hidden", "PanelWindow/Charc" + i + "/Button" });
+		}
+		// the enchant's potions (SelectEnchantItem reads the slot after the trigger's ':'), their panel hidden until opened
+		wires.Add(new[] { "trigger", "PanelEnch/PanelEnchItem/Sprite/Bg/Item:1", "SelectEnchantItem" });
+		wires.Add(new[] { "trigger", "PanelEnch/PanelEnchItem/Sprite/Bg/Item:2", "SelectEnchantItem" });
+		wires.Add(new[] { "hidden", "PanelEnch/PanelEnchItem" });
 		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
 	}
 
-	// the shop's tabs (CGameProxy.ShopIndex), DisplayShop checks the current one;
-	// the Seven Gacha's card slots (their drawn faces hidden) and its buttons (shuffle, new deck, close)
+	// the shop's tabs, one toggle group (CGameProxy.ShopIndex), DisplayShop checks the current one;
+	// the Seven Gacha's card slots (their drawn faces hidden) and its buttons (shuffle, new deck, close);
+	// the diamond present's friend list, hidden until opened (GoBack closes it first); the guide
 	private static string[][] ShopTabs()
 	{
 		int[] tabs = { 1, 2, 3, 4, 5, 6, 9 };
-		List<string[]> wires = new List<string[]>();
+		List<string[]> wires = new List<string[]>(GuideGirl());
 		for (int i = 0; i < tabs.Length; i++)
-			wires.Add(new[] { "toggle", "PanelWindow/Tab" + tabs[i], "SelectTabHandler" });
+			wires.Add(new[] { "toggle", "PanelWindow/Tab" + tabs[i], "SelectTabHandler", "2" });
 		for (int i = 1; i <= 7; i++)
 		{
 			wires.Add(new[] { "button", "PanelSelectCard/Bg/CardSlot/CardSlot:" + i, "SelectOneCard" });
@@ -399,24 +440,31 @@ public class GameHost
 			wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/" + sSet + "/CloseButton", "CloseSelectCard" });
 		}
 		wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/Set1/CloseButton", "CloseSelectCard" });
+		wires.Add(new[] { "hidden", "PanelPresentListView" });
+		wires.Add(new[] { "hidden", "PanelPresentList" });
 		return wires.ToArray();
 	}
 
-	// the chat inputs (CChatInput) of the world and guild windows, each showing its text list
+	// the world and guild chat windows: their inputs (CChatInput), each showing its window's text list
 	private static string[][] ChatWindows()
 	{
 		return new[]
 		{
-			new[] { "field", "PanelChat/Chat Window1/Chat Input", "PanelChat/Chat Window1/Chat Area" },
-			new[] { "field", "PanelChat/Chat Window2/Chat Input", "PanelChat/Chat Window2/Chat Area" },
+			new[] { "field", "PanelChat/Chat Window1" },
+			new[] { "field", "PanelChat/Chat Window2" },
 		};
 	}
 
 	// root: the scene's new "UI Root" (or "UI Root TeamPvp"; the old scene's is still there until the end of the frame), or a copy of a prefab
 	private static void Wire(string sScene, GameObject root)
 	{
+		if (root == null)
+			return;
+		// a screen's loading indicator, hidden until the game shows it before a scene load (the Intro's title animates its own)
+		if (sScene != "Intro")
+			root.transform.Find("Panel/Loading").gameObject.SetActive(false);
 		string[][] wires;
-		if (root == null || !s_wiring.TryGetValue(sScene, out wires))
+		if (!s_wiring.TryGetValue(sScene, out wires))
 			return;
 		MonoBehaviour target = Held<MonoBehaviour>(root.transform);
 		foreach (string[] w in wires)
@@ -424,12 +472,15 @@ public class GameHost
 			GameObject go = root.transform.Find(w[1]).gameObject;
 			if (w[0] == "field")
 			{
-				// a chat input showing the text list found at a path
-				go.GetComponent<CChatInput>().textList = root.transform.Find(w[2]).gameObject.GetComponent<UITextList>();
+				// a chat window's input showing its text list (found from the window: the input's whole path is absent, see Boot)
+				go.transform.Find("Chat Input").GetComponent<CChatInput>().textList = go.transform.Find("Chat Area").GetComponent<UITextList>();
 				continue;
 			}
 			if (w[0] == "button" || w[0] == "trigger")
 			{
+				// a button showing its own sprite w[3]
+				if (w.Length > 3)
+					go.AddComponent<UISprite>().spriteName = w[3];
 				EventDelegate.Add(w[0] == "button" ? go.AddComponent<UIButton>().onClick : go.AddComponent<UIEventTrigger>().onClick, new EventDelegate(target, w[2]));
 				continue;
 			}
@@ -466,9 +517,12 @@ public class GameHost
 				EventDelegate.Add(tween.onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
+			// a toggle (of the group w[3], a tab: one tap turns it on, the others off)
 			UIToggle toggle = go.AddComponent<UIToggle>();
 			EventDelegate.Add(toggle.onChange, new EventDelegate(target, w[2]));
 			toggle.value = w[0] == "toggle on";
+			if (w.Length > 3)
+				toggle.group = int.Parse(w[3]);
 		}
 	}
 
@@ -539,6 +593,10 @@ public class GameHost
 		// the game's name for "no warp" in a dungeon's stage, and the tag of the traps that only the stage's data makes
 		Engine.RegisterAbsent("NoWarp");
 		Engine.RegisterAbsent("Trap");
+		// the chat, that only the Intro, main, the area map and the guild home hold (ChatWindows): elsewhere its lookups find none
+		Engine.RegisterAbsent("PanelChat");
+		Engine.RegisterAbsent(WorldChatChannel.WINDOW_PATH);
+		Engine.RegisterAbsent(GuildChatChannel.WINDOW_PATH);
 		// the attack trap's model (seed [monsters] type T): its strike, as high as a hero, is a trigger
 		Engine.RegisterPrefabWiring("001_obs_1", copy =>
 		{

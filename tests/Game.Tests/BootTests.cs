@@ -210,6 +210,17 @@ public class BootTests
 		}
 	}
 
+	// a guide's steps on the screen sRoot, 3 s each: g the girl's button, b the pointed button, - none
+	private static void Guide(GameHost host, string sRoot, string sSteps)
+	{
+		foreach (char ch in sSteps)
+		{
+			if (ch != '-')
+				host.Run("tap \"" + sRoot + (ch == 'g' ? "/PanelTutoGirl/Text/Button\"" : "/PanelTutorial/Button\""));
+			host.Run("wait 3");
+		}
+	}
+
 	[Fact]
 	public void TheLobbysGuidedSwapIsNotGuidedAgain()
 	{
@@ -217,20 +228,78 @@ public class BootTests
 		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			// the guide's steps: g the girl's button, b the pointed button; main's two, then the team screen's to the swap and back
-			string[] steps = { "g", "b", "", "g", "b", "b", "b", "g", "g", "b" };
-			for (int i = 0; i < steps.Length; i++)
-			{
-				string sRoot = i < 2 ? Steps.kMain : "UI Root";
-				if (steps[i] != "")
-					host.Run("tap \"" + sRoot + (steps[i] == "g" ? "/PanelTutoGirl/Text/Button\"" : "/PanelTutorial/Button\""));
-				host.Run("wait 3");
-			}
+			// main's two steps, then the team screen's to the swap and back
+			Guide(host, Steps.kMain, "gb");
+			Guide(host, "UI Root", "-gbbbggb");
 			Steps.RestartToMain(host);
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + Steps.kMain + "/PanelTutoGirl\"");
 			Assert.DoesNotContain("ロビー", output.ToString());
 			Assert.Contains("スタート", output.ToString());
+			// the next guide's first step points at nothing
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelTutorial\"");
+			Assert.DoesNotContain("Button", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheDungeonGuideGoesOnByItsButtonsIntoTheFirstDungeon()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			Guide(host, Steps.kMain, "gb");
+			Guide(host, "UI Root", "-gbbbggb");
+			// main's start guide opens the area map, whose guide points at the first dungeon, then at its entry
+			Guide(host, Steps.kMain, "gbb-");
+			Guide(host, "UI Root Area(Clone)", "ggbb");
+			host.Run("wait 5");
+			Assert.Equal("a01_01", Application.loadedLevelName);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheSlideMenusButtonSlidesItOutAndBack()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			host.Run("tap \"" + Steps.kMain + "/SMenu/Sprite/Button\"");
+			host.Run("wait 1");
+			host.Run("tree \"" + Steps.kMain + "/SMenu/Sprite/Button\"");
+			host.Run("tap \"" + Steps.kMain + "/SMenu/Sprite/Button\"");
+			host.Run("wait 1");
+			host.Run("tree \"" + Steps.kMain + "/SMenu/Sprite/Button\"");
+			Assert.Contains("Button [BtnSub02]\nButton [BtnSub01]", output.ToString().Replace("\r", ""));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ThePanelsHelpButtonOpensItsHelpPage()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		try
+		{
+			Steps.Go(host, "OpenActiveSkill", 1);
+			host.Run("tap \"" + Steps.kMain + "/PanelPlayerSkill/BgSprite/ButtonHelp:Skill\"");
+			host.Run("tree \"" + Steps.kMain + "/PanelHelp\"");
+			Assert.Contains("Scn [h_act_bg1]", output.ToString());
 		}
 		finally
 		{

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -94,6 +95,29 @@ public class ChatTests
 		{
 			host.Stop();
 			MobbloGameLib.Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
+	public void TheTeamScreenHoldsNoChatAtTheMessagePoll()
+	{
+		StringWriter output = new StringWriter();
+		StringWriter log = new StringWriter();
+		TextWriter stdout = Console.Out;
+		GameHost host = Steps.BootToScreen(output, "GoTeam");
+		try
+		{
+			// the poll 300 s after the start, its message 10 s later (Debug.LogException writes to the console)
+			Console.SetOut(log);
+			host.Run("wait 300");
+			Assert.DoesNotContain("Exception", log.ToString());
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotContain("PanelChat", output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(stdout);
+			host.Stop();
 		}
 	}
 }

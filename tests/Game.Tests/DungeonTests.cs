@@ -83,6 +83,26 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void ThePlaysResultPanelsWaitForItsResult()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
+			host.Run("wait 10");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel\"");
+			Assert.DoesNotMatch("PanelRewards|PanelSuccess|PanelFailure|PanelAlert", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
 	public void WonDungeonsAddTheirGoldExpAndMonstersAndOpenTheNextDungeon()
 	{
 		StringWriter output = new StringWriter();

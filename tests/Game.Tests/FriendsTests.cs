@@ -30,6 +30,26 @@ public class FriendsTests
 	}
 
 	[Fact]
+	public void OneTapShowsATabVisitedBefore()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoFriends");
+		try
+		{
+			// the Mobblo friends' tab, then the game friends' (the first shown) again
+			host.Run("tap \"" + kFriends + "/Tab1\"");
+			host.Run("tap \"" + kFriends + "/Tab3\"");
+			host.Run("tree \"" + kFriends + "\"");
+			Assert.Contains("Panel3", output.ToString());
+			Assert.DoesNotContain("Panel1", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
 	public void ARecommendedUserIsAddedListedVisitedAndDeleted()
 	{
 		StringWriter output = new StringWriter();

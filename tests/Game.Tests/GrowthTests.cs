@@ -66,6 +66,47 @@ public class GrowthTests
 	}
 
 	[Fact]
+	public void AnEnchantWithTheChosenPotionTakesIt()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop", "mobblo-veteran.json");
+		try
+		{
+			// the potion (goods 30, item 10301) from the shop's third tab
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			host.Run("tap \"UI Root/PanelView/Grid/ShopItem:00037:30/SpriteBg/Button230\"");
+			host.Run("tap \"UI Root/PanelAlert2/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Steps.Go(host, "GoTeam");
+			host.Run("tap \"UI Root/PanelView/Grid/007:Item:1\"");
+			host.Run("send \"UI Root\" OpenEnchant");
+			host.Run("send \"UI Root\" OpenEnchantItem");
+			host.Run("tap \"UI Root/PanelEnch/PanelEnchItem/Sprite/Bg/Item:1\"");
+			host.Run("send \"UI Root\" UseEnchantItem");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelEnch/PanelBg/HeroBg/EnchItem\"");
+			Assert.Contains("SelItem [ico_Sucup]", output.ToString());
+
+			// the enchant with a material hero spends it
+			host.Run("tap \"UI Root/PanelEnch/PanelView/Grid/006:Item:4\"");
+			host.Run("send \"UI Root\" EnchantHero");
+			host.Run("wait 6");
+			host.Run("send \"UI Root\" CloseEnchantResult");
+			host.Run("send \"UI Root\" OpenEnchantItem");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelEnch/PanelEnchItem/Sprite/Bg/Item:1/Img\"");
+			Assert.Contains("Label \"x0\"", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
 	public void SellingAHeroRemovesItFromTheGridAndAddsItsGold()
 	{
 		StringWriter output = new StringWriter();

@@ -205,6 +205,30 @@ public class GuildTests
 	}
 
 	[Fact]
+	public void TheMastersUpgradeOfABuildingAsksForTheGuildPoints()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = FoundGuild(output);
+		try
+		{
+			// the new guild has none of the training ground's 500 points
+			host.Run("send \"UI Root\" OpenGuildBdList");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelBuilding/Sprite/Bg/Scroll View/Grid/BD:01:2\"");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root/PanelBdInfo/Sprite/ButtonUpg\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelAlert\"");
+			Assert.Contains("ギルドポイントが不足しています。", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
+		}
+	}
+
+	[Fact]
 	public void TheMasterBuysAThemeInTheGuildShopAndAppliesIt()
 	{
 		StringWriter output = new StringWriter();
@@ -233,6 +257,14 @@ public class GuildTests
 			Assert.Contains("テーマが適用されました。", sTree);
 			Assert.Contains("Buyername \"Hiro\"", sTree);
 			Assert.Contains("Check", sTree);
+
+			// the theme popup closed, the shop's building list shows the treasury in its theme
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonOk\"");
+			host.Run("send \"UI Root\" CloseHousingPopup");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelShopInfo/Sprite/TapPanel2\"");
+			Assert.Contains("Nm \"Lv1 黄金の宝物庫\"", output.ToString());
 		}
 		finally
 		{

@@ -29,12 +29,52 @@ public class ShopTests
 			// the team screen lists it as a fourth hero, first by grade
 			host.Run("send \"UI Root\" CloseSummonResult");
 			host.Run("send \"UI Root\" GoBack");
-			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Steps.Go(host, "GoTeam");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelView/Grid/000:Item:4\"");
 			Assert.Matches("Charc \\[001_(dragon|priest)\\]", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void OneTapShowsATabVisitedBefore()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			// the items' tab, then the first one (shown at the start) again: its free gift
+			host.Run("tap \"UI Root/PanelWindow/Tab3\"");
+			host.Run("tap \"UI Root/PanelWindow/Tab1\"");
+			Assert.Contains("ShopItem:00008:10901", Tree(host, output, "UI Root/PanelView/Grid"));
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheShopsGuideGoesOnByItsButton()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoShop");
+		try
+		{
+			// three pages, then the guide is done
+			host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
+			host.Run("wait 3");
+			Assert.Contains("ウィングスロット", Tree(host, output, "UI Root/PanelTutoGirl"));
+			host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
+			host.Run("wait 3");
+			Assert.DoesNotContain("PanelTutoGirl", Tree(host, output, "UI Root"));
 		}
 		finally
 		{
@@ -136,7 +176,6 @@ public class ShopTests
 
 			host.Run("send \"UI Root\" CloseAlert");
 			host.Run("send \"UI Root\" GoBack");
-			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account"));
 		}
@@ -154,7 +193,6 @@ public class ShopTests
 		try
 		{
 			// back on main, in use for the 10 seconds it had left at the first login
-			host.Run("send \"UI Root\" GoBack");
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Assert.Contains("Use35 [use35]", Tree(host, output, Steps.kMain + "/PanelWindow/Account/Use35"));

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using MobbloGameLib;
 using Xunit;
 
 public class TeamTests
@@ -83,6 +84,8 @@ public class TeamTests
 		{
 			Steps.Go(host, "GoPost");
 			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel\"");
+			Assert.DoesNotContain("Loading", output.ToString());
 			host.Run("tree \"UI Root/PanelView/Grid1\"");
 			Assert.Contains("Nm \"ウィング\"", output.ToString());
 
@@ -185,6 +188,10 @@ public class TeamTests
 			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
 			host.Run("wait 3");
+			// the hero's popup shows the new buff skill's icon
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelBg/Bg/Frame/Active\"");
+			Assert.Contains("Sprite [active2]", output.ToString());
 			// 15 diamonds (a five-star character) of 50; the popup opens on the new buff skill
 			host.Run("send \"UI Root\" OpenActiveItem");
 			output.GetStringBuilder().Clear();
@@ -196,6 +203,30 @@ public class TeamTests
 		finally
 		{
 			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ASlotsSwapButtonPutsTheChosenHeroInTheTeam()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoTeam", "mobblo-veteran.json");
+		try
+		{
+			// the veteran's Mage (hero 7, out of the team) into the first slot
+			host.Run("tap \"UI Root/PanelView/Grid/000:Item:7\"");
+			host.Run("send \"UI Root\" DisplaySelectButton");
+			host.Run("tap \"UI Root/PanelWindow/Charc1/Button\"");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelWindow/Charc1\"");
+			Assert.Contains("Nm \"Mage\"", output.ToString());
+			Assert.DoesNotContain("Button", output.ToString());
+		}
+		finally
+		{
+			host.Stop();
+			Game.settingsPath = null;
 		}
 	}
 }

@@ -601,7 +601,7 @@ public partial class CTeamController : MonoBehaviour
         trnf.Find("Nm").GetComponent<UILabel>().text = " [E59909]Lv" + m_heroVO.Level + "[-] " + m_heroVO.HeroName;
 
         //アクティブスキルアイコン
-        UISprite spr = m_trnfPopup.parent.Find("Frame/Active/Sprite").GetComponent<UISprite>();
+        UISprite spr = m_trnfPopup.parent.Find("Bg/Frame/Active/Sprite").GetComponent<UISprite>();
         spr.spriteName = "active" + m_heroVO.ActiveItemCode;
         for (int i = 0; i < 7; i++)
         {
@@ -632,7 +632,7 @@ public partial class CTeamController : MonoBehaviour
 
         if (m_heroVO.EquipmentAp == null)
         {
-            m_trnfPopup.parent.Find("Frame/Eqmt1/Sprite").GetComponent<UISprite>().spriteName = "sword_slot";
+            m_trnfPopup.parent.Find("Bg/Frame/Eqmt1/Sprite").GetComponent<UISprite>().spriteName = "sword_slot";
         }
         else
         {

@@ -118,7 +118,8 @@ namespace AllStars.Server
 		}
 
 		// a saved result (suc Y: won): adds the gold (gd) and jewels (mg, item 10000) of the monsters defeated (mcnt; at most
-		// 10 gold and 1 jewel each), the boss key (gcd) and, when won, the field's clear gold.
+		// 10 gold each, and the jewels that the field's mission items give them in turn), the boss key (gcd) and, when won,
+		// the field's clear gold.
 		// rows: ret, alarms (0), won, key, gold, jewels, box item (0 gold), its count, account row, inventory,
 		// new heroes (only when the key and box item are the same: none)
 		private void SaveFreePlay(Account acnt, XElement req, Rows rows)
@@ -132,7 +133,15 @@ namespace AllStars.Server
 			bool bWon = (string)req.Attribute("suc") == "Y";
 			int nMons = Math.Max(0, Int(req, "mcnt"));
 			int nGold = Math.Clamp(Int(req, "gd"), 0, nMons * 10);
-			int nJewels = Math.Clamp(Int(req, "mg"), 0, nMons);
+			int nMissionJewels = 0;
+			string[] missionItems = scene[14].Split('`');
+			for (int i = 0; i < nMons && i < missionItems.Length; i++)
+			{
+				string[] item = missionItems[i].Split(':');
+				if (int.Parse(item[0]) == ITEM_JEWEL)
+					nMissionJewels += int.Parse(item[1]);
+			}
+			int nJewels = Math.Clamp(Int(req, "mg"), 0, nMissionJewels);
 			int nKey = Int(req, "gcd");
 			int nBonus = bWon ? int.Parse(scene[15]) : 0;
 			acnt.FreeNo = 0;

@@ -71,13 +71,16 @@ namespace AllStars.Server
 
 		#region Buff skills (active items)
 
-		// seed [actives] rows with the account's levels ([11])
-		private List<string[]> ActiveRows(Account acnt)
+		// seed [actives] rows with the account's levels ([11]); without bEffect, no action effect ([9]: CGameItemVO loads it
+		// from the Effects001 bundle, not yet loaded at InitGame)
+		private List<string[]> ActiveRows(Account acnt, bool bEffect = true)
 		{
 			List<string[]> list = new List<string[]>();
 			foreach (string[] a in m_seed.Rows("actives"))
 			{
 				string[] row = (string[])a.Clone();
+				if (!bEffect)
+					row[9] = "";
 				int nLvl;
 				if (acnt.ActiveLevels.TryGetValue(int.Parse(a[1]), out nLvl))
 					row[11] = nLvl.ToString();

@@ -83,6 +83,57 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void TheAttackBoosterRaisesTheAttackByATenthAndLeavesThePlayToTheUser()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			// the popup's second booster is Attack Up
+			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
+			host.Run("wait 1");
+			host.Run("tap \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/PassiveItem2\"");
+			host.Run("tree \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/ItemDes\"");
+			Assert.Contains("ItemDes \"attack +10%\"", output.ToString());
+			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
+			host.Run("wait 15");
+			// no auto play; the knight's attack buff: the five elements' 10% and the booster's
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/Panel/Auto\"");
+			Assert.DoesNotContain("Auto_FX", output.ToString());
+			Assert.Equal(0.2f, CGameProxy.Instance.TeamList[0].TotalBuffAttack, 3);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheHealBuffSkillRaisesTheHerosHealth()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		try
+		{
+			// the knight fights the slimes until its Heal has cooled (20 seconds)
+			Play(host, 1, null, 0);
+			host.Run("tap \"UI Root/Panel/Attack\"");
+			host.Run("wait 25");
+			CHeroVO hero = CGameProxy.Instance.TeamList[0];
+			float fHealth = hero.CurrentHealthPoint;
+			Assert.True(fHealth < hero.HealthPoint);
+			host.Run("tap \"UI Root/Panel/ActiveItem\"");
+			host.Run("wait 1");
+			Assert.True(hero.CurrentHealthPoint > fHealth);
+		}
+		finally
+		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
 	public void WonDungeonsAddTheirGoldExpAndMonstersAndOpenTheNextDungeon()
 	{
 		StringWriter output = new StringWriter();

@@ -84,9 +84,12 @@ public class FreeBattleTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/Panel/Mission\"");
 			host.Run("tree \"UI Root/GameTextPanel/Result\"");
+			host.Run("tree \"UI Root/Panel/DropJewel\"");
 			string sTree = output.ToString();
 			Assert.Contains("Cnt \"00\"", sTree);
 			Assert.Contains("Label \"Win!\"", sTree);
+			// the mission's crystal has flown to the player, who counts it
+			Assert.Contains("DropJewel\n  Label \"1\"", sTree.Replace("\r", ""));
 		}
 		finally
 		{
@@ -114,13 +117,26 @@ public class FreeBattleTests
 			host.Run("tree \"UI Root/Panel\"");
 			Assert.Contains("PI2 [pi_2]", output.ToString());
 			Assert.Contains("Sprite [field_mission_2]", output.ToString());
-			// won and saved: the harder field's clear gold
-			host.Run("tap \"UI Root/Panel/Attack\"");
-			host.Run("wait 15");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
-			Assert.Contains("Label \"9/10\"", output.ToString());
-			Assert.Equal(150000 - 100 + 200, CGameProxy.Instance.CurrentGold);
+			// the booster's tenth
+			CHeroVO hero = CGameProxy.Instance.TeamList[0];
+			Assert.Equal(0.1f, hero.TotalBuffAttack - hero.FiveElemBuff, 3);
+			// its goblins are a close fight for the level 1 knight: the field again (a ticket and the booster each) until won
+			int nPlays = 1;
+			for (; ; nPlays++)
+			{
+				host.Run("tap \"UI Root/Panel/Attack\"");
+				host.Run("wait 20");
+				output.GetStringBuilder().Clear();
+				host.Run("tree \"UI Root/GameTextPanel\"");
+				if (output.ToString().Contains("Label \"Win!\"") || nPlays == 5)
+					break;
+				host.Run("send \"UI Root\" GoBattle");
+				host.Run("wait 5");
+			}
+			// saved: the harder field's clear gold and its mission's 2 crystals
+			Assert.Contains("Label \"" + (10 - nPlays) + "/10\"", output.ToString());
+			Assert.Contains("Jewel \"[FF0000]+2 ", output.ToString());
+			Assert.Equal(150000 - 100 * nPlays + 200, CGameProxy.Instance.CurrentGold);
 		}
 		finally
 		{

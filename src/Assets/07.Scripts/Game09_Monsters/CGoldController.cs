@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// 落ちたゴールド・アイテム: しばらく転がってからプレイヤーへ飛んで消える
-/// (報酬はモンスターが ReceiveRewards で渡し済み)
+/// 落ちたゴールド・アイテム: しばらく転がってからプレイヤーへ飛び、届くと名前と個数を渡して消える
+/// (報酬はモンスターが ReceiveRewards で渡し済み、プレイヤーはカウンターを上げる)
 /// </summary>
 public class CGoldController : MonoBehaviour
 {
@@ -53,6 +53,7 @@ public class CGoldController : MonoBehaviour
 
 		if (Vector3.Distance(transform.position, v3Trgt) < 0.5f)
 		{
+			m_trnfTarget.SendMessage("DiaplayReceiveItemEffect", name + ":" + m_nCount);
 			Destroy(gameObject);
 		}
 	}

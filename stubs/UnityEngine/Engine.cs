@@ -93,6 +93,7 @@ namespace UnityEngine
 			s_sceneObjects = null;
 			s_messages.Clear();
 			Time.Reset();
+			Random.Reset();
 			Application.s_sLoadedLevelName = "";
 		}
 

@@ -199,7 +199,13 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static System.Random s_random = new System.Random();
+		private static System.Random s_random;
+
+		// each start of the player draws the same sequence, as its frames and time are simulated (Engine.Reset)
+		internal static void Reset()
+		{
+			s_random = new System.Random(1);
+		}
 
 		public static Vector2 insideUnitCircle
 		{

@@ -84,9 +84,12 @@ public class FreeBattleTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/Panel/Mission\"");
 			host.Run("tree \"UI Root/GameTextPanel/Result\"");
+			host.Run("tree \"UI Root/Panel/DropJewel\"");
 			string sTree = output.ToString();
 			Assert.Contains("Cnt \"00\"", sTree);
 			Assert.Contains("Label \"Win!\"", sTree);
+			// the mission's crystal has flown to the player, who counts it
+			Assert.Contains("DropJewel\n  Label \"1\"", sTree.Replace("\r", ""));
 		}
 		finally
 		{
@@ -142,12 +145,16 @@ public class FreeBattleTests
 			host.Run("tree \"UI Root/Panel\"");
 			Assert.Contains("PI2 [pi_2]", output.ToString());
 			Assert.Contains("Sprite [field_mission_2]", output.ToString());
-			// won and saved: the harder field's clear gold
+			// the booster's tenth
+			CHeroVO hero = CGameProxy.Instance.TeamList[0];
+			Assert.Equal(0.1f, hero.TotalBuffAttack - hero.FiveElemBuff, 3);
+			// won and saved: the harder field's clear gold and its mission's 2 crystals
 			host.Run("tap \"UI Root/Panel/Attack\"");
-			host.Run("wait 15");
+			host.Run("wait 20");
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess\"");
+			host.Run("tree \"UI Root/GameTextPanel\"");
 			Assert.Contains("Label \"9/10\"", output.ToString());
+			Assert.Contains("Jewel \"[FF0000]+2 ", output.ToString());
 			Assert.Equal(150000 - 100 + 200, CGameProxy.Instance.CurrentGold);
 		}
 		finally

@@ -37,11 +37,11 @@ namespace UnityEngine
 
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void Log(object message, Object context) { Console.WriteLine(message); }
-		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { Console.WriteLine("Error: " + message); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+		public static void LogError(object message, Object context) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogWarning(object message, Object context) { Console.WriteLine("Warning: " + message); }
-		public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
+		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
 		public static void Break() { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }

@@ -103,12 +103,12 @@ public class ChatTests
 	{
 		StringWriter output = new StringWriter();
 		StringWriter log = new StringWriter();
-		TextWriter stdout = Console.Out;
+		TextWriter stderr = Console.Error;
 		GameHost host = Steps.BootToScreen(output, "GoTeam");
 		try
 		{
-			// the poll 300 s after the start, its message 10 s later (Debug.LogException writes to the console)
-			Console.SetOut(log);
+			// the poll 300 s after the start, its message 10 s later (Debug.LogException writes to stderr)
+			Console.SetError(log);
 			host.Run("wait 300");
 			Assert.DoesNotContain("Exception", log.ToString());
 			host.Run("tree \"UI Root\"");
@@ -116,7 +116,7 @@ public class ChatTests
 		}
 		finally
 		{
-			Console.SetOut(stdout);
+			Console.SetError(stderr);
 			host.Stop();
 		}
 	}

@@ -308,8 +308,8 @@ public partial class CMainController : MonoBehaviour
 			}
 
 			ChangeTeamTweenFinish ();
+			UIButton btn = m_trFootBtnBox.Find ("MobbloMenu1").GetComponent<UIButton> ();
 		}
-		UIButton btn = m_trFootBtnBox.Find ("MobbloMenu1").GetComponent<UIButton> ();
 	}
 	
 	//	현재 내위치에 길드가입초대 개수 표시

@@ -62,6 +62,10 @@ public class DungeonTests
 			host.Run("tree");
 			Assert.Contains("Label \"1 - 1\"", output.ToString());
 			Assert.Contains("001_slime(Clone)", output.ToString());
+			// the result's panels wait for its result
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel\"");
+			Assert.DoesNotMatch("PanelRewards|PanelSuccess|PanelFailure|PanelAlert", output.ToString());
 
 			// the battle banner has started the play: the summon button calls the mercenary in, once
 			host.Run("wait 2");
@@ -76,26 +80,6 @@ public class DungeonTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/Panel\"");
 			Assert.Contains("SummonButton (disabled)", output.ToString());
-		}
-		finally
-		{
-			host.Stop();
-		}
-	}
-
-	[Fact]
-	public void ThePlaysResultPanelsWaitForItsResult()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
-		try
-		{
-			host.Run("tap \"UI Root Area(Clone)/PanelWindow/DungeonBg/D01\"");
-			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
-			host.Run("wait 10");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/GameTextPanel\"");
-			Assert.DoesNotMatch("PanelRewards|PanelSuccess|PanelFailure|PanelAlert", output.ToString());
 		}
 		finally
 		{

@@ -259,6 +259,11 @@ public class GameHost
 				new[] { "hidden", "GameTextPanel/PanelSuccess" },
 				new[] { "hidden", "GameTextPanel/PanelFailure" },
 				new[] { "hidden", "GameTextPanel/PanelAlert" },
+				// the pause, the event's result, the tips and the alert, hidden until the game shows them
+				new[] { "hidden", "GameTextPanel/Pause" },
+				new[] { "hidden", "GameTextPanel/PanelEvent" },
+				new[] { "hidden", "PanelTutorial" },
+				new[] { "hidden", "PanelAlert" },
 			} },
 		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items)
 		{ "post", new[]

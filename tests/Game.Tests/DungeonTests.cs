@@ -62,10 +62,10 @@ public class DungeonTests
 			host.Run("tree");
 			Assert.Contains("Label \"1 - 1\"", output.ToString());
 			Assert.Contains("001_slime(Clone)", output.ToString());
-			// the result's panels wait for its result
+			// the result's panels wait for its result, the pause, tips and alerts for theirs
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/GameTextPanel\"");
-			Assert.DoesNotMatch("PanelRewards|PanelSuccess|PanelFailure|PanelAlert", output.ToString());
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\b(PanelRewards|PanelSuccess|PanelFailure|PanelAlert|Pause|PanelEvent|PanelTutorial)\b", output.ToString());
 
 			// the battle banner has started the play: the summon button calls the mercenary in, once
 			host.Run("wait 2");

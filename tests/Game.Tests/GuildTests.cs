@@ -177,7 +177,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void AMemberPutsABuildingsEffectIntoForceWithDiamonds()
+	public void ABuildingsUpgradeAsksForPointsAndItsEffectGoesIntoForceWithDiamonds()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = FoundGuild(output);
@@ -187,6 +187,10 @@ public class GuildTests
 			host.Run("wait 1");
 			host.Run("tap \"UI Root/PanelBuilding/Sprite/Bg/Scroll View/Grid/BD:01:2\"");
 			host.Run("wait 1");
+			// its upgrade asks for the training ground's 500 points, that the new guild has not
+			host.Run("tap \"UI Root/PanelBdInfo/Sprite/ButtonUpg\"");
+			host.Run("tree \"UI Root/PanelAlert\"");
+			Assert.Contains("ギルドポイントが不足しています。", output.ToString());
 			host.Run("tap \"UI Root/PanelBdInfo/Sprite/ButtonActDia\"");
 			host.Run("wait 1");
 			output.GetStringBuilder().Clear();
@@ -196,30 +200,6 @@ public class GuildTests
 			Assert.Contains("施設効果適用を開始しました。", sTree);
 			Assert.Contains("Nm \"Lv10 Hiro\"", sTree);
 			Assert.DoesNotContain("ButtonActDia", sTree);
-		}
-		finally
-		{
-			host.Stop();
-			Game.settingsPath = null;
-		}
-	}
-
-	[Fact]
-	public void TheMastersUpgradeOfABuildingAsksForTheGuildPoints()
-	{
-		StringWriter output = new StringWriter();
-		GameHost host = FoundGuild(output);
-		try
-		{
-			// the new guild has none of the training ground's 500 points
-			host.Run("send \"UI Root\" OpenGuildBdList");
-			host.Run("wait 1");
-			host.Run("tap \"UI Root/PanelBuilding/Sprite/Bg/Scroll View/Grid/BD:01:2\"");
-			host.Run("wait 1");
-			host.Run("tap \"UI Root/PanelBdInfo/Sprite/ButtonUpg\"");
-			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelAlert\"");
-			Assert.Contains("ギルドポイントが不足しています。", output.ToString());
 		}
 		finally
 		{

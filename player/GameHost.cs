@@ -264,14 +264,20 @@ public class GameHost
 				new[] { "hidden", "GameTextPanel/PanelEvent" },
 				new[] { "hidden", "PanelTutorial" },
 				new[] { "hidden", "PanelAlert" },
+				// the reward card's OK, until the card has turned (AfterSelectRewardItem); the hurry-up, until the time nearly runs out
+				new[] { "hidden", "GameTextPanel/PanelRewards/Sprite/ButtonOK" },
+				new[] { "hidden", "GameTextPanel/Hurryup" },
 			} },
-		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items)
+		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items);
+		// its wait indicator and a received hero's result, hidden until a receive shows them
 		{ "post", new[]
 			{
 				new[] { "button", "Panel/Tab1", "SelectTabHandler" },
 				new[] { "button", "Panel/Tab2", "SelectTabHandler" },
 				new[] { "button", "Panel/Tab3", "SelectTabHandler" },
 				new[] { "button", "Panel/Tab4", "SelectTabHandler" },
+				new[] { "hidden", "PanelIndicator" },
+				new[] { "hidden", "PanelSelectResult" },
 			} },
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
@@ -296,10 +302,12 @@ public class GameHost
 		{ "a05_pvp_01", PvpPanels() },
 	};
 
-	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name); the keys; the guide
+	// the area map: the chat windows; the dungeon popup, hidden until a dungeon's tap opens it, and its boosters (TogglePassiveItem
+	// reads the trigger's name); the keys; the guide
 	private static string[][] AreaPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.Add(new[] { "hidden", "PanelDgnInfo" });
 		for (int i = 1; i <= 5; i++)
 			wires.Add(new[] { "trigger", "PanelDgnInfo/Bg/Sprite/PassiveItem" + i, "TogglePassiveItem" });
 		wires.AddRange(KeyButtons());
@@ -450,13 +458,14 @@ public class GameHost
 		return wires.ToArray();
 	}
 
-	// the world and guild chat windows: their inputs (CChatInput), each showing its window's text list
+	// the world and guild chat windows: their inputs (CChatInput), each showing its window's text list; the chat hidden until OpenChat
 	private static string[][] ChatWindows()
 	{
 		return new[]
 		{
 			new[] { "field", "PanelChat/Chat Window1" },
 			new[] { "field", "PanelChat/Chat Window2" },
+			new[] { "hidden", "PanelChat" },
 		};
 	}
 

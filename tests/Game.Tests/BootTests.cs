@@ -198,9 +198,14 @@ public class BootTests
 		GameHost host = Steps.BootToMain(output);
 		try
 		{
-			// polled 300 s after the start, shown 10 s later
+			// polled 300 s after the start, shown 10 s later: the chat closed, in its toast; then in the chat, opened, at its next turn
 			host.Run("wait 320");
 			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelChatMessage/Message\"");
+			Assert.Contains("フリフオールスターズへようこそ！", output.ToString());
+			output.GetStringBuilder().Clear();
+			host.Run("send \"" + Steps.kMain + "\" OpenChat");
+			host.Run("wait 10");
 			host.Run("tree \"" + Steps.kMain + "/PanelChat/Chat Window1/Chat Area\"");
 			Assert.Contains("フリフオールスターズへようこそ！", output.ToString());
 		}

@@ -25,6 +25,10 @@ public class ChatTests
 				if (sRoot == kArea)
 					Steps.Go(host, "GoDungeon");
 				string sCh = OtherChannel();
+				// the chat waits for OpenChat
+				output.GetStringBuilder().Clear();
+				host.Run("tree \"" + sRoot + "\"");
+				Assert.DoesNotMatch(@"\bPanelChat\b", output.ToString());
 				host.Run("send \"" + sRoot + "\" OpenChat");
 				host.Run("send \"" + sRoot + "\" OpenChannel");
 				host.Run("type \"" + sRoot + "/PanelChat/PanelChannel/Bg/Sprite/Input\" " + sCh);
@@ -73,6 +77,8 @@ public class ChatTests
 		{
 			// the master sends from the guild screen's chat: its guild window (opened anew) and main's show it
 			Steps.FoundGuild(host);
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\bPanelChat\b", output.ToString());
 			host.Run("send \"UI Root\" OpenChat");
 			host.Run("wait 1");
 			host.Run("type \"UI Root/PanelChat/Chat Window2/Chat Input\" 団員のみなさん");

@@ -20,6 +20,7 @@ public class DungeonTests
 			Assert.Contains("D02 [button_lock]", sTree);
 			Assert.Contains("Sprite [worldmap]", sTree);
 			Assert.Contains("Label \"Slime Festival\"", sTree);
+			Assert.DoesNotContain("PanelDgnInfo", sTree);
 			// main's screen has made way for it
 			host.Run("tree \"" + Steps.kMain + "\"");
 			Assert.Contains("no such object: " + Steps.kMain, output.ToString());
@@ -62,10 +63,10 @@ public class DungeonTests
 			host.Run("tree");
 			Assert.Contains("Label \"1 - 1\"", output.ToString());
 			Assert.Contains("001_slime(Clone)", output.ToString());
-			// the result's panels wait for its result, the pause, tips and alerts for theirs
+			// the result's panels wait for its result, the pause, tips, alerts and hurry-up for theirs
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root\"");
-			Assert.DoesNotMatch(@"\b(PanelRewards|PanelSuccess|PanelFailure|PanelAlert|Pause|PanelEvent|PanelTutorial)\b", output.ToString());
+			Assert.DoesNotMatch(@"\b(PanelRewards|PanelSuccess|PanelFailure|PanelAlert|Pause|PanelEvent|PanelTutorial|Hurryup)\b", output.ToString());
 
 			// the battle banner has started the play: the summon button calls the mercenary in, once
 			host.Run("wait 2");
@@ -145,8 +146,13 @@ public class DungeonTests
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
-			Play(host, 1, "Auto", 60);
-			// the win's banner has slid in and gone on by itself to the reward card, which has turned
+			// the win's banner has slid in and gone on by itself to the reward card: its OK waits for the card to turn
+			Play(host, 1, "Auto", 26);
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");
+			Assert.Contains("Time", output.ToString());
+			Assert.DoesNotContain("ButtonOK", output.ToString());
+			host.Run("wait 34");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");
 			Assert.Contains("Des \"報酬を獲得しました。\"", output.ToString());
@@ -275,8 +281,11 @@ public class DungeonTests
 		GameHost host = Steps.BootToScreen(output, "GoDungeon");
 		try
 		{
-			// the time runs out: the failure and its continue for 3 diamonds
-			Play(host, 1, null, 200);
+			// the time runs out: the hurry-up counts its last seconds, then the failure and its continue for 3 diamonds
+			Play(host, 1, null, 170);
+			host.Run("tree \"UI Root/GameTextPanel/Hurryup\"");
+			Assert.Matches("Hurryup\\s+Label \"00:0", output.ToString());
+			host.Run("wait 30");
 			host.Run("tree \"UI Root/GameTextPanel/PanelAlert\"");
 			Assert.Contains("Label \"x3\"", output.ToString());
 

@@ -84,12 +84,13 @@ public class TeamTests
 		{
 			Steps.Go(host, "GoPost");
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/Panel\"");
-			Assert.DoesNotContain("Loading", output.ToString());
-			host.Run("tree \"UI Root/PanelView/Grid1\"");
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\b(Loading|PanelIndicator|PanelSelectResult)\b", output.ToString());
 			Assert.Contains("Nm \"ウィング\"", output.ToString());
 
-			host.Run("tap \"UI Root/PanelView/Grid1/000:PostItem:1/Button\"");
+			// the receive shows the wait indicator until its answer
+			host.Lookup("UI Root/PanelView/Grid1/000:PostItem:1/Button").SendMessage("OnClick");
+			Assert.NotNull(host.Lookup("UI Root/PanelIndicator"));
 			host.Run("wait 2");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelAcq\"");

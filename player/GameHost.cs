@@ -269,7 +269,7 @@ public class GameHost
 				new[] { "hidden", "GameTextPanel/Hurryup" },
 			} },
 		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items);
-		// its wait indicator and a received hero's result, hidden until a receive shows them
+		// its wait indicator and a received hero's result, hidden until a receive shows them, and the result's close
 		{ "post", new[]
 			{
 				new[] { "button", "Panel/Tab1", "SelectTabHandler" },
@@ -278,6 +278,7 @@ public class GameHost
 				new[] { "button", "Panel/Tab4", "SelectTabHandler" },
 				new[] { "hidden", "PanelIndicator" },
 				new[] { "hidden", "PanelSelectResult" },
+				new[] { "button", "PanelSelectResult/Bg/Result/SpriteClose", "CloseSummonResult" },
 			} },
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },

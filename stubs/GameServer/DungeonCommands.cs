@@ -339,7 +339,7 @@ namespace AllStars.Server
 			return list;
 		}
 
-		// acd: a cleared area's reward, once: a hero of the area's character (charcNo), sent to the post box.
+		// acd: a cleared area's reward, once: the card of a hero of the area's character (charcNo), sent to the post box.
 		// rows: ret, area rewards (no empty row)
 		private void ReceiveAreaRewards(Account acnt, XElement req, Rows rows)
 		{
@@ -353,7 +353,7 @@ namespace AllStars.Server
 			}
 			acnt.AreaRewards.Add(nAreaCd);
 			string[] charc = BookCharacters().Find(c => c[2] == area[2]);
-			SendPost(acnt, "運営", area[2], "1", "エリアクリア報酬", charc == null ? "" : charc[1]);
+			SendPost(acnt, "運営", (ITEM_CARD + int.Parse(area[2])).ToString(), "1", "エリアクリア報酬", charc == null ? "" : charc[1]);
 			rows.Add(RET_OK);
 			rows.List(AreaRewardRows(acnt), false);
 		}

@@ -135,7 +135,7 @@ namespace AllStars.Server
 			}
 			string[] gift = Draw(m_seed.Rows("freegifts"));
 			int nType = int.Parse(gift[0]);
-			// type 1 a hero (the post's item is its charNo), 2 wings, 3 crystals, 4 gold, 5 diamonds, 6 social points
+			// type 1 a hero (the post's item is its card), 2 wings, 3 crystals, 4 gold, 5 diamonds, 6 social points
 			string[] charc = BookCharacters().Find(c => c[2] == gift[2]);
 			if (nType == 1 && charc == null)
 			{
@@ -144,7 +144,7 @@ namespace AllStars.Server
 			}
 			int[] arrItem = { 0, 0, ITEM_WING, ITEM_JEWEL, ITEM_GOLD, ITEM_DIAMOND, ITEM_SOCIAL };
 			string[] arrName = { "", "", "ウィング", "クリスタル", "ゴールド", "ダイヤ", "ソーシャルポイント" };
-			string sItemCd = nType == 1 ? gift[2] : arrItem[nType].ToString();
+			string sItemCd = (nType == 1 ? ITEM_CARD + int.Parse(gift[2]) : arrItem[nType]).ToString();
 			string sName = nType == 1 ? charc[1] : arrName[nType];
 			SendPost(acnt, "運営", sItemCd, gift[1], "ランダムゲット", sName);
 			acnt.FreeGiftCount++;

@@ -15,6 +15,8 @@ namespace AllStars.Server
 		private const int ITEM_DIAMOND = 20001;
 		private const int ITEM_WING = 20002;
 		private const int ITEM_SOCIAL = 30001;
+		// a hero's card in a post: 40000 + its character
+		private const int ITEM_CARD = 40000;
 
 		partial void AddTeamCommands(Dictionary<string, Handler> d)
 		{
@@ -204,10 +206,11 @@ namespace AllStars.Server
 			{
 				string[] post = acnt.Posts.Find(p => p[0] == sNo);
 				int nItemCd = int.Parse(post[2]);
-				// an item code below 1000 is a hero's character: the new heroes join the account
-				for (int i = 0; nItemCd > 0 && nItemCd < 1000 && i < int.Parse(post[3]); i++)
-					heroes.Add(HeroRowOf(acnt, AddHero(acnt, post[2])));
-				if (nItemCd <= 0 || nItemCd >= 1000)
+				// an item code 40000 + a character is its hero's card (CGameProxy's received heroes): the new heroes join the account
+				bool bHero = nItemCd > ITEM_CARD && nItemCd < ITEM_CARD + 10000;
+				for (int i = 0; bHero && i < int.Parse(post[3]); i++)
+					heroes.Add(HeroRowOf(acnt, AddHero(acnt, (nItemCd - ITEM_CARD).ToString())));
+				if (!bHero)
 					Reward(acnt, nItemCd, int.Parse(post[3]));
 				acnt.Posts.Remove(post);
 				received.Add(post[2] + ":" + post[3] + ":" + post[7]);

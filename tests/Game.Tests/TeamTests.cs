@@ -147,9 +147,14 @@ public class TeamTests
 			Receive(host, output, "Grid3/000", "Hero Collector 獲得");
 			host.Run("tap \"UI Root/Panel/Tab4\"");
 			host.Run("wait 2");
-			Receive(host, output, "Grid4/001", "Priest 獲得");
+			host.Run("tap \"UI Root/PanelView/Grid4/001:PostItem:3/Button\"");
+			host.Run("wait 4");
 
-			// the hero post's hero joins the heroes
+			// the hero post's hero is shown as drawn, then joins the heroes
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelSelectResult\"");
+			Assert.Contains("Nm \"[f7a60a]Lv1[-] Priest\"", output.ToString());
+			host.Run("tap \"UI Root/PanelSelectResult/Bg/Result/SpriteClose\"");
 			host.Run("send \"UI Root\" GoHome");
 			host.Run("wait 5");
 			Steps.Go(host, "GoTeam");

@@ -283,8 +283,17 @@ public class GameHost
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
-		// the free battle's interface: the attack button
-		{ "UI Root Free", new[] { new[] { "button", "Panel/Attack", "Attack" } } },
+		// the free battle's interface: the attack button; the result's and the pause's background, the pause, the alerts and the
+		// hurry-up, hidden until the field shows them
+		{ "UI Root Free", new[]
+			{
+				new[] { "button", "Panel/Attack", "Attack" },
+				new[] { "hidden", "PanelBg" },
+				new[] { "hidden", "PanelAlert" },
+				new[] { "hidden", "GameTextPanel/PanelAlert" },
+				new[] { "hidden", "GameTextPanel/Pause" },
+				new[] { "hidden", "GameTextPanel/Hurryup" },
+			} },
 		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },
 		{ "team", TeamPanels() },

@@ -40,6 +40,10 @@ public class FreeBattleTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree FreePlayer");
 			Assert.Single(Regex.Matches(output.ToString(), "\\(Clone\\)"));
+			// the pause, the alerts and the hurry-up wait until the field shows them
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/GameTextPanel\"");
+			Assert.DoesNotMatch("Hurryup|Pause|PanelAlert", output.ToString());
 		}
 		finally
 		{

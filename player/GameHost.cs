@@ -264,20 +264,36 @@ public class GameHost
 				new[] { "hidden", "GameTextPanel/PanelEvent" },
 				new[] { "hidden", "PanelTutorial" },
 				new[] { "hidden", "PanelAlert" },
+				// the reward card's OK, until the card has turned (AfterSelectRewardItem); the hurry-up, until the time nearly runs out
+				new[] { "hidden", "GameTextPanel/PanelRewards/Sprite/ButtonOK" },
+				new[] { "hidden", "GameTextPanel/Hurryup" },
 			} },
-		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items)
+		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items);
+		// its wait indicator and a received hero's result, hidden until a receive shows them, and the result's close
 		{ "post", new[]
 			{
 				new[] { "button", "Panel/Tab1", "SelectTabHandler" },
 				new[] { "button", "Panel/Tab2", "SelectTabHandler" },
 				new[] { "button", "Panel/Tab3", "SelectTabHandler" },
 				new[] { "button", "Panel/Tab4", "SelectTabHandler" },
+				new[] { "hidden", "PanelIndicator" },
+				new[] { "hidden", "PanelSelectResult" },
+				new[] { "button", "PanelSelectResult/Bg/Result/SpriteClose", "CloseSummonResult" },
 			} },
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
-		// the free battle's interface: the attack button
-		{ "UI Root Free", new[] { new[] { "button", "Panel/Attack", "Attack" } } },
+		// the free battle's interface: the attack button; the result's and the pause's background, the pause, the alerts and the
+		// hurry-up, hidden until the field shows them
+		{ "UI Root Free", new[]
+			{
+				new[] { "button", "Panel/Attack", "Attack" },
+				new[] { "hidden", "PanelBg" },
+				new[] { "hidden", "PanelAlert" },
+				new[] { "hidden", "GameTextPanel/PanelAlert" },
+				new[] { "hidden", "GameTextPanel/Pause" },
+				new[] { "hidden", "GameTextPanel/Hurryup" },
+			} },
 		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },
 		{ "team", TeamPanels() },
@@ -296,10 +312,12 @@ public class GameHost
 		{ "a05_pvp_01", PvpPanels() },
 	};
 
-	// the area map: the chat windows; the dungeon popup's boosters (TogglePassiveItem reads the trigger's name); the keys; the guide
+	// the area map: the chat windows; the dungeon popup, hidden until a dungeon's tap opens it, and its boosters (TogglePassiveItem
+	// reads the trigger's name); the keys; the guide
 	private static string[][] AreaPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.Add(new[] { "hidden", "PanelDgnInfo" });
 		for (int i = 1; i <= 5; i++)
 			wires.Add(new[] { "trigger", "PanelDgnInfo/Bg/Sprite/PassiveItem" + i, "TogglePassiveItem" });
 		wires.AddRange(KeyButtons());
@@ -450,13 +468,14 @@ public class GameHost
 		return wires.ToArray();
 	}
 
-	// the world and guild chat windows: their inputs (CChatInput), each showing its window's text list
+	// the world and guild chat windows: their inputs (CChatInput), each showing its window's text list; the chat hidden until OpenChat
 	private static string[][] ChatWindows()
 	{
 		return new[]
 		{
 			new[] { "field", "PanelChat/Chat Window1" },
 			new[] { "field", "PanelChat/Chat Window2" },
+			new[] { "hidden", "PanelChat" },
 		};
 	}
 

@@ -115,12 +115,22 @@ public class DungeonTests
 	}
 
 	[Fact]
-	public void TheHealBuffSkillRaisesTheHerosHealth()
+	public void TheHealBuffSkillRaisesTheHerosHealthAndEachBuffSkillFloatsItsName()
 	{
 		StringWriter output = new StringWriter();
-		GameHost host = Steps.BootToScreen(output, "GoDungeon");
+		GameHost host = Steps.BootToScreen(output, "GoTeam");
 		try
 		{
+			// the archer's buff skill becomes Guard (item 3)
+			host.Run("tap \"UI Root/PanelView/Grid/001:Item:2\"");
+			host.Run("send \"UI Root\" OpenActiveItem");
+			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem03\"");
+			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 3");
+			host.Run("send \"UI Root\" GoBack");
+			host.Run("wait 5");
+			Steps.Go(host, "GoDungeon");
 			// the knight fights the slimes until its Heal has cooled (20 seconds)
 			Play(host, 1, null, 0);
 			host.Run("tap \"UI Root/Panel/Attack\"");
@@ -131,6 +141,17 @@ public class DungeonTests
 			host.Run("tap \"UI Root/Panel/ActiveItem\"");
 			host.Run("wait 1");
 			Assert.True(hero.CurrentHealthPoint > fHealth);
+			output.GetStringBuilder().Clear();
+			host.Run("tree DmgText(Clone)");
+			Assert.Contains("Label \"[00EA37]ヒール![-]\"", output.ToString());
+
+			// the archer, in after 30 seconds, floats its Guard's name
+			host.Run("wait 4");
+			host.Run("tap \"UI Root/Panel/Char2:2\"");
+			host.Run("tap \"UI Root/Panel/ActiveItem\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree DmgText(Clone)");
+			Assert.Contains("Label \"[00EA37]Def  Up![-]\"", output.ToString());
 		}
 		finally
 		{

@@ -184,14 +184,14 @@ public class TeamTests
 		{
 			host.Run("tap \"UI Root/PanelView/Grid/002:Item:1\"");
 			host.Run("send \"UI Root\" OpenActiveItem");
-			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem02\"");
+			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem03\"");
 			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
 			host.Run("wait 3");
 			// the hero's popup shows the new buff skill's icon
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelBg/Bg/Frame/Active\"");
-			Assert.Contains("Sprite [active2]", output.ToString());
+			Assert.Contains("Sprite [active3]", output.ToString());
 			// 15 diamonds (a five-star character) of 50; the popup opens on the new buff skill
 			host.Run("send \"UI Root\" OpenActiveItem");
 			output.GetStringBuilder().Clear();

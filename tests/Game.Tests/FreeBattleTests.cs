@@ -99,16 +99,22 @@ public class FreeBattleTests
 	}
 
 	[Fact]
-	public void TheAreaMapsFreeBattleShowsItsKeysAndOpensOne()
+	public void TheAreaMapsFreeBattleShowsDesertsFieldAndItsKeysAndOpensOne()
 	{
 		const string kMap = "UI Root Area(Clone)/";
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoDungeon", "mobblo-veteran.json");
 		try
 		{
-			// the veteran's keys: a gold, two silver, three bronze; the silver box holds 10 crystals
+			// Desert's field, its first difficulty; the veteran's keys: a gold, two silver, three bronze; the silver box holds 10 crystals
+			host.Run("send \"UI Root Area(Clone)\" GoNextArea");
+			host.Run("wait 3");
 			host.Run("send \"UI Root Area(Clone)\" OpenFreeBattle");
 			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + kMap + "PanelField/Bg/MainSprite/SubBG1/LocationSprite\"");
+			Assert.Contains("LocationLabel \"Desert Field\"", output.ToString());
+			Assert.Contains("LevelIconSprite [free_difficulty_1]", output.ToString());
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + kMap + "PanelField/Bg/MainSprite/SubBG3/Key/SilverSprite\"");
 			Assert.Contains("CntLabel \"2\"", output.ToString());

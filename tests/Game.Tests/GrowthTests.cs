@@ -157,6 +157,19 @@ public class GrowthTests
 			Assert.True(up.Success, sTree);
 			Assert.Contains("Nm \"[f7a60a]Lv" + (1 + int.Parse(up.Groups[1].Value)) + "[-] Knight\"", sTree);
 			Assert.Contains("Label \"95\"", sTree);
+
+			// up again while at level 4 or below: above it, the hero's detail shows its exp as a number in percent
+			// (below zero: the level-up gives the level without its exp)
+			for (int i = 0; i < 4 && CGameProxy.Instance.HeroList.Find(h => h.HeroNo == 1).Level <= 4; i++)
+			{
+				host.Run("send \"UI Root\" RandomLevelUpConfirm");
+				host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+				host.Run("wait 3");
+			}
+			host.Run("send \"UI Root\" OpenHeroDetailInfo");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelInfo/Bg/Progress Bar\"");
+			Assert.Matches("Label \"-?[0-9]+(\\.[0-9]+)?%\"", output.ToString());
 		}
 		finally
 		{

@@ -176,7 +176,7 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void ChangingAHerosBuffSkillTakesItsDiamonds()
+	public void ChangingAHerosBuffSkillTakesItsDiamondsAndItsMadeEquipmentShowsInThePopup()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoTeam");
@@ -199,6 +199,23 @@ public class TeamTests
 			host.Run("tree \"UI Root/PanelActive/Bg/Des\"");
 			Assert.Contains("Label \"35\"", output.ToString());
 			Assert.Contains("Nm \"Guard\"", output.ToString());
+
+			// the equipment guide's free making: closed, the popup shows the equipment made
+			host.Run("send \"UI Root\" CloseActiveItem");
+			host.Run("send \"UI Root\" OpenEquipment");
+			for (int i = 0; i < 2; i++)
+			{
+				host.Run("wait 3");
+				host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
+			}
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelTutorial/Button\"");
+			host.Run("wait 3");
+			host.Run("send \"UI Root\" CloseEquipment");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelBg/Bg/Frame\"");
+			Assert.Matches("Eqmt1\\s+Sprite \\[ap\\d+\\]\\s+Eqmt2\\s+Sprite \\[dp\\d+\\]\\s+Eqmt3\\s+Sprite \\[hp\\d+\\]", output.ToString());
 		}
 		finally
 		{

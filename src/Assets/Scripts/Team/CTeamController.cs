@@ -626,9 +626,9 @@ public partial class CTeamController : MonoBehaviour
             }
         }
         //装備初期化
-        m_trnfPopup.parent.Find("Frame/Eqmt1/Tooltip").gameObject.SetActive(false);
-        m_trnfPopup.parent.Find("Frame/Eqmt2/Tooltip").gameObject.SetActive(false);
-        m_trnfPopup.parent.Find("Frame/Eqmt3/Tooltip").gameObject.SetActive(false);
+        m_trnfPopup.parent.Find("Bg/Frame/Eqmt1/Tooltip").gameObject.SetActive(false);
+        m_trnfPopup.parent.Find("Bg/Frame/Eqmt2/Tooltip").gameObject.SetActive(false);
+        m_trnfPopup.parent.Find("Bg/Frame/Eqmt3/Tooltip").gameObject.SetActive(false);
 
         if (m_heroVO.EquipmentAp == null)
         {
@@ -638,41 +638,41 @@ public partial class CTeamController : MonoBehaviour
         {
             if (m_heroVO.EquipmentAp.LegendCode == CLegendChkStatic.LEGEN_EQUIPMENT_CODE_NOMAL)
             {
-                m_trnfPopup.parent.Find("Frame/Eqmt1/Sprite").GetComponent<UISprite>().spriteName = "ap" + m_heroVO.EquipmentAp.EquipmentCode;
+                m_trnfPopup.parent.Find("Bg/Frame/Eqmt1/Sprite").GetComponent<UISprite>().spriteName = "ap" + m_heroVO.EquipmentAp.EquipmentCode;
             }
             else
             {
-                m_trnfPopup.parent.Find("Frame/Eqmt1/Sprite").GetComponent<UISprite>().spriteName = "apld" + m_heroVO.EquipmentAp.EquipmentCode;
+                m_trnfPopup.parent.Find("Bg/Frame/Eqmt1/Sprite").GetComponent<UISprite>().spriteName = "apld" + m_heroVO.EquipmentAp.EquipmentCode;
             }
         }
         if (m_heroVO.EquipmentDp == null)
         {
-            m_trnfPopup.parent.Find("Frame/Eqmt2/Sprite").GetComponent<UISprite>().spriteName = "shield_slot";
+            m_trnfPopup.parent.Find("Bg/Frame/Eqmt2/Sprite").GetComponent<UISprite>().spriteName = "shield_slot";
         }
         else
         {
             if (m_heroVO.EquipmentDp.LegendCode == CLegendChkStatic.LEGEN_EQUIPMENT_CODE_NOMAL)
             {
-                m_trnfPopup.parent.Find("Frame/Eqmt2/Sprite").GetComponent<UISprite>().spriteName = "dp" + m_heroVO.EquipmentDp.EquipmentCode;
+                m_trnfPopup.parent.Find("Bg/Frame/Eqmt2/Sprite").GetComponent<UISprite>().spriteName = "dp" + m_heroVO.EquipmentDp.EquipmentCode;
             }
             else
             {
-                m_trnfPopup.parent.Find("Frame/Eqmt2/Sprite").GetComponent<UISprite>().spriteName = "dpld" + m_heroVO.EquipmentDp.EquipmentCode;
+                m_trnfPopup.parent.Find("Bg/Frame/Eqmt2/Sprite").GetComponent<UISprite>().spriteName = "dpld" + m_heroVO.EquipmentDp.EquipmentCode;
             }
         }
         if (m_heroVO.EquipmentHp == null)
         {
-            m_trnfPopup.parent.Find("Frame/Eqmt3/Sprite").GetComponent<UISprite>().spriteName = "armor_slot";
+            m_trnfPopup.parent.Find("Bg/Frame/Eqmt3/Sprite").GetComponent<UISprite>().spriteName = "armor_slot";
         }
         else
         {
             if (m_heroVO.EquipmentHp.LegendCode == CLegendChkStatic.LEGEN_EQUIPMENT_CODE_NOMAL)
             {
-                m_trnfPopup.parent.Find("Frame/Eqmt3/Sprite").GetComponent<UISprite>().spriteName = "hp" + m_heroVO.EquipmentHp.EquipmentCode;
+                m_trnfPopup.parent.Find("Bg/Frame/Eqmt3/Sprite").GetComponent<UISprite>().spriteName = "hp" + m_heroVO.EquipmentHp.EquipmentCode;
             }
             else
             {
-                m_trnfPopup.parent.Find("Frame/Eqmt3/Sprite").GetComponent<UISprite>().spriteName = "hpld" + m_heroVO.EquipmentHp.EquipmentCode;
+                m_trnfPopup.parent.Find("Bg/Frame/Eqmt3/Sprite").GetComponent<UISprite>().spriteName = "hpld" + m_heroVO.EquipmentHp.EquipmentCode;
             }
         }
 

@@ -59,6 +59,7 @@ namespace AllStars.Server
 					continue;
 				string[] hero = AddHero(acnt, g[1]);
 				hero[4] = g[2];
+				hero[5] = LevelExp(g[2])[1];
 				SetEnchant(acnt, hero, int.Parse(g[3]), 0);
 			}
 		}
@@ -351,6 +352,8 @@ namespace AllStars.Server
 			acnt.Diamond -= nDia;
 			int nNew = Math.Min(nLevel + m_random.Next(1, 10), MAX_LEVEL);
 			hero[4] = nNew.ToString();
+			// the exp where the new level starts, so that the next play's exp counts on from there
+			hero[5] = LevelExp(hero[4])[1];
 			rows.Add(RET_OK).Add(0).Add(acnt.Diamond).Add(nNew - nLevel).Add(nNew == MAX_LEVEL ? 1 : 0).Add(hero[0]).Add(HeroRowOf(acnt, hero));
 		}
 

@@ -158,8 +158,7 @@ public class GrowthTests
 			Assert.Contains("Nm \"[f7a60a]Lv" + (1 + int.Parse(up.Groups[1].Value)) + "[-] Knight\"", sTree);
 			Assert.Contains("Label \"95\"", sTree);
 
-			// up again while at level 4 or below: above it, the hero's detail shows its exp as a number in percent
-			// (below zero: the level-up gives the level without its exp)
+			// up again while at level 4 or below: above it, the hero's detail shows its exp in percent, at the new level's start
 			for (int i = 0; i < 4 && CGameProxy.Instance.HeroList.Find(h => h.HeroNo == 1).Level <= 4; i++)
 			{
 				host.Run("send \"UI Root\" RandomLevelUpConfirm");
@@ -169,7 +168,7 @@ public class GrowthTests
 			host.Run("send \"UI Root\" OpenHeroDetailInfo");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelInfo/Bg/Progress Bar\"");
-			Assert.Matches("Label \"-?[0-9]+(\\.[0-9]+)?%\"", output.ToString());
+			Assert.Contains("Label \"0%\"", output.ToString());
 		}
 		finally
 		{

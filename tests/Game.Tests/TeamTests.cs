@@ -182,7 +182,7 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void ChangingAHerosBuffSkillTakesItsDiamonds()
+	public void ChangingAHerosBuffSkillTakesItsDiamondsAndItsMadeEquipmentShowsInThePopup()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "GoTeam");
@@ -190,14 +190,14 @@ public class TeamTests
 		{
 			host.Run("tap \"UI Root/PanelView/Grid/002:Item:1\"");
 			host.Run("send \"UI Root\" OpenActiveItem");
-			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem02\"");
+			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem03\"");
 			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
 			host.Run("wait 3");
 			// the hero's popup shows the new buff skill's icon
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/PanelBg/Bg/Frame/Active\"");
-			Assert.Contains("Sprite [active2]", output.ToString());
+			Assert.Contains("Sprite [active3]", output.ToString());
 			// 15 diamonds (a five-star character) of 50; the popup opens on the new buff skill
 			host.Run("send \"UI Root\" OpenActiveItem");
 			output.GetStringBuilder().Clear();
@@ -205,6 +205,23 @@ public class TeamTests
 			host.Run("tree \"UI Root/PanelActive/Bg/Des\"");
 			Assert.Contains("Label \"35\"", output.ToString());
 			Assert.Contains("Nm \"Guard\"", output.ToString());
+
+			// the equipment guide's free making: closed, the popup shows the equipment made
+			host.Run("send \"UI Root\" CloseActiveItem");
+			host.Run("send \"UI Root\" OpenEquipment");
+			for (int i = 0; i < 2; i++)
+			{
+				host.Run("wait 3");
+				host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
+			}
+			host.Run("wait 3");
+			host.Run("tap \"UI Root/PanelTutorial/Button\"");
+			host.Run("wait 3");
+			host.Run("send \"UI Root\" CloseEquipment");
+			host.Run("wait 3");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelBg/Bg/Frame\"");
+			Assert.Matches("Eqmt1\\s+Sprite \\[ap\\d+\\]\\s+Eqmt2\\s+Sprite \\[dp\\d+\\]\\s+Eqmt3\\s+Sprite \\[hp\\d+\\]", output.ToString());
 		}
 		finally
 		{

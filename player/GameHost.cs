@@ -155,6 +155,8 @@ public class GameHost
 	// method of the scene's controller; a toggle marked on starts checked (NGUI runs its onChange at Start), a tab's toggle names its group
 	private static readonly Dictionary<string, string[][]> s_wiring = new Dictionary<string, string[][]>
 	{
+		// the illustrated book's wait indicator, hidden until a request shows it
+		{ "illu", new[] { new[] { "hidden", "PanelIndicator" } } },
 		{ "achieve", new[]
 			{
 				new[] { "button", "PanelAchieve/Panel3/MasterItem1/Stt/ButtonRewds", "ReceiveMasterAchieveRewards" },
@@ -182,6 +184,11 @@ public class GameHost
 				new[] { "button", "PanelMkGuild/Bg/Sprite/EmblemPopup/ButtonOk", "SelectEmblem" },
 				new[] { "button", "PanelMkGuild/Bg/Sprite/MkGuild/ButtonMake", "MakeGuild" },
 				new[] { "button", "PanelAlert/Bg/Sprite/ButtonOk", "CloseAlert" },
+				// the other tabs' panels, the founding popup and the alert, hidden until a tab, ButtonMake or an alert shows them
+				new[] { "hidden", "PanelGuild/Panel2" },
+				new[] { "hidden", "PanelGuild/Panel3" },
+				new[] { "hidden", "PanelMkGuild" },
+				new[] { "hidden", "PanelAlert" },
 			} },
 		{ "visit", new[]
 			{
@@ -225,12 +232,25 @@ public class GameHost
 				new[] { "button", "PanelShopInfo/Sprite/TapPanel1/ButtonUpg", "UpgradeGuildBd" },
 				new[] { "button", "PanelShopInfo/PanelShop/Sprite/ButtonApp", "UpdGuildBdThemePoss" },
 				.. ChatWindows(),
+				// the popups, hidden until their Open... shows them
+				new[] { "hidden", "PanelMember" },
+				new[] { "hidden", "PanelAttend" },
+				new[] { "hidden", "PanelAlert" },
+				new[] { "hidden", "PanelGuildBattle" },
+				new[] { "hidden", "PanelGuildBattle/PanelHeroInfo" },
+				new[] { "hidden", "PanelSetting" },
+				new[] { "hidden", "PanelBuilding" },
+				new[] { "hidden", "PanelBdInfo" },
+				new[] { "hidden", "PanelShopInfo" },
+				new[] { "hidden", "PanelShopInfo/PanelShop" },
 			] },
 		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name)
 		{ "Gd_pvp_01", new[]
 			{
 				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton1", "ShuffleBtn" },
 				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton2", "ShuffleBtn" },
+				// the fight's gauges, hidden until the round has been shown
+				new[] { "hidden", "PanelInGame" },
 			} },
 		// the tutorial's buttons, and its "Complete" banner that goes on to the next step when it has played
 		{ "a03_tutorial", new[]
@@ -267,6 +287,11 @@ public class GameHost
 				// the reward card's OK, until the card has turned (AfterSelectRewardItem); the hurry-up, until the time nearly runs out
 				new[] { "hidden", "GameTextPanel/PanelRewards/Sprite/ButtonOK" },
 				new[] { "hidden", "GameTextPanel/Hurryup" },
+				// the pause's and the result's background, the boss's gauge, the danger and the change, until the play shows them
+				new[] { "hidden", "PanelBg" },
+				new[] { "hidden", "Panel/Boss" },
+				new[] { "hidden", "Panel/Danger" },
+				new[] { "hidden", "Panel/Change" },
 			} },
 		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items);
 		// its wait indicator and a received hero's result, hidden until a receive shows them, and the result's close
@@ -330,7 +355,7 @@ public class GameHost
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
 	}
 
-	// main: the chat windows; the PVP and team battle panels, hidden until opened, their tabs (SelectTab, SelectTPvpTab read the
+	// main: the chat windows; the PVP and team battle panels and their hero info, hidden until opened, their tabs (SelectTab, SelectTPvpTab read the
 	// tab button's name), the hero info's buttons and the arrows that put the chosen hero into a deck slot
 	private static string[][] MainPanels()
 	{
@@ -342,6 +367,10 @@ public class GameHost
 			wires.Add(new[] { "trigger", "PanelField/Bg/MainSprite/SubBG1/PassiveItemSprite/Passive" + i, "ToggleFreePassiveItem" });
 		wires.Add(new[] { "hidden", "PanelPvp" });
 		wires.Add(new[] { "hidden", "PanelTeamPvp" });
+		wires.Add(new[] { "hidden", "PanelPvp/PanelHeroInfo" });
+		wires.Add(new[] { "hidden", "PanelTeamPvp/PanelHeroInfo" });
+		// the wait indicator, hidden until a request shows it
+		wires.Add(new[] { "hidden", "PanelIndicator2" });
 		for (int i = 1; i <= 4; i++)
 			wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/TabButton" + i, "SelectTab" });
 		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton1", "SelectTPvpTab" });
@@ -380,12 +409,13 @@ public class GameHost
 		};
 	}
 
-	// the girl and the pointed button of a guide's step, hidden until a step points: each goes on to the next step
+	// the girl, the guide's panel and the pointed button of a guide's step, hidden until a step shows them: each goes on to the next step
 	private static string[][] TutorialButtons()
 	{
 		return
 		[
 			.. GuideGirl(),
+			new[] { "hidden", "PanelTutorial" },
 			new[] { "button", "PanelTutorial/Button", "GoNextStep" },
 			new[] { "hidden", "PanelTutorial/Button" },
 		];
@@ -438,13 +468,19 @@ public class GameHost
 		wires.Add(new[] { "trigger", "PanelEnch/PanelEnchItem/Sprite/Bg/Item:1", "SelectEnchantItem" });
 		wires.Add(new[] { "trigger", "PanelEnch/PanelEnchItem/Sprite/Bg/Item:2", "SelectEnchantItem" });
 		wires.Add(new[] { "hidden", "PanelEnch/PanelEnchItem" });
+		// the enchant, the hero's popup, the buff skill popup, the compose's result and the wait indicator, hidden until shown
+		wires.Add(new[] { "hidden", "PanelEnch" });
+		wires.Add(new[] { "hidden", "PanelBg" });
+		wires.Add(new[] { "hidden", "PanelActive" });
+		wires.Add(new[] { "hidden", "PanelCompResult" });
+		wires.Add(new[] { "hidden", "PanelIndicator" });
 		wires.AddRange(TutorialButtons());
 		return wires.ToArray();
 	}
 
 	// the shop's tabs, one toggle group (CGameProxy.ShopIndex), DisplayShop checks the current one;
 	// the Seven Gacha's card slots (their drawn faces hidden) and its buttons (shuffle, new deck, close);
-	// the diamond present's friend list, hidden until opened (GoBack closes it first); the guide
+	// the diamond present's friend list, hidden until opened (GoBack closes it first); a draw's result, hidden until shown; the guide
 	private static string[][] ShopTabs()
 	{
 		int[] tabs = { 1, 2, 3, 4, 5, 6, 9 };
@@ -465,6 +501,7 @@ public class GameHost
 		wires.Add(new[] { "button", "PanelSelectCard/Bg/ButtonList/Set1/CloseButton", "CloseSelectCard" });
 		wires.Add(new[] { "hidden", "PanelPresentListView" });
 		wires.Add(new[] { "hidden", "PanelPresentList" });
+		wires.Add(new[] { "hidden", "PanelSelectResult" });
 		return wires.ToArray();
 	}
 

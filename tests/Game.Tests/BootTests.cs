@@ -27,8 +27,9 @@ public class BootTests
 			Steps.TapTitle(host);
 
 			Assert.Equal("main", Application.loadedLevelName);
-			host.Run("tree \"UI Root Main(Clone)/PanelWindow\"");
+			host.Run("tree \"UI Root Main(Clone)\"");
 			string sTree = output.ToString();
+			Assert.DoesNotContain("PanelIndicator2", sTree);
 			Assert.Contains("Nickname \"Hiro\"", sTree);
 			Assert.Contains("Label \"5,000\"", sTree);
 			Assert.Contains("Nm \"Knight\"", sTree);

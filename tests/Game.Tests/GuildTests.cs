@@ -40,12 +40,14 @@ public class GuildTests
 		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
 		try
 		{
-			host.Run("tree \"UI Root/PanelGuild/Panel1\"");
+			host.Run("tree \"UI Root\"");
 			Assert.Contains("GuildNm \"Lv3 ドラゴン団\"", output.ToString());
+			Assert.DoesNotMatch(@"\b(Panel2|Panel3|PanelMkGuild|PanelAlert)\b", output.ToString());
 
 			Steps.FoundGuild(host);
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/PanelGuild\"");
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\b(PanelAttend|PanelGuildBattle|PanelBuilding|PanelShopInfo|PanelAlert)\b", output.ToString());
 			host.Run("tap \"UI Root/PanelGuild/Button/Member\"");
 			host.Run("wait 2");
 			host.Run("tree \"UI Root/PanelMember\"");

@@ -31,6 +31,7 @@ public class PvpTests
 		try
 		{
 			Open(host, false);
+			Assert.DoesNotContain("PanelHeroInfo", Tree(host, output, kPvp));
 			string sTree = Tree(host, output, kPvp + "/Bg/Sprite/TabSprite1");
 			Assert.Contains("LabelLarge1 \"10 / 10\"", sTree);
 			Assert.Contains("Score \"1,000点\"", sTree);

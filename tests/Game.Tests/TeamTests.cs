@@ -54,6 +54,8 @@ public class TeamTests
 		try
 		{
 			Steps.Go(host, "GoTeam");
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\b(PanelEnch|PanelBg|PanelActive|PanelCompResult|PanelIndicator)\b", output.ToString());
 			host.Run("tap \"UI Root/PanelView/Grid/001:Item:2\"");
 			host.Run("send \"UI Root\" WithDraw");
 			host.Run("wait 2");

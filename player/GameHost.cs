@@ -99,10 +99,13 @@ public class GameHost
 		return new[] { Obj("Stage", typeof(CFreeStageController)), Fighter("FreePlayer", typeof(CharacterController)) };
 	}
 
-	// the scene objects tagged other than by their name: the free battle's player is the field's "Player"
+	// the scene objects tagged other than by their name: the free battle's player is the field's "Player"; the team battle's and
+	// the guild battle's interfaces are the scene's "UI Root" (CGameProxy finds its loading panel and alerts by the tag)
 	private static readonly Dictionary<string, string> s_tags = new Dictionary<string, string>
 	{
 		{ "FreePlayer", "Player" },
+		{ "UI Root TeamPvp", "UI Root" },
+		{ "UI Root GB", "UI Root" },
 	};
 
 	// content of a scene that the code takes as there: path, tag, position, components; a trigger, hidden until the code
@@ -196,6 +199,8 @@ public class GameHost
 				new[] { "button", "PanelWindow/Account/DelFriend", "DelFriend" },
 				new[] { "button", "PanelWindow/Menu/Summon", "SummonFriendHero" },
 				new[] { "button", "PanelWindow/Menu/Support", "SupportHero" },
+				// the fade over a team's arrival: hidden when it has played
+				new[] { "tween", "PanelFade/Sprite", "ResetTweener" },
 				new[] { "button", "PanelWindow/Account/Button", "InviteGuild" },
 			} },
 		{ "guildMain",

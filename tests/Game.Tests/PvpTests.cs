@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -149,6 +150,10 @@ public class PvpTests
 			Assert.Contains("EnemyHero3", sTree);
 			Assert.Contains("NickName \"Lv1 Hiro\"", sTree);
 			Assert.Contains("Hero3", sTree);
+			// its interface is the scene's one "UI Root" (no blank one with a loading panel)
+			output.GetStringBuilder().Clear();
+			host.Run("tree");
+			Assert.Single(Regex.Matches(output.ToString(), "^UI Root\r?$", RegexOptions.Multiline));
 
 			// the three rounds, to the result the server saved
 			host.Run("send \"UI Root\" StartPvp");

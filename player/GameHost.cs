@@ -270,6 +270,8 @@ public class GameHost
 		{ "UI Root", new[]
 			{
 				new[] { "tween", "GameTextPanel/BattleStart", "StartPlayGameHandler" },
+				// the boss's warning, hidden again when it has played
+				new[] { "tween", "GameTextPanel/Warning", "ResetTweener3" },
 				new[] { "button", "PanelTutorial/Text/Button", "GoNextStep" },
 				// the result: its banner slides in (CPlayer resets its TweenPositions), then the reward card's OK, then the map
 				new[] { "slide", "GameTextPanel/Result", "FinishResultMessage" },

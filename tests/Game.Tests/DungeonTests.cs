@@ -168,11 +168,13 @@ public class DungeonTests
 		try
 		{
 			// the win's banner has slid in and gone on by itself to the reward card: its OK waits for the card to turn
+			// (the boss's warning has played and gone)
 			Play(host, 1, "Auto", 26);
 			output.GetStringBuilder().Clear();
-			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");
+			host.Run("tree \"UI Root/GameTextPanel\"");
 			Assert.Contains("Time", output.ToString());
 			Assert.DoesNotContain("ButtonOK", output.ToString());
+			Assert.DoesNotContain("King Slime", output.ToString());
 			host.Run("wait 34");
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/GameTextPanel/PanelRewards\"");

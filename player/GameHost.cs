@@ -294,11 +294,12 @@ public class GameHost
 				// the reward card's OK, until the card has turned (AfterSelectRewardItem); the hurry-up, until the time nearly runs out
 				new[] { "hidden", "GameTextPanel/PanelRewards/Sprite/ButtonOK" },
 				new[] { "hidden", "GameTextPanel/Hurryup" },
-				// the pause's and the result's background, the boss's gauge, the danger and the change, until the play shows them
+				// the pause's and the result's background, the boss's gauge, the danger, the change and the fever, until the play shows them
 				new[] { "hidden", "PanelBg" },
 				new[] { "hidden", "Panel/Boss" },
 				new[] { "hidden", "Panel/Danger" },
 				new[] { "hidden", "Panel/Change" },
+				new[] { "hidden", "Panel/Fever" },
 			} },
 		// the post box's tabs (SelectTabHandler reads the tab button's name: Tab1 wings ... Tab4 diamonds, heroes, items);
 		// its wait indicator and a received hero's result, hidden until a receive shows them, and the result's close
@@ -315,8 +316,8 @@ public class GameHost
 		// the chat windows of the screens that hold the chat, and of the Intro, where the chat connects and subscribes
 		{ "Intro", ChatWindows() },
 		{ "UI Root Main", MainPanels() },
-		// the free battle's interface: the attack button; the result's and the pause's background, the pause, the alerts and the
-		// hurry-up, hidden until the field shows them
+		// the free battle's interface: the attack button; the result's and the pause's background, the pause, the alerts, the
+		// hurry-up, the danger, the change and the fever, hidden until the field shows them
 		{ "UI Root Free", new[]
 			{
 				new[] { "button", "Panel/Attack", "Attack" },
@@ -325,6 +326,9 @@ public class GameHost
 				new[] { "hidden", "GameTextPanel/PanelAlert" },
 				new[] { "hidden", "GameTextPanel/Pause" },
 				new[] { "hidden", "GameTextPanel/Hurryup" },
+				new[] { "hidden", "Panel/Danger" },
+				new[] { "hidden", "Panel/Change" },
+				new[] { "hidden", "Panel/Fever" },
 			} },
 		{ "UI Root Area", AreaPanels() },
 		{ "shop", ShopTabs() },

@@ -66,7 +66,7 @@ public class DungeonTests
 			// the result's panels wait for its result, the pause, tips, alerts and hurry-up for theirs
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root\"");
-			Assert.DoesNotMatch(@"\b(PanelRewards|PanelSuccess|PanelFailure|PanelAlert|Pause|PanelEvent|PanelTutorial|Hurryup|PanelBg|Boss|Danger|Change)\b", output.ToString());
+			Assert.DoesNotMatch(@"\b(PanelRewards|PanelSuccess|PanelFailure|PanelAlert|Pause|PanelEvent|PanelTutorial|Hurryup|PanelBg|Boss|Danger|Change|Fever)\b", output.ToString());
 
 			// the battle banner has started the play: the summon button calls the mercenary in, once
 			host.Run("wait 2");

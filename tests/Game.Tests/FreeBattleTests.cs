@@ -36,6 +36,7 @@ public class FreeBattleTests
 			Assert.Single(Regex.Matches(sTree, "Char3:"));
 			Assert.Contains("Sprite [field_mission_1]", sTree);
 			Assert.Contains("FreeMonster(Clone)", sTree);
+			Assert.DoesNotMatch("\\b(Danger|Change|Fever)\\b", sTree);
 			Assert.Matches("001_(slime|goblin)\\(Clone\\)", sTree);
 			output.GetStringBuilder().Clear();
 			host.Run("tree FreePlayer");

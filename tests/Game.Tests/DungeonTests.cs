@@ -122,13 +122,17 @@ public class DungeonTests
 		GameHost host = Steps.BootToScreen(output, "GoTeam");
 		try
 		{
-			// the archer's buff skill becomes Guard (item 3)
-			host.Run("tap \"UI Root/PanelView/Grid/001:Item:2\"");
-			host.Run("send \"UI Root\" OpenActiveItem");
-			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem03\"");
-			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
-			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
-			host.Run("wait 3");
+			// the archer's buff skill becomes Guard (item 3), the mage's Atk Up (item 2)
+			foreach (string sHero in new[] { "001:Item:2:ActiveItem03", "000:Item:3:ActiveItem02" })
+			{
+				host.Run("tap \"UI Root/PanelView/Grid/" + sHero.Substring(0, 10) + "\"");
+				host.Run("send \"UI Root\" OpenActiveItem");
+				host.Run("tap \"UI Root/PanelActive/Bg/" + sHero.Substring(11) + "\"");
+				host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
+				host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
+				host.Run("wait 3");
+				host.Run("send \"UI Root\" ClosePopup");
+			}
 			host.Run("send \"UI Root\" GoBack");
 			host.Run("wait 5");
 			Steps.Go(host, "GoDungeon");
@@ -153,6 +157,14 @@ public class DungeonTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree DmgText(Clone)");
 			Assert.Contains("Label \"[00EA37]Def  Up![-]\"", output.ToString());
+
+			// the mage, in 10 seconds later, floats its Atk Up's name
+			host.Run("wait 10");
+			host.Run("tap \"UI Root/Panel/Char3:3\"");
+			host.Run("tap \"UI Root/Panel/ActiveItem\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree DmgText(Clone)");
+			Assert.Contains("Label \"[00EA37]Atk Up![-]\"", output.ToString());
 		}
 		finally
 		{

@@ -192,6 +192,10 @@ public class TeamTests
 		{
 			host.Run("tap \"UI Root/PanelView/Grid/002:Item:1\"");
 			host.Run("send \"UI Root\" OpenActiveItem");
+			// the popup lists the seed's buff skills 1 (Heal), 2 (Atk Up) and 3 (Guard)
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelActive/Bg\"");
+			Assert.Matches("(?s)ActiveItem01\\s+Background \\[active1\\].*ActiveItem02\\s+Background \\[active2\\].*ActiveItem03\\s+Background \\[active3\\]", output.ToString());
 			host.Run("tap \"UI Root/PanelActive/Bg/ActiveItem03\"");
 			host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
 			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
@@ -227,6 +231,42 @@ public class TeamTests
 		}
 		finally
 		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void ANewUsersEnchantAndComposeGuidesGoThroughAndTheTeamScreenOpensAgain()
+	{
+		StringWriter output = new StringWriter();
+		StringWriter log = new StringWriter();
+		TextWriter stderr = System.Console.Error;
+		GameHost host = Steps.BootToScreen(output, "GoTeam");
+		try
+		{
+			// each guide's steps (its sample heroes hold buff skill 2): the girl's button, or the pointed one; the compose's ends on main
+			System.Console.SetError(log);
+			foreach (string sOpen in new[] { "OpenEnchant", "OpenCompose" })
+			{
+				host.Run("tap \"UI Root/PanelView/Grid/001:Item:2\"");
+				host.Run("send \"UI Root\" " + sOpen);
+				for (int i = 0; i < 12; i++)
+				{
+					host.Run("wait 3");
+					host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
+					host.Run("tap \"UI Root/PanelTutorial/Button\"");
+				}
+			}
+			Assert.Equal("main", UnityEngine.Application.loadedLevelName);
+			Steps.Go(host, "GoTeam");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelView/Grid\"");
+			Assert.Contains(":Item:4", output.ToString());
+			Assert.DoesNotContain("Exception", log.ToString());
+		}
+		finally
+		{
+			System.Console.SetError(stderr);
 			host.Stop();
 		}
 	}

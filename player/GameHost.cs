@@ -41,7 +41,8 @@ public class GameHost
 		{ "illu", new[] { Obj("UI Root", typeof(CIllustController)) } },
 		{ "achieve", new[] { Obj("UI Root", typeof(CAchieveController)) } },
 		{ "guild", new[] { Obj("UI Root", typeof(CGuildController)) } },
-		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController), typeof(AudioSource)) } },
+		// the guild home's main camera moves between the castle's views with its tween
+		{ "guildMain", new[] { Obj("UI Root", typeof(CGuildMainController), typeof(AudioSource)), Obj("Main Camera", typeof(Camera), typeof(TweenPosition)) } },
 		{ "a", DungeonField() },
 		// the dungeon stages the server names (seed [stages]); the player brings the UI Root from the bundle
 		{ "a01_01", DungeonField() },
@@ -100,12 +101,13 @@ public class GameHost
 	}
 
 	// the scene objects tagged other than by their name: the free battle's player is the field's "Player"; the team battle's and
-	// the guild battle's interfaces are the scene's "UI Root" (CGameProxy finds its loading panel and alerts by the tag)
+	// the guild battle's interfaces are the scene's "UI Root" (CGameProxy finds its loading panel and alerts by the tag); the guild home's camera is the main one
 	private static readonly Dictionary<string, string> s_tags = new Dictionary<string, string>
 	{
 		{ "FreePlayer", "Player" },
 		{ "UI Root TeamPvp", "UI Root" },
 		{ "UI Root GB", "UI Root" },
+		{ "Main Camera", "MainCamera" },
 	};
 
 	// content of a scene that the code takes as there: path, tag, position, components; a trigger, hidden until the code
@@ -237,6 +239,11 @@ public class GameHost
 				new[] { "button", "PanelShopInfo/Sprite/TapPanel1/ButtonUpg", "UpgradeGuildBd" },
 				new[] { "button", "PanelShopInfo/PanelShop/Sprite/ButtonApp", "UpdGuildBdThemePoss" },
 				.. ChatWindows(),
+				.. ChatTabs("SelectChatTabHandler"),
+				// the camera's move between the castle's three views: the indicator, shown meanwhile, hidden when the main camera's tween has played
+				new[] { "button", "PanelGuild/ButtonLeft", "MoveLeft" },
+				new[] { "button", "PanelGuild/ButtonRight", "MoveRight" },
+				new[] { "finish", "/Main Camera", "MoveFinishHandler" },
 				// the popups, hidden until their Open... shows them
 				new[] { "hidden", "PanelMember" },
 				new[] { "hidden", "PanelAttend" },
@@ -335,17 +342,13 @@ public class GameHost
 		{ "team", TeamPanels() },
 		{ "jewel", TeamPanels() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
-		// and the PVP round's result goes on to the next state when its scale tween has played
-		// and the fight order: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
+		// and the PVP round's result goes on to the next state when its scale tween has played; the fight order
 		{ "UI Root Pvp",
 			[
-				.. PvpPanels(), new[] { "scale", "Panel/Result", "FinishResult" },
-				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
-				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
-				new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero3", "UpdateOrder" },
+				.. PvpPanels(), new[] { "scale", "Panel/Result", "FinishResult" }, .. OrderTriggers(),
 			] },
-		{ "a05_pvp", PvpPanels() },
-		{ "a05_pvp_01", PvpPanels() },
+		{ "a05_pvp", [.. PvpPanels(), .. OrderTriggers()] },
+		{ "a05_pvp_01", [.. PvpPanels(), .. OrderTriggers()] },
 	};
 
 	// the area map: the chat windows; the dungeon popup, hidden until a dungeon's tap opens it, and its boosters (TogglePassiveItem
@@ -353,7 +356,10 @@ public class GameHost
 	private static string[][] AreaPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.AddRange(ChatTabs("SelectChatTabHandler"));
 		wires.Add(new[] { "hidden", "PanelDgnInfo" });
+		// the dungeon popup's help (OpenHelp reads the name after the ':')
+		wires.Add(new[] { "button", "PanelDgnInfo/Bg/Sprite/ButtonHelp:Dgn", "OpenHelp" });
 		for (int i = 1; i <= 5; i++)
 			wires.Add(new[] { "trigger", "PanelDgnInfo/Bg/Sprite/PassiveItem" + i, "TogglePassiveItem" });
 		wires.AddRange(KeyButtons());
@@ -366,11 +372,23 @@ public class GameHost
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
 	}
 
+	// the fight order of PVP and the team battle: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
+	private static string[][] OrderTriggers()
+	{
+		return new[]
+		{
+			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
+			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
+			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero3", "UpdateOrder" },
+		};
+	}
+
 	// main: the chat windows; the PVP and team battle panels and their hero info, hidden until opened, their tabs (SelectTab, SelectTPvpTab read the
 	// tab button's name), the hero info's buttons and the arrows that put the chosen hero into a deck slot
 	private static string[][] MainPanels()
 	{
 		List<string[]> wires = new List<string[]>(ChatWindows());
+		wires.AddRange(ChatTabs(null));
 		// the free battle's field panel: its difficulties (toggles of group 1) and its boosters (ToggleFreePassiveItem reads the number)
 		for (int i = 1; i <= 3; i++)
 			wires.Add(new[] { "radio", "PanelField/Bg/MainSprite/SubBG4/Toggle" + i, "1" });
@@ -396,6 +414,8 @@ public class GameHost
 		{
 			wires.Add(new[] { "trigger", "PanelPvp/Bg/Sprite/Team/Arrow" + i, "AppPvpHero" });
 			wires.Add(new[] { "trigger", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i, "AppTPvpHero" });
+			// the team battle's arrows, hidden until a chosen hero shows them (DisplayArrow)
+			wires.Add(new[] { "hidden", "PanelTeamPvp/Bg/Sprite/Team/Arrow" + i });
 		}
 		wires.AddRange(KeyButtons());
 		wires.AddRange(TutorialButtons());
@@ -527,6 +547,23 @@ public class GameHost
 		};
 	}
 
+	// the chat's world and guild tabs, one toggle group (CChatInput sends to the world while ChatWorld is on), ChatWorld on
+	// as the scene starts; sHandler: the screen's handler of a tab's tap (it reads the button's name), none on main
+	private static string[][] ChatTabs(string sHandler)
+	{
+		List<string[]> wires = new List<string[]>
+		{
+			new[] { "radio", "PanelChat/Chat Top/ChatWorld", "4", "on" },
+			new[] { "radio", "PanelChat/Chat Top/ChatGuild", "4" },
+		};
+		if (sHandler != null)
+		{
+			wires.Add(new[] { "button", "PanelChat/Chat Top/ChatWorld", sHandler });
+			wires.Add(new[] { "button", "PanelChat/Chat Top/ChatGuild", sHandler });
+		}
+		return wires.ToArray();
+	}
+
 	// root: the scene's new "UI Root" (or "UI Root TeamPvp"; the old scene's is still there until the end of the frame), or a copy of a prefab
 	private static void Wire(string sScene, GameObject root)
 	{
@@ -541,7 +578,8 @@ public class GameHost
 		MonoBehaviour target = Held<MonoBehaviour>(root.transform);
 		foreach (string[] w in wires)
 		{
-			GameObject go = root.transform.Find(w[1]).gameObject;
+			// a path from "/": an object of the scene beside the UI Root
+			GameObject go = w[1].StartsWith("/") ? Engine.Roots().FindLast(r => r.name == w[1].Substring(1)) : root.transform.Find(w[1]).gameObject;
 			if (w[0] == "field")
 			{
 				// a chat window's input showing its text list (found from the window: the input's whole path is absent, see Boot)
@@ -558,8 +596,16 @@ public class GameHost
 			}
 			if (w[0] == "radio")
 			{
-				// a toggle of the group w[2]
-				go.AddComponent<UIToggle>().group = int.Parse(w[2]);
+				// a toggle of the group w[2], on at start when marked so
+				UIToggle radio = go.AddComponent<UIToggle>();
+				radio.group = int.Parse(w[2]);
+				radio.value = w.Length > 3;
+				continue;
+			}
+			if (w[0] == "finish")
+			{
+				// the tween that the object holds calls w[2] when it has played
+				EventDelegate.Add(go.GetComponent<UITweener>().onFinished, new EventDelegate(target, w[2]));
 				continue;
 			}
 			if (w[0] == "hidden")

@@ -68,34 +68,54 @@ public class ChatTests
 		}
 	}
 
+	// on a chat: the tab sTab's tap, then sText sent from the chat window nWindow
+	private static void Send(GameHost host, string sRoot, string sTab, int nWindow, string sText)
+	{
+		string sInput = sRoot + "/PanelChat/Chat Window" + nWindow + "/Chat Input";
+		host.Run("tap \"" + sRoot + "/PanelChat/Chat Top/" + sTab + "\"");
+		host.Run("type \"" + sInput + "\" " + sText);
+		host.Run("send \"" + sInput + "\" OnSubmit");
+		host.Run("wait 1");
+	}
+
 	[Fact]
-	public void AGuildMessageShowsInTheGuildWindow()
+	public void AGuildMemberSendsToTheGuildAndTheWorldWithTheChatTabsOfEachScreen()
 	{
 		StringWriter output = new StringWriter();
 		GameHost host = Steps.BootToScreen(output, "OpenGuildMessage", "mobblo-veteran.json");
 		try
 		{
-			// the master sends from the guild screen's chat: its guild window (opened anew) and main's show it
+			// the master, on the guild home, then main and the area map: one message with each tab
 			Steps.FoundGuild(host);
 			host.Run("tree \"UI Root\"");
 			Assert.DoesNotMatch(@"\bPanelChat\b", output.ToString());
-			host.Run("send \"UI Root\" OpenChat");
-			host.Run("wait 1");
-			host.Run("type \"UI Root/PanelChat/Chat Window2/Chat Input\" 団員のみなさん");
-			host.Run("send \"UI Root/PanelChat/Chat Window2/Chat Input\" OnSubmit");
-			host.Run("wait 1");
-			host.Run("send \"UI Root\" CloseChat");
-			host.Run("send \"UI Root\" OpenChat");
-			host.Run("tree \"UI Root/PanelChat/Chat Window2\"");
-			Assert.Contains("Hiro : 団員のみなさん", output.ToString());
-			output.GetStringBuilder().Clear();
-			host.Run("send \"UI Root\" CloseChat");
-			host.Run("send \"UI Root\" GoBack");
-			host.Run("wait 5");
-			host.Run("send \"" + kMain + "\" OpenChat");
-			host.Run("wait 1");
-			host.Run("tree \"" + kMain + "/PanelChat/Chat Window2\"");
-			Assert.Contains("Hiro : 団員のみなさん", output.ToString());
+			string[] roots = { "UI Root", kMain, kArea };
+			for (int n = 0; n < roots.Length; n++)
+			{
+				if (n == 1)
+				{
+					host.Run("send \"UI Root\" GoBack");
+					host.Run("wait 5");
+				}
+				else if (n == 2)
+					Steps.Go(host, "GoDungeon");
+				host.Run("send \"" + roots[n] + "\" OpenChat");
+				host.Run("wait 1");
+				Send(host, roots[n], "ChatGuild", 2, "ギルドへ" + n);
+				Send(host, roots[n], "ChatWorld", 1, "せかいへ" + n);
+				// opened anew, each window holds its channel's messages
+				host.Run("send \"" + roots[n] + "\" CloseChat");
+				host.Run("send \"" + roots[n] + "\" OpenChat");
+				foreach (string sTab in new[] { "ChatGuild", "ChatWorld" })
+				{
+					host.Run("tap \"" + roots[n] + "/PanelChat/Chat Top/" + sTab + "\"");
+					output.GetStringBuilder().Clear();
+					host.Run("tree \"" + roots[n] + "/PanelChat/Chat Window" + (sTab == "ChatGuild" ? 2 : 1) + "\"");
+					Assert.Contains("Hiro : " + (sTab == "ChatGuild" ? "ギルドへ" : "せかいへ") + n, output.ToString());
+					Assert.DoesNotContain(sTab == "ChatGuild" ? "せかいへ" : "ギルドへ", output.ToString());
+				}
+				host.Run("send \"" + roots[n] + "\" CloseChat");
+			}
 		}
 		finally
 		{

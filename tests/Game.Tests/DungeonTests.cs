@@ -55,6 +55,14 @@ public class DungeonTests
 			// the friends' heroes: chosen, Aki's Paladin (level 3, the most exp); listed, Ren's Squire
 			Assert.Matches(new Regex("SelHero\\s+Charc \\[001_knight\\]\\s+Lv \"Lv3\""), sTree);
 			Assert.Matches(new Regex("M:01\\s+Charc \\[001_knight\\]\\s+Lv \"Lv1\""), sTree);
+			// the popup's help: the dungeon's one page, closed again
+			host.Run("tap \"UI Root Area(Clone)/PanelDgnInfo/Bg/Sprite/ButtonHelp:Dgn\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root Area(Clone)/PanelHelp\"");
+			Assert.Matches(new Regex("Label \"1/1\"\\s+Scn \\[h_dgn_bg1\\]"), output.ToString());
+			host.Run("send \"UI Root Area(Clone)\" CloseHelp");
+			host.Run("tree \"UI Root Area(Clone)/PanelHelp\"");
+			Assert.Contains("no such object: UI Root Area(Clone)/PanelHelp", output.ToString());
 
 			host.Run("send \"UI Root Area(Clone)\" EnterDungeon");
 			host.Run("wait 10");

@@ -48,6 +48,25 @@ public class GuildTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root\"");
 			Assert.DoesNotMatch(@"\b(PanelAttend|PanelGuildBattle|PanelBuilding|PanelShopInfo|PanelAlert)\b", output.ToString());
+			// the camera's moves: the indicator over each until it has played; no left at the left end, no right at the right one
+			host.Run("tap \"UI Root/PanelGuild/ButtonLeft\"");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root/PanelIndicator\"");
+			Assert.StartsWith("PanelIndicator", output.ToString());
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\b(PanelIndicator|ButtonLeft)\b", output.ToString());
+			Assert.Contains("ButtonRight", output.ToString());
+			for (int i = 0; i < 2; i++)
+			{
+				host.Run("tap \"UI Root/PanelGuild/ButtonRight\"");
+				host.Run("wait 2");
+			}
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"UI Root\"");
+			Assert.DoesNotMatch(@"\b(PanelIndicator|ButtonRight)\b", output.ToString());
+			Assert.Contains("ButtonLeft", output.ToString());
 			host.Run("tap \"UI Root/PanelGuild/Button/Member\"");
 			host.Run("wait 2");
 			host.Run("tree \"UI Root/PanelMember\"");

@@ -75,6 +75,8 @@ public class PvpTests
 		try
 		{
 			Open(host, true);
+			// the arrows wait for a chosen hero
+			Assert.DoesNotContain("Arrow", Tree(host, output, kTeam + "/Bg/Sprite/Team"));
 			// the knight of the first slot: a new hero, no exp of the 100 its level needs
 			host.Run("tap \"" + kTeam + "/Bg/Sprite/Team/Hero1\"");
 			Assert.Contains("Label \"0%\"", Tree(host, output, kTeam + "/PanelHeroInfo/Bg/Progress Bar"));
@@ -150,6 +152,10 @@ public class PvpTests
 			Assert.Contains("EnemyHero3", sTree);
 			Assert.Contains("NickName \"Lv1 Hiro\"", sTree);
 			Assert.Contains("Hero3", sTree);
+			// the fight order: the third hero first, the first second, the second last
+			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero3\"");
+			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero1\"");
+			Assert.Matches(@"(?s)Hero1.*number_2.*Hero2.*number_3.*Hero3.*number_1", Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite/MyTeam"));
 			// its interface is the scene's one "UI Root" (no blank one with a loading panel)
 			output.GetStringBuilder().Clear();
 			host.Run("tree");

@@ -60,18 +60,20 @@ public class BootTests
 			Assert.Contains("ErrMsg \"名前は2～14文字で設定してください\"", output.ToString());
 			Assert.Equal("Intro", Application.loadedLevelName);
 
-			// on main, the server refuses a name of 20 letters; Kenji is taken
+			// on main, the server refuses a name of 20 letters; Kenji changes it
 			Steps.EnterNickname(host);
 			Steps.TapTitle(host);
-			foreach (string sName in new[] { "abcdefghijklmnopqrst", "Kenji" })
-			{
-				host.Run("type \"" + Steps.kMain + "/PanelNickname/Input\" " + sName);
-				host.Run("send \"" + Steps.kMain + "\" ChangeNickname");
-				host.Run("wait 2");
-				output.GetStringBuilder().Clear();
-				host.Run("tree \"" + Steps.kMain + (sName == "Kenji" ? "/PanelWindow/Account/Nickname\"" : "/PanelNickname/ErrMsg\""));
-				Assert.Contains(sName == "Kenji" ? "Nickname \"Kenji\"" : "ErrMsg \"名前は2～14文字で設定してください\"", output.ToString());
-			}
+			host.Run("type \"" + Steps.kMain + "/PanelNickname/Input\" abcdefghijklmnopqrst");
+			host.Run("send \"" + Steps.kMain + "\" ChangeNickname");
+			host.Run("wait 2");
+			output.GetStringBuilder().Clear();
+			host.Run("tree \"" + Steps.kMain + "/PanelNickname/ErrMsg\"");
+			Assert.Contains("ErrMsg \"名前は2～14文字で設定してください\"", output.ToString());
+			host.Run("type \"" + Steps.kMain + "/PanelNickname/Input\" Kenji");
+			host.Run("send \"" + Steps.kMain + "\" ChangeNickname");
+			host.Run("wait 2");
+			host.Run("tree \"" + Steps.kMain + "/PanelWindow/Account/Nickname\"");
+			Assert.Contains("Nickname \"Kenji\"", output.ToString());
 		}
 		finally
 		{

@@ -130,12 +130,18 @@ public class DungeonTests
 		GameHost host = Steps.BootToScreen(output, "GoTeam");
 		try
 		{
-			// the archer's buff skill becomes Guard (item 3), the mage's Atk Up (item 2)
-			foreach (string sHero in new[] { "001:Item:2:ActiveItem03", "000:Item:3:ActiveItem02" })
+			// the archer's buff skill becomes Guard (item 3), the mage's Atk Up (item 2): grid cell, buff skill, the play's button,
+			// the seconds after the hero before it that it can come in, its float
+			string[][] heroes =
 			{
-				host.Run("tap \"UI Root/PanelView/Grid/" + sHero.Substring(0, 10) + "\"");
+				new[] { "001:Item:2", "ActiveItem03", "Char2:2", "4", "Def  Up!" },
+				new[] { "000:Item:3", "ActiveItem02", "Char3:3", "10", "Atk Up!" },
+			};
+			foreach (string[] h in heroes)
+			{
+				host.Run("tap \"UI Root/PanelView/Grid/" + h[0] + "\"");
 				host.Run("send \"UI Root\" OpenActiveItem");
-				host.Run("tap \"UI Root/PanelActive/Bg/" + sHero.Substring(11) + "\"");
+				host.Run("tap \"UI Root/PanelActive/Bg/" + h[1] + "\"");
 				host.Run("tap \"UI Root/PanelActive/Bg/Button230\"");
 				host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/ButtonYes\"");
 				host.Run("wait 3");
@@ -158,21 +164,16 @@ public class DungeonTests
 			host.Run("tree DmgText(Clone)");
 			Assert.Contains("Label \"[00EA37]ヒール![-]\"", output.ToString());
 
-			// the archer, in after 30 seconds, floats its Guard's name
-			host.Run("wait 4");
-			host.Run("tap \"UI Root/Panel/Char2:2\"");
-			host.Run("tap \"UI Root/Panel/ActiveItem\"");
-			output.GetStringBuilder().Clear();
-			host.Run("tree DmgText(Clone)");
-			Assert.Contains("Label \"[00EA37]Def  Up![-]\"", output.ToString());
-
-			// the mage, in 10 seconds later, floats its Atk Up's name
-			host.Run("wait 10");
-			host.Run("tap \"UI Root/Panel/Char3:3\"");
-			host.Run("tap \"UI Root/Panel/ActiveItem\"");
-			output.GetStringBuilder().Clear();
-			host.Run("tree DmgText(Clone)");
-			Assert.Contains("Label \"[00EA37]Atk Up![-]\"", output.ToString());
+			// the archer, in after 30 seconds, floats its Guard's name; the mage, in 10 seconds later, its Atk Up's
+			foreach (string[] h in heroes)
+			{
+				host.Run("wait " + h[3]);
+				host.Run("tap \"UI Root/Panel/" + h[2] + "\"");
+				host.Run("tap \"UI Root/Panel/ActiveItem\"");
+				output.GetStringBuilder().Clear();
+				host.Run("tree DmgText(Clone)");
+				Assert.Contains("Label \"[00EA37]" + h[4] + "[-]\"", output.ToString());
+			}
 		}
 		finally
 		{

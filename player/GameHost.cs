@@ -54,8 +54,9 @@ public class GameHost
 		{ "a01_s02", FreeField() },
 		{ "a01_s03", FreeField() },
 		{ "a03_tutorial", new[] { Obj("Stage", typeof(CTutoStageController)), Obj("UI Root", typeof(CTutoUIController)), Fighter("Player", typeof(CTutoPlayer), typeof(CharacterController)) } },
-		{ "a01_pvp", new[] { Obj("Stage", typeof(CPVPStage)), Fighter("PVPPlayer", typeof(CPVPPlayer)), Fighter("PVPEnemy", typeof(CPVPEnemy), typeof(SkinnedMeshRenderer)) } },
-		{ "a05_pvp", TeamPvpField() },
+		// the arena, and another match of it that the PVP result's GoPVP loads
+		{ "a01_pvp", PvpField() },
+		{ "a05_pvp", PvpField() },
 		{ "a05_pvp_01", TeamPvpField() },
 		// the guild battle: CGuildBtlStage renames "UI Root GB" to "UI Root" at its Awake; three fighters a side
 		{ "Gd_pvp_01", new[]
@@ -88,6 +89,11 @@ public class GameHost
 	private static object[][] DungeonField()
 	{
 		return new[] { Obj("Stage", typeof(CStageController)), Fighter("Player", typeof(CPlayer), typeof(CharacterController)) };
+	}
+
+	private static object[][] PvpField()
+	{
+		return new[] { Obj("Stage", typeof(CPVPStage)), Fighter("PVPPlayer", typeof(CPVPPlayer)), Fighter("PVPEnemy", typeof(CPVPEnemy), typeof(SkinnedMeshRenderer)) };
 	}
 
 	private static object[][] TeamPvpField()
@@ -261,6 +267,8 @@ public class GameHost
 			{
 				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton1", "ShuffleBtn" },
 				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton2", "ShuffleBtn" },
+				// the entry panel, hidden until its deck is shown
+				new[] { "hidden", "PanelGBEnter" },
 				// the fight's gauges, hidden until the round has been shown
 				new[] { "hidden", "PanelInGame" },
 			} },
@@ -345,10 +353,9 @@ public class GameHost
 		// and the PVP round's result goes on to the next state when its scale tween has played; the fight order
 		{ "UI Root Pvp",
 			[
-				.. PvpPanels(), new[] { "scale", "Panel/Result", "FinishResult" }, .. OrderTriggers(),
+				.. PvpPanels(), new[] { "scale", "Panel/Result", "FinishResult" }, .. EntryPanel(),
 			] },
-		{ "a05_pvp", [.. PvpPanels(), .. OrderTriggers()] },
-		{ "a05_pvp_01", [.. PvpPanels(), .. OrderTriggers()] },
+		{ "a05_pvp_01", [.. PvpPanels(), .. EntryPanel()] },
 	};
 
 	// the area map: the chat windows; the dungeon popup, hidden until a dungeon's tap opens it, and its boosters (TogglePassiveItem
@@ -372,11 +379,13 @@ public class GameHost
 		return new[] { new[] { "tweens", "PanelLeft" }, new[] { "tweens", "PanelRight" } };
 	}
 
-	// the fight order of PVP and the team battle: a tap on one of MyTeam's heroes (UpdateOrder reads the trigger's name)
-	private static string[][] OrderTriggers()
+	// the entry panel of PVP and the team battle, hidden until DisplayPvpDeck shows it, and its fight order: a tap on one of
+	// MyTeam's heroes (UpdateOrder reads the trigger's name)
+	private static string[][] EntryPanel()
 	{
 		return new[]
 		{
+			new[] { "hidden", "PanelPvpEnter" },
 			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
 			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
 			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero3", "UpdateOrder" },
@@ -398,8 +407,10 @@ public class GameHost
 		wires.Add(new[] { "hidden", "PanelTeamPvp" });
 		wires.Add(new[] { "hidden", "PanelPvp/PanelHeroInfo" });
 		wires.Add(new[] { "hidden", "PanelTeamPvp/PanelHeroInfo" });
-		// the wait indicator, hidden until a request shows it
+		// the wait indicator, hidden until a request shows it; the alert, hidden until shown, and its OK
 		wires.Add(new[] { "hidden", "PanelIndicator2" });
+		wires.Add(new[] { "hidden", "PanelAlert" });
+		wires.Add(new[] { "button", "PanelAlert/Bg/Sprite/Button230", "CloseAlert" });
 		for (int i = 1; i <= 4; i++)
 			wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/TabButton" + i, "SelectTab" });
 		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/TabButton1", "SelectTPvpTab" });

@@ -13,7 +13,7 @@ public class PvpTests
 	private static void Open(GameHost host, bool bTeam)
 	{
 		host.Run("send \"" + Steps.kMain + "\" OpenBattlePopup");
-		host.Run(bTeam ? "send GameController AddTeamBtlInfo" : "send \"" + Steps.kMain + "\" OpenAreaPvp");
+		host.Run("send \"" + Steps.kMain + "\" " + (bTeam ? "OpenTeamPopup" : "OpenAreaPvp"));
 		host.Run("wait 2");
 	}
 
@@ -93,6 +93,17 @@ public class PvpTests
 			Assert.Matches("Hero2\\s+Charc \\[001_knight\\]", sTree);
 			// the archer is back in the hero list
 			Assert.Contains("000:Item:2", sTree);
+
+			// with the first slot empty the server refuses the battle: its alert, no entry panel, nothing on stderr
+			TextWriter stderr = System.Console.Error;
+			StringWriter log = new StringWriter();
+			System.Console.SetError(log);
+			Steps.Go(host, "GoTeamPvp");
+			System.Console.SetError(stderr);
+			sTree = Tree(host, output, "UI Root");
+			Assert.Contains("予期しないエラーが発生しました。", sTree);
+			Assert.DoesNotContain("PanelPvpEnter", sTree);
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 		finally
 		{
@@ -125,11 +136,46 @@ public class PvpTests
 			host.Run("send \"UI Root\" StartPvp");
 			host.Run("wait 90");
 			Assert.Matches("Scr \"(990|1,?020)\"", Tree(host, output, "UI Root/PanelResult/ResultInfo"));
+
+			// again: another arena match, to its result
+			host.Run("send \"UI Root\" GoPVP");
+			host.Run("wait 5");
+			Assert.Equal("a05_pvp", Application.loadedLevelName);
+			output.GetStringBuilder().Clear();
+			host.Run("tree");
+			sTree = output.ToString();
+			Assert.Contains("PvpTitle \"アリーナ\"", sTree);
+			Assert.Contains("PVPEnemy", sTree);
+			host.Run("tap \"UI Root/PanelPvpEnter/Bg/Sprite/MyTeam/Hero3\"");
+			Assert.Matches(@"(?s)Hero3.*number_1", Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite/MyTeam"));
+			host.Run("send \"UI Root\" StartPvp");
+			host.Run("wait 90");
+			Assert.Matches("Scr \"(9[78]0|1,?0[14]0)\"", Tree(host, output, "UI Root/PanelResult/ResultInfo"));
+
+			// the two matches took two of the arena's tickets and none of the team battle's
+			host.Run("send \"UI Root\" GoAreaMap");
+			host.Run("wait 5");
+			Open(host, false);
+			Assert.Contains("LabelLarge1 \"8 / 10\"", Tree(host, output, kPvp + "/Bg/Sprite/TabSprite1"));
+			host.Run("send \"" + Steps.kMain + "\" CloseAreaPvp");
+			Open(host, true);
+			Assert.Contains("LabelLarge1 \"10 / 10\"", Tree(host, output, kTeam + "/Bg/Sprite/TabSprite1"));
 		}
 		finally
 		{
 			host.Stop();
 		}
+	}
+
+	// from main: a team battle, given up when its teams are shown; sYes: the button of main's root that the start's question shows
+	private static void GiveUp(GameHost host, string sYes)
+	{
+		host.Run("send \"" + Steps.kMain + "\" GoTeamPvp");
+		if (sYes != null)
+			host.Run("tap \"" + Steps.kMain + sYes + "\"");
+		host.Run("wait 5");
+		host.Run("send Stage RenounceTeamBtl");
+		host.Run("wait 5");
 	}
 
 	[Fact]
@@ -144,8 +190,7 @@ public class PvpTests
 			Assert.Contains("Label \"Slash\"", sTree);
 			Assert.Contains("LabelLarge1 \"10 / 10\"", sTree);
 
-			host.Run("send \"" + Steps.kMain + "\" UseTPvpDia");
-			host.Run("wait 5");
+			Steps.Go(host, "GoTeamPvp");
 			Assert.Equal("a05_pvp_01", Application.loadedLevelName);
 			sTree = Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite");
 			Assert.Contains("NickName \"Lv3 Kai\"", sTree);
@@ -179,6 +224,26 @@ public class PvpTests
 			sTree = Tree(host, output, kTeam + "/Bg/Sprite/TabSprite1/Sprite");
 			Assert.Contains("LabelLarge1 \"9 / 10\"", sTree);
 			Assert.Matches("LabelLarge2 \"29 : [0-6][0-9]\"", sTree);
+
+			// the other nine given up: at none the start asks for a diamond; No closes the question
+			for (int i = 0; i < 9; i++)
+				GiveUp(host, null);
+			Open(host, true);
+			Assert.Contains("LabelLarge1 \"0 / 10\"", Tree(host, output, kTeam + "/Bg/Sprite/TabSprite1/Sprite"));
+			host.Run("send \"" + Steps.kMain + "\" GoTeamPvp");
+			Assert.Contains("対戦チケットが不足しています。", Tree(host, output, Steps.kMain + "/PanelAlert"));
+			host.Run("tap \"" + Steps.kMain + "/PanelAlert/Bg/Sprite/ButtonNo\"");
+			Assert.DoesNotContain("対戦チケット", Tree(host, output, Steps.kMain + "/PanelAlert"));
+
+			// Yes: a battle for each of the 50 diamonds; then the start refuses and loads nothing
+			for (int i = 0; i < 50; i++)
+				GiveUp(host, "/PanelAlert/Bg/Sprite/ButtonYes");
+			Assert.Equal(0, CGameProxy.Instance.CurrentDiamond);
+			Steps.Go(host, "GoTeamPvp");
+			Assert.Contains("ダイヤが不足しているためチームバトルに参加できません。", Tree(host, output, Steps.kMain + "/PanelAlert"));
+			Assert.Equal("main", Application.loadedLevelName);
+			host.Run("tap \"" + Steps.kMain + "/PanelAlert/Bg/Sprite/Button230\"");
+			Assert.DoesNotContain("ダイヤが不足", Tree(host, output, Steps.kMain + "/PanelAlert"));
 		}
 		finally
 		{

@@ -113,6 +113,23 @@ public partial class CMainController : MonoBehaviour
 	#endregion
 
 	#region Team Battle
+	// チームバトルを開ける (バトル選択のチームバトルボタン: 情報取得完了で表示)
+	public void OpenTeamPopup()
+	{
+		CGameProxy.Instance.AddTeamBtlInfo();
+	}
+
+	// チームバトルへ出撃する (チケットがなければダイヤで挑戦するかの確認)
+	public void GoTeamPvp()
+	{
+		if (CGameProxy.Instance.TeamBtlAppCount <= 0)
+		{
+			OpenTPvpConfirm(CGameProxy.Instance.CurrentDiamond != 0);
+			return;
+		}
+		UseTPvpDia();
+	}
+
 	// チームバトル情報取得完了
 	private void AddTeamBtlInfoFinish(List<string[]> list)
 	{

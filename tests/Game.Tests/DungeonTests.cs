@@ -399,7 +399,13 @@ public class DungeonTests
 		try
 		{
 			Play(host, 15, "Auto", 60);
-			BackToMap(host);
+			// the result: the crystals held under the level's cap, not in red
+			host.Run("tap \"UI Root/GameTextPanel/PanelRewards/Sprite/ButtonOK\"");
+			host.Run("wait 5");
+			host.Run("tree \"UI Root/GameTextPanel/PanelSuccess/ResultBox\"");
+			Assert.Matches("Jewel \"\\+\\d+ \\(2\\d\\d/19,000\\)\"", output.ToString());
+			host.Run("tap \"UI Root/GameTextPanel/PanelSuccess/ButtonGomap\"");
+			host.Run("wait 10");
 			host.Run("send \"UI Root Area(Clone)\" GoNextArea");
 			host.Run("wait 3");
 			output.GetStringBuilder().Clear();

@@ -165,7 +165,7 @@ public class FreeBattleTests
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"UI Root/GameTextPanel\"");
 			Assert.Contains("Label \"9/10\"", output.ToString());
-			Assert.Contains("Jewel \"[FF0000]+2 ", output.ToString());
+			Assert.Contains("Jewel \"+2 (25", output.ToString());
 			Assert.Equal(150000 - 100 + 200, CGameProxy.Instance.CurrentGold);
 		}
 		finally

@@ -133,7 +133,7 @@ public class ShopTests
 			host.Run("tap \"UI Root/PanelWindow/Tab5\"");
 			Buy(host, "ShopItem:00003:41");
 			Assert.Contains("Label \"クリスタル1,000個を購入しました。\"", Tree(host, output, "UI Root/PanelAlert"));
-			Assert.Contains("Label \"1,000/5\"", Tree(host, output, "UI Root/PanelWindow/Background/cristal"));
+			Assert.Contains("Label \"1,000/10,000\"", Tree(host, output, "UI Root/PanelWindow/Background/cristal"));
 			host.Run("send \"UI Root\" CloseAlert");
 
 			host.Run("tap \"UI Root/PanelWindow/Tab3\"");

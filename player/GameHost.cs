@@ -350,7 +350,7 @@ public class GameHost
 		{ "team", TeamPanels() },
 		{ "jewel", TeamPanels() },
 		// the PVP and team battle interfaces: the players' panels slide in, then out (two TweenPosition each)
-		// and the PVP round's result goes on to the next state when its scale tween has played; the fight order
+		// and the PVP round's result goes on to the next state when its scale tween has played; the entry panel and its fight order
 		{ "UI Root Pvp",
 			[
 				.. PvpPanels(), new[] { "scale", "Panel/Result", "FinishResult" }, .. EntryPanel(),

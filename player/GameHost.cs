@@ -262,11 +262,12 @@ public class GameHost
 				new[] { "hidden", "PanelShopInfo" },
 				new[] { "hidden", "PanelShopInfo/PanelShop" },
 			] },
-		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name)
+		// the guild battle's entry: the shuffle of the second and third fighters (ShuffleBtn reads the button's name); the alert's OK
 		{ "Gd_pvp_01", new[]
 			{
 				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton1", "ShuffleBtn" },
 				new[] { "button", "PanelGBEnter/Bg/Sprite/MyTeam/ShuffleButton2", "ShuffleBtn" },
+				new[] { "button", "PanelAlert/Bg/Sprite/Button230", "CloseAlert" },
 				// the entry panel, hidden until its deck is shown
 				new[] { "hidden", "PanelGBEnter" },
 				// the fight's gauges, hidden until the round has been shown
@@ -380,11 +381,12 @@ public class GameHost
 	}
 
 	// the entry panel of PVP and the team battle, hidden until DisplayPvpDeck shows it, and its fight order: a tap on one of
-	// MyTeam's heroes (UpdateOrder reads the trigger's name)
+	// MyTeam's heroes (UpdateOrder reads the trigger's name); the alert's OK
 	private static string[][] EntryPanel()
 	{
 		return new[]
 		{
+			new[] { "button", "PanelAlert/Bg/Sprite/Button230", "CloseAlert" },
 			new[] { "hidden", "PanelPvpEnter" },
 			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero1", "UpdateOrder" },
 			new[] { "trigger", "PanelPvpEnter/Bg/Sprite/MyTeam/Hero2", "UpdateOrder" },
@@ -435,6 +437,14 @@ public class GameHost
 		wires.Add(new[] { "button", "SMenu/Sprite/Button", "MoveSlideMenu", "BtnSub01" });
 		wires.Add(new[] { "button", "PanelPlayerSkill/BgSprite/ButtonHelp:Skill", "OpenHelp" });
 		wires.Add(new[] { "hidden", "PanelPlayerSkill" });
+		// the settings, hidden until OpenSettings shows them (their toggles start then): each On/Off pair one group
+		wires.Add(new[] { "hidden", "PanelSettings" });
+		string[] pairs = { "BGM", "SND", "PUSH" };
+		for (int i = 0; i < pairs.Length; i++)
+		{
+			wires.Add(new[] { "radio", "PanelSettings/Bg/Sprite/" + pairs[i] + "/ToggleOn", (5 + i).ToString() });
+			wires.Add(new[] { "radio", "PanelSettings/Bg/Sprite/" + pairs[i] + "/ToggleOff", (5 + i).ToString() });
+		}
 		wires.Add(new[] { "button", "PanelPvp/Bg/Sprite/ButtonHelp:Pvp", "OpenHelp" });
 		wires.Add(new[] { "button", "PanelField/Bg/MainSprite/ButtonHelp:Fld", "OpenHelp" });
 		wires.Add(new[] { "button", "PanelTeamPvp/Bg/Sprite/ButtonHelp:TPvp", "OpenHelp" });

@@ -138,9 +138,13 @@ public class BootTests
 		GameHost host = Steps.BootToMain(output);
 		try
 		{
+			// one tap on each pair's other toggle: the sound off and on again, the BGM off
 			Steps.Go(host, "OpenSettings", 1);
-			host.Run("tap \"" + Steps.kMain + "/PanelSettings/Bg/Sprite/BGM/ToggleOff\"");
-			host.Run("wait 1");
+			foreach (string sToggle in new[] { "SND/ToggleOff", "SND/ToggleOn", "BGM/ToggleOff" })
+			{
+				host.Run("tap \"" + Steps.kMain + "/PanelSettings/Bg/Sprite/" + sToggle + "\"");
+				host.Run("wait 1");
+			}
 			// the buff skills' guide, to its end
 			Steps.Go(host, "OpenActiveSkill", 3);
 			for (int i = 0; i < 4; i++)
@@ -151,6 +155,11 @@ public class BootTests
 
 			Steps.RestartToMain(host);
 			Assert.Equal("N", CGameProxy.Instance.BGM);
+			Assert.Equal("Y", CGameProxy.Instance.SOUND);
+			Steps.Go(host, "OpenSettings", 1);
+			host.Run("tap \"" + Steps.kMain + "/PanelSettings/Bg/Sprite/BGM/ToggleOn\"");
+			host.Run("wait 1");
+			Assert.Equal("Y", CGameProxy.Instance.BGM);
 			Steps.Go(host, "OpenActiveSkill", 3);
 			output.GetStringBuilder().Clear();
 			host.Run("tree \"" + Steps.kMain + "/PanelTutoGirl\"");

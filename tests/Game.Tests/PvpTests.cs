@@ -104,6 +104,9 @@ public class PvpTests
 			Assert.Contains("予期しないエラーが発生しました。", sTree);
 			Assert.DoesNotContain("PanelPvpEnter", sTree);
 			Assert.DoesNotContain("Exception", log.ToString());
+			// its OK closes it
+			host.Run("tap \"UI Root/PanelAlert/Bg/Sprite/Button230\"");
+			Assert.DoesNotContain("予期しないエラーが発生しました。", Tree(host, output, "UI Root"));
 		}
 		finally
 		{

@@ -861,6 +861,11 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 			
 			for(int i = 0; i < nCharCount; i++){
 				string[] items = result[idx++].Split(CNetConst.US);
+				CCharacterVO charVO = MakeCharacterVO2(items);
+				charVO.IsOwn = int.Parse(items[26]) == 0 ? false : true;
+				charVO.Hero = int.Parse(items[27]);
+				charVO.SelIdx = int.Parse(items[28]);
+				m_charList.Add(charVO);
 			}
 			GetCharacterListFinish();
 		}

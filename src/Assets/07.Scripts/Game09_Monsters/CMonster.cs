@@ -1002,6 +1002,12 @@ public class CMonster : CCharacter {
 		m_nDebufAtkTm				= 0;
 		m_nDebufDefTm				= 0;
 		m_nDebufAtkSpdTm			= 0;
+		m_nPosnCnt					= 0;
+		m_nPosnDmg					= 0;
+		m_nBldCnt					= 0;
+		m_nBldDmg					= 0;
+		m_nFireCnt					= 0;
+		m_nFireDmg					= 0;
 		m_bStop						= false;
 
 		if(m_trnfPosn != null) {
@@ -1715,7 +1721,7 @@ public class CMonster : CCharacter {
 
 		for(int i = 0; i < skillVO.SkillCount; i++) {
 			if(skillVO.skillDamageObject == "M") {
-				m_v3TrgtPos	= m_trnfTarget.position;
+				m_v3TrgtPos	= v3;
 			} else {
 				m_v3TrgtPos	= this.transform.position;
 			}
@@ -1723,6 +1729,7 @@ public class CMonster : CCharacter {
 				m_trnfTarget.SendMessage("SkillDamaged", new SkillAttackObject(gameObject, skillVO));
 				if(m_player.Hp <= 0) {
 					StopAttack();
+					break;
 				}
 			}
 

@@ -81,6 +81,7 @@ namespace UnityEngine
 		}
 		public float progress { get { return m_bDone ? 1f : 0f; } }
 		public string error { get { return m_bDone ? m_sError : null; } }
+		public byte[] bytes { get { return m_bDone ? m_bytes : null; } }
 		public string text { get { return m_bDone && m_bytes != null ? System.Text.Encoding.UTF8.GetString(m_bytes) : ""; } }
 
 		/// Downloaded asset bundles hold only blank placeholder art.

@@ -470,8 +470,13 @@ public class CTPVPUIController : MonoBehaviour {
         // ローカルファイルがない場合、ネットから取得する。
         if ( bmp.error != null ) 
         {
-            System.Net.WebClient wrclntBmp = new System.Net.WebClient();
-            wrclntBmp.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]); //端末の保存領域に格納
+            WWW wwwBmp = new WWW(sUrl);
+            yield return wwwBmp;
+            if ( wwwBmp.error != null )
+            {
+                yield break;
+            }
+            System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1], wwwBmp.bytes); //端末の保存領域に格納
 
             bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
             yield return bmp;

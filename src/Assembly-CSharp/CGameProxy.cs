@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -1303,9 +1304,9 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
         return new CDungeonVO(int.Parse(sArrCols[0]),
                               sArrCols[1],
                               int.Parse(sArrCols[2]),
-                              float.Parse(sArrCols[3]),
+                              float.Parse(sArrCols[3], CultureInfo.InvariantCulture),
                               sArrCols[4],
-                              float.Parse(sArrCols[5]),
+                              float.Parse(sArrCols[5], CultureInfo.InvariantCulture),
                               sArrCols[6],
                               int.Parse(sArrCols[7])
                              );
@@ -1319,9 +1320,9 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
                              sArrCols[2],
                              sArrCols[3],
                              sArrCols[4],
-                             new Vector3(float.Parse(sArrCols[5]),
-                                         float.Parse(sArrCols[6]),
-                                         float.Parse(sArrCols[7])
+                             new Vector3(float.Parse(sArrCols[5], CultureInfo.InvariantCulture),
+                                         float.Parse(sArrCols[6], CultureInfo.InvariantCulture),
+                                         float.Parse(sArrCols[7], CultureInfo.InvariantCulture)
                                        )
                            );
 
@@ -1336,15 +1337,15 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
                                 sArrCols[4],
                                 int.Parse(sArrCols[5]),
                                 int.Parse(sArrCols[6]),
-                                float.Parse(sArrCols[7]),
+                                float.Parse(sArrCols[7], CultureInfo.InvariantCulture),
                                 int.Parse(sArrCols[8]),
-                                float.Parse(sArrCols[9]),
-                                float.Parse(sArrCols[10]),
-                                float.Parse(sArrCols[11]),
-                                float.Parse(sArrCols[12]),
-                                float.Parse(sArrCols[13]),
-                                float.Parse(sArrCols[14]),
-                                float.Parse(sArrCols[15]),
+                                float.Parse(sArrCols[9], CultureInfo.InvariantCulture),
+                                float.Parse(sArrCols[10], CultureInfo.InvariantCulture),
+                                float.Parse(sArrCols[11], CultureInfo.InvariantCulture),
+                                float.Parse(sArrCols[12], CultureInfo.InvariantCulture),
+                                float.Parse(sArrCols[13], CultureInfo.InvariantCulture),
+                                float.Parse(sArrCols[14], CultureInfo.InvariantCulture),
+                                float.Parse(sArrCols[15], CultureInfo.InvariantCulture),
                                 sArrCols[16],
                                 sArrCols[17],
                                 sArrCols[18],

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Linq;
 using System.IO.Compression;
@@ -17,15 +18,15 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 								, sArrCols[4]
 								, int.Parse(sArrCols[5])
 								, int.Parse(sArrCols[6])
-								, float.Parse(sArrCols[7]) 
+								, float.Parse(sArrCols[7], CultureInfo.InvariantCulture) 
 								, int.Parse(sArrCols[8]) 
-								, float.Parse(sArrCols[9])
-								, float.Parse(sArrCols[10])
-								, float.Parse(sArrCols[11])
-								, float.Parse(sArrCols[12])
-								, float.Parse(sArrCols[13])
-								, float.Parse(sArrCols[14])
-								, float.Parse(sArrCols[15])
+								, float.Parse(sArrCols[9], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[10], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[11], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[12], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[13], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[14], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[15], CultureInfo.InvariantCulture)
 								, int.Parse(sArrCols[25])// RarityLevel
 								);
 	}
@@ -37,12 +38,12 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 								, int.Parse(sArrCols[1]) 
 								, int.Parse(sArrCols[2]) 
 								, sArrCols[3] 
-								, float.Parse(sArrCols[4]) 
+								, float.Parse(sArrCols[4], CultureInfo.InvariantCulture) 
 								, int.Parse(sArrCols[5]) 
 								, int.Parse(sArrCols[6])
-								, float.Parse(sArrCols[7])
-								, float.Parse(sArrCols[8])
-								, float.Parse(sArrCols[9])
+								, float.Parse(sArrCols[7], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[8], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[9], CultureInfo.InvariantCulture)
 								, MakeCharacterVO(sArr)
 								);
 	}
@@ -54,12 +55,12 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 								, int.Parse(sArrCols[1]) 
 								, int.Parse(sArrCols[2]) 
 								, sArrCols[3] 
-								, float.Parse(sArrCols[4]) 
+								, float.Parse(sArrCols[4], CultureInfo.InvariantCulture) 
 								, int.Parse(sArrCols[5]) 
 								, int.Parse(sArrCols[6])
-								, float.Parse(sArrCols[7])
-								, float.Parse(sArrCols[8])
-								, float.Parse(sArrCols[9])
+								, float.Parse(sArrCols[7], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[8], CultureInfo.InvariantCulture)
+								, float.Parse(sArrCols[9], CultureInfo.InvariantCulture)
 								, MakeCharacterVO(sArr)
 								, false
 								);
@@ -67,19 +68,19 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 
 	private CTrapVO MakeTrapVO( string[] sArrCols ) {
 		return new CTrapVO( int.Parse(sArrCols[0])
-							, new Vector3(float.Parse(sArrCols[1]), float.Parse(sArrCols[2]), float.Parse(sArrCols[3]))
-							, new Vector3(float.Parse(sArrCols[4]), float.Parse(sArrCols[5]), float.Parse(sArrCols[6]))
-							, new Vector3(float.Parse(sArrCols[7]), float.Parse(sArrCols[8]), float.Parse(sArrCols[9]))
+							, new Vector3(float.Parse(sArrCols[1], CultureInfo.InvariantCulture), float.Parse(sArrCols[2], CultureInfo.InvariantCulture), float.Parse(sArrCols[3], CultureInfo.InvariantCulture))
+							, new Vector3(float.Parse(sArrCols[4], CultureInfo.InvariantCulture), float.Parse(sArrCols[5], CultureInfo.InvariantCulture), float.Parse(sArrCols[6], CultureInfo.InvariantCulture))
+							, new Vector3(float.Parse(sArrCols[7], CultureInfo.InvariantCulture), float.Parse(sArrCols[8], CultureInfo.InvariantCulture), float.Parse(sArrCols[9], CultureInfo.InvariantCulture))
 							);
 	}
 	
 	public static CSkillVO MakeSkillVO( string[] sArrCols ) {
 		return new CSkillVO(int.Parse(sArrCols[0])
 							, sArrCols[1] 
-							, float.Parse(sArrCols[2])
-							, float.Parse(sArrCols[3])
-							, float.Parse(sArrCols[4])
-							, float.Parse(sArrCols[5])
+							, float.Parse(sArrCols[2], CultureInfo.InvariantCulture)
+							, float.Parse(sArrCols[3], CultureInfo.InvariantCulture)
+							, float.Parse(sArrCols[4], CultureInfo.InvariantCulture)
+							, float.Parse(sArrCols[5], CultureInfo.InvariantCulture)
 							, sArrCols[6]
 							, sArrCols[7]
 							, sArrCols[8]
@@ -90,25 +91,25 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 							, sArrCols[13]
 							, sArrCols[14]
 							, int.Parse(sArrCols[15])
-							, float.Parse(sArrCols[16])
+							, float.Parse(sArrCols[16], CultureInfo.InvariantCulture)
 							, sArrCols[17]
 							, sArrCols[18]
 							, sArrCols[19]
 							, int.Parse(sArrCols[20])
 							, sArrCols[21]
-							, float.Parse(sArrCols[22])
+							, float.Parse(sArrCols[22], CultureInfo.InvariantCulture)
 							, int.Parse(sArrCols[23])
-							, float.Parse(sArrCols[24])
+							, float.Parse(sArrCols[24], CultureInfo.InvariantCulture)
 							);
 	}
 
 	private CSkillVO MakeSkillVO2( string[] sArrCols ) {
 		return new CSkillVO(int.Parse(sArrCols[0])
 							, sArrCols[1] 
-							, float.Parse(sArrCols[2])
-							, float.Parse(sArrCols[3])
-							, float.Parse(sArrCols[4])
-							, float.Parse(sArrCols[5])
+							, float.Parse(sArrCols[2], CultureInfo.InvariantCulture)
+							, float.Parse(sArrCols[3], CultureInfo.InvariantCulture)
+							, float.Parse(sArrCols[4], CultureInfo.InvariantCulture)
+							, float.Parse(sArrCols[5], CultureInfo.InvariantCulture)
 							, sArrCols[6]
 							, sArrCols[7]
 							, sArrCols[8]
@@ -119,15 +120,15 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 							, sArrCols[13]
 							, sArrCols[14]
 							, int.Parse(sArrCols[15])
-							, float.Parse(sArrCols[16])
+							, float.Parse(sArrCols[16], CultureInfo.InvariantCulture)
 							, sArrCols[17]
 							, sArrCols[18]
 							, sArrCols[19]
 							, int.Parse(sArrCols[20])
 							, sArrCols[21]
-							, float.Parse(sArrCols[22])
+							, float.Parse(sArrCols[22], CultureInfo.InvariantCulture)
 							, int.Parse(sArrCols[23])
-							, float.Parse(sArrCols[24])
+							, float.Parse(sArrCols[24], CultureInfo.InvariantCulture)
 							, false
 							);
 	}
@@ -159,9 +160,9 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 								, int.Parse(sArrCols[23])// ActiveTeam	
 								, sArrCols[24]	  	// Tutorial	
 								, int.Parse(sArrCols[25])	// SeqNo
-								, float.Parse(sArrCols[26])	// BattleTime
-								, float.Parse(sArrCols[27])	// ReviveTime
-								, float.Parse(sArrCols[28])	// SkillTime
+								, float.Parse(sArrCols[26], CultureInfo.InvariantCulture)	// BattleTime
+								, float.Parse(sArrCols[27], CultureInfo.InvariantCulture)	// ReviveTime
+								, float.Parse(sArrCols[28], CultureInfo.InvariantCulture)	// SkillTime
 								, sArrCols[29]	// WeekDyWeb
 								, sArrCols[30]	// Revive
 								, sArrCols[32]	// OptionYn
@@ -191,9 +192,9 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 						, int.Parse(sArrCols[23])	// Revive
 						, sArrCols[24]	// Nickname
 						, int.Parse(sArrCols[25])	// FinalDgnClrCd
-						, float.Parse(sArrCols[26])	// BattleTime
-						, float.Parse(sArrCols[27])	// ReviveTime
-						, float.Parse(sArrCols[28])	// SkillTime
+						, float.Parse(sArrCols[26], CultureInfo.InvariantCulture)	// BattleTime
+						, float.Parse(sArrCols[27], CultureInfo.InvariantCulture)	// ReviveTime
+						, float.Parse(sArrCols[28], CultureInfo.InvariantCulture)	// SkillTime
 						, sArrCols[29]	// WeekDyWeb
 						, sArrCols[30]	// Revive
 						, sArrCols[32]	// OptionYn
@@ -235,7 +236,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 							, int.Parse(sArrCols[1]) 
 							, sArrCols[2]
 							, sArrCols[3] 
-							, float.Parse(sArrCols[4]) 
+							, float.Parse(sArrCols[4], CultureInfo.InvariantCulture) 
 							, int.Parse(sArrCols[5])
 							, sArrCols[6] 
 							, int.Parse(sArrCols[7])
@@ -253,11 +254,11 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	}
 
 	private CGameItemVO MakeGameItemVO( string[] sArrCols ) {
-		return new CGameItemVO( sArrCols[0],int.Parse(sArrCols[1]), sArrCols[2],sArrCols[3],float.Parse(sArrCols[4]), int.Parse(sArrCols[5]) , int.Parse(sArrCols[6]), int.Parse(sArrCols[7]),  sArrCols[8], sArrCols[9], int.Parse(sArrCols[10])
+		return new CGameItemVO( sArrCols[0],int.Parse(sArrCols[1]), sArrCols[2],sArrCols[3],float.Parse(sArrCols[4], CultureInfo.InvariantCulture), int.Parse(sArrCols[5]) , int.Parse(sArrCols[6]), int.Parse(sArrCols[7]),  sArrCols[8], sArrCols[9], int.Parse(sArrCols[10])
 						);
 	}
 	private CActiveItemVO MakeActiveItemVO( string[] sArrCols) {
-		return new CActiveItemVO( int.Parse(sArrCols[11]), float.Parse(sArrCols[12]), MakeGameItemVO(sArrCols)
+		return new CActiveItemVO( int.Parse(sArrCols[11]), float.Parse(sArrCols[12], CultureInfo.InvariantCulture), MakeGameItemVO(sArrCols)
 		);
 	}
 	private CPostItemVO MakePostItemVO( string[] sArrCols) {
@@ -266,7 +267,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	}
 
 	private CFeverAreaVO MakeFeverAreaVO( string[] sArrCols ) {
-		return new CFeverAreaVO( int.Parse(sArrCols[1]), sArrCols[2],int.Parse(sArrCols[3]), new Vector3(float.Parse(sArrCols[4]), float.Parse(sArrCols[5]), float.Parse(sArrCols[6])), int.Parse(sArrCols[0]), int.Parse(sArrCols[7])
+		return new CFeverAreaVO( int.Parse(sArrCols[1]), sArrCols[2],int.Parse(sArrCols[3]), new Vector3(float.Parse(sArrCols[4], CultureInfo.InvariantCulture), float.Parse(sArrCols[5], CultureInfo.InvariantCulture), float.Parse(sArrCols[6], CultureInfo.InvariantCulture)), int.Parse(sArrCols[0]), int.Parse(sArrCols[7])
 						);
 	}
 
@@ -293,7 +294,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	}
 	
 	private CEquipmentVO MakeEquipmentVO( string[] sArrCols ) {
-		return new CEquipmentVO(int.Parse(sArrCols[0]), int.Parse(sArrCols[1]), int.Parse(sArrCols[2]), int.Parse(sArrCols[3]), int.Parse(sArrCols[4]), float.Parse(sArrCols[5]), sArrCols[6], int.Parse(sArrCols[7]), sArrCols[8]);
+		return new CEquipmentVO(int.Parse(sArrCols[0]), int.Parse(sArrCols[1]), int.Parse(sArrCols[2]), int.Parse(sArrCols[3]), int.Parse(sArrCols[4]), float.Parse(sArrCols[5], CultureInfo.InvariantCulture), sArrCols[6], int.Parse(sArrCols[7]), sArrCols[8]);
 	}
 
 	private CFriendVO MakeFriendVO( string[] sArrCols ) {
@@ -352,11 +353,11 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	}
 
 	private CSceneVO MakeSceneVO( string[] sArrCols ) {
-		return new CSceneVO(int.Parse(sArrCols[0]), sArrCols[1], sArrCols[2], sArrCols[3], sArrCols[4], sArrCols[5], float.Parse(sArrCols[6]), float.Parse(sArrCols[7]), float.Parse(sArrCols[8]), sArrCols[9], float.Parse(sArrCols[10]), float.Parse(sArrCols[11]), float.Parse(sArrCols[12]), int.Parse(sArrCols[13]));
+		return new CSceneVO(int.Parse(sArrCols[0]), sArrCols[1], sArrCols[2], sArrCols[3], sArrCols[4], sArrCols[5], float.Parse(sArrCols[6], CultureInfo.InvariantCulture), float.Parse(sArrCols[7], CultureInfo.InvariantCulture), float.Parse(sArrCols[8], CultureInfo.InvariantCulture), sArrCols[9], float.Parse(sArrCols[10], CultureInfo.InvariantCulture), float.Parse(sArrCols[11], CultureInfo.InvariantCulture), float.Parse(sArrCols[12], CultureInfo.InvariantCulture), int.Parse(sArrCols[13]));
 	}
 
 	private CSectorVO MakeSectorVO( string[] sArrCols ) {
-		return new CSectorVO( int.Parse(sArrCols[0]), int.Parse(sArrCols[1]), float.Parse(sArrCols[2]), float.Parse(sArrCols[3]), float.Parse(sArrCols[4]), float.Parse(sArrCols[5]), int.Parse(sArrCols[6]), int.Parse(sArrCols[7]), int.Parse(sArrCols[8]));
+		return new CSectorVO( int.Parse(sArrCols[0]), int.Parse(sArrCols[1]), float.Parse(sArrCols[2], CultureInfo.InvariantCulture), float.Parse(sArrCols[3], CultureInfo.InvariantCulture), float.Parse(sArrCols[4], CultureInfo.InvariantCulture), float.Parse(sArrCols[5], CultureInfo.InvariantCulture), int.Parse(sArrCols[6]), int.Parse(sArrCols[7]), int.Parse(sArrCols[8]));
 	}
 
 	private CSceneItemDropVO MakeSceneItemDropVO( string[] sArrCols ) {
@@ -404,7 +405,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	}
 	
 	private CGuildBdVO MakeGuildBdVO( string[] sArrCols ) {
-		return new CGuildBdVO(int.Parse(sArrCols[1]), int.Parse(sArrCols[2]), int.Parse(sArrCols[3]), int.Parse(sArrCols[4]), int.Parse(sArrCols[5]), int.Parse(sArrCols[6]), int.Parse(sArrCols[7]), sArrCols[8], sArrCols[9], int.Parse(sArrCols[10]), sArrCols[11], sArrCols[12],int.Parse(sArrCols[13]),int.Parse(sArrCols[14]),new Vector3(float.Parse(sArrCols[15]), float.Parse(sArrCols[16]), float.Parse(sArrCols[17])));
+		return new CGuildBdVO(int.Parse(sArrCols[1]), int.Parse(sArrCols[2]), int.Parse(sArrCols[3]), int.Parse(sArrCols[4]), int.Parse(sArrCols[5]), int.Parse(sArrCols[6]), int.Parse(sArrCols[7]), sArrCols[8], sArrCols[9], int.Parse(sArrCols[10]), sArrCols[11], sArrCols[12],int.Parse(sArrCols[13]),int.Parse(sArrCols[14]),new Vector3(float.Parse(sArrCols[15], CultureInfo.InvariantCulture), float.Parse(sArrCols[16], CultureInfo.InvariantCulture), float.Parse(sArrCols[17], CultureInfo.InvariantCulture)));
 	}
 
 	private CAreaRewardsVO MakeAreaRewardsVO( string[] sArrCols ) {
@@ -423,7 +424,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 		return new CEvtDgnVO( int.Parse(sArrCols[0]), sArrCols[1], sArrCols[2], sArrCols[3], int.Parse(sArrCols[4]), int.Parse(sArrCols[5]), sArrCols[6], int.Parse(sArrCols[7]));
 	}
 	private CEvtDgnRankVO MakeEvtDgnRankVO( string[] sArrCols ) {
-		return new CEvtDgnRankVO( long.Parse(sArrCols[0]), double.Parse(sArrCols[1]), sArrCols[2], sArrCols[3], int.Parse(sArrCols[4]));
+		return new CEvtDgnRankVO( long.Parse(sArrCols[0]), double.Parse(sArrCols[1], CultureInfo.InvariantCulture), sArrCols[2], sArrCols[3], int.Parse(sArrCols[4]));
 	}
 	
 	private CGuildBtlAccountVO MakeGuildBtlAcntVO( string[] sArrCols ) {

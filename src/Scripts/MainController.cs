@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Text;
 using System.Net;
 using System.Xml.Linq;
@@ -320,7 +321,7 @@ public partial class CMainController : MonoBehaviour {
 				string sTime = (Convert.ToDateTime(m_sTPvpTime) - CGameProxy.Instance.CurrentDateTime).ToString();
 				
 				int nMin = 29 - int.Parse(sTime.Split(':')[1]);
-				int nSec = 60 - (int)(float.Parse(sTime.Split(':')[2]));
+				int nSec = 60 - (int)(float.Parse(sTime.Split(':')[2], CultureInfo.InvariantCulture));
 				m_lblRemTPvpTime.text = nMin + " : " + nSec.ToString("0#").ToString();
 				
 				if (nMin < 0) {

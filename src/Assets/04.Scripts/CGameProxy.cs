@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using MobbloGameLib;
 
@@ -503,7 +504,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
                 return -1 * x.CampareExperience.CompareTo(y.CampareExperience);
             });
 			
-			RulerOfDungeonFinish(long.Parse(ru[0]), ru[1], float.Parse(ru[2]), ru[3], int.Parse(ru[4]));
+			RulerOfDungeonFinish(long.Parse(ru[0]), ru[1], float.Parse(ru[2], CultureInfo.InvariantCulture), ru[3], int.Parse(ru[4]));
 		
 		}
 		else {
@@ -519,7 +520,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 		int idx = 0;
 
 		if(result[idx++] == "0") {
-			m_dtCur = DateTime.ParseExact(result[idx++], "yyyy-MM-dd HH:mm:ss", null);
+			m_dtCur = DateTime.ParseExact(result[idx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			m_fCurTime = 0;
 			m_lnStTicks = DateTime.Now.Ticks;
 			
@@ -728,7 +729,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 			else
 				m_bNewPost = true;
 
-			m_dtCur = DateTime.ParseExact(result[idx++], "yyyy-MM-dd HH:mm:ss", null);
+			m_dtCur = DateTime.ParseExact(result[idx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			m_fCurTime = 0;
 			m_lnStTicks = DateTime.Now.Ticks;
 			
@@ -811,7 +812,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 			else
 				m_bNewPost = true;
 
-			m_dtCur = DateTime.ParseExact(result[idx++], "yyyy-MM-dd HH:mm:ss", null);
+			m_dtCur = DateTime.ParseExact(result[idx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			m_fCurTime = 0;
 			m_lnStTicks = DateTime.Now.Ticks;
 			

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
@@ -132,7 +133,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
 				m_nDgnCd = m_acntVO.MapCharacterPos % 100;
 			}
 
-			m_dtCur = DateTime.ParseExact(aRslt[x++], "yyyy-MM-dd HH:mm:ss",null);
+			m_dtCur = DateTime.ParseExact(aRslt[x++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			m_fCurTime = 0;
 			m_lnStTicks = DateTime.Now.Ticks;
 
@@ -252,7 +253,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
 	}
 
 	void DisplayGameUserNotiList(Transform item, JsonData data) {
-		DateTime dt = DateTime.Parse(data["reg_dt"].ToString());
+		DateTime dt = DateTime.Parse(data["reg_dt"].ToString(), CultureInfo.InvariantCulture);
 		DateTimeOffset dto = new DateTimeOffset(dt, new TimeSpan(0));
 		DateTime regtemp = dto.LocalDateTime;
 		item.Find("Sprite/regtime").GetComponent<UILabel>().text = regtemp.ToString("yyyy-MM-dd HH:mm:ss");
@@ -341,7 +342,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
 		string sRslt2 = aRslt[x++];
 		
 		if (sRslt2 == "0") {
-			m_dtCur = DateTime.ParseExact(aRslt[x++], "yyyy-MM-dd HH:mm:ss", null);
+			m_dtCur = DateTime.ParseExact(aRslt[x++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			m_fCurTime = 0;
 			m_lnStTicks = DateTime.Now.Ticks;
 
@@ -636,28 +637,28 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
 					stgVO = dgnVO.GetStage(nStgCd);
 					CMonsterVO monTmp = GetMonster(int.Parse(aData[1])).Clone();
 					monTmp.Position = new Vector3(
-						float.Parse(aData[3]),
-						float.Parse(aData[4]),
-						float.Parse(aData[5])
+						float.Parse(aData[3], CultureInfo.InvariantCulture),
+						float.Parse(aData[4], CultureInfo.InvariantCulture),
+						float.Parse(aData[5], CultureInfo.InvariantCulture)
 						);
 					monTmp.Rotation = new Vector3(
-						float.Parse(aData[6]),
-						float.Parse(aData[7]),
-						float.Parse(aData[8])
+						float.Parse(aData[6], CultureInfo.InvariantCulture),
+						float.Parse(aData[7], CultureInfo.InvariantCulture),
+						float.Parse(aData[8], CultureInfo.InvariantCulture)
 						);
 					stgVO.MonsterList.Add(monTmp);
 				}
 				else {
 					CMonsterVO monTmp = GetMonster(int.Parse(aData[0])).Clone();
 					monTmp.Position = new Vector3(
-						float.Parse(aData[2]),
-						float.Parse(aData[3]),
-						float.Parse(aData[4])
+						float.Parse(aData[2], CultureInfo.InvariantCulture),
+						float.Parse(aData[3], CultureInfo.InvariantCulture),
+						float.Parse(aData[4], CultureInfo.InvariantCulture)
 						);
 					monTmp.Rotation = new Vector3(
-						float.Parse(aData[5]),
-						float.Parse(aData[6]),
-						float.Parse(aData[7])
+						float.Parse(aData[5], CultureInfo.InvariantCulture),
+						float.Parse(aData[6], CultureInfo.InvariantCulture),
+						float.Parse(aData[7], CultureInfo.InvariantCulture)
 						);
 					stgVO.MonsterList.Add(monTmp);
 				}

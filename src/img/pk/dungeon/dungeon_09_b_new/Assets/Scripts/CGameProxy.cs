@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections;
 
 using System.Collections.Generic;
@@ -138,15 +139,15 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener
                     nStgNo = int.Parse(sCols[0]);
                     stageVO = GetStage(nAreaCd, nDgnCd, nStgNo);
                     CMonsterVO stgMonVO = GetMonster(int.Parse(sCols[1])).Clone();
-                    stgMonVO.Position = new Vector3(float.Parse(sCols[3]), float.Parse(sCols[4]), float.Parse(sCols[5]));
-                    stgMonVO.Rotation = new Vector3(float.Parse(sCols[6]), float.Parse(sCols[7]), float.Parse(sCols[8]));
+                    stgMonVO.Position = new Vector3(float.Parse(sCols[3], CultureInfo.InvariantCulture), float.Parse(sCols[4], CultureInfo.InvariantCulture), float.Parse(sCols[5], CultureInfo.InvariantCulture));
+                    stgMonVO.Rotation = new Vector3(float.Parse(sCols[6], CultureInfo.InvariantCulture), float.Parse(sCols[7], CultureInfo.InvariantCulture), float.Parse(sCols[8], CultureInfo.InvariantCulture));
                     stageVO.MonsterList.Add(stgMonVO);
                 }
                 else
                 {
                     CMonsterVO stgMonVO = GetMonster(int.Parse(sCols[0])).Clone();
-                    stgMonVO.Position = new Vector3(float.Parse(sCols[2]), float.Parse(sCols[3]), float.Parse(sCols[4]));
-                    stgMonVO.Rotation = new Vector3(float.Parse(sCols[5]), float.Parse(sCols[6]), float.Parse(sCols[7]));
+                    stgMonVO.Position = new Vector3(float.Parse(sCols[2], CultureInfo.InvariantCulture), float.Parse(sCols[3], CultureInfo.InvariantCulture), float.Parse(sCols[4], CultureInfo.InvariantCulture));
+                    stgMonVO.Rotation = new Vector3(float.Parse(sCols[5], CultureInfo.InvariantCulture), float.Parse(sCols[6], CultureInfo.InvariantCulture), float.Parse(sCols[7], CultureInfo.InvariantCulture));
                     stageVO.MonsterList.Add(stgMonVO);
                 }
             }

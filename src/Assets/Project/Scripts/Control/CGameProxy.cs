@@ -583,7 +583,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
             }
 
             CHeroVO heroVo = null;
-            if (nGetGd == nGetSK) {
+            if (idx < arrRslt.Length && arrRslt[idx].Length > 0) {
                 cnt = int.Parse(arrRslt[idx++]);
                 for (int i = 0; i < cnt; i++) {
                     string[] row = arrRslt[idx++].Split('\x02');

@@ -987,7 +987,7 @@ public class CTPVPPlayer : CCharacter
 				DamageCriticalEffect( nDmg );
                 if (enemy.UseSevenSkill == false)
                 {
-                    enemy.Hero.BuffGauge += (24 / enemy.Hero.Character.attackCount) * 1 / 50f;
+                    enemy.Hero.BuffGauge += (24f / enemy.Hero.Character.attackCount) * 1 / 50f;
                 }
             }
             else
@@ -995,7 +995,7 @@ public class CTPVPPlayer : CCharacter
 				DamageEffect(nDmg);
                 if (enemy.UseSevenSkill == false)
                 {
-                    enemy.Hero.BuffGauge += (12 / enemy.Hero.Character.attackCount) * 1 / 50f;
+                    enemy.Hero.BuffGauge += (12f / enemy.Hero.Character.attackCount) * 1 / 50f;
                 }
             }
 			

@@ -124,7 +124,7 @@ public class CProjectile : MonoBehaviour {
 
                         if (m_player.UseSevenSkill == false)
                         {
-                            m_player.Hero.BuffGauge +=12*2/m_player.Hero.Character.attackCount* (1 / 150f); // 약 10초.
+                            m_player.Hero.BuffGauge +=12f*2/m_player.Hero.Character.attackCount* (1 / 150f); // 약 10초.
 
                             m_player.UIspriteSevenSkill.fillAmount = m_player.Hero.BuffGauge;
 
@@ -146,7 +146,7 @@ public class CProjectile : MonoBehaviour {
                         // SevenSkill 사용중이지 않는 경우가 SevenSkillGage 증가로직.
                         if (m_player.UseSevenSkill == false)
                         {
-                            m_player.Hero.BuffGauge += 12 / m_player.Hero.Character.attackCount * (1 / 150f);
+                            m_player.Hero.BuffGauge += 12f / m_player.Hero.Character.attackCount * (1 / 150f);
 
                             m_player.UIspriteSevenSkill.fillAmount = m_player.Hero.BuffGauge;
 
@@ -224,7 +224,7 @@ public class CProjectile : MonoBehaviour {
 
                             if (m_freePlayer.UseSevenSkill == false)
                             {
-                                m_freePlayer.Hero.BuffGauge += 12 * 2 / m_freePlayer.Hero.Character.attackCount * (1 / 150f); // 약 10초.
+                                m_freePlayer.Hero.BuffGauge += 12f * 2 / m_freePlayer.Hero.Character.attackCount * (1 / 150f); // 약 10초.
 
                                 m_freePlayer.UIspriteSevenSkill.fillAmount = m_freePlayer.Hero.BuffGauge;
 
@@ -246,7 +246,7 @@ public class CProjectile : MonoBehaviour {
                             // SevenSkill 사용중이지 않는 경우가 SevenSkillGage 증가로직.
                             if (m_freePlayer.UseSevenSkill == false)
                             {
-                                m_freePlayer.Hero.BuffGauge += 12 / m_freePlayer.Hero.Character.attackCount * (1 / 150f);
+                                m_freePlayer.Hero.BuffGauge += 12f / m_freePlayer.Hero.Character.attackCount * (1 / 150f);
 
                                 m_freePlayer.UIspriteSevenSkill.fillAmount = m_freePlayer.Hero.BuffGauge;
 
@@ -328,7 +328,7 @@ public class CProjectile : MonoBehaviour {
 
                     if (m_summon.UseSevenSkill == false)
                     {
-                        m_summon.Hero.BuffGauge += 12*2 / m_summon.Hero.Character.attackCount * (1 / 150f); // 약 10초.
+                        m_summon.Hero.BuffGauge += 12f*2 / m_summon.Hero.Character.attackCount * (1 / 150f); // 약 10초.
 
                         if (m_summon.Hero.BuffGauge > 1f)
                         {
@@ -349,7 +349,7 @@ public class CProjectile : MonoBehaviour {
                     // SevenSkill 사용중이지 않는 경우가 SevenSkillGage 증가로직.
                     if (m_summon.UseSevenSkill == false)
                     {
-                        m_summon.Hero.BuffGauge += 12 / m_summon.Hero.Character.attackCount * (1 / 150f);
+                        m_summon.Hero.BuffGauge += 12f / m_summon.Hero.Character.attackCount * (1 / 150f);
 
                         if (m_summon.Hero.BuffGauge > 1f)
                         {

@@ -1017,7 +1017,7 @@ public class CTPVPEnemy : CCharacter
                 DamageCriticalEffect(nFinalDmg);
 				if(!cc.UseSevenSkill)
 				{
-					cc.Hero.BuffGauge += (24 / cc.Hero.Character.attackCount) * 1 / 50.0f;
+					cc.Hero.BuffGauge += (24f / cc.Hero.Character.attackCount) * 1 / 50.0f;
 				}
 			}
 			else
@@ -1025,7 +1025,7 @@ public class CTPVPEnemy : CCharacter
                 DamageEffect(nFinalDmg);
 				if(!cc.UseSevenSkill)
 				{
-					cc.Hero.BuffGauge += (12 / cc.Hero.Character.attackCount) * 1 / 50.0f;
+					cc.Hero.BuffGauge += (12f / cc.Hero.Character.attackCount) * 1 / 50.0f;
 				}
 			}
 			

@@ -410,7 +410,7 @@ public partial class CPlayer : CCharacter
 
                     if (m_bUseSevenSkill == false)
                     {
-                        m_hero.BuffGauge += (((24 / m_hero.Character.attackCount) * 1) / 150.0f);
+                        m_hero.BuffGauge += (((24f / m_hero.Character.attackCount) * 1) / 150.0f);
                         m_uiSprtSev.fillAmount = m_hero.BuffGauge;
                         if (m_hero.BuffGauge >= 1.0f) {
                             m_trnfSevCharge.gameObject.SetActive(true);
@@ -430,7 +430,7 @@ public partial class CPlayer : CCharacter
 
                     if (m_bUseSevenSkill == false)
                     {
-                        m_hero.BuffGauge += (((12 / m_hero.Character.attackCount) * 1) / 150.0f);
+                        m_hero.BuffGauge += (((12f / m_hero.Character.attackCount) * 1) / 150.0f);
                         m_uiSprtSev.fillAmount = m_hero.BuffGauge;
                         if (m_hero.BuffGauge >= 1.0f) {
                             m_trnfSevCharge.gameObject.SetActive(true);

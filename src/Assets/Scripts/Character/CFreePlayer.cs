@@ -457,7 +457,7 @@ public partial class CFreePlayer : CCharacter
 
                     if(!this.m_bUseSevenSkill)
                     {
-                        this.m_hero.BuffGauge += 24 / this.m_hero.Character.attackCount * 1 / 150f;
+                        this.m_hero.BuffGauge += 24f / this.m_hero.Character.attackCount * 1 / 150f;
 
                         this.m_uiSprtSev.fillAmount = this.m_hero.BuffGauge;
                         if(this.m_hero.BuffGauge >= 1f)
@@ -478,7 +478,7 @@ public partial class CFreePlayer : CCharacter
 
                     if(!this.m_bUseSevenSkill)
                     {
-                        this.m_hero.BuffGauge += 12 / this.m_hero.Character.attackCount * 1 / 150f;
+                        this.m_hero.BuffGauge += 12f / this.m_hero.Character.attackCount * 1 / 150f;
 
                         this.m_uiSprtSev.fillAmount = this.m_hero.BuffGauge;
                         if(this.m_hero.BuffGauge >= 1f)

@@ -989,7 +989,7 @@ public class CGuildBtlEnemy : CCharacter
 				DamageCriticalEffect(nDmg);
 				if(!mon.UseSevenSkill)
 				{
-					mon.Hero.BuffGauge += 24/mon.Hero.Character.attackCount
+					mon.Hero.BuffGauge += 24f/mon.Hero.Character.attackCount
 					                        *  1/50f;
 				}
 			}
@@ -998,7 +998,7 @@ public class CGuildBtlEnemy : CCharacter
 				DamageEffect(nDmg);
 				if(!mon.UseSevenSkill)
 				{
-					mon.Hero.BuffGauge += 12/mon.Hero.Character.attackCount
+					mon.Hero.BuffGauge += 12f/mon.Hero.Character.attackCount
 					                        *  1/50f;
 				}
 			}

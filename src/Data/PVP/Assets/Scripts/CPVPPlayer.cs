@@ -805,13 +805,13 @@ public class CPVPPlayer : CCharacter {
             if (bCrt) {
                 DamageCriticalEffect(nDmg);
                 if (!scpt.UseSevenSkill) {
-                    scpt.Hero.BuffGauge += (24 / scpt.Hero.Character.attackCount) * 1 / 25f;
+                    scpt.Hero.BuffGauge += (24f / scpt.Hero.Character.attackCount) * 1 / 25f;
                 }
             }
             else {
                 DamageEffect(nDmg);
                 if (!scpt.UseSevenSkill) {
-                    scpt.Hero.BuffGauge += (12 / scpt.Hero.Character.attackCount) * 1 / 25f;
+                    scpt.Hero.BuffGauge += (12f / scpt.Hero.Character.attackCount) * 1 / 25f;
                 }
             }
             if(scpt.Hero.BuffGauge >= 1f) {

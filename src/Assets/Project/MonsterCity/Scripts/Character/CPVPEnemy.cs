@@ -908,7 +908,7 @@ public class CPVPEnemy : CCharacter
 				
 				if(! mon.UseSevenSkill)
 				{
-					mon.Hero.BuffGauge += 24 / mon.Hero.Character.attackCount * 1 / 25f;
+					mon.Hero.BuffGauge += 24f / mon.Hero.Character.attackCount * 1 / 25f;
 				}
 			}else
 			{
@@ -916,7 +916,7 @@ public class CPVPEnemy : CCharacter
 				
 				if(! mon.UseSevenSkill)
 				{
-					mon.Hero.BuffGauge += 12 / mon.Hero.Character.attackCount * 1 / 25f;
+					mon.Hero.BuffGauge += 12f / mon.Hero.Character.attackCount * 1 / 25f;
 				}
 			}
 			

@@ -876,14 +876,14 @@ public class CGuildBtlPlayer : CCharacter {
                 DamageCriticalEffect(nDmg);
                 // 몬스터 버프게이지
                 if (!cEnemy.UseSevenSkill) {
-                    cEnemy.Hero.BuffGauge += ((24 / cEnemy.Hero.Character.attackCount) * ((float)1 / 50));
+                    cEnemy.Hero.BuffGauge += ((24f / cEnemy.Hero.Character.attackCount) * ((float)1 / 50));
                 }
             } else {
                 // 공격 이펙트
                 DamageEffect(nDmg);
                 // 몬스터 버프게이지
                 if (!cEnemy.UseSevenSkill) {
-                    cEnemy.Hero.BuffGauge += ((12 / cEnemy.Hero.Character.attackCount) * ((float)1 / 50));
+                    cEnemy.Hero.BuffGauge += ((12f / cEnemy.Hero.Character.attackCount) * ((float)1 / 50));
                 }
             }
 

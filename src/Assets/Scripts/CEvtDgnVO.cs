@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System;
+using System.Globalization;
 
 public class CEvtDgnVO {
     private int m_nEvtCd;
@@ -15,8 +16,8 @@ public class CEvtDgnVO {
     public CEvtDgnVO(int nEvtCd, string sEvtNm, string sFrDt, string sToDt, int nAreaCd, int nDgnCd, string sEvtTyp, int nCharcNo) {
         m_nEvtCd = nEvtCd;
         m_sEvtNm = sEvtNm;
-        m_dtFr = DateTime.ParseExact(sFrDt, "yyyy-MM-dd HH:mm:ss", null);
-        m_dtTo = DateTime.ParseExact(sToDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtFr = DateTime.ParseExact(sFrDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        m_dtTo = DateTime.ParseExact(sToDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_AreaCd = nAreaCd;
         m_DgnCd = nDgnCd;
         m_sEvtTyp = sEvtTyp;

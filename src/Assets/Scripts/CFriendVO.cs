@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System;
+using System.Globalization;
 
 
 public class CFriendVO {
@@ -24,7 +25,7 @@ public class CFriendVO {
         m_lnAcntNo = lnAcntNo;
         m_sNicknm = sNicknm;
         m_sProfImg = sProfImg;
-        m_dtLstUpdDt= DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtLstUpdDt= DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_lnFrndNo = 0L;
         m_nAccExpr = nAccExpr;
         m_nPt = nPt;
@@ -38,7 +39,7 @@ public class CFriendVO {
         m_lnAcntNo = lnAcntNo;
         m_sNicknm = sNicknm;
         m_sProfImg = sProfImg;
-        m_dtLstUpdDt = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtLstUpdDt = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_lnFrndNo = 0L;
         m_nAccExpr = nAccExpr;
         m_bIsFriend = bIsFrnd;
@@ -52,7 +53,7 @@ public class CFriendVO {
         m_lnAcntNo = lnAcntNo;
         m_sNicknm = sNicknm;
         m_sProfImg = sProfImg;
-        m_dtLstUpdDt= DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtLstUpdDt= DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_nPt = nPt;
         m_lnFrndNo = lnFrndNo;
         m_sDv = sDv;
@@ -65,7 +66,7 @@ public class CFriendVO {
         m_lnAcntNo = lnAcntNo;
         m_sNicknm = sNicknm;
         m_sProfImg = sProfImg;
-        m_dtLstUpdDt= DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtLstUpdDt= DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_nPt = nPt;
         m_lnFrndNo = lnFrndNo;
         m_sDv = sDv;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 
 
@@ -16,7 +17,7 @@ public class CGuildAppVO {
         m_lnAcntNo = lnAcntNo;
         m_nLvl = nLvl;
         m_sNicknm = sNicknm;
-        m_dtLstUpd = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtLstUpd = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_sPhoto = sPhoto;
     }
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Net;
 using System.Collections;
 using System.Collections.Generic;
@@ -305,7 +306,7 @@ public class CVisitController : MonoBehaviour {
 					}
 
 					friend.Find("Level").GetComponent<UILabel>().text = string.Format("Lv{0} ", CGameProxy.Instance.AccountLevelManager.GetLevel(int.Parse(sArrInfo[2]))); 
-					friend.Find("Time").GetComponent<UILabel>().text = GetLastUpdateDate(DateTime.ParseExact(sArrInfo[3], "yyyy-MM-dd HH:mm:ss", null)); 
+					friend.Find("Time").GetComponent<UILabel>().text = GetLastUpdateDate(DateTime.ParseExact(sArrInfo[3], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)); 
 					
 					if (long.Parse(sArrInfo[0]) == CGameProxy.Instance.AccountNo) {
 						friend.Find("Mark").GetComponent<UISprite>().spriteName = "my_home";

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Text;
 using LitJson;
 using System.Collections;
@@ -742,7 +743,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 
         m_acntVO = MakeAccountVO(aRslt[x++].Split((char)CHttpDelegate.SPLIT_SECOND));
 
-        m_dtCur = DateTime.ParseExact(aRslt[x++], CHttpDelegate.COMMON_DATE_FORMAT, null);
+        m_dtCur = DateTime.ParseExact(aRslt[x++], CHttpDelegate.COMMON_DATE_FORMAT, CultureInfo.InvariantCulture);
         m_fCurTime = 0;
         m_lnStTicks = DateTime.Now.Ticks;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class CPostItemVO {
 	private int				m_nRegNo;			//우편 공통 번호
@@ -23,7 +24,7 @@ public class CPostItemVO {
 		this.m_sEtc = sEtc;
 		this.m_nSec = nSec;
 		
-		this.m_dtExp = DateTime.ParseExact(sExpDt, "yyyy-MM-dd HH:mm:ss", null);		
+		this.m_dtExp = DateTime.ParseExact(sExpDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);		
 		
 		if(this.m_sEtc != string.Empty)	
 			sArrChar = m_sEtc.Split(':');

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class CPvpAccountVO {
 
@@ -39,7 +40,7 @@ public class CPvpAccountVO {
 		this.m_nRanking = nRanking;
 		
 		this.m_nAppBase = nAppBase;
-		this.m_dtApp = DateTime.ParseExact(sAppDt, "yyyy-MM-dd HH:mm:ss", null);
+		this.m_dtApp = DateTime.ParseExact(sAppDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 		this.m_nAppMin = nAppMin;
 		
 		this.m_sNicknm = sNicknm;

@@ -1,6 +1,7 @@
 using UnityEngine; 
 using System.Collections;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 using LitJson; // JSON 처리 관련
@@ -819,7 +820,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
 
 			int nCheckType = int.Parse(sCheckType);
 			//클라이언트 시간 갱신
-			m_dtCur = DateTime.ParseExact(arrRslt[nIdx++], "yyyy-MM-dd HH:mm:ss", null);
+			m_dtCur = DateTime.ParseExact(arrRslt[nIdx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 			m_fCurTime = 0.0f;
 			m_lnStTicks = DateTime.Now.Ticks; 
 

@@ -3,6 +3,7 @@
 
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using MobbloGameLib;
 using ExitGames.Client.Photon;
@@ -31,7 +32,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 			}
 			int nTroopNo = int.Parse(sTroopNo);
 
-			m_dtCur = DateTime.ParseExact(arrResults[nIdx++], CHttpDelegate.COMMON_DATE_FORMAT, null);
+			m_dtCur = DateTime.ParseExact(arrResults[nIdx++], CHttpDelegate.COMMON_DATE_FORMAT, CultureInfo.InvariantCulture);
 			m_fCurTime = 0;
 			m_lnStTicks	= DateTime.Now.Ticks;
 
@@ -312,7 +313,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 
 		if (arrResults[nIdx++] == CHttpDelegate.RET_OK)
 		{
-			m_dtCur		= DateTime.ParseExact(arrResults[nIdx++], CHttpDelegate.COMMON_DATE_FORMAT, null);
+			m_dtCur		= DateTime.ParseExact(arrResults[nIdx++], CHttpDelegate.COMMON_DATE_FORMAT, CultureInfo.InvariantCulture);
 			m_fCurTime	= 0;
 			m_lnStTicks	= DateTime.Now.Ticks;
 
@@ -670,7 +671,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 		if (arrResults[nIdx++] == CHttpDelegate.RET_OK)
 		{
 			// ダンジョン説明を取得
-			double dDescript = double.Parse(arrResults[nIdx++]);
+			double dDescript = double.Parse(arrResults[nIdx++], CultureInfo.InvariantCulture);
 			// 総件数を取得
 			int allCount = int.Parse(arrResults[nIdx++]);
 			// ダンジョンランク情報を回数分ループでリストに保存

@@ -1,6 +1,7 @@
 using UnityEngine;
 using LitJson;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IChatClientListener {
@@ -11,7 +12,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
         string[] arrRslt = sRslt.Split('\x01');
         int idx = 0;
         if (arrRslt[idx++] == "0") {
-            m_dtCur = DateTime.ParseExact(arrRslt[idx++], "yyyy-MM-dd HH:mm:ss", null);
+            m_dtCur = DateTime.ParseExact(arrRslt[idx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             m_fCurTime = 0;
             m_lnStTicks = DateTime.Now.Ticks;
 
@@ -69,7 +70,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
         if (arrRslt[idx++] == "0") {
             int nAreaCd = int.Parse(arrRslt[idx++]);
             CAreaVO currentArea = GetArea(nAreaCd);
-            m_dtCur = DateTime.ParseExact(arrRslt[idx++], "yyyy-MM-dd HH:mm:ss", null);
+            m_dtCur = DateTime.ParseExact(arrRslt[idx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             m_fCurTime = 0;
             m_lnStTicks = DateTime.Now.Ticks;
             int nTotalCnt = int.Parse(arrRslt[idx++]);
@@ -212,7 +213,7 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
                 nSubDia = m_acntVO.Diamond - nTotDia;
                 m_acntVO.Diamond = nTotDia;
             }
-            m_dtCur = DateTime.ParseExact(results[idx++], "yyyy-MM-dd HH:mm:ss", null);
+            m_dtCur = DateTime.ParseExact(results[idx++], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             m_fCurTime = 0;
             m_lnStTicks = DateTime.Now.Ticks;
 

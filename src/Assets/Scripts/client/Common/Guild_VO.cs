@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class CGuildBdVO
@@ -36,7 +37,7 @@ public class CGuildBdVO
         m_sFunc = sFunc;
         m_nMaxLvl = nMaxLvl;
         m_sDescrpt = sDescrpt;
-        m_dtExpr = DateTime.ParseExact(sExprDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtExpr = DateTime.ParseExact(sExprDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_nNxtAttr = nNxtAttr;
         m_nBdNo = nBdNo;
         m_v3 = v3;
@@ -278,7 +279,7 @@ public class CGuildMemVO
         m_sAttdDt = sAttdDt;
         m_nLvl = nLvl;
         m_sNicknm = sNicknm;
-        m_dtLstUpd = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtLstUpd = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_sPhoto = sPhoto;
     }
 
@@ -400,7 +401,7 @@ public class CGuildMemVO
             m_sAttdDt = sAttdDt;
             m_nLvl = nLvl;
             m_sNicknm = sNicknm;
-            m_dtLstUpd = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", null);
+            m_dtLstUpd = DateTime.ParseExact(sLstUpdDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             m_sPhoto = sPhoto;
         }
     }
@@ -433,7 +434,7 @@ public class CGuildNotiVO
     {
         m_nRegNo = nRegNo;
         m_sCnts = sCnts;
-        m_dtReg = DateTime.ParseExact(sRegDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtReg = DateTime.ParseExact(sRegDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     public int RegNo

@@ -1,3 +1,4 @@
+using System.Globalization;
 public class CShopEventVO
 {
     private int m_nEvtCd;
@@ -16,8 +17,8 @@ public class CShopEventVO
         m_nAppCnt = nAppCnt;
         m_nBnsPer = nBnsPer;
         m_sMsg = sMsg;
-        m_dtFr = System.DateTime.ParseExact(sFrDt, "yyyy-MM-dd HH:mm:ss", null);
-        m_dtTo = System.DateTime.ParseExact(sToDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtFr = System.DateTime.ParseExact(sFrDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        m_dtTo = System.DateTime.ParseExact(sToDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     public CShopEventVO(int nEvtCd, int nAppCnt, int nGoodsNo, int nBnsPer, string sMsg, string sType, string sFrDt, string sToDt)
@@ -28,8 +29,8 @@ public class CShopEventVO
         m_nGdsNo = nGoodsNo;
         m_sMsg = sMsg;
         m_sEvtType = sType;
-        m_dtFr = System.DateTime.ParseExact(sFrDt, "yyyy-MM-dd HH:mm:ss", null);
-        m_dtTo = System.DateTime.ParseExact(sToDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtFr = System.DateTime.ParseExact(sFrDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+        m_dtTo = System.DateTime.ParseExact(sToDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
     }
 
     public int EventCode

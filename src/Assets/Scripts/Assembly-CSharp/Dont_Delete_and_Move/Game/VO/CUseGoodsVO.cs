@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 
 public class CUseGoodsVO
@@ -11,7 +12,7 @@ public class CUseGoodsVO
     public CUseGoodsVO(int nGdsNo, string sEndDt, int nSec, string sGdsNm)
     {
         m_nGdsNo = nGdsNo;
-        m_dtEnd = DateTime.ParseExact(sEndDt, "yyyy-MM-dd HH:mm:ss", null);
+        m_dtEnd = DateTime.ParseExact(sEndDt, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         m_nSec = nSec;
         m_sGdsNm = sGdsNm;
     }

@@ -1189,7 +1189,7 @@ public class CFriendsController : MonoBehaviour
     /// </summary>
     public void GoVisit()
     {
-        int nIdx = int.Parse(UIButton.current.transform.parent.name.Split(':')[0]);   // Check
+        int nIdx = int.Parse(UIButton.current.transform.parent.name.Split(':')[1]);   // Check
         CGameProxy.Instance.VisitedUserId   = CGameProxy.Instance.GameFriendsList["data"][nIdx]["muid"].ToString();
         m_nScene                            = 99;
         CGameProxy.Instance.PreviousSceneName = "friend";

@@ -985,7 +985,7 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 			if (m_nTmAtk > m_fPlayTime)
 			{
 				m_fTmPer = 1.0f - m_fPlayTime/m_nTmAtk;
-				return min.ToString("0#") + ":" + sec.ToString("0#") + " " + dec.ToString("0.00").Split(new char[]{'.'})[1];
+				return min.ToString("0#") + ":" + sec.ToString("0#") + " " + dec.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture).Split(new char[]{'.'})[1];
 			}
 			else
 			{
@@ -1006,7 +1006,7 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour, IChatClientListener
 
 			if (m_nTmAtk > m_fPlayTime)
 			{
-				return min.ToString("0#") + ":" + sec.ToString("0#") + " " + dec.ToString("0.000").Split(new char[]{'.'})[1].Substring(0,2);
+				return min.ToString("0#") + ":" + sec.ToString("0#") + " " + dec.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture).Split(new char[]{'.'})[1].Substring(0,2);
 			}
 			else
 			{

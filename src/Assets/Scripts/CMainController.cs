@@ -555,6 +555,7 @@ public partial class CMainController : MonoBehaviour
 			m_trnfRoot.Find("PanelWindow/Account/Use60").GetComponent<UISprite>().spriteName = "use_60_off";
 			CGameProxy.Instance.FixMonth = null;
 			CloseTooltip();
+			yield break;
 		}
 		
 		yield return new WaitForSeconds(1.0f);
@@ -577,6 +578,7 @@ public partial class CMainController : MonoBehaviour
 						m_trnfRoot.Find("PanelWindow/Account/Use60").GetComponent<UISprite>().spriteName = "use_60_off";
 						CGameProxy.Instance.FixMonth = null;
 						CloseTooltip();
+						yield break;
 					}
 				}
 			}

@@ -698,7 +698,7 @@ public partial class CPlayer : CCharacter
 						for(int j = 0; j < mesh.materials.Length; j++)
 						{
 							// その前のシェーダを保管
-							m_gmObjHitSd.Add(mesh.material.shader);
+							if (j == 0) m_gmObjHitSd.Add(mesh.materials[0].shader);
 
 							// 指定したシェーダをMaretialで得る
 							mesh.materials[j].shader = Shader.Find(sSdPath);
@@ -730,7 +730,7 @@ public partial class CPlayer : CCharacter
 			bool bHit = false;
             for (int j = 0; j < objHits.Length; j++)
             {
-                if (m_gmObjHit[0] == objHits[j].collider.gameObject)
+                if (m_gmObjHit[i - 1] == objHits[j].collider.gameObject)
                 {
 					// レイキャックの当たりためにヒットが成功
 					bHit = true;
@@ -742,21 +742,21 @@ public partial class CPlayer : CCharacter
 			if(bHit == false)
 			{
 				// 以前レイキャストのMeshRendererを手に入れる
-                MeshRenderer mesh = m_gmObjHit[0].GetComponent<MeshRenderer>();
+                MeshRenderer mesh = m_gmObjHit[i - 1].GetComponent<MeshRenderer>();
                 for (int j = 0; j < mesh.materials.Length; j++)
                 {
 					// シェーダを復旧する
-					mesh.materials[j].shader = m_gmObjHitSd[0];
+					mesh.materials[j].shader = m_gmObjHitSd[i - 1];
 					
 					// アルファを元に戻す
-                    if (m_gmObjHitSd[0].name == "Transparent/Cutout/Diffuse" && mesh.materials[j].HasProperty("_Color"))
+                    if (m_gmObjHitSd[i - 1].name == "Transparent/Cutout/Diffuse" && mesh.materials[j].HasProperty("_Color"))
                     {
 						Color color = mesh.materials[j].GetColor ("_Color");
 						mesh.materials[j].SetColor ("_Color", new Color (color.r, color.g, color.b, 1f));
 					}
 				}
-				m_gmObjHit.RemoveAt(0);
-				m_gmObjHitSd.RemoveAt(0);
+				m_gmObjHit.RemoveAt(i - 1);
+				m_gmObjHitSd.RemoveAt(i - 1);
 			}			
 		}
 	}

@@ -157,13 +157,13 @@ public partial class CTeamController : MonoBehaviour {
 		uiBtn = trnfAlert.Find("ButtonYes").GetComponent<UIButton>();
 		EventDelegate.Remove(uiBtn.onClick, ComposeHero);
 	
-		m_nScene = 0;
+		m_nScene = 3;
 	}
 	
 	public void ComposeHero() {
-		m_nScene = 99;
-		
 		CloseConfirmComposeHero();
+		
+		m_nScene = 99;
 
 		// hero composition
 		CGameProxy.Instance.ComposeHero(m_heroVO.HeroNo, m_nSelCompHeroNo);

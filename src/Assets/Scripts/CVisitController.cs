@@ -238,6 +238,9 @@ public class CVisitController : MonoBehaviour {
 			trnfGld.Find("Emb").GetComponent<UISprite>().spriteName = "emb_" + guildVO.Emblem.ToString();
 			trnfGld.Find("Label").GetComponent<UILabel>().text = string.Format("Lv{0} ",guildVO.Level)+ " " + guildVO.GuildName;
 		} else {
+			m_trnfWindow.Find("Account/Sprite").gameObject.SetActive (false);
+			m_trnfWindow.Find("Account/Button").gameObject.SetActive (true);
+			m_trnfWindow.Find("Account/Button").GetComponent<UIButton>().isEnabled = true;
 			if (list[0] == "0" && int.Parse(list[1]) < int.Parse(list[2]) && int.Parse(list[4]) < 10) {
 				// ギルド会でなくて待機者枠が10未満であった場合ギルド招待ができる。
 				if(list[3] == "1"){
@@ -326,7 +329,7 @@ public class CVisitController : MonoBehaviour {
 			}
 		}
 		
-		trnfFriends.Find("Title/Label").GetComponent<UILabel>().text = string.Format("傭兵利用者:{0}人", m_sArrFOF.Length);
+		trnfFriends.Find("Title/Label").GetComponent<UILabel>().text = string.Format("傭兵利用者:{0}人", m_sArrFOF != null ? m_sArrFOF.Length : 0);
 	}
 	
 	public void GoVisit() {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using System.Text;
+using System.Security;
 using UnityEngine;
 
 /// <summary>
@@ -454,7 +455,7 @@ public class CHttpDelegate : MonoBehaviour
 
     public void ChangeNickname(HttpSucessDelegate responder, HttpErrorDelegate error, long lnAcntNo, string sNicknm)
     {
-        string sxml = string.Format("<request cmd=\"ChangeNickname\" acnt=\"{0}\" nm=\"{1}\" />", lnAcntNo, sNicknm);
+        string sxml = string.Format("<request cmd=\"ChangeNickname\" acnt=\"{0}\" nm=\"{1}\" />", lnAcntNo, SecurityElement.Escape(sNicknm));
         SendRequest(responder, error, sxml, lnAcntNo);
     }
 
@@ -692,7 +693,7 @@ public class CHttpDelegate : MonoBehaviour
     /// </summary>
     public void GetGameFriendsListByNickname(HttpSucessDelegate responder, HttpErrorDelegate error, long lnAcntNo, string sNicknm)
     {
-        string sxml = string.Format("<request cmd=\"GetGameFriendsListByNickname\" acnt=\"{0}\" nick=\"{1}\" />", lnAcntNo, sNicknm);
+        string sxml = string.Format("<request cmd=\"GetGameFriendsListByNickname\" acnt=\"{0}\" nick=\"{1}\" />", lnAcntNo, SecurityElement.Escape(sNicknm));
         SendRequest(responder, error, sxml, lnAcntNo);
     }
 
@@ -950,7 +951,7 @@ public class CHttpDelegate : MonoBehaviour
     /// </summary>
     public void FindGuildByName(HttpSucessDelegate responder, HttpErrorDelegate error, long lnAcntNo, string sGNm)
     {
-        string sxml = string.Format("<request cmd=\"FindGuildByName\" acnt=\"{0}\" gnm=\"{1}\" />", lnAcntNo, sGNm);
+        string sxml = string.Format("<request cmd=\"FindGuildByName\" acnt=\"{0}\" gnm=\"{1}\" />", lnAcntNo, SecurityElement.Escape(sGNm));
         SendRequest(responder, error, sxml, lnAcntNo);
     }
 
@@ -1067,7 +1068,7 @@ public class CHttpDelegate : MonoBehaviour
     /// </summary>
     public void MakeGuild(HttpSucessDelegate responder, HttpErrorDelegate error, long lnAcntNo, string sGNm, int nEmb, string sIntro)
     {
-        string sxml = string.Format("<request cmd=\"MakeGuild\" acnt=\"{0}\" gnm=\"{1}\" emb=\"{2}\" />", lnAcntNo, sGNm, nEmb);
+        string sxml = string.Format("<request cmd=\"MakeGuild\" acnt=\"{0}\" gnm=\"{1}\" emb=\"{2}\" />", lnAcntNo, SecurityElement.Escape(sGNm), nEmb);
         XmlDocument oXn = new XmlDocument();
         oXn.LoadXml(sxml);
         XmlAttribute oXa = oXn.CreateAttribute("intro");
@@ -1082,7 +1083,7 @@ public class CHttpDelegate : MonoBehaviour
     /// </summary>
     public void ChangeGuild(HttpSucessDelegate responder, HttpErrorDelegate error, long lnAcntNo, long lnGCd, string sGNm, int nEmb, string sIntro)
     {
-        string sxml = string.Format("<request cmd=\"ChangeGuild\" acnt=\"{0}\" gcd=\"{1}\" gnm=\"{2}\" emb=\"{3}\" />", lnAcntNo, lnGCd, sGNm, nEmb);
+        string sxml = string.Format("<request cmd=\"ChangeGuild\" acnt=\"{0}\" gcd=\"{1}\" gnm=\"{2}\" emb=\"{3}\" />", lnAcntNo, lnGCd, SecurityElement.Escape(sGNm), nEmb);
         XmlDocument oXn = new XmlDocument();
         oXn.LoadXml(sxml);
         XmlAttribute oXa = oXn.CreateAttribute("intro");

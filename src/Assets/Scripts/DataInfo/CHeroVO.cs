@@ -948,7 +948,7 @@ public class CHeroVO
     public CHeroVO Clone()
     {
         return new CHeroVO(this.m_nHeroNo, this.m_sHeroNm, this.m_nAccExpr, this.m_nUseIdx, this.m_nCurLvl,
-            this.m_nTotExpr, this.m_nCurExpr, this.m_nEnch, this.m_nAccEnchPt, this.m_nMaxLvl, 0, 0, 
+            this.m_nTotExpr, this.m_nCurExpr, this.m_nEnch, this.m_nAccEnchPt, this.m_nMaxLvl, this.m_nGSt, this.m_nYSt, 
             m_nAct, this.m_charVO.Clone()) { EquipmentAp = this.m_eqmtAp, EquipmentDp = this.m_eqmtDp, EquipmentHp = this.m_eqmtHp };
     }
 

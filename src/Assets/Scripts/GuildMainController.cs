@@ -351,8 +351,14 @@ public partial class CGuildMainController : MonoBehaviour {
             case 8: CloseWithdrawGuildMemberConfirm(); break;
             case 9: CloseApproveGuildMemberConfirm(); break;
             case 10: CloseRejectGuildMemberConfirm(); break;
-            case 11: CloseAttendPopup(); break;
-            case 12: CloseGuildBdList(); break;
+            case 11:
+                if (m_trnfRoot.Find("PanelChat").gameObject.activeSelf) CloseChat();
+                else CloseAttendPopup();
+                break;
+            case 12:
+                if (m_trnfRoot.Find("PanelChat/PanelChannel").gameObject.activeInHierarchy) CloseChannel();
+                else CloseGuildBdList();
+                break;
             case 13: CloseGuildNotice(); break;
             case 14: CloseBuildingInfo(); break;
             case 15: CloseGuildBattle(); break;

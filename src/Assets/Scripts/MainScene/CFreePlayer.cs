@@ -157,7 +157,7 @@ public partial class CFreePlayer : CCharacter {
 			sMsg = "[FFA200]ブロンズキーGet![-]";
 			break;
 		}
-		if (sMonType == "X") {
+		if (sMonType == "X" && tsItem != null) {
 			tsItem.ResetToBeginning();
 			tsItem.enabled = true;
 		}
@@ -618,7 +618,7 @@ public partial class CFreePlayer : CCharacter {
 	{
 		yield return new WaitForSeconds(0.01f);
 		CGameProxy.Instance.SaveGameFinished += SaveGameFinishedHandler;
-		if (m_nDv == 1) 
+		if (m_nDv == 1 || m_nDv == 2) 
 		{
 			CGameProxy.Instance.IsWin = false;
 		}

@@ -440,6 +440,10 @@ public partial class CShopController : MonoBehaviour
 
 		Transform trnfBuy = m_trnfRoot.Find("PanelAlert2");
 		trnfBuy.gameObject.SetActive(false);
+		if (m_goodsNo == 2)
+		{
+			m_trnfRoot.Find("PanelAlert3").gameObject.SetActive(false);
+		}
 
         trnfBuy.Find("Bg/Sprite/Item").GetComponent<UIAnchor>().relativeOffset.x = 0.0f;
         trnfBuy.Find("Bg/Sprite/Item").GetComponent<UIAnchor>().enabled = true;

@@ -84,13 +84,13 @@ public class CTutoMonster : CCharacter
 
 	void Update()
 	{
-		if (m_bDead || m_trnfTarget == null || m_mon == null)
+		if (m_trnfTarget == null || m_mon == null)
 		{
 			return;
 		}
 
 		float fDist = Vector3.Distance(transform.position, m_trnfTarget.position);
-		if (m_bAttack || fDist <= NOTI_DIST)
+		if (!m_bDead && (m_bAttack || fDist <= NOTI_DIST))
 		{
 			transform.LookAt(new Vector3(m_trnfTarget.position.x, transform.position.y, m_trnfTarget.position.z));
 

@@ -1551,7 +1551,10 @@ public class CTutoPlayer : CCharacter
 
                     if (m_hero.CurrentHealthRatio >= 0.3f)
                     {
-                        m_trnfDanger.gameObject.SetActive(false);
+                        if (m_trnfDanger != null)
+                        {
+                            m_trnfDanger.gameObject.SetActive(false);
+                        }
 
                         DisplayChangeOneButton(false);
                     }
@@ -1564,21 +1567,23 @@ public class CTutoPlayer : CCharacter
     
     private IEnumerator RemoveBuff(string sDv, int nTm)
     {
+        CHeroVO hero = m_hero;
+
         yield return new WaitForSeconds(nTm);
 
         switch (sDv)
         {
             case "D":
-                m_hero.BuffDefence = 0f;
+                hero.BuffDefence = 0f;
                 break;
             case "A":
-                m_hero.BuffAttack = 0f;
+                hero.BuffAttack = 0f;
                 break;
             case "S":
-                m_hero.BuffAttackSpeed = 0f;
+                hero.BuffAttackSpeed = 0f;
                 break;
             case "C":
-                m_hero.BuffCritical = 0f;
+                hero.BuffCritical = 0f;
                 break;
         }
     }

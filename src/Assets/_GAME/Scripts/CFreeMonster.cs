@@ -470,6 +470,7 @@ public class CFreeMonster : CCharacter
         yield return new WaitForSeconds(0.1f);
 
         TweenPosition tweenPos = transform.GetComponent<TweenPosition>();
+        tweenPos.worldSpace = false;
         tweenPos.from = transform.localPosition;
         tweenPos.to = m_v3Init;
         tweenPos.duration = 2f;
@@ -1701,6 +1702,9 @@ public class CFreeMonster : CCharacter
 
         for (int i = 0; i < skillVO.SkillCount; i++)
         {
+            if (m_trnfTarget == null)
+                yield break;
+
             if (Vector3.Distance(m_v3TrgtPos, m_trnfTarget.position) <= skillVO.skillDamageRange + ReviseRange
                     && m_mon.CurrentHealthPoint > 0f)
             {

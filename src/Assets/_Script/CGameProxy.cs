@@ -216,8 +216,13 @@ public partial class CGameProxy : MonoBehaviour, ExitGames.Client.Photon.Chat.IC
 	void GameUserNotiList_Finish(string sResultData)
 	{
 		JsonData data;
-		if (!ParseResponse(sResultData, out data))
+		if (!ParseResponse(sResultData, out data)) {
+			m_lbl.text = string.Empty;
+			m_trnfPanel.Find("Image Button").gameObject.SetActive(true);
+			UIEventTrigger evtStart = m_trnfPanel.Find("BG").GetComponent<UIEventTrigger>();
+			EventDelegate.Add(evtStart.onClick, StartGame);
 			return;
+		}
 		
 		Transform trnfNoti = GameObject.FindWithTag("UI Root").transform.Find("PanelNotice").transform;
 		Transform trnfOut = trnfNoti.transform.Find("PanelView").transform;

@@ -1215,9 +1215,16 @@ public class CTPVPPlayer : CCharacter
 				
 				RemoveDebuff();
                 StopCoroutine("StopSevenSkill");
+				if (m_bUseSevenSkill)
+				{
+					m_heroVO.RemoveSevenSkill();
+					m_bUseSevenSkill = false;
+				}
 
                 m_trnfWingEff1.gameObject.SetActive(false);
 				m_trnfWingEff2.gameObject.SetActive(false);
+				m_trnfWingEff1.parent = transform;
+				m_trnfWingEff2.parent = transform;
 
                 StopCoroutine( "StartSkillAttack" );
 
@@ -1436,6 +1443,7 @@ public class CTPVPPlayer : CCharacter
 			}
 			else if( sklAtkObj.skillVO.skillType == "S" )
 			{
+				bool bPrevStop = m_bStop;
 				m_bStop = true;
 				Transform trnfTop = m_trnfChar.Find( "pos_top" );
 				
@@ -1481,6 +1489,7 @@ public class CTPVPPlayer : CCharacter
 				{
 					if( m_trnfChar.Find( "pos_middle" ) == null )
 					{
+						m_bStop = bPrevStop;
 						return;
 					}
 					

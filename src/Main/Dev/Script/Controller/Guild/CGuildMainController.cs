@@ -99,6 +99,8 @@ public partial class CGuildMainController : MonoBehaviour
 		
 		int nTrnfChldCnt = trnfBdList.childCount;
 		
+		int nShown = 0;
+		
 		for( int i=0; i<m_guildVO.BdList.Count; i++ )
 		{
 			if( m_guildVO.BdList[i].BuildingCode == ( int )EGuild.BD_GUARD )
@@ -106,9 +108,9 @@ public partial class CGuildMainController : MonoBehaviour
 			
 			Transform trnfItem = null;
 			
-			if( i < nTrnfChldCnt )
+			if( nShown < nTrnfChldCnt )
 			{
-				trnfItem = trnfBdList.GetChild( i );
+				trnfItem = trnfBdList.GetChild( nShown );
 			}
 			else
 			{
@@ -122,11 +124,13 @@ public partial class CGuildMainController : MonoBehaviour
 			trnfItem.name = "BD:" + i.ToString( "0#" ) + ":" + m_guildVO.BdList[i].BuildingCode;
 			
 			DisplayGuildBuilding( trnfItem, m_guildVO.BdList[i] );
+			
+			nShown++;
 		}
 		
-		if( nTrnfChldCnt > list.Count )
+		if( nTrnfChldCnt > nShown )
 		{
-			for( int i = 0, nDeleteAmt = nTrnfChldCnt - list.Count; i < nDeleteAmt; i++ )
+			for( int i = 0, nDeleteAmt = nTrnfChldCnt - nShown; i < nDeleteAmt; i++ )
 			{
 				Transform trnfDelete = trnfBdList.GetChild( nTrnfChldCnt - ( i + 1 ) );
 				

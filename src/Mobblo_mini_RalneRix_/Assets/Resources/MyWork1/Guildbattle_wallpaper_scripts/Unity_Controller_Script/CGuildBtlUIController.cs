@@ -323,10 +323,12 @@ public class CGuildBtlUIController : MonoBehaviour {
         WWW bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
         yield return bmp;
         if (bmp.error != null) {
-            System.Net.WebClient client = new System.Net.WebClient();
-            client.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
-            bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
+            bmp = new WWW(sUrl);
             yield return bmp;
+            if (bmp.error != null) {
+                yield break;
+            }
+            System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1], bmp.bytes);
         }
         uiTexure.mainTexture = bmp.texture;
     }

@@ -1290,6 +1290,9 @@ public class CGuildBtlPlayer : CCharacter {
                     TextEffect("[FF3C00]恐怖[-]");
                 } else if (sklAtkObj.skillVO.stat == "L") {
                     if (m_trnfChar.Find("pos_middle") == null) {
+                        if (GetStunCount() == 0) {
+                            m_bStop = false;
+                        }
                         return;
                     }
                     if (m_trnfElcStk == null) {

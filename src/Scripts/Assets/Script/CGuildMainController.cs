@@ -494,7 +494,7 @@ public partial class CGuildMainController : MonoBehaviour
 				}
 				else
 				{
-					tfItem.Find("Score").GetComponent<UILabel>().text = string.Format("{0}点",sz[4]) + " / "+string.Format("{0}回",sz[4]);
+					tfItem.Find("Score").GetComponent<UILabel>().text = string.Format("{0}点",sz[4]) + " / "+string.Format("{0}回",sz[5]);
 					tfItem.Find("Rank").GetComponent<UILabel>().text = string.Format("{0}位",(i-1).ToString());
 				}
 				if( long.Parse(sz[0]) == CGameProxy.Instance.AccountNo)

@@ -419,7 +419,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
     }
 
     public void SendChatMessage(int nIdx, string sMsg) {
-        if (m_chatClient.State != ChatState.ConnectedToFrontEnd) {
+        if (m_chatClient == null || m_chatClient.State != ChatState.ConnectedToFrontEnd) {
             return;
         }
 
@@ -879,6 +879,9 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 
                 if (vo.RollYn == "N") {
                     m_msgList.RemoveAt(m_nMsgIdx);
+                    if (m_nMsgIdx >= m_msgList.Count) {
+                        m_nMsgIdx = 0;
+                    }
                 } else {
                     ++m_nMsgIdx;
                     if (m_nMsgIdx >= m_msgList.Count) {

@@ -764,6 +764,7 @@ public class CUIController : MonoBehaviour
 	public void CloseGoDungeonConfirm()
 	{
 		CloseConfirm(PlayDungeon,CloseGoDungeonConfirm);
+		EventDelegate.Remove((transform.Find("PanelAlert/Bg/Sprite/ButtonYes")).GetComponent<UIButton>().onClick,GoDungeon);
 	}
 	
 	public void CloseGoDungeonConfirm2()
@@ -2453,7 +2454,7 @@ public class CUIController : MonoBehaviour
 			yield return new WaitForSeconds(0.02f);
 		}
 		
-		StartCoroutine("AfterSelectRewardItem",dropItemVO);
+		StartCoroutine("AfterSelectRewardItem");
 		
 		Transform trnfItem = m_trnfRwdSprt.Find("Item" + m_nSelRewd);
 		//アイテム

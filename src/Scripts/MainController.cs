@@ -286,8 +286,10 @@ public partial class CMainController : MonoBehaviour {
 		yield return bmp;
 		
 		if (bmp.error != null) {
-			WebClient wc = new WebClient();
-			wc.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
+			WWW dl = new WWW(sUrl);
+			yield return dl;
+			if (dl.error != null) yield break;
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1], dl.bytes);
 			
 			bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
 

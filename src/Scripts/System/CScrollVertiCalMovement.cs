@@ -231,7 +231,7 @@ public class CScrollVertiCalMovement : MonoBehaviour {
 	// 그리드 내 모든 아이템 정렬
 	public void GridItemReSet()
 	{
-		for(int i = 0; i < trnGrid.childCount; i++) {
+		for(int i = trnGrid.childCount - 1; i >= 0; i--) {
 			Object.DestroyImmediate(trnGrid.GetChild(i).gameObject);
 		} // end for
 		Start();

@@ -34,7 +34,7 @@ public static class NormalDistributionConfidenceCalculator
             } // end if
         } // end while
         
-        if (max > 0 && min > 0)
+        if (max > 0 && min >= 0)
             val = val * (max - min) + min;
                 
         return val;
@@ -187,10 +187,10 @@ public static class NormalDistributionConfidenceCalculator
 	
 	public static double GetRandom()
 	{
-        byte[] aa = new byte[1];
+        byte[] aa = new byte[4];
         RNGCryptoServiceProvider rngServiceProvider = new RNGCryptoServiceProvider();
         rngServiceProvider.GetBytes(aa);
-        Random rr = new Random((DateTime.Now).Millisecond + Convert.ToInt32(aa[0]));
+        Random rr = new Random(BitConverter.ToInt32(aa, 0));
         return rr.NextDouble();
 	}
 	

@@ -74,9 +74,9 @@ public partial class CGuildMainController : MonoBehaviour {
 				string[] str = list [i];
 
 				Transform trnfPrf = null;
-				if (i < childCount) 
+				if (i - 2 < childCount) 
 				{
-					trnfPrf = trnfPanel.GetChild (i);
+					trnfPrf = trnfPanel.GetChild (i - 2);
 				} else 
 				{
 					trnfPrf = (Instantiate (m_trnfBtlMemPrf, trnfPanel.position, Quaternion.identity) as Transform);
@@ -110,7 +110,7 @@ public partial class CGuildMainController : MonoBehaviour {
 				else
 					trnfPrf.Find ("Rank").GetComponent<UILabel> ().text = string.Format ("{0}位", (i-1).ToString ()); 
 
-				if (long.Parse (str [0]) == CGameProxy.Instance.AccountNo) {
+				if (str [0] != string.Empty && long.Parse (str [0]) == CGameProxy.Instance.AccountNo) {
 					trnfPrf.Find ("Button").gameObject.SetActive (false);		
 				} else {
 					trnfPrf.Find ("My").gameObject.SetActive (false);
@@ -120,6 +120,18 @@ public partial class CGuildMainController : MonoBehaviour {
 					EventDelegate.Add (btn.onClick, VisitGuild);
 				}
 			}
+
+			// 마이너스 수가 발생 할 때 마지막에 생성된 객체를 지운다.
+			if (childCount > list.Count - 2) 
+			{
+				int nDelNum = childCount - (list.Count - 2);
+				for (int i = 0; i < nDelNum; i++) 
+				{
+					Transform trnfMinus = trnfPanel.GetChild (childCount - (i + 1));
+					DestroyImmediate (trnfMinus.gameObject); // 즉시 해제
+				}
+			}
+			uiGrid.Reposition ();
 		}
 
 		m_trnfIndc.gameObject.SetActive(false);

@@ -161,7 +161,7 @@ public class CPVPUIController : MonoBehaviour
 
 		CPVPStage stgPVP = GameObject.Find("Stage").GetComponent<CPVPStage>();
 		
-		int nOrdr = 2;
+		int nOrdr = (System.Array.IndexOf(m_nArrOrdr, 1) < 0) ? 1 : 2;
 		for(int i=0; i<3; i++)
 		{
 			if(m_nArrOrdr[i] == 0)

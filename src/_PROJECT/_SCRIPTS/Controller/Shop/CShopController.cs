@@ -219,6 +219,11 @@ public partial class CShopController : MonoBehaviour {
     private int m_nEventRemainTime = 86400;
 
     /// <summary>
+    /// デッキ自動初期化用残り時間フィールド
+    /// </summary>
+    private int m_nSummonRemainTime = 86400;
+
+    /// <summary>
     /// ゲスト：フレンド招待の次の無料プレゼントの残り時間フィールド
     /// ノーマル：一定時間ごとに一つと無料＆条件を満たした時、一つのプレゼント
     /// の残り時間フィールド
@@ -530,7 +535,7 @@ public partial class CShopController : MonoBehaviour {
             if ( CGameProxy.Instance.ShopIndex == kHeroSummonTab ) {
                 // カードシャッフルが可能時間
                 string strTime;
-                int nTime = ( m_nEventRemainTime - ( CGameProxy.Instance.elaspedTimeFromMidnight + (int)( Time.realtimeSinceStartup - CGameProxy.Instance.timeForElapsedTimeFromMidnight ) ) );
+                int nTime = ( m_nSummonRemainTime - ( CGameProxy.Instance.elaspedTimeFromMidnight + (int)( Time.realtimeSinceStartup - CGameProxy.Instance.timeForElapsedTimeFromMidnight ) ) );
                 int hour = nTime / 3600;
                 int minute = ( nTime % 3600 ) / kMonthlyDia;
                 int second = ( ( nTime % 3600 ) % kMonthlyDia );
@@ -555,7 +560,7 @@ public partial class CShopController : MonoBehaviour {
 
                 // カードシャッフルが可能になった場合
                 if ( nTime <= 0 ) {
-                    m_nEventRemainTime *= ( CGameProxy.Instance.m_nOldDay + 1 );
+                    m_nSummonRemainTime = m_nEventRemainTime * ( CGameProxy.Instance.m_nOldDay + 1 );
                     if ( m_trnfRoot.Find( "PanelSelectCard" ).GetComponent<UIPanel>().depth == kGoldItem ) {
                         m_nAlertState = kConfirmHeroTimeExPopup;
                         Alert( "デッキを初期化しました。" );

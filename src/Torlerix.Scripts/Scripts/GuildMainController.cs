@@ -173,6 +173,7 @@ public partial class CGuildMainController : MonoBehaviour {
 			uiSld.transform.Find("Foreground").gameObject.SetActive(false);
 			uiSld.transform.Find("Label").GetComponent<UILabel>().text = "Max";
 		} else {
+			uiSld.transform.Find("Foreground").gameObject.SetActive(true);
 			if (heroVO.CurrentExperienceRatio > 0) {
 				uiSld.alpha = 1f;
 				uiSld.value = heroVO.CurrentExperienceRatio;

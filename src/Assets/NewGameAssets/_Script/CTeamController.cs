@@ -650,6 +650,7 @@ public partial class CTeamController : MonoBehaviour
 		}
 		else
 		{
+			uislider.transform.Find("Foreground").gameObject.SetActive(true);
 			if (m_heroVO.CurrentExperienceRatio > 0f)
 			{
 				uislider.alpha = 1f;

@@ -208,6 +208,7 @@ public partial class CMainController : MonoBehaviour
 		}
 		else
 		{
+			slider.transform.Find("Foreground").gameObject.SetActive(true);
 			if (heroVO.CurrentExperienceRatio > 0)
 			{
 				slider.alpha = 1.0f;

@@ -98,7 +98,7 @@ public partial class CFreePlayer : CCharacter
                     CGameProxy.coolTimes[i] += 30;
                     UIButton btn = m_charImgList[i].GetComponent<UIButton>();
                     UILabel uiLbl = m_charImgList[i].Find("Label").GetComponent<UILabel>();
-                    UISprite uiCd = m_charImgList[i].Find("BackgroundOff").GetComponent<UISprite>();
+                    UISprite uiCd = m_charImgList[i].Find("Cover").GetComponent<UISprite>();
                     if (!btn.isEnabled)
                     {
                         btn.isEnabled = true;

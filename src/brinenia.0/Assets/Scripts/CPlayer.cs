@@ -312,7 +312,7 @@ public partial class CPlayer : CCharacter {
 
                 UIButton imgBtn     = m_charImgList[i].GetComponent< UIButton >();
                 UILabel lblSkill    = m_charImgList[i].Find( "Label" ).GetComponent< UILabel >();
-                UISprite sprtSkill  = m_charImgList[i].Find( "BackgroundOff" ).GetComponent< UISprite >();
+                UISprite sprtSkill  = m_charImgList[i].Find( "Cover" ).GetComponent< UISprite >();
 
                 if( !imgBtn.isEnabled ) {
                     imgBtn.isEnabled = true;

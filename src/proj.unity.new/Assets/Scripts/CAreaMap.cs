@@ -1317,12 +1317,16 @@ public class CAreaMap : MonoBehaviour
 
 		if( bmp.error != null )
 		{
-			 System.Net.WebClient client = new System.Net.WebClient();
-             client.DownloadFile(sUrl, Application.temporaryCachePath + @"/" + sArrImg[sArrImg.Length - 1]);
+             bmp = new WWW(sUrl);
              
-             bmp = new WWW("file://" + Application.temporaryCachePath + @"/" + sArrImg[sArrImg.Length - 1]);
+             yield return bmp;
              
-             yield return bmp;             
+             if (bmp.error != null)
+             {
+                 yield break;
+             }
+             
+             System.IO.File.WriteAllBytes(Application.temporaryCachePath + @"/" + sArrImg[sArrImg.Length - 1], bmp.bytes);
 		}
 		
 		uiTexure.mainTexture = bmp.texture;
@@ -2705,7 +2709,7 @@ public class CAreaMap : MonoBehaviour
 			string sMy3 = "00";
 			if (fMy3 > 0)
 			{
-				sMy3 = fMyTm.ToString().Split('.')[1].Substring(0, 2);
+				sMy3 = fMyTm.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.')[1].PadRight(2, '0').Substring(0, 2);
 			}
 			
 			trnfPnl.Find("MyRec/My/Label").GetComponent<UILabel>().text = nMy1.ToString("00") + ":" + nMy2.ToString("00") + " " + sMy3;
@@ -2775,7 +2779,7 @@ public class CAreaMap : MonoBehaviour
 				string sVal3 = "00";
 				if (fVal3 > 0)
 				{
-					sVal3 = vo.PlayTime.ToString().Split('.')[1].Substring(0, 2);
+					sVal3 = vo.PlayTime.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.')[1].PadRight(2, '0').Substring(0, 2);
 				}
 				
 				trnfRnk.Find("PlayTime/Label").GetComponent<UILabel>().text = nVal1.ToString("00") + ":" + nVal2.ToString("00") + " " + sVal3;

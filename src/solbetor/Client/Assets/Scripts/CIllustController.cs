@@ -363,6 +363,8 @@ public class CIllustController : MonoBehaviour
 	public void CloseConfirmBuyCharc()
 	{
 		CloseConfirm(BuyCharacter, CloseConfirmBuyCharc);
+		
+		m_nScene = 1;
 	}
 	
 	public void BuyCharacter()
@@ -470,6 +472,8 @@ public class CIllustController : MonoBehaviour
 		EventDelegate.Add(btn.onClick, yesDelegate);
 		
 		trnfBg.parent.parent.gameObject.SetActive(true);
+		
+		m_nScene = nSceneNo;
 	}
 	
 	public void CloseConfirm(EventDelegate.Callback yesDelegate, EventDelegate.Callback noDelegate)

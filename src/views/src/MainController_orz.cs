@@ -165,7 +165,10 @@ public partial class CMainController : MonoBehaviour
         this.ProcessTutorial();
         trnfTuto.gameObject.SetActive(true);
 
-        m_nOldScene = m_nScene;
+        if (99 != m_nScene)
+        {
+            m_nOldScene = m_nScene;
+        }
         m_nScene = 99;
     }
     /// <summary>
@@ -207,7 +210,10 @@ public partial class CMainController : MonoBehaviour
         this.ProcessTutorial();
         trnfTuto.gameObject.SetActive(true);
 
-        m_nOldScene = m_nScene;
+        if (99 != m_nScene)
+        {
+            m_nOldScene = m_nScene;
+        }
         m_nScene = 99;
     }
     /// <summary>
@@ -227,7 +233,10 @@ public partial class CMainController : MonoBehaviour
     /// </summary>
     private void ProcessTutorial()
     {
-        m_nOldScene = m_nScene;
+        if (99 != m_nScene)
+        {
+            m_nOldScene = m_nScene;
+        }
         m_nScene = 99;
         switch (m_nDv)
         {

@@ -74,6 +74,12 @@ public class BootTests
 			host.Run("wait 2");
 			host.Run("tree \"" + Steps.kMain + "/PanelWindow/Account/Nickname\"");
 			Assert.Contains("Nickname \"Kenji\"", output.ToString());
+			// a name with an ampersand reaches the server whole
+			host.Run("type \"" + Steps.kMain + "/PanelNickname/Input\" Ken&Ji");
+			host.Run("send \"" + Steps.kMain + "\" ChangeNickname");
+			host.Run("wait 2");
+			host.Run("tree \"" + Steps.kMain + "/PanelWindow/Account/Nickname\"");
+			Assert.Contains("Nickname \"Ken&Ji\"", output.ToString());
 		}
 		finally
 		{

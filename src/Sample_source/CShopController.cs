@@ -302,7 +302,7 @@ public partial class CShopController : MonoBehaviour
             {
                 this.m_nAlertState = 1;
                 Alert("ダイヤパッケージを購入しました。\n[FFB90F]ダイヤ50個[-]が\nポストに送付されました。");
-                CGameProxy.Instance.SendMobbloLocalNotification(4001, "フリフオールスターズ", "ダイヤパッケージの期限終了", this.m_nEventRemainTime * kUpgradeBooster);
+                CGameProxy.Instance.SendMobbloLocalNotification(4001, "フリフオールスターズ", "ダイヤパッケージの期限終了", this.m_nEventRemainTime * 30);
                 CGameProxy.Instance.GetEventsInfo();
             }
             else

@@ -494,8 +494,8 @@ public partial class CShopController : MonoBehaviour {
                     string strTime;
                     int nTime = m_nEventRemainTime - ( CGameProxy.Instance.accountVO.regElapsedTime + (int)( Time.realtimeSinceStartup - CGameProxy.Instance.accountVO.timeForRegElapsedTime ) );
                     int hour = nTime / 3600;
-                    int minute = ( nTime % 3600 ) / kMonthlyDia;
-                    int second = ( ( nTime % 3600 ) % kMonthlyDia );
+                    int minute = ( nTime % 3600 ) / 60;
+                    int second = ( ( nTime % 3600 ) % 60 );
                     strTime = hour.ToString( "00" ) + ":" + minute.ToString( "00" ) + ":" + second.ToString( "00" );
                     m_trnfRoot.Find( "PanelWindow/Background/RegTime" ).Find( "Label" ).GetComponent<UILabel>().text = string.Format( "新規特典ダイヤ50%増量終了まで残り[FFB90F]{0}[-]", strTime );
                     if ( nTime <= 0 ||
@@ -537,8 +537,8 @@ public partial class CShopController : MonoBehaviour {
                 string strTime;
                 int nTime = ( m_nSummonRemainTime - ( CGameProxy.Instance.elaspedTimeFromMidnight + (int)( Time.realtimeSinceStartup - CGameProxy.Instance.timeForElapsedTimeFromMidnight ) ) );
                 int hour = nTime / 3600;
-                int minute = ( nTime % 3600 ) / kMonthlyDia;
-                int second = ( ( nTime % 3600 ) % kMonthlyDia );
+                int minute = ( nTime % 3600 ) / 60;
+                int second = ( ( nTime % 3600 ) % 60 );
                 strTime = hour.ToString( "00" ) + ":" + minute.ToString( "00" ) + ":" + second.ToString( "00" );
                 Transform parent = m_trnfGrid.Find( "ShopItem:00000:00/SpriteBg" );
                 parent.Find( "Msg/Label" ).GetComponent<UILabel>().text = string.Format( "デッキ自動初期化まで残り[DA70D6]{0}[-]", strTime );
@@ -561,7 +561,7 @@ public partial class CShopController : MonoBehaviour {
                 // カードシャッフルが可能になった場合
                 if ( nTime <= 0 ) {
                     m_nSummonRemainTime = m_nEventRemainTime * ( CGameProxy.Instance.m_nOldDay + 1 );
-                    if ( m_trnfRoot.Find( "PanelSelectCard" ).GetComponent<UIPanel>().depth == kGoldItem ) {
+                    if ( m_trnfRoot.Find( "PanelSelectCard" ).GetComponent<UIPanel>().depth == 11 ) {
                         m_nAlertState = kConfirmHeroTimeExPopup;
                         Alert( "デッキを初期化しました。" );
                     }
@@ -572,8 +572,8 @@ public partial class CShopController : MonoBehaviour {
             if ( CGameProxy.Instance.ShopIndex == kSpecialTab ) {
                 string strTime;
                 int nTime = CGameProxy.Instance.m_nFreeGiftTime;
-                int minute = nTime / kMonthlyDia;
-                int second = ( nTime % kMonthlyDia );
+                int minute = nTime / 60;
+                int second = ( nTime % 60 );
                 strTime = minute.ToString( "00" ) + ":" + second.ToString( "00" );
 
                 Transform label = null;
@@ -732,7 +732,7 @@ public partial class CShopController : MonoBehaviour {
     /// </summary>
     public void SelectCardBegin() {
         // オブジェクト詳細設定
-        m_trnfRoot.Find( "PanelSelectCard" ).GetComponent<UIPanel>().depth = kGoldItem;
+        m_trnfRoot.Find( "PanelSelectCard" ).GetComponent<UIPanel>().depth = 11;
         m_trnfGrid.gameObject.SetActive( false );
         m_trnfCardButtonList.Find( "Set3" ).gameObject.SetActive( true );
 

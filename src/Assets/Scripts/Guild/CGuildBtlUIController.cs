@@ -412,8 +412,8 @@ public class CGuildBtlUIController : MonoBehaviour {
 
     public void ShuffleBtn() {
         Transform trnfPrnt = UIButton.current.transform.parent;
-        int nS10 = int.Parse(UIButton.current.name.Substring(UIButton.current.name.Length - 1));
-        CGameProxy.Instance.UpdGuildBtlAcntShfl(m_guildVO.GuildCode, nS10);
+        int nSlot = int.Parse(UIButton.current.name.Substring(UIButton.current.name.Length - 1));
+        CGameProxy.Instance.UpdGuildBtlAcntShfl(m_guildVO.GuildCode, nSlot);
     }
     void UpdGuildBtlAcntShflFinish(int nSlot) {
         Transform trnfPanel = transform.Find("PanelGBEnter");

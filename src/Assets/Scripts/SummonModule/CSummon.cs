@@ -1914,7 +1914,7 @@ public class CSummon : CCharacter
 					}
 					if (!m_bUseSevenSkill)
 					{
-						m_heroVO.BuffGauge += (float)(12f / m_heroVO.Character.attackCount * 1) / 250f;
+						m_heroVO.BuffGauge += (12f / m_heroVO.Character.attackCount * 1) / 250f;
 						if (m_heroVO.BuffGauge >= 1f)
 						{
 							SetWing();

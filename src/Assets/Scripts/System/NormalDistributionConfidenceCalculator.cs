@@ -42,8 +42,7 @@ public static class NormalDistributionConfidenceCalculator
 
 	public static double NormalDistribution(double x, double mean, double sigma)
 	{
-		double db15 = (x - mean) / sigma;
-		double dbValue = db15;//매개변수 값
+		double dbValue = (x - mean) / sigma;//매개변수 값
 
 		double up = dbValue;
 

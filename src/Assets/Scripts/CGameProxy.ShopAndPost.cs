@@ -223,7 +223,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 						break;
 				case 4 :
 						int cash = (int)goods.Price;
-						if(goods.GoodsNo == 31){
+						if(goods.GoodsNo == CShopController.kWingBag){
 							int max = 5;
 							int cur = 7;
 							int cnt = cur - (max + cur - m_nMaxWing) + 1;
@@ -275,7 +275,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 				case 3 :
 					break;
 				case 4 :
-					if(nGdsNo == 31){
+					if(nGdsNo == CShopController.kWingBag){
 						m_nMaxWing ++;
 						
 						m_mobblo.Params("obj", "GameController");
@@ -382,10 +382,10 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	
 	public void BuyExtend(int nGdsNo){
 		CGoodsVO goods = GetGoods(nGdsNo);
-		if(goods.GoodsNo == 31){
+		if(goods.GoodsNo == CShopController.kWingBag){
 			CHttpDelegate.Instance.AddUseDiaTran(new CHttpDelegate.HttpSucessDelegate(OnAddUseDiaTran), new CHttpDelegate.HttpErrorDelegate(OnError), m_acntVO.AccountNo, nGdsNo, m_nMaxWing);
 		}
-		else if(goods.GoodsNo == 32){
+		else if(goods.GoodsNo == CShopController.kHeroBag){
 			CHttpDelegate.Instance.BuyExtend(new CHttpDelegate.HttpSucessDelegate(OnBuyExtend), new CHttpDelegate.HttpErrorDelegate(OnError), m_acntVO.AccountNo, nGdsNo);
 		}
 	}

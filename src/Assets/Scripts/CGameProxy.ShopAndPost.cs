@@ -852,24 +852,7 @@ public partial class CGameProxy : MonoBehaviour, IChatClientListener {
 	}
 	
 	void OnPing(string sRslt){
-		string[] result = sRslt.Split(CNetConst.GS);
-		int idx = 0;
-
-		if(result[idx++] == "0"){
-			int nCharCount = int.Parse(result[idx++]);
-			
-			m_charList.Clear();
-			
-			for(int i = 0; i < nCharCount; i++){
-				string[] items = result[idx++].Split(CNetConst.US);
-				CCharacterVO charVO = MakeCharacterVO2(items);
-				charVO.IsOwn = int.Parse(items[26]) == 0 ? false : true;
-				charVO.Hero = int.Parse(items[27]);
-				charVO.SelIdx = int.Parse(items[28]);
-				m_charList.Add(charVO);
-			}
-			GetCharacterListFinish();
-		}
+		OnGetCharacterList(sRslt);
 	}
 	
 	public void GetCharacterList(){

@@ -256,6 +256,14 @@ public class TeamTests
 					host.Run("tap \"UI Root/PanelTutoGirl/Text/Button\"");
 					host.Run("tap \"UI Root/PanelTutorial/Button\"");
 				}
+				if (sOpen == "OpenEnchant")
+				{
+					// the guide gives back the enchant panel's scene: the back key closes the panel
+					host.Run("send \"UI Root\" ProcessBack");
+					output.GetStringBuilder().Clear();
+					host.Run("tree \"UI Root/PanelEnch\"");
+					Assert.Contains("no such object", output.ToString());
+				}
 			}
 			Assert.Equal("main", UnityEngine.Application.loadedLevelName);
 			Steps.Go(host, "GoTeam");

@@ -300,7 +300,8 @@ public partial class CTeamController : MonoBehaviour
 		
 		tutorial.gameObject.SetActive(true);
 		
-		m_nOldScene = m_nScene;
+		if(99 != m_nScene)
+			m_nOldScene = m_nScene;
 		
 		m_nScene = 99;
 	}
@@ -693,6 +694,8 @@ public partial class CTeamController : MonoBehaviour
 			
 		}
 		
+		if(99 != m_nScene)
+			m_nOldScene = m_nScene;
 		m_nScene = 99;
 	}
 

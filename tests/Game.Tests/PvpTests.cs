@@ -193,6 +193,8 @@ public class PvpTests
 			Assert.Contains("Label \"Slash\"", sTree);
 			Assert.Contains("LabelLarge1 \"10 / 10\"", sTree);
 
+			// a server that lists no passive items: both teams still show
+			CGameProxy.Instance.PvpPassiveItemList.Clear();
 			Steps.Go(host, "GoTeamPvp");
 			Assert.Equal("a05_pvp_01", Application.loadedLevelName);
 			sTree = Tree(host, output, "UI Root/PanelPvpEnter/Bg/Sprite");

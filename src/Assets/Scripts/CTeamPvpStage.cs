@@ -211,9 +211,9 @@ public class CTeamPvpStage : MonoBehaviour {
                     break;
                 }
             }
-
-            ctrl.DisplayPvpDeck(sArrHero, sArrEnemy);
         }
+
+        ctrl.DisplayPvpDeck(sArrHero, sArrEnemy);
     }
 
     public void StartRound(int[] nArr) {

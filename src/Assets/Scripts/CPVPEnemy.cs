@@ -1113,6 +1113,11 @@ public class CPVPEnemy : CCharacter
 				
 				RemoveDebuff();
 				StopCoroutine("StopSevenSkill");
+				if(m_bUseSevenSkill)
+				{
+					m_heroVO.RemoveSevenSkill();
+					m_bUseSevenSkill = false;
+				}
 				StopCoroutine("StartSkillAttack");
 				
 				if(m_trnfHpBar != null)

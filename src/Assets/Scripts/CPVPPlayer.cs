@@ -971,6 +971,10 @@ public class CPVPPlayer : CCharacter {
 
                 RemoveDebuff();
                 StopCoroutine("StopSevenSkill");
+                if (m_bUseSevenSkill) {
+                    m_heroVO.RemoveSevenSkill();
+                    m_bUseSevenSkill = false;
+                }
                 StopCoroutine("StartSkillAttack");
                 // Set to zero.
                 if (m_trnfHpBar != null) {

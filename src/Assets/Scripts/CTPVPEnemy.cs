@@ -1251,8 +1251,15 @@ public class CTPVPEnemy : CCharacter
 				RemoveDebuff();
 
 				StopCoroutine("StopSevenSkill");
+				if(m_bUseSevenSkill)
+				{
+					m_heroVO.RemoveSevenSkill();
+					m_bUseSevenSkill = false;
+				}
 				m_trnfWingEff1.gameObject.SetActive(false);
 				m_trnfWingEff2.gameObject.SetActive(false);
+				m_trnfWingEff1.parent = transform;
+				m_trnfWingEff2.parent = transform;
 				StopCoroutine("StartSkillAttack");
 				
 				if(m_trnfHpBar != null)

@@ -1202,6 +1202,11 @@ public class CGuildBtlEnemy : CCharacter
 			{
 				RemoveDebuff(); // 디버프 자동 제거
 				StopCoroutine("StopSevenSkill");
+				if(m_bUseSevenSkill)
+				{
+					m_heroVO.RemoveSevenSkill();
+					m_bUseSevenSkill = false;
+				}
 				m_trnfWingEff1.gameObject.SetActive(false);
 				m_trnfWingEff2.gameObject.SetActive(false);
 				m_trnfWingEff1.parent = transform;

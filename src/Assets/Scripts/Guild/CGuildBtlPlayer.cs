@@ -1071,6 +1071,10 @@ public class CGuildBtlPlayer : CCharacter {
 
                 RemoveDebuff();
                 StopCoroutine("StopSevenSkill");
+                if (m_bUseSevenSkill) {
+                    m_heroVO.RemoveSevenSkill();
+                    m_bUseSevenSkill = false;
+                }
                 m_trnfWingEff1.gameObject.SetActive(false);
                 m_trnfWingEff2.gameObject.SetActive(false);
                 m_trnfWingEff1.parent = transform;

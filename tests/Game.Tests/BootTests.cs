@@ -1,4 +1,6 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -104,6 +106,39 @@ public class BootTests
 		}
 		finally
 		{
+			host.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheNetworkAlertsRetrySendsTheRequestThatFailedNotOneThatCameThrough()
+	{
+		StringWriter output = new StringWriter();
+		GameHost host = Steps.BootToMain(output);
+		string sServer = CDefine.SERVER_URL;
+		try
+		{
+			// the PVP panel asks for its info while this machine's server is out of reach, main's post check once it is back
+			TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			CDefine.SERVER_URL = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/";
+			closed.Stop();
+			host.Run("send \"" + Steps.kMain + "\" OpenAreaPvp");
+			CDefine.SERVER_URL = sServer;
+			CGameProxy.Instance.GetNewPost();
+			host.Run("wait 2");
+			host.Run("tap \"" + Steps.kMain + "/PanelAlert/Bg/Sprite/ButtonYes\"");
+			host.Run("wait 2");
+			host.Run("tree \"" + Steps.kMain + "\"");
+
+			// the retry asks for the PVP info again: it shows, and the panel waits no more
+			string sTree = output.ToString();
+			Assert.Contains("Score \"1,000点\"", sTree);
+			Assert.DoesNotContain("PanelIndicator2", sTree);
+		}
+		finally
+		{
+			CDefine.SERVER_URL = sServer;
 			host.Stop();
 		}
 	}

@@ -1576,12 +1576,12 @@ public class CHttpDelegate : MonoBehaviour
         bool bDecrypt = false;
         if (sXml == "Nice to meet  you!!!")
         {
-            StartCoroutine(SendRequestHandler(www, responder, error, bDecrypt));
+            StartCoroutine(SendRequestHandler(www, sXml, responder, error, bDecrypt));
         }
         else
         {
             bDecrypt = true;
-            StartCoroutine(SendRequestHandler(www, responder, error, bDecrypt));
+            StartCoroutine(SendRequestHandler(www, sXml, responder, error, bDecrypt));
         }
 
         StructCommand cmd = new StructCommand();
@@ -1601,7 +1601,7 @@ public class CHttpDelegate : MonoBehaviour
         bool bDecrypt = true;
         UTF8Encoding encoding = new UTF8Encoding();
         WWW www = new WWW(CDefine.CMD_URL, encoding.GetBytes(m_aes.Encrypt(sXml)), form.headers);
-        StartCoroutine(SendRequestHandler(www, responder, error, bDecrypt));
+        StartCoroutine(SendRequestHandler(www, sXml, responder, error, bDecrypt));
 
         StructCommand cmd = new StructCommand();
         cmd.xml = sXml;
@@ -1623,11 +1623,11 @@ public class CHttpDelegate : MonoBehaviour
                 WWW www = new WWW(CDefine.CMD_URL, encoding.GetBytes(cmd.xml), cmd.hash);
                 if (cmd.xml == "Nice to meet  you!!!")
                 {
-                    StartCoroutine(SendRequestHandler(www, cmd.responder, cmd.error, cmd.bDecrypt));
+                    StartCoroutine(SendRequestHandler(www, cmd.xml, cmd.responder, cmd.error, cmd.bDecrypt));
                 }
                 else
                 {
-                    StartCoroutine(SendRequestHandler(www, cmd.responder, cmd.error, cmd.bDecrypt));
+                    StartCoroutine(SendRequestHandler(www, cmd.xml, cmd.responder, cmd.error, cmd.bDecrypt));
                 }
             }
             else
@@ -1637,7 +1637,7 @@ public class CHttpDelegate : MonoBehaviour
 
                 UTF8Encoding encoding = new UTF8Encoding();
                 WWW www = new WWW(CDefine.CMD_URL, encoding.GetBytes(m_aes.Encrypt(cmd.xml)), form.headers);
-                StartCoroutine(SendRequestHandler(www, cmd.responder, cmd.error, cmd.bDecrypt));
+                StartCoroutine(SendRequestHandler(www, cmd.xml, cmd.responder, cmd.error, cmd.bDecrypt));
             }
         }
         else
@@ -1645,7 +1645,7 @@ public class CHttpDelegate : MonoBehaviour
             Application.LoadLevel("Intro");
         }
     }
-    private IEnumerator SendRequestHandler(WWW www, HttpSucessDelegate responder, HttpErrorDelegate error, bool bDecrypt)
+    private IEnumerator SendRequestHandler(WWW www, string sXml, HttpSucessDelegate responder, HttpErrorDelegate error, bool bDecrypt)
     {
         yield return www;
         if (ReferenceEquals(www.error, null))
@@ -1658,9 +1658,10 @@ public class CHttpDelegate : MonoBehaviour
             {
                 responder(www.text);
             }
-            if (m_cmdList.Count > 0)
+            int nIdx = m_cmdList.FindIndex(cmd => cmd.xml == sXml && cmd.responder == responder);
+            if (nIdx >= 0)
             {
-                m_cmdList.RemoveAt(0);
+                m_cmdList.RemoveAt(nIdx);
             }
         }
         else

@@ -706,6 +706,10 @@ public class GameHost
 		string sServer = Environment.GetEnvironmentVariable("ALLSTARS_SERVER");
 		if (string.IsNullOrEmpty(sServer) && m_server == null)
 		{
+			// the body cipher's settings that are not given: this run's own, for its client and its server
+			foreach (string sSetting in new[] { "ALLSTARS_KEY", "ALLSTARS_IV", "ALLSTARS_SALT" })
+				if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable(sSetting)))
+					Environment.SetEnvironmentVariable(sSetting, Convert.ToBase64String(System.Security.Cryptography.RandomNumberGenerator.GetBytes(24)));
 			m_server = new AllStars.Server.GameServer();
 			m_server.PlayPoints = MobbloGameLib.Game.AddPlayPoint;
 			CDefine.SERVER_URL = m_server.Start();

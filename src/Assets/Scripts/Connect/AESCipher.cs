@@ -10,11 +10,6 @@ using System.Security.Cryptography;
 public class AESCipher
 {
 	#region Constants
-	// parameterless constructor: fixed default key (the body cipher; the server uses the same)
-	public const string DEFAULT_KEY = "AllStarsMobbloBodyKey0123456789!";
-	public const string DEFAULT_IV = "AllStarsMobbloBodyIV0123456789!!";
-	public const string DEFAULT_SALT = "AllStarsSalt";
-
 	private const int ITERATIONS = 1000;
 	#endregion
 
@@ -22,7 +17,8 @@ public class AESCipher
 	private Aes m_aes;
 	#endregion
 
-	public AESCipher() : this(DEFAULT_KEY, DEFAULT_IV, DEFAULT_SALT)
+	// parameterless constructor: the body cipher, its key, IV seed and salt from the settings that the server shares
+	public AESCipher() : this(Environment.GetEnvironmentVariable("ALLSTARS_KEY"), Environment.GetEnvironmentVariable("ALLSTARS_IV"), Environment.GetEnvironmentVariable("ALLSTARS_SALT"))
 	{
 	}
 
